@@ -1,0 +1,28 @@
+using System.Data.SqlClient;
+using SQLHelper;
+using EVMETOR.Core.Data;
+using EVMETOR.Core;
+using AlvaTo.Models.Sys;
+using AlvaTo.Transfer;
+using AlvaTo.Transfer.SiClass;
+
+namespace AlvaTo.Supplier.Business
+{
+    /// <summary>
+    /// Writes operator action logs. The result is a plain bool, so callers get no detail on why a
+    /// write failed.
+    /// </summary>
+    public interface IWeblogService
+    {
+        /// <summary>
+        /// 写入操作日志
+        /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
+        bool WriteOptionLog(WeblogModel model);
+    }
+
+
+
+
+}

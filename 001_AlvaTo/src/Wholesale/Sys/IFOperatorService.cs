@@ -1,0 +1,21 @@
+using System.Data.SqlClient;
+using SQLHelper;
+using EVMETOR.Core.Data;
+using EVMETOR.Core;
+using AlvaTo.Models.Sys;
+
+namespace AlvaTo.Wholesale.Sys
+{
+    /// <summary>
+    /// Operator lookup for this side of wholesale. It has the same shape as IWOperatorService.
+    /// </summary>
+    public interface IFOperatorService
+    {
+         /// <summary>
+        /// 根据提供的操作员编号获得指定的操作员信息
+        /// </summary>
+        /// <param name="operId">操作员编号</param>
+        /// <returns></returns>
+        OperatorModel GetOperatorById(string operId);
+    }
+}

@@ -1,0 +1,12 @@
+using EVMETOR.Core.Data;
+
+namespace MimeLio.Preparation.Upgrade._2018
+{
+    class SqlUpgrade_2_06_11 : SqlUpgradeBase, IDatabaseUpgrade
+    {
+        public override string Version
+        {
+            get { return "2.06.11.1"; }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlvaTo.Exporter
+{
+    public interface IFormatter
+    {
+        object Format(object value);
+    }
+}

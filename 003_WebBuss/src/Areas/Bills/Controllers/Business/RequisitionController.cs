@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+using AlvaTo.Bills.Business;
+
+
+using AlvaTo.Models.BaseData;
+using AlvaTo.Models;
+using AlvaTo.Models.Order;
+using AlvaTo.Utils;
+
+using WebBuss.App_Start;
+
+namespace WebBuss.Areas.Bills.Controllers.Business
+{
+    [EVMETORAuthorize]
+    public class RequisitionController : BaseController
+    {
+        private IRequisitionService _service;
+
+        public RequisitionController(IRequisitionService service)
+        {
+            this._service = service;
+        }
+
+        /// <summary>
+        /// 查看要货单列表
+        /// </summary>
+        /// <returns></returns>
+        public ActionResult List()
+        {
+
+            return View();
+        }
+
+        /// <summary>
+        /// 编辑要货单信息
+        /// </summary>
+        /// <returns></returns>
+        public ActionResult Edit(string id)
+        {
+            var master = _service.GetSheetInfo(id);
+            return View(master);
+        }
+
+        /// <summary>
+        /// 查看要货单明细
+        /// </summary>
+        /// <returns></returns>
+        public ActionResult Detail(string id)
+        {
+            var master = _service.GetSheetInfo(id);
+            return View(master);
+        }
+        /// <summary>
+        /// 打印
+        /// </summary>
+        /// <returns></returns>
+        public ActionResult Print(string id)
+        {
+            var master = _service.GetSheetInfo(id);
+
+            return View(master);
+        }
+
+        /// <summary>
+        ///获取列表数据
+        /// </summary>
+        /// <returns></returns>
+        public string GetList()
+        {
+            WebRequestModel request = new WebRequestModel();
+            var reportResponse = _service.FindData(this.WebRequestToQueryModel(request));
+            string strResponse = Utility.ToJson(reportResponse);
+
+            return strResponse;
+        }
+
+        /// <summary>
+        /// 获取要货单详细
+        /// </summary>
+        /// <returns></returns>
+        public string GetDetailList(string sheetNo)
+        {
+            // A null result gives an empty grid with no footer row.
+            var details = _service.GetDetails(sheetNo);
+            var response = new ReportResponseModel();
+
+            if (details == null)
+                response = new ReportResponseModel(0, new object[0], new object[0]);
+            else
+            {
+                // Footer sums: large_qty, real_qty and sub_amt.
+                JObject sumCaculate = Utility.ToFooter(details, "item_no", "large_qty", "real_qty",
+                                                                "sub_amt");
+
+                response = new ReportResponseModel(details.Count, details, new object[] { sumCaculate });
+            }
+
+            string strResponse = Utility.ToJson(response);
+
+            return strResponse;
+        }
+
+        /// <summary>
+        /// 保存要货单
+        /// </summary>
+        /// <returns></returns>
+        public string Save()
+        {
+            WebResponseModel result = null;
+            WebRequestModel request = new WebRequestModel();
+            // The form is parsed for every action; Delete and Verify use only the trimmed KeyId.
+            SheetMasterModel master = request.GetFormModel<SheetMasterModel>();
+
+            switch (request.Action)
+            {
+                case FormAction.Add:
+                    result = _service.AddSheet(master);
+                    break;
+                case FormAction.Edit:
+                    result = _service.UpdateSheet(master);
+                    break;
+                case FormAction.Delete:
+                    // Throws if KeyId is null.
+                    result = _service.DeleteSheet(new SheetMasterModel { sheet_no = request.KeyId.ToString().Trim() });
+                    break;
+                case FormAction.Verify:
+                    result = _service.AuditSheet(new SheetMasterModel { sheet_no = request.KeyId.ToString().Trim() });
+                    break;
+                // Unrecognised actions return a failure message.
+                default:
+                    result = new WebResponseModel { Success = false, Message = "未知操作!" };
+                    break;
+
+            }
+            return result.ToString();
+        }
+
+        /// <summary>
+        /// Passes the branch and the raw items string through to the service and returns its result
+        /// as JSON.
+        /// </summary>
+        public string ChangeBranch(string branchNo, string items)
+        {
+            WebRequestModel request = new WebRequestModel();
+            var result = _service.ChangeBranch(branchNo, items);
+
+            return Utility.ToJson(result);
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Web.Mvc;
+using AlvaTo.Models.Commodity.Query;
+using AlvaTo.Models.Command;
+using AlvaTo.Models.Separate;
+using AlvaTo.Models.SKU;
+using AlvaTo.Models.Supplier.Query;
+using AlvaTo.Models.Unite;
+using AlvaTo.Models.Warehouse.Query;
+using AlvaTo.Supplier.Business;
+using AlvaTo.SystemManage.SysSetting;
+using AlvaTo.Utils;
+using WebBuss.Filters;
+
+namespace WebBuss.Areas.Test.Controllers
+{
+    /// <summary>
+    /// This controller has no EVMETORAuthorize attribute, unlike the others.
+    /// </summary>
+    public class StateController : App_Start.BaseController
+    {
+        /// <summary>
+        /// The injected service is stored but never used by Index.
+        /// </summary>
+        IStateSercice _saleService;
+        public StateController(IStateSercice saleService)
+        {
+            this._saleService = saleService;
+        }
+
+        public ActionResult Index()
+        {
+            return View();
+        }
+
+    }
+}
