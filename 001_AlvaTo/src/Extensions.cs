@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using EVMETOR.Core.WorkFlow.ActivityExecutors;
 using System.Linq.Expressions;
 using Microsoft.Win32;
 
-using EVMETOR.Core.Data.Metadata;
 using Newtonsoft.Json;
-using EVMETOR.Core.Security;
 using AlvaTo.Utils;
 
 namespace AlvaTo
@@ -46,7 +43,7 @@ namespace AlvaTo
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static DateTime? TryDateTime(object obj)
+        public static DateTime? TryDateTime(this object obj)
         {
             // Null, DBNull and an empty string all give null; whitespace or text that is not a
             // date still reaches Convert and throws FormatException.

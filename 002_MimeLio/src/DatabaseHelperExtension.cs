@@ -70,7 +70,7 @@ namespace MimeLio
         public static IDictionary<string, DbParameter[]> ResolveModelUpdateCommand<M>(this IDatabaseHelper helper, M model) where M:BaseViewModel
         {
             
-            TypeMap mapInfo = Mapper.GetAllTypeMaps().Where(m => m.SourceType == typeof(M)).FirstOrDefault();
+            TypeMap mapInfo = Mapper.Configuration.GetAllTypeMaps().Where(m => m.SourceType == typeof(M)).FirstOrDefault();
             if (mapInfo == null)
             {
                 throw new InvalidOperationException(string.Format("更新数据失败:找不到模型[{0}]的实体映射", typeof(M).FullName));
@@ -98,7 +98,7 @@ namespace MimeLio
             foreach (var p in subModels)
             {
                 var srcType = p.PropertyType.GetGenericArguments().First();
-                TypeMap subMap = Mapper.GetAllTypeMaps().Where(m => m.SourceType == srcType && typeof(BaseEntity).IsAssignableFrom(m.DestinationType)).FirstOrDefault();
+                TypeMap subMap = Mapper.Configuration.GetAllTypeMaps().Where(m => m.SourceType == srcType && typeof(BaseEntity).IsAssignableFrom(m.DestinationType)).FirstOrDefault();
                 if (subMap == null)
                 {
                     throw new InvalidOperationException(string.Format("更新数据失败:找不到模型[{0}]的实体映射", typeof(M).FullName));
@@ -183,7 +183,7 @@ namespace MimeLio
                 return false;
             }
 
-            TypeMap mapInfo = Mapper.GetAllTypeMaps().Where(m => m.SourceType == typeof(M)).FirstOrDefault();
+            TypeMap mapInfo = Mapper.Configuration.GetAllTypeMaps().Where(m => m.SourceType == typeof(M)).FirstOrDefault();
             if (mapInfo == null)
             {
                 Logger.Error(string.Format("删除数据失败:找不到模型[{0}]的实体映射", typeof(M).FullName));
@@ -211,7 +211,7 @@ namespace MimeLio
             foreach (var p in subModels)
             {
                 var srcType = p.PropertyType.GetGenericArguments().First();
-                TypeMap subMap = Mapper.GetAllTypeMaps().Where(m => m.SourceType == srcType && typeof(BaseEntity).IsAssignableFrom(m.DestinationType)).FirstOrDefault();
+                TypeMap subMap = Mapper.Configuration.GetAllTypeMaps().Where(m => m.SourceType == srcType && typeof(BaseEntity).IsAssignableFrom(m.DestinationType)).FirstOrDefault();
                 if (subMap == null)
                 {
                     Logger.Error(string.Format("删除数据失败:找不到模型[{0}]的实体映射", typeof(M).FullName));
@@ -243,7 +243,7 @@ namespace MimeLio
         }
 
 
-        public static void GroupedPaginationQuery(this IDatabaseHelper dbHelper, PaginationQueryModel queryModel, bool showGroupRow)
+        public static void GroupedPaginationQuery(this IDatabaseHelper dbHelper, PaginationQueryModel queryModel, bool showGroupRow = false)
         {
             string tempTable = string.Format("##temp_{0}", Guid.NewGuid().ToString("N"));
 

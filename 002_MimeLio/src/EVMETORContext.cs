@@ -4,17 +4,13 @@ using System.Data.Common;
 using System.Web;
 using Newtonsoft.Json;
 using EVMETOR.Core;
-using EVMETOR.Core.Start;
-using EVMETOR.Core.Common;
-using EVMETOR.Core.Control;
 using EVMETOR.Core.Data;
 using EVMETOR.Core.Caching;
-using EVMETOR.Core.Logging;
 using EVMETOR.Core.Data.Query;
 using System.Web.UI;
 
 using AlvaTo;
-using AlvaTo.CommonEnum;
+using static AlvaTo.CommonEnum;
 using AlvaTo.Models;
 using AlvaTo.Models.Sys;
 using AlvaTo.Utils;

@@ -12,7 +12,7 @@ namespace MimeLio
         /// </summary>
         public static Type GetMappedEntityType<M>() where M : BaseViewModel
         {
-            var mappers = AutoMapper.Mapper.GetAllTypeMaps();
+            var mappers = AutoMapper.Mapper.Configuration.GetAllTypeMaps();
             var destMapper = mappers.Where(m => m.SourceType == typeof(M)).FirstOrDefault();
             if (destMapper == null)
             {
@@ -31,7 +31,7 @@ namespace MimeLio
                 return null;
             }
             Type srcType = model.GetType();
-            var mappers = AutoMapper.Mapper.GetAllTypeMaps();
+            var mappers = AutoMapper.Mapper.Configuration.GetAllTypeMaps();
             var destMapper = mappers.Where(m => m.SourceType == srcType).FirstOrDefault();
             if (destMapper == null)
             {

@@ -155,6 +155,7 @@ namespace MimeLio
             iocContainer.Regist<ICutgoodsService, MimeLio.Supplier.Merchant.CutgoodsService>();
             // CutRevertService comes from the MimeLio.Supplier.Business import.
             iocContainer.Regist<ICutRevertService, CutRevertService>();
+            iocContainer.Regist<IStateSercice, MimeLio.Supplier.Business.StateService>();
             #endregion MBServies
 
             #region ReportManageServies
@@ -201,6 +202,7 @@ namespace MimeLio
             // Loyalty member services.
             iocContainer.Regist<IVCommonService, MimeLio.VipMember.VCommonService>();
             iocContainer.Regist<IMemberListService, MimeLio.VipMember.Business.MemberListService>();
+            iocContainer.Regist<IMemberTypeService, MimeLio.VipMember.Business.MemberTypeService>();
             #endregion
         }
     }

@@ -70,7 +70,7 @@ namespace MimeLio
 
 					// This takes the first AutoMapper map whose source is the view model's runtime
 					// type. If several maps exist, the destination depends on registration order.
-					var typeMap = Mapper.GetAllTypeMaps().Where(m => m.SourceType == viewModel.GetType()).FirstOrDefault();
+					var typeMap = Mapper.Configuration.GetAllTypeMaps().Where(m => m.SourceType == viewModel.GetType()).FirstOrDefault();
 
 					if (typeMap != null) {
 						object entity = Mapper.Map(viewModel, typeMap.SourceType, typeMap.DestinationType);

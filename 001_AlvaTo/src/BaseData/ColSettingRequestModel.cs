@@ -1,11 +1,8 @@
 using System.Security.Cryptography;
-using EVMETOR.Core.Security;
-using EVMETOR.Core.Data.Metadata;
 using System.Web.Script.Serialization;
 using AlvaTo.Models;
 using AlvaTo.Utils;
 using Newtonsoft.Json;
-using EVMETOR.Core.Collections;
 namespace AlvaTo.BaseData
 {
     /// <summary>

@@ -11,72 +11,86 @@ namespace AlvaTo.Models
         /// 增加
         /// </summary>
         [Description("添加")]
-        add,
+        Add,
         /// <summary>
         /// 修改
         /// </summary>
         [Description("修改")]
-        update,
+        Update,
         /// <summary>
         /// 删除
         /// </summary>
         [Description("删除")]
-        delete,
+        Delete,
         /// <summary>
         /// 批量删除
         /// </summary>
         [Description("批量删除")]
-        batchDelete,
+        BatchDelete,
         /// <summary>
         /// 启用
         /// </summary>
         [Description("启用")]
-        enable,
+        Enable,
         /// <summary>
         /// 停用
         /// </summary>
         [Description("停用")]
-        disable,
+        Disable,
         /// <summary>
         /// 审核
         /// </summary>
         [Description("审核")]
-        audit,
+        Audit,
         /// <summary>
         /// 反审核
         /// </summary>
         [Description("反审核")]
-        unAudit,
+        UnAudit,
         /// <summary>
         /// 作废
         /// </summary>
         [Description("作废")]
-        cancel,
+        Cancel,
         /// <summary>
         /// 复制
         /// </summary>
         [Description("复制")]
-        copy,
+        Copy,
         /// <summary>
         /// 处理
         /// </summary>
         [Description("处理")]
-        handle,
+        Handle,
         /// <summary>
         /// 提交
         /// </summary>
         [Description("提交")]
-        submit,
+        Submit,
         /// <summary>
         /// 收货
         /// </summary>
         [Description("收货")]
-        receiving,
+        Receiving,
         /// <summary>
         /// 退货
         /// </summary>
         [Description("退货")]
-        refund
+        Refund,
+        [Description("编辑")]
+        Edit,
+        [Description("审核")]
+        Verify,
+        [Description("修改")]
+        Modify,
+        [Description("确认")]
+        Confirm,
+        [Description("新建")]
+        Create,
+        [Description("新增")]
+        Insert,
+        [Description("收货")]
+        Receive
     };
 
 }

@@ -435,9 +435,9 @@ namespace AlvaTo.Models
 
                     if (formModel.Property("action") != null)
                     {
-                        // Enum.Parse is case-sensitive here and throws on an action name
-                        // FormAction does not define.
-                        this.Action = (FormAction)Enum.Parse(typeof(FormAction), formModel["action"].ToObject<string>());
+                        // Enum.Parse ignores case here and throws on an action name FormAction
+                        // does not define.
+                        this.Action = (FormAction)Enum.Parse(typeof(FormAction), formModel["action"].ToObject<string>(), true);
                     }
                     if (formModel.Property("keyid") != null)
                     {
@@ -456,15 +456,15 @@ namespace AlvaTo.Models
         {
             switch (this.Action)
             {
-                case FormAction.add:
+                case FormAction.Add:
                     return "添加";
-                case FormAction.delete:
+                case FormAction.Delete:
                     return "删除";
-                case FormAction.update:
+                case FormAction.Update:
                     return "修改";
-                case FormAction.audit:
+                case FormAction.Audit:
                     return "审核";
-                case FormAction.unAudit:
+                case FormAction.UnAudit:
                     return "反审核";
                 default:
                     return "unknown";

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using SQLHelper;
 using EVMETOR.Core.Data;
 using EVMETOR.Core;
 using AlvaTo.Models.BaseData;
-using AlvaTo.Transfer.SiClass;
 
 namespace AlvaTo.VipMember
 {

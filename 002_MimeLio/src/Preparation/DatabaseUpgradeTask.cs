@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using EVMETOR.Core;
-using EVMETOR.Core.Configuration;
 using EVMETOR.Core.Data;
 using EVMETOR.Core.Data.Mapping;
 using AlvaTo;

@@ -74,11 +74,15 @@ namespace MimeLio.Preparation
         /// </summary>
         private void ConfigureModelMapping()
         {
+            // AutoMapper 8 takes the maps in Mapper.Initialize; its configuration parameter is named
+            // Mapper so that the CreateMap calls below read as before.
+            AutoMapper.Mapper.Reset();
+            AutoMapper.Mapper.Initialize(Mapper => {
 
             //系统参数维护
             Mapper.CreateMap<SysParameter, SysParameterModel>();
-            // Mapper.CreateMap registers on the static AutoMapper configuration, so running this
-            // twice in one AppDomain registers the same maps again.
+            // The static configuration is reset first, so running this twice in one AppDomain
+            // replaces the maps.
             Mapper.CreateMap<SysParameterModel, SysParameter>();
 
             //操作员
@@ -162,6 +166,7 @@ namespace MimeLio.Preparation
             Mapper.CreateMap<CheckDetail, CheckDetailModel>();
             Mapper.CreateMap<CheckDetailModel, CheckDetail>();
 
+            });
         }
     }//class
 }

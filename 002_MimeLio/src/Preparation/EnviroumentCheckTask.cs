@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Data.Common;
 using EVMETOR.Core;
 using EVMETOR.Core.Data;
-using EVMETOR.Core.Configuration;
 
 namespace MimeLio.Preparation
 {

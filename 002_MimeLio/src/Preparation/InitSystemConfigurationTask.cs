@@ -1,7 +1,6 @@
 using System.Data.Common;
 using EVMETOR.Core;
 using EVMETOR.Core.Data;
-using EVMETOR.Core.Logging;
 
 namespace MimeLio.Preparation
 {

@@ -1,5 +1,4 @@
 using EVMETOR.Core.Data;
-using EVMETOR.Core.Extensions;
 using EVMETOR.SR9.Middleware;
 using System.Linq;
 using System.Collections.Generic;
@@ -10,7 +9,7 @@ using System.Data;
 using System.Data.Common;
 using AlvaTo.Utils;
 using AlvaTo.Models.BaseData;
-using AlvaTo.CommonEnum;
+using static AlvaTo.CommonEnum;
 
 namespace MimeLio.ReportManage
 {

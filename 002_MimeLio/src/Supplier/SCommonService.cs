@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using EVMETOR.Core.Data;
 using EVMETOR.Core;
 using AlvaTo.Utils;
-using EVMETOR.Services;
 using AlvaTo.Supplier;
 using AlvaTo.Models;
 using AlvaTo.Models.BaseData;

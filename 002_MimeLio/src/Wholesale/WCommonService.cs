@@ -7,7 +7,6 @@ using System.Data;
 using AlvaTo.Utils;
 using System.Data.SqlClient;
 using EVMETOR.Core.Data;
-using AlvaTo.Factory;
 using AlvaTo.Models.Sys;
 
 namespace MimeLio.Wholesale

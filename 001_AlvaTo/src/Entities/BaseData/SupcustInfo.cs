@@ -1,5 +1,4 @@
 using EVMETOR.Core.Data;
-using EVMETOR.Core.Data.Linq.Entity;
 using System;
 
 namespace AlvaTo.Entities.BaseData

@@ -1,6 +1,5 @@
 using System;
 using EVMETOR.Core.Data;
-using EVMETOR.Core.Data.Linq.Entity;
 
 namespace AlvaTo.Entities.Merchant
 {

@@ -1,11 +1,7 @@
 using System;
 using EVMETOR.Core;
-using EVMETOR.Core.Service;
 using EVMETOR.Core.Utils;
 using EVMETOR.Core.Data;
-using EVMETOR.Core.Data.Linq2SQL;
-using EVMETOR.Core.Data.Dynamic;
-using EVMETOR.Core.Data.Paging;
 using EVMETOR.Core.Data.Mapping;
 using AlvaTo.Entities.Supplier;
 

@@ -1,8 +1,5 @@
-using EVMETOR.Core.Data.Metadata;
 using System.Linq.Expressions;
-using EVMETOR.Core.Security;
 using EVMETOR.Core.Data;
-using EVMETOR.Core.Collections;
 using EVMETOR.Core.Data.Mapping;
 
 namespace AlvaTo.Entities.Sys

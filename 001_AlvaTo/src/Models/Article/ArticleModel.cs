@@ -1,6 +1,5 @@
 using System;
 using AlvaTo.Utils;
-using EVMETOR.Core.Data.Metadata;
 
 namespace AlvaTo.Models.Article
 {

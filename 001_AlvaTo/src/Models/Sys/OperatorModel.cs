@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using AlvaTo.Utils;
-using EVMETOR.Core.Web.Mvc;
-using EVMETOR.Core.Web.Mvc.DataAnnotations;
 
 namespace AlvaTo.Models.Sys
 {

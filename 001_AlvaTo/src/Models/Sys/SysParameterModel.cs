@@ -1,5 +1,4 @@
 using System;
-using EVMETOR.Core.Web.Mvc;
 
 namespace AlvaTo.Models.Sys
 {

@@ -1,4 +1,3 @@
-using AlvaTo.ReportManage.Base;
 using AlvaTo.Models.BaseData;
 
 namespace AlvaTo.ReportManage.Report

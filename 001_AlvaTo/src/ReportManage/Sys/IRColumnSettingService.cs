@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AlvaTo.ReportManage.Base;
 using AlvaTo.Models.Sys;
 using AlvaTo.Models;
 

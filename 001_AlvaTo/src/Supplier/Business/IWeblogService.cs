@@ -1,10 +1,7 @@
 using System.Data.SqlClient;
-using SQLHelper;
 using EVMETOR.Core.Data;
 using EVMETOR.Core;
 using AlvaTo.Models.Sys;
-using AlvaTo.Transfer;
-using AlvaTo.Transfer.SiClass;
 
 namespace AlvaTo.Supplier.Business
 {

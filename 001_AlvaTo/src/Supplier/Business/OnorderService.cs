@@ -1,12 +1,10 @@
 using EVMETOR.Core;
 using EVMETOR.Core.Data;
-using SQLHelper;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using AlvaTo.Models;
 using AlvaTo.Models.BaseData;
 using AlvaTo.Models.Supplier;
-using AlvaTo.Transfer.SiClass;
 
 namespace AlvaTo.Supplier.Business
 {

@@ -1,13 +1,11 @@
 using EVMETOR.Core;
 using EVMETOR.Core.Data;
-using SQLHelper;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using AlvaTo.Models.BaseData;
 using AlvaTo.Models.Supplier;
 using AlvaTo.Supplier.Sys;
 using AlvaTo.Models;
-using AlvaTo.Transfer.SiClass;
 
 namespace AlvaTo.Supplier.Merchant
 {

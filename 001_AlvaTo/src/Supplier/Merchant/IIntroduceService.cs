@@ -1,11 +1,9 @@
 using System.Data.SqlClient;
-using SQLHelper;
 using EVMETOR.Core.Data;
 using EVMETOR.Core;
 using AlvaTo.Models.BaseData;
 using AlvaTo.Models.Supplier;
 using AlvaTo.Models;
-using AlvaTo.Transfer.SiClass;
 
 namespace AlvaTo.Supplier.Merchant
 {

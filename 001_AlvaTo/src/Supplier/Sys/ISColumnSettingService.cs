@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using SQLHelper;
 using EVMETOR.Core.Data;
 using EVMETOR.Core;
 using AlvaTo.Models.Sys;
-using AlvaTo.Transfer.Sys;
 using AlvaTo.Models;
-using AlvaTo.Transfer.SiClass;
 
 namespace AlvaTo.Supplier.Sys
 {

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using SQLHelper;
 using EVMETOR.Core.Data;
 using EVMETOR.Core;
 using AlvaTo.Models.Sys;
-using AlvaTo.Transfer;
-using AlvaTo.Transfer.SiClass;
 
 namespace AlvaTo.Supplier.Sys
 {

@@ -1,11 +1,9 @@
 using EVMETOR.Core;
 using EVMETOR.Core.Data;
-using SQLHelper;
 using System.Data.SqlClient;
 using AlvaTo.Models;
 using AlvaTo.Models.BaseData;
 using AlvaTo.Models.VipMember;
-using AlvaTo.Transfer.SiClass;
 
 namespace AlvaTo.VipMember.Business
 {

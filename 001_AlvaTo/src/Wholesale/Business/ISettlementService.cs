@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using SQLHelper;
 using EVMETOR.Core.Data;
 using EVMETOR.Core;
 using AlvaTo.Models.Supplier;
 using AlvaTo.Models;
 using AlvaTo.Models.BaseData;
-using AlvaTo.Transfer.SiClass;
 
 namespace AlvaTo.Wholesale.Business
 {

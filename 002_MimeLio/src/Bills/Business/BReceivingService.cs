@@ -18,7 +18,6 @@ using AlvaTo.Models.Sys;
 using AlvaTo.Common.BaseData;
 using AlvaTo.Bills.Business;
 using EVMETOR.Core.Data.Flying;
-using EVMETOR.Core.Data.MetaData;
 
 namespace MimeLio.Bills.Business
 {
@@ -50,7 +49,7 @@ namespace MimeLio.Bills.Business
             //分页启用状态
             string enablePagination = rules.GetQueryCondiction<string>("EnablePagination");
             string url = rules.GetQueryCondiction<string>("Url");
-            IList<QueryFilter> filters = rules.GetFilterQuery();
+            string filters = rules.GetFilterQuery();
             // The flag works in reverse of its name. When EnablePagination is present and not
             // true, all rows are returned as a single page. When it is absent or true, the
             // request's page is used.

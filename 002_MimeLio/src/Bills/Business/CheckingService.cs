@@ -1,4 +1,3 @@
-using EVMETOR.Core.Configuration;
 using EVMETOR.Core.Data;
 using EVMETOR.Core.Data.Flying;
 using System;
@@ -10,10 +9,9 @@ using AlvaTo.Bills.Business;
 using AlvaTo.Common;
 using AlvaTo.Entities.BaseData;
 using AlvaTo.Entities.Order;
-using AlvaTo.Entities.System;
 using AlvaTo.Models.BaseData;
 using AlvaTo.Models.Order;
-using AlvaTo.Models.System;
+using AlvaTo.Models;
 
 namespace MimeLio.Bills.Business
 {
@@ -127,7 +125,7 @@ namespace MimeLio.Bills.Business
             // Users whose sheet branch is empty or equal to the default branch see every branch.
             // All other users are limited to sheets whose branch number matches their own branch
             // pattern.
-            var branch = EVMETOR.Core.Configuration.EVMETORContext.Current.CurrentUser.SheetBranch;
+            var branch = MimeLio.EVMETORContext.Current.CurrentUser.SheetBranch;
             if (!string.IsNullOrWhiteSpace(branch) && !branch.Equals(SystemJoinContext.Current.DefaultBranch))
             {
                 commandText += " and im.branch_no like @branch_no  ";
@@ -496,7 +494,7 @@ namespace MimeLio.Bills.Business
 
             #region 门店权限
 
-            var branch = EVMETOR.Core.Configuration.EVMETORContext.Current.CurrentUser.SheetBranch;
+            var branch = MimeLio.EVMETORContext.Current.CurrentUser.SheetBranch;
             if (!string.IsNullOrWhiteSpace(branch) && !branch.Equals(SystemJoinContext.Current.DefaultBranch))
             {
                 commandText += " and m.branch_no like @branch_no  ";

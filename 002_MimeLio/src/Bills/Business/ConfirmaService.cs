@@ -1,6 +1,5 @@
 using EVMETOR.Core.Data;
 using EVMETOR.Core.Data.Flying;
-using EVMETOR.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -9,7 +8,6 @@ using System.Linq;
 using AlvaTo.Bills.Business;
 using AlvaTo.Common;
 using AlvaTo.Models;
-using AlvaTo.Models.AccessRight;
 using AlvaTo.Models.BaseData;
 using AlvaTo.Models.Order;
 using AlvaTo.Utils;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using EVMETOR.Core;
-using EVMETOR.Core.Extensions;
 using AlvaTo;
 using AlvaTo.Common;
 using AlvaTo.Common.BaseData;

@@ -1,16 +1,13 @@
 using EVMETOR.Core;
-using EVMETOR.Core.Aop;
 using EVMETOR.Core.Data;
 using EVMETOR.Core.Data.Flying;
-using EVMETOR.Core.Extensions;
-using EVMETOR.Core.Logging;
-using EVMETOR.Core.Services;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Linq;
+using AlvaTo.Common;
 using AlvaTo.Common.BaseData;
 using AlvaTo.Entities.Supplier;
 using AlvaTo.Models;

@@ -5,7 +5,7 @@ using System.Data;
 using EVMETOR.Core.Data;
 using AlvaTo.Models.BaseData;
 using AlvaTo.Utils;
-using AlvaTo.CommonEnum;
+using static AlvaTo.CommonEnum;
 using AlvaTo.Models;
 using System.Data.SqlClient;
 using AlvaTo.ReportManage.Report;
@@ -143,7 +143,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店历年销售汇总表数据（表格）错误", ex);
+                Logger.Error("获取门店历年销售汇总表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -238,7 +238,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店历年销售汇总表数据（图形）错误", ex);
+                Logger.Error("获取门店历年销售汇总表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }
@@ -271,7 +271,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店年度经营情况表数据（表格）错误", ex);
+                Logger.Error("获取门店年度经营情况表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -317,7 +317,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店年度经营情况表数据（图形）错误", ex);
+                Logger.Error("获取门店年度经营情况表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }
@@ -347,7 +347,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店年度类别销售汇总表数据（表格）错误", ex);
+                Logger.Error("获取门店年度类别销售汇总表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -392,7 +392,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店年度类别销售汇总表数据（图形）错误", ex);
+                Logger.Error("获取门店年度类别销售汇总表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }
@@ -485,7 +485,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店全年经营情况表数据（表格）错误", ex);
+                Logger.Error("获取门店全年经营情况表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -562,7 +562,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店全年经营情况表数据（图形）错误", ex);
+                Logger.Error("获取门店全年经营情况表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }
@@ -595,7 +595,7 @@ namespace MimeLio.ReportManage.Report
             catch (Exception ex)
             {
                 // This message text is the same one the full-year business table uses.
-                this.Logger.Error("获取门店全年经营情况表数据（表格）错误", ex);
+                Logger.Error("获取门店全年经营情况表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -639,7 +639,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店全年经营情况表数据（图形）错误", ex);
+                Logger.Error("获取门店全年经营情况表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }
@@ -743,7 +743,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店月度促销商品销售统计表数据（表格）错误", ex);
+                Logger.Error("获取门店月度促销商品销售统计表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -825,7 +825,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店月度促销商品销售统计表数据（图形）错误", ex);
+                Logger.Error("获取门店月度促销商品销售统计表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }
@@ -856,7 +856,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店月度经营情况表数据（表格）错误", ex);
+                Logger.Error("获取门店月度经营情况表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -900,7 +900,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店月度经营情况表数据（图形）错误", ex);
+                Logger.Error("获取门店月度经营情况表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }
@@ -930,7 +930,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店月度类别销售汇总表数据（表格）错误", ex);
+                Logger.Error("获取门店月度类别销售汇总表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -976,7 +976,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店月度类别销售汇总表数据（图形）错误", ex);
+                Logger.Error("获取门店月度类别销售汇总表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }
@@ -1006,7 +1006,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店周度销售汇总表数据（表格）错误", ex);
+                Logger.Error("获取门店周度销售汇总表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -1050,7 +1050,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取门店周度销售汇总表数据（图形）错误", ex);
+                Logger.Error("获取门店周度销售汇总表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }
@@ -1080,7 +1080,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取月度促销门店情况表数据（表格）错误", ex);
+                Logger.Error("获取月度促销门店情况表数据（表格）错误", ex);
                 return new ReportResponseModel(0, new object[] { }, new object[] { });
             }
         }
@@ -1124,7 +1124,7 @@ namespace MimeLio.ReportManage.Report
             }
             catch (Exception ex)
             {
-                this.Logger.Error("获取月度促销门店情况表数据（图形）错误", ex);
+                Logger.Error("获取月度促销门店情况表数据（图形）错误", ex);
                 return new ChartResponseModel() { Success = false, Message = ex.Message };
             }
         }

@@ -10,7 +10,6 @@ using AlvaTo;
 using AlvaTo.Models.BaseData;
 using AlvaTo.ReportManage.Report;
 using AlvaTo.Models;
-using AlvaTo.Models.Condictions;
 
 
 namespace MimeLio.ReportManage.Report

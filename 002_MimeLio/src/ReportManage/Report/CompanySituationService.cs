@@ -6,7 +6,6 @@ using System.Linq;
 using EVMETOR.Core.Data;
 using Newtonsoft.Json.Linq;
 using AlvaTo.Models;
-using AlvaTo.Models.Condictions;
 using AlvaTo.Models.BaseData;
 using AlvaTo.ReportManage.Report;
 using AlvaTo.Utils;
@@ -33,12 +32,12 @@ namespace MimeLio.ReportManage.Report
             // Every field is read as a nullable decimal, so each column must hold a decimal or
             // null. Any other type makes Field<decimal?> throw an InvalidCastException.
             var enumerable = dt.AsEnumerable().Select(r => new {
-                before_sale = Utility.TreDec(r.Field<decimal?>("before_sale")),
-                before_saleamt = Utility.TreDec(r.Field<decimal?>("before_saleamt")), 
-                curr_sale = Utility.TreDec(r.Field<decimal?>("curr_sale")),
-                curr_saleamt = Utility.TreDec(r.Field<decimal?>("curr_saleamt")), 
-                curr_avg_price = Utility.TreDec(r.Field<decimal?>("curr_avg_price")),
-                month_daleamt = Utility.TreDec(r.Field<decimal?>("month_daleamt"))
+                before_sale = AlvaTo.Extensions.TryDec(r.Field<decimal?>("before_sale")),
+                before_saleamt = AlvaTo.Extensions.TryDec(r.Field<decimal?>("before_saleamt")), 
+                curr_sale = AlvaTo.Extensions.TryDec(r.Field<decimal?>("curr_sale")),
+                curr_saleamt = AlvaTo.Extensions.TryDec(r.Field<decimal?>("curr_saleamt")), 
+                curr_avg_price = AlvaTo.Extensions.TryDec(r.Field<decimal?>("curr_avg_price")),
+                month_daleamt = AlvaTo.Extensions.TryDec(r.Field<decimal?>("month_daleamt"))
             }).FirstOrDefault();
             var result = new WebResponseModel() { Success = true, Data = enumerable };
 

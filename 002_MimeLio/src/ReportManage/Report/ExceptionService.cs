@@ -139,7 +139,7 @@ namespace MimeLio.ReportManage.Report
 
                 var beginDate = rules.GetQueryCondiction<string>("BeginDate");
                 var endDate = rules.GetQueryCondiction<string>("EndDate");
-                var oper_id = EVMETOR.Core.EVMETORContext.Current.CurrentUser.OperId;
+                var oper_id = MimeLio.EVMETORContext.Current.CurrentUser.OperId;
                 var enablePagination = rules.GetQueryCondiction<string>("EnablePagination");
 
                 var url = rules.GetQueryCondiction<string>("Url");
@@ -149,7 +149,7 @@ namespace MimeLio.ReportManage.Report
                     enablePagination.IsTrue();
                 }
 
-                IReportWebService reportService = EVMETOR.Core.EVMETORContext.Current.Container.Get<IReportWebService>();
+                IReportWebService reportService = MimeLio.EVMETORContext.Current.Container.Get<IReportWebService>();
                 var procName = reportService.GetProNameByUrl(url);
                 if (string.IsNullOrWhiteSpace(procName))
                 {

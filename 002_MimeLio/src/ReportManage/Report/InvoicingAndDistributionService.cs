@@ -1,21 +1,17 @@
 using AutoMapper;
-using Hd.Common;
 using Newtonsoft.Json;
 using EVMETOR.Core;
 using EVMETOR.Core.Data;
-using EVMETOR.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using EVMETOR.Core.Extensions;
 using AlvaTo.Utils;
 using AlvaTo.Models;
 using AlvaTo.Models.BaseData;
-using AlvaTo.ReportManage.Models;
 using AlvaTo.ReportManage.Report;
-using AlvaTo.CommonEnum;
+using static AlvaTo.CommonEnum;
 
 
 namespace MimeLio.ReportManage.Report

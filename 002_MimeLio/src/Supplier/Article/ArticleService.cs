@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data;
 using EVMETOR.Core;
 using EVMETOR.Core.Data;
-using EVMETOR.Core.Config;
 using EVMETOR.Core.Utils;
 using System.Data.SqlClient;
 using AlvaTo.Entities.Article;

@@ -43,7 +43,7 @@ namespace MimeLio.Supplier.Business
 
             string enablePagination = rules.GetQueryCondiction<string>("EnablePagination");
 
-            FilterQueryData fqd = rules.GetFilterQuery();
+            string fqd = rules.GetFilterQuery();
 
             bool isReportExport = enablePagination != null && (!enablePagination.IsTrue());
 

@@ -11,7 +11,6 @@ using AlvaTo.Models.BaseData;
 using AlvaTo.Models.Supplier;
 using AlvaTo.Supplier;
 using AlvaTo.Supplier.BaseData;
-using AlvaTo.Supplier.ReportCenter;
 using AlvaTo.Utils;
 
 namespace MimeLio.Supplier.Business

@@ -9,7 +9,6 @@ using AlvaTo.Models;
 using AlvaTo.Models.BaseData;
 using AlvaTo.Supplier;
 using AlvaTo.Supplier.Business;
-using AlvaTo.Supplier.Business.Entities;
 using AlvaTo.Utils;
 
 namespace MimeLio.Supplier.Business

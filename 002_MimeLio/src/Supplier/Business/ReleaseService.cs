@@ -10,7 +10,6 @@ using AlvaTo.Models.BaseData;
 using AlvaTo.Supplier.Business;
 using AlvaTo.Utils;
 using System.Data.SqlClient;
-using AlvaTo.Services;
 using AlvaTo.Common;
 using AlvaTo.Supplier.BaseData;
 using AlvaTo.Models;

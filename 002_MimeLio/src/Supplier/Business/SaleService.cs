@@ -6,14 +6,12 @@ using System.Linq;
 using AlvaTo;
 using AlvaTo.Models;
 using AlvaTo.Models.BaseData;
-using AlvaTo.Services;
 using AlvaTo.Supplier;
 using AlvaTo.Supplier.Business;
 using AlvaTo.Utils;
 using System.Data.SqlClient;
 using EVMETOR.Core.Data.Flying;
 using System.Web;
-using EVMETOR.Core.Web;
 
 //供应商2.0销售查询
 namespace MimeLio.Supplier.Business

@@ -2,15 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using AlvaTo;
 using AlvaTo.Models;
 using AlvaTo.Supplier.Business;
 using AlvaTo.Utils;
 using EVMETOR.Core.Data;
 using AlvaTo.Supplier;
-using AlvaTo.Exceptions;
 using EVMETOR.Core;
 using System.Data.SqlClient;
-using EVMETOR.Core.Extensions;
 using AlvaTo.Models.BaseData;
 
 
@@ -48,7 +47,7 @@ namespace MimeLio.Supplier.Business
             string id = rules.GetQueryCondiction<string>("EnablePagination", false);
             id = "1";
             string Url = rules.GetQueryCondiction<string>("Url", false);
-            FilterQueryModel filter = rules.GetFilterQuery();
+            string filter = rules.GetFilterQuery();
             bool isPage = id != null && !id.IsTrue();
             string supcustNo = EVMETORContext.Current.CurrentUser.SupplierId;
             int pageIndex = request.PageIndex;
@@ -117,7 +116,7 @@ namespace MimeLio.Supplier.Business
         {
             string selectSql_Min = string.Empty;
             ISCommonService _ICommonService = EVMETORContext.Current.Container.Get<ISCommonService>();
-            bool _validateIsdrl = _ICommonService.Getdisplaysaleamt();
+            var _validateIsdrl = _ICommonService.Getdisplaysaleamt();
 
             // sale_price is part of the GROUP BY, so an item sold at several prices in one branch
             // gives one row for each price. Day rows where both quantity and amount are zero are

@@ -5,10 +5,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using AlvaTo;
-using AlvaTo.ExtModels;
 using AlvaTo.Models;
 using AlvaTo.Models.BaseData;
-using AlvaTo.Models.Stat;
 using AlvaTo.Supplier.Business;
 using AlvaTo.Utils;
 

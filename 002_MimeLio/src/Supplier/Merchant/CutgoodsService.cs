@@ -241,13 +241,13 @@ namespace MimeLio.Supplier.Merchant
             SqlParameter[] sqlParam = new SqlParameter[] { new SqlParameter("@sheetNo", sheetNo) { SqlDbType = SqlDbType.VarChar, Size = 20 } };
             // SingleOrDefault returns null for no row and throws if more than one row shares the
             // sheet number.
-            var model = _helper.ExecuteQueryAsList<CutgoodsModel>(sql, CommandType.Text, sqlParam).SingleOrDefault();
-            if (model == null)
+            var sheet = _helper.ExecuteQueryAsList<CutgoodsModel>(sql, CommandType.Text, sqlParam).SingleOrDefault();
+            if (sheet == null)
             {
                 return null;
             }
 
-            return model;
+            return sheet;
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace MimeLio.Supplier.Merchant
 
             string url = rules.GetQueryCondiction<string>("Url");
 
-            FilterQueryData fqd = rules.GetFilterQuery();
+            string fqd = rules.GetFilterQuery();
 
             // Export is chosen only when the EnablePagination rule is present and not true; a
             // missing rule keeps normal paging.

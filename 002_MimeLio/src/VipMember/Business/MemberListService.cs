@@ -204,7 +204,7 @@ namespace MimeLio.VipMember.Business
                     // and dividing gives 12.5. This step replaces the stored text on the returned
                     // model with the plain decimal, so callers here always see a readable amount
                     // and never the encrypted form.
-                    decimal residualAmt = decimal.Parse(EncryptionService.Decrypt(model.residual_amt)) / 10000;
+                    decimal residualAmt = decimal.Parse(SIEncrypt.Decrypt(model.residual_amt)) / 10000;
                     // An empty stored balance is kept as "". In that case the parse above runs
                     // first on the decrypted value.
                     model.residual_amt = string.IsNullOrEmpty(model.residual_amt) ? "" : residualAmt.ToString();
@@ -623,7 +623,7 @@ namespace MimeLio.VipMember.Business
                     // an old balance of 12.50 gives 125000.00, which is encrypted and stored, and
                     // SearchCardById later reads it back as 12.5.
                     decimal dtemp = (new_residual_amt + old_residual_amt) * 10000;
-                    string str_remark = EncryptionService.Encrypt(dtemp.ToString());
+                    string str_remark = SIEncrypt.Encrypt(dtemp.ToString());
 
                     // The new card takes the old card's remaining points on top of its own
                     // acc_num. cardid_source records which card it replaced. Its balance becomes

@@ -10,10 +10,7 @@ using System.Data.SqlClient;
 using AlvaTo.Utils;
 using EVMETOR.Core;
 using EVMETOR.Core.Data;
-using AlvaTo.Models.WholesaleReport;
 using AlvaTo.Models;
-using EVMETOR.Core.Exceptions;
-using EVMETOR.Core.Security;
 using EVMETOR.Core.Data.Flying;
 
 namespace MimeLio.Wholesale.Business

@@ -1,5 +1,4 @@
 using EVMETOR.Core;
-using EVMETOR.Core.Extensions;
 using EVMETOR.Core.Data;
 using EVMETOR.Core.Data.Flying;
 using System;

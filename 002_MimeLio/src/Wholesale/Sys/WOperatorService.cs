@@ -1,7 +1,6 @@
 using EVMETOR.Core;
 using EVMETOR.Core.Data;
 using EVMETOR.Core.Data.Flying;
-using EVMETOR.Core.Interface;
 using System.Linq;
 using System.Data;
 using AlvaTo.Models;
@@ -9,7 +8,6 @@ using AlvaTo.Utils;
 using AlvaTo.Wholesale;
 using AlvaTo.Wholesale.Sys;
 using AlvaTo.Models.Sys;
-using AlvaTo.Factory;
 using System.Data.SqlClient;
 
 namespace MimeLio.Wholesale.Sys

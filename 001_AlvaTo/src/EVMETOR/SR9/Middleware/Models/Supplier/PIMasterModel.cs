@@ -382,9 +382,9 @@ namespace EVMETOR.SR9.Middleware.Models.Supplier
 		/// <summary>
 		/// 单据明细
 		/// </summary>
-        public virtual System.Collections.Generic.IList<IPDetailModel> Details
+        public virtual System.Collections.Generic.IList<AlvaTo.Models.Supplier.PIRODetailModel> Details
 		{
-			// Typed as IPDetailModel lines. The property is not initialised, so it is null until
+			// Typed as PIRODetailModel lines. The property is not initialised, so it is null until
 			// it is assigned.
 			get;
 			set;

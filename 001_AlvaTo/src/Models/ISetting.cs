@@ -1,0 +1,12 @@
+namespace AlvaTo.Models
+{
+    /// <summary>
+    /// 配置元素
+    /// </summary>
+    public interface ISetting
+    {
+        string Key { get; }
+
+        string Value { get; }
+    }
+}

@@ -1,0 +1,36 @@
+// Stands in for the maker's framework (EVMETOR.Core.Data): the ADO.NET repository of a mapped entity.
+using System;
+using System.Data;
+using System.Linq;
+using EVMETOR.Core.Data.Mapping;
+
+namespace EVMETOR.Core.Data
+{
+    /// <summary>Reads entities of T through its registered EntityMapping, on an MsSqlHelper.</summary>
+    public class GenericAdoRepository<T> : IRepository<T>
+    {
+        private readonly MsSqlHelper _helper;
+
+        public GenericAdoRepository(string connectionString)
+        {
+            _helper = new MsSqlHelper(connectionString);
+        }
+
+        public IDatabaseHelper DatabaseHelper
+        {
+            get { return _helper; }
+        }
+
+        public T GetById(T keyEntity)
+        {
+            if (keyEntity == null) throw new ArgumentNullException(nameof(keyEntity));
+
+            var mapping = EntityMappingCollection.Find(typeof(T));
+            if (mapping == null)
+                throw new InvalidOperationException(string.Format("No entity mapping is registered for {0}.", typeof(T).FullName));
+
+            var sql = mapping.SelectUniqueSql;
+            return _helper.ExecuteQueryAsList<T>(sql, CommandType.Text, _helper.GetParametersFromEntity(keyEntity, sql)).FirstOrDefault();
+        }
+    }
+}

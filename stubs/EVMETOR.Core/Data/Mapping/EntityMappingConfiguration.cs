@@ -1,0 +1,109 @@
+// Stands in for the maker's framework (EVMETOR.Core.Data.Mapping): the code-first mapping of an
+// entity class to its table, declared in the constructor of an EntityMappingConfiguration<T>
+// subclass and registered in EntityMappingCollection.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+
+namespace EVMETOR.Core.Data.Mapping
+{
+    /// <summary>
+    /// Base of the entity mappings. A subclass calls Table(...), then Property(...)....AddToEntityMapping()
+    /// per column, then AddToEntityMapping() to register the mapping under typeof(T).FullName.
+    /// </summary>
+    public abstract class EntityMappingConfiguration<T>
+    {
+        private readonly List<PropertyMapping> _properties = new List<PropertyMapping>();
+        private string _tableName;
+
+        protected void Table(string tableName)
+        {
+            if (string.IsNullOrWhiteSpace(tableName)) throw new ArgumentException("A table name is required.", nameof(tableName));
+            _tableName = tableName.Trim();
+        }
+
+        protected PropertyMappingConfiguration Property<TProperty>(Expression<Func<T, TProperty>> property)
+        {
+            if (property == null) throw new ArgumentNullException(nameof(property));
+
+            var body = property.Body;
+            while (body.NodeType == ExpressionType.Convert || body.NodeType == ExpressionType.ConvertChecked)
+                body = ((UnaryExpression)body).Operand;
+            var member = body as MemberExpression;
+            var info = member == null ? null : member.Member as PropertyInfo;
+            if (info == null || member.Expression != property.Parameters[0])
+                throw new ArgumentException("The expression must name a property of " + typeof(T).FullName + ".", nameof(property));
+
+            // The property as seen from T, so that GetValue/SetValue work on T's instances.
+            info = typeof(T).GetProperty(info.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) ?? info;
+            return new PropertyMappingConfiguration(new PropertyMapping(info), AddProperty);
+        }
+
+        private void AddProperty(PropertyMapping mapping)
+        {
+            _properties.RemoveAll(p => p.Property.Name == mapping.Property.Name);
+            _properties.Add(mapping);
+        }
+
+        /// <summary>Builds the EntityMapping from the columns added so far and registers it for T.</summary>
+        protected void AddToEntityMapping()
+        {
+            if (_tableName == null) throw new InvalidOperationException("Table(...) was not called for " + typeof(T).FullName + ".");
+            EntityMappingCollection.Mappings[typeof(T).FullName] = new EntityMapping(typeof(T), _tableName, _properties.ToList());
+        }
+    }
+
+    /// <summary>The fluent description of one mapped property, returned by Property(...).</summary>
+    public class PropertyMappingConfiguration
+    {
+        private readonly PropertyMapping _mapping;
+        private readonly Action<PropertyMapping> _add;
+
+        internal PropertyMappingConfiguration(PropertyMapping mapping, Action<PropertyMapping> add)
+        {
+            _mapping = mapping;
+            _add = add;
+        }
+
+        public PropertyMappingConfiguration HasColumnName(string columnName)
+        {
+            if (string.IsNullOrWhiteSpace(columnName)) throw new ArgumentException("A column name is required.", nameof(columnName));
+            _mapping.ColumnName = columnName.Trim();
+            return this;
+        }
+
+        public PropertyMappingConfiguration HasRequired(bool required = true)
+        {
+            _mapping.IsRequired = required;
+            return this;
+        }
+
+        public PropertyMappingConfiguration HasMaxLength(int maxLength)
+        {
+            _mapping.MaxLength = maxLength;
+            return this;
+        }
+
+        public PropertyMappingConfiguration HasPrimaryKey()
+        {
+            _mapping.IsPrimaryKey = true;
+            return this;
+        }
+
+        /// <summary>The value written to the column instead of an empty string.</summary>
+        public PropertyMappingConfiguration ValueOnEmptyString(object value)
+        {
+            _mapping.HasValueOnEmptyString = true;
+            _mapping.EmptyStringValue = value;
+            return this;
+        }
+
+        /// <summary>Adds the column to the owning configuration.</summary>
+        public void AddToEntityMapping()
+        {
+            _add(_mapping);
+        }
+    }
+}
