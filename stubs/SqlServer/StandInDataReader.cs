@@ -1,0 +1,84 @@
+// Stand-in for System.Data.SqlClient.SqlDataReader: the SQLite reader (or the results of a batch the
+// stand-in ran itself), one result set per SELECT of the batch (NextResult).
+// GetSchemaTable reports no keys and allows NULL in every column, as a SqlDataReader over a query does
+// without KeyInfo, so DataTable.Load/DataAdapter.Fill of joined rows do not meet a unique constraint.
+using System;
+using System.Collections;
+using System.Data;
+using System.Data.Common;
+using Mono.Data.Sqlite;
+
+namespace SqlServerStandIn
+{
+    internal sealed class StandInDataReader : DbDataReader
+    {
+        readonly DbDataReader _inner;
+        readonly SqliteCommand _command;
+        readonly int _affected;
+
+        internal StandInDataReader(DbDataReader inner, SqliteCommand command, int affected)
+        {
+            _inner = inner;
+            _command = command;
+            _affected = affected;
+        }
+
+        public override object this[int ordinal] => GetValue(ordinal);
+        public override object this[string name] => GetValue(GetOrdinal(name));
+        public override int Depth => _inner.Depth;
+        public override int FieldCount => _inner.FieldCount;
+        public override bool HasRows => _inner.HasRows;
+        public override bool IsClosed => _inner.IsClosed;
+        public override int RecordsAffected => _command == null ? _affected : _inner.RecordsAffected;
+
+        public override bool GetBoolean(int ordinal) => _inner.GetBoolean(ordinal);
+        public override byte GetByte(int ordinal) => _inner.GetByte(ordinal);
+        public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => _inner.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
+        public override char GetChar(int ordinal) => _inner.GetChar(ordinal);
+        public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => _inner.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
+        public override string GetDataTypeName(int ordinal) => _inner.GetDataTypeName(ordinal);
+        public override DateTime GetDateTime(int ordinal) => _inner.GetDateTime(ordinal);
+        public override decimal GetDecimal(int ordinal) => _inner.GetDecimal(ordinal);
+        public override double GetDouble(int ordinal) => _inner.GetDouble(ordinal);
+        public override IEnumerator GetEnumerator() => new DbEnumerator(this, false);
+        public override Type GetFieldType(int ordinal) => _inner.GetFieldType(ordinal);
+        public override float GetFloat(int ordinal) => _inner.GetFloat(ordinal);
+        public override Guid GetGuid(int ordinal) => _inner.GetGuid(ordinal);
+        public override short GetInt16(int ordinal) => _inner.GetInt16(ordinal);
+        public override int GetInt32(int ordinal) => _inner.GetInt32(ordinal);
+        public override long GetInt64(int ordinal) => _inner.GetInt64(ordinal);
+        public override string GetName(int ordinal) => _inner.GetName(ordinal);
+        public override int GetOrdinal(string name) => _inner.GetOrdinal(name);
+        public override string GetString(int ordinal) => _inner.GetString(ordinal);
+        public override object GetValue(int ordinal) => _inner.GetValue(ordinal);
+        public override int GetValues(object[] values) => _inner.GetValues(values);
+        public override bool IsDBNull(int ordinal) => _inner.IsDBNull(ordinal);
+        public override bool NextResult() => _inner.NextResult();
+        public override bool Read() => _inner.Read();
+
+        public override DataTable GetSchemaTable()
+        {
+            var schema = _inner.GetSchemaTable();
+            if (schema == null) return null;
+            foreach (DataRow row in schema.Rows)
+            {
+                foreach (var column in new[] { "IsKey", "IsUnique", "IsAutoIncrement", "IsReadOnly" })
+                    if (schema.Columns.Contains(column)) row[column] = false;
+                if (schema.Columns.Contains("AllowDBNull")) row["AllowDBNull"] = true;
+            }
+            return schema;
+        }
+
+        public override void Close()
+        {
+            _inner.Close();
+            _command?.Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) Close();
+            base.Dispose(disposing);
+        }
+    }
+}

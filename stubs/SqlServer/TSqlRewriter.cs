@@ -1,0 +1,385 @@
+// Stand-in for SQL Server: rewrites one T-SQL statement into SQLite only where SQLite cannot parse it.
+// No rule changes what a statement means; everything else reaches SQLite unchanged.
+//
+// Rules (applied in this order, on tokens, never inside string literals or comments):
+//  1. dbo.x, [dbo].x            -> x                      (SQLite has no schema dbo)
+//  2. isnull( / left( / right(  -> ifnull( / tsql_left( / tsql_right(
+//                                                         (ISNULL, LEFT, RIGHT are SQLite keywords)
+//     @@IDENTITY, SCOPE_IDENTITY() -> last_insert_rowid()
+//  3. dateadd(day, ...) / datediff / datepart / datename  -> first argument quoted: dateadd('day', ...)
+//     convert(varchar(20), x, 120)                        -> convert('varchar(20)', x, 120)
+//  4. SELECT [DISTINCT] TOP n ... -> SELECT [DISTINCT] ... LIMIT n   (at the end of that query)
+//  5. SELECT alias = expr, ...  -> SELECT expr AS alias, ...
+//  6. DELETE t WHERE ...        -> DELETE FROM t WHERE ...;  INSERT t (...) -> INSERT INTO t (...)
+//  7. 'text' + x / x + 'text'   -> 'text' || x / x || 'text'   (+ next to a text literal concatenates; SQLite's
+//     + would add numbers. Only a literal operand is recognised: column + column stays +.)
+//  8. DDL: varchar(max)/nvarchar(max)/varbinary(max) -> varchar/nvarchar/varbinary;
+//     DEFAULT getdate()         -> DEFAULT (strftime('%Y-%m-%d %H:%M:%f','now','localtime'));
+//     col type IDENTITY[(s,i)] with PRIMARY KEY (col) -> col INTEGER PRIMARY KEY AUTOINCREMENT;
+//     a table CONSTRAINT ... PRIMARY KEY/UNIQUE/FOREIGN KEY (...) written without the comma before it
+//     gets the comma.
+//  9. sysobjects / syscolumns   -> a derived table over sqlite_master (id = lower-case object name,
+//     type/xtype 'U' table, 'V' view, 'TR' trigger); object_id('t') -> that id, or NULL if t does not exist.
+// Control flow (IF [NOT] EXISTS(...) ... [ELSE ...], BEGIN ... END) is run by StandInCommand (TSqlBatch).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SqlServerStandIn
+{
+    internal static class TSqlRewriter
+    {
+        const string NowText = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')";
+
+        const string SysObjects =
+            "(select lower(name) as id, name collate nocase as name, " +
+            "case type when 'table' then 'U' when 'view' then 'V' when 'trigger' then 'TR' else type end as type, " +
+            "case type when 'table' then 'U' when 'view' then 'V' when 'trigger' then 'TR' else type end as xtype " +
+            "from sqlite_master where type <> 'index')";
+
+        const string SysColumns =
+            "(select lower(m.name) as id, c.name collate nocase as name, c.cid + 1 as colid " +
+            "from sqlite_master m join pragma_table_info(m.name) c where m.type in ('table','view'))";
+
+        static readonly HashSet<string> NotAnAlias = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "WHERE", "JOIN", "INNER", "LEFT", "RIGHT", "FULL", "OUTER", "CROSS", "ON", "GROUP", "ORDER", "HAVING",
+            "UNION", "EXCEPT", "INTERSECT", "LIMIT", "WITH", "SET", "VALUES", "SELECT"
+        };
+
+        static readonly HashSet<string> SelectListEnd = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "FROM", "WHERE", "GROUP", "ORDER", "HAVING", "UNION", "EXCEPT", "INTERSECT", "INTO", "LIMIT", "WINDOW"
+        };
+
+        public static string Rewrite(List<Token> statement)
+        {
+            var t = new List<Token>(statement);
+            DropDbo(t);
+            RenameFunctions(t);
+            QuoteFirstArgument(t);
+            TopToLimit(t);
+            SelectAliasAssignments(t);
+            AddFromAndInto(t);
+            ConcatenateStrings(t);
+            Ddl(t);
+            SystemCatalog(t);
+            return TSqlLexer.Join(t);
+        }
+
+        static int Next(List<Token> t, int i) => TSqlBatch.NextSig(t, i);
+        static int Prev(List<Token> t, int i) => TSqlBatch.PrevSig(t, i);
+        static Token W(string text) => new Token(TokenKind.Word, text);
+
+        static int MatchParen(List<Token> t, int open)
+        {
+            int depth = 0;
+            for (int j = open; j < t.Count; j++)
+            {
+                if (t[j].IsPunct("(")) depth++;
+                else if (t[j].IsPunct(")") && --depth == 0) return j;
+            }
+            return -1;
+        }
+
+        static bool IsCall(List<Token> t, int i, out int open)
+        {
+            open = Next(t, i);
+            if (open < 0 || !t[open].IsPunct("(")) return false;
+            int p = Prev(t, i);
+            return p < 0 || !t[p].IsPunct(".");
+        }
+
+        // Rule 1
+        static void DropDbo(List<Token> t)
+        {
+            for (int i = 0; i + 1 < t.Count; i++)
+            {
+                bool dbo = t[i].Is("dbo") || (t[i].Kind == TokenKind.Quoted && t[i].Text.Equals("[dbo]", StringComparison.OrdinalIgnoreCase));
+                if (dbo && t[i + 1].IsPunct(".") && (i == 0 || !t[i - 1].IsPunct(".")))
+                    t.RemoveRange(i, 2);
+            }
+        }
+
+        // Rule 2
+        static void RenameFunctions(List<Token> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].Kind != TokenKind.Word) continue;
+                if (t[i].Is("@@IDENTITY")) { t[i] = W("last_insert_rowid()"); continue; }
+                if (!IsCall(t, i, out int open)) continue;
+                if (t[i].Is("isnull")) t[i] = W("ifnull");
+                else if (t[i].Is("left")) t[i] = W("tsql_left");
+                else if (t[i].Is("right")) t[i] = W("tsql_right");
+                else if (t[i].Is("scope_identity")) t[i] = W("last_insert_rowid");
+            }
+        }
+
+        // Rule 3
+        static void QuoteFirstArgument(List<Token> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].Kind != TokenKind.Word) continue;
+                bool datePart = t[i].Is("dateadd") || t[i].Is("datediff") || t[i].Is("datepart") || t[i].Is("datename");
+                bool convert = t[i].Is("convert");
+                if (!(datePart || convert) || !IsCall(t, i, out int open)) continue;
+                int close = MatchParen(t, open);
+                if (close < 0) continue;
+                int end = open + 1, depth = 0;
+                for (; end < close; end++)
+                {
+                    if (t[end].IsPunct("(")) depth++;
+                    else if (t[end].IsPunct(")")) depth--;
+                    else if (depth == 0 && t[end].IsPunct(",")) break;
+                }
+                var arg = t.GetRange(open + 1, end - open - 1).Where(x => !x.Trivia).ToList();
+                if (arg.Count == 0 || arg[0].Kind == TokenKind.String) continue;
+                if (datePart && (arg.Count != 1 || arg[0].Kind != TokenKind.Word)) continue;
+                var text = string.Concat(arg.Select(x => x.Text));
+                t.RemoveRange(open + 1, end - open - 1);
+                t.Insert(open + 1, new Token(TokenKind.String, "'" + text + "'"));
+            }
+        }
+
+        // Rule 4
+        static void TopToLimit(List<Token> t)
+        {
+            for (int i = t.Count - 1; i >= 0; i--)
+            {
+                if (!t[i].Is("SELECT")) continue;
+                int top = Next(t, i);
+                if (top >= 0 && (t[top].Is("DISTINCT") || t[top].Is("ALL"))) top = Next(t, top);
+                if (top < 0 || !t[top].Is("TOP")) continue;
+                int count = Next(t, top);
+                if (count < 0) continue;
+                int countEnd = t[count].IsPunct("(") ? MatchParen(t, count) : count;
+                if (countEnd < 0) continue;
+                int after = Next(t, countEnd);
+                if (after >= 0 && (t[after].Is("PERCENT") || t[after].Is("WITH"))) continue;
+                // the end of this query: the parenthesis that closes it, or the end of the statement
+                int end = countEnd + 1, depth = 0;
+                bool compound = false;
+                for (; end < t.Count; end++)
+                {
+                    if (t[end].IsPunct("(")) depth++;
+                    else if (t[end].IsPunct(")")) { if (depth == 0) break; depth--; }
+                    else if (depth == 0 && (t[end].Is("UNION") || t[end].Is("EXCEPT") || t[end].Is("INTERSECT"))) compound = true;
+                }
+                if (compound) continue;
+                int last = Prev(t, end);
+                var limit = " LIMIT " + TSqlLexer.Join(t.GetRange(count, countEnd - count + 1));
+                t.Insert(last + 1, W(limit));
+                t.RemoveRange(top, countEnd - top + 1);
+            }
+        }
+
+        // Rule 5
+        static void SelectAliasAssignments(List<Token> t)
+        {
+            for (int i = t.Count - 1; i >= 0; i--)
+            {
+                if (!t[i].Is("SELECT")) continue;
+                int start = i + 1;
+                int first = Next(t, i);
+                if (first >= 0 && (t[first].Is("DISTINCT") || t[first].Is("ALL"))) start = first + 1;
+                // item boundaries at the select list's own depth
+                var items = new List<int[]>();
+                int itemStart = start, depth = 0, j = start;
+                for (; j < t.Count; j++)
+                {
+                    var x = t[j];
+                    if (x.IsPunct("(")) depth++;
+                    else if (x.IsPunct(")")) { if (depth == 0) break; depth--; }
+                    else if (depth == 0 && x.IsPunct(",")) { items.Add(new[] { itemStart, j }); itemStart = j + 1; }
+                    else if (depth == 0 && (x.IsPunct(";") || x.Kind == TokenKind.Word && SelectListEnd.Contains(x.Text))) break;
+                }
+                items.Add(new[] { itemStart, j });
+                for (int k = items.Count - 1; k >= 0; k--)
+                {
+                    int s = items[k][0], e = items[k][1];
+                    int name = NextIn(t, s - 1, e);
+                    if (name < 0) continue;
+                    var n = t[name];
+                    bool nameLike = n.Kind == TokenKind.Quoted || n.Kind == TokenKind.String || n.Kind == TokenKind.Word && !n.Text.StartsWith("@");
+                    int eq = NextIn(t, name, e);
+                    if (!nameLike || eq < 0 || !t[eq].IsPunct("=")) continue;
+                    int exprStart = NextIn(t, eq, e);
+                    int exprEnd = e - 1;
+                    while (exprEnd > exprStart && t[exprEnd].Trivia) exprEnd--;
+                    if (exprStart < 0) continue;
+                    var expr = t.GetRange(exprStart, exprEnd - exprStart + 1);
+                    var rebuilt = new List<Token>(expr) { W(" AS "), n };
+                    t.RemoveRange(name, exprEnd - name + 1);
+                    t.InsertRange(name, rebuilt);
+                }
+            }
+        }
+
+        static int NextIn(List<Token> t, int i, int end)
+        {
+            int j = Next(t, i);
+            return j >= 0 && j < end ? j : -1;
+        }
+
+        // Rule 6
+        static void AddFromAndInto(List<Token> t)
+        {
+            int verb = t.FindIndex(x => !x.Trivia);
+            if (verb < 0) return;
+            int next = Next(t, verb);
+            if (next < 0) return;
+            if (t[verb].Is("DELETE") && !t[next].Is("FROM")) t.Insert(next, W("FROM "));
+            else if (t[verb].Is("INSERT") && !t[next].Is("INTO")) t.Insert(next, W("INTO "));
+        }
+
+        // Rule 7
+        static void ConcatenateStrings(List<Token> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!t[i].IsPunct("+")) continue;
+                int p = Prev(t, i), n = Next(t, i);
+                if (p >= 0 && t[p].Kind == TokenKind.String || n >= 0 && t[n].Kind == TokenKind.String)
+                    t[i] = new Token(TokenKind.Punct, "||");
+            }
+        }
+
+        // Rule 8
+        static void Ddl(List<Token> t)
+        {
+            int verb = t.FindIndex(x => !x.Trivia);
+            if (verb < 0 || !(t[verb].Is("CREATE") || t[verb].Is("ALTER"))) return;
+            for (int i = 0; i < t.Count; i++)
+            {
+                // varchar(max)
+                if ((t[i].Is("varchar") || t[i].Is("nvarchar") || t[i].Is("varbinary")) && IsCall(t, i, out int open))
+                {
+                    int m = Next(t, open), close = m >= 0 ? Next(t, m) : -1;
+                    if (m >= 0 && t[m].Is("max") && close >= 0 && t[close].IsPunct(")"))
+                        t.RemoveRange(i + 1, close - i);
+                }
+                // default getdate()
+                if (t[i].Is("getdate") && IsCall(t, i, out int gOpen))
+                {
+                    int p = Prev(t, i);
+                    if (p >= 0 && t[p].IsPunct("(")) p = Prev(t, p);
+                    int gClose = Next(t, gOpen);
+                    if (p >= 0 && t[p].Is("DEFAULT") && gClose >= 0 && t[gClose].IsPunct(")"))
+                    {
+                        t.RemoveRange(i, gClose - i + 1);
+                        t.Insert(i, W("(" + NowText + ")"));
+                    }
+                }
+            }
+            if (t[verb].Is("CREATE")) CreateTable(t, verb);
+        }
+
+        static void CreateTable(List<Token> t, int verb)
+        {
+            int table = Next(t, verb);
+            if (table < 0 || !t[table].Is("TABLE")) return;
+            int open = t.FindIndex(table, x => x.IsPunct("("));
+            if (open < 0) return;
+            int close = MatchParen(t, open);
+            if (close < 0) return;
+
+            // missing comma before a table constraint
+            for (int i = open + 1; i < close; i++)
+            {
+                if (!t[i].Is("CONSTRAINT") || Depth(t, open, i) != 1) continue;
+                int name = Next(t, i), kind = name >= 0 ? Next(t, name) : -1;
+                if (kind < 0) continue;
+                int paren = Next(t, kind);
+                if (t[kind].Is("PRIMARY") || t[kind].Is("FOREIGN")) paren = Next(t, paren);
+                bool tableLevel = (t[kind].Is("PRIMARY") || t[kind].Is("FOREIGN") || t[kind].Is("UNIQUE")) && paren >= 0 && t[paren].IsPunct("(");
+                int p = Prev(t, i);
+                if (tableLevel && !t[p].IsPunct(",") && !t[p].IsPunct("("))
+                {
+                    t.Insert(p + 1, new Token(TokenKind.Punct, ","));
+                    close++;
+                }
+            }
+
+            // IDENTITY column
+            int identity = -1;
+            for (int i = open + 1; i < close; i++)
+                if (t[i].Is("IDENTITY") && Depth(t, open, i) == 1) { identity = i; break; }
+            if (identity < 0) return;
+            int colStart = open + 1;
+            for (int i = identity; i > open; i--)
+                if (t[i].IsPunct(",") && Depth(t, open, i) == 1) { colStart = i + 1; break; }
+            int col = Next(t, colStart - 1);
+            string column = Unquote(t[col].Text);
+
+            // the table-level PRIMARY KEY on that column alone
+            int pkStart = -1, pkEnd = -1;
+            for (int i = open + 1; i < close; i++)
+            {
+                if (!t[i].Is("PRIMARY") || Depth(t, open, i) != 1) continue;
+                int key = Next(t, i), paren = key >= 0 ? Next(t, key) : -1;
+                if (paren < 0 || !t[paren].IsPunct("(")) continue;
+                int parenClose = MatchParen(t, paren);
+                var cols = t.GetRange(paren + 1, parenClose - paren - 1).Where(x => !x.Trivia).ToList();
+                if (cols.Count != 1 || !string.Equals(Unquote(cols[0].Text), column, StringComparison.OrdinalIgnoreCase)) return;
+                pkStart = i;
+                int c = Prev(t, i);
+                if (c >= 0 && Prev(t, c) >= 0 && t[Prev(t, c)].Is("CONSTRAINT")) pkStart = Prev(t, c);
+                int comma = Prev(t, pkStart);
+                pkStart = t[comma].IsPunct(",") ? comma : pkStart;
+                pkEnd = parenClose;
+                break;
+            }
+            if (pkStart > identity)
+                t.RemoveRange(pkStart, pkEnd - pkStart + 1);
+            // col <type> IDENTITY[(seed, increment)]  ->  col INTEGER PRIMARY KEY AUTOINCREMENT
+            int idEnd = identity;
+            int seed = Next(t, identity);
+            if (seed >= 0 && t[seed].IsPunct("(")) idEnd = MatchParen(t, seed);
+            t.RemoveRange(col + 1, idEnd - col);
+            t.Insert(col + 1, W(" INTEGER PRIMARY KEY AUTOINCREMENT"));
+        }
+
+        static int Depth(List<Token> t, int open, int i)
+        {
+            int depth = 0;
+            for (int j = open; j < i; j++)
+            {
+                if (t[j].IsPunct("(")) depth++;
+                else if (t[j].IsPunct(")")) depth--;
+            }
+            return depth;
+        }
+
+        static string Unquote(string name) =>
+            name.Length > 1 && (name[0] == '[' || name[0] == '"') ? name.Substring(1, name.Length - 2) : name;
+
+        // Rule 9
+        static void SystemCatalog(List<Token> t)
+        {
+            for (int i = t.Count - 1; i >= 0; i--)
+            {
+                if (t[i].Kind != TokenKind.Word) continue;
+                int p = Prev(t, i);
+                if (p >= 0 && t[p].IsPunct(".")) continue;
+                if (t[i].Is("sysobjects") || t[i].Is("syscolumns"))
+                {
+                    int n = Next(t, i);
+                    bool alias = n >= 0 && t[n].Kind == TokenKind.Word && !NotAnAlias.Contains(t[n].Text) || n >= 0 && t[n].Kind == TokenKind.Quoted;
+                    var table = t[i].Is("sysobjects") ? SysObjects : SysColumns;
+                    t[i] = W(alias ? table : table + " " + t[i].Text.ToLowerInvariant());
+                }
+                else if (t[i].Is("object_id") && IsCall(t, i, out int open))
+                {
+                    int close = MatchParen(t, open);
+                    if (close < 0) continue;
+                    var arg = TSqlLexer.Join(t.GetRange(open + 1, close - open - 1));
+                    t.RemoveRange(i, close - i + 1);
+                    t.Insert(i, W("(select lower(name) from sqlite_master where type <> 'index' and (lower(name) = lower(" + arg +
+                                  ") or 'dbo.' || lower(name) = lower(" + arg + ")))"));
+                }
+            }
+        }
+    }
+}
