@@ -34,15 +34,15 @@ namespace WebBuss
         {
             _operatorService = EVMETORContext.Current.Container.Get<ISOperatorService>();
         }
-        SkipCheckPermission _checkPermissionAttribute;
         public override void OnAuthorization(AuthorizationContext filterContext)
         {
-            _checkPermissionAttribute = (SkipCheckPermission)filterContext.ActionDescriptor
+            filterContext.HttpContext.Items[typeof(SkipCheckPermission)] = (SkipCheckPermission)filterContext.ActionDescriptor
                 .GetCustomAttributes(typeof(SkipCheckPermission), false).FirstOrDefault();
             base.OnAuthorization(filterContext);
         }
         protected override bool AuthorizeCore(HttpContextBase httpContext)
         {
+            var _checkPermissionAttribute = httpContext.Items[typeof(SkipCheckPermission)] as SkipCheckPermission;
             string isDialog = httpContext.Request.Params.Get("isDialog");
             bool isAjax = httpContext.Request.IsAjaxRequest();
             if (isDialog != null && isDialog.ToUpper() == "TRUE")

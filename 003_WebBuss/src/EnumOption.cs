@@ -5,7 +5,6 @@ using log4net;
 using Newtonsoft.Json;
 using AlvaTo;
 using AlvaTo.Exporter;
-using AlvaTo.Models.Common;
 using AlvaTo.Utils;
 
 namespace WebBuss

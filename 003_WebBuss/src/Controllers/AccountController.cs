@@ -15,9 +15,6 @@ using AlvaTo.Common;
 using MimeLio;
 using AlvaTo.Supplier.Sys;
 using WebBuss.Handlers;
-using AlvaTo.Models.PriMarket;
-using AlvaTo.Models.Dao;
-using AlvaTo.Models.Util;
 using AlvaTo.Models.BaseData;
 
 namespace WebBuss.Controllers
@@ -327,6 +324,7 @@ namespace WebBuss.Controllers
             return View();
         }
 
+        [EVMETORAuthorize]
         public string SaveLogo()
         {
             var request = new WebRequestModel();

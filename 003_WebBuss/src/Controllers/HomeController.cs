@@ -3,7 +3,6 @@ using System.Linq;
 using System.Web.Mvc;
 using AlvaTo.Utils;
 using AlvaTo.Exporter;
-using WebBuss.Controllers.Components.RequestCache;
 using AlvaTo.Models.Sys;
 using MimeLio;
 using AlvaTo.Supplier;
@@ -252,11 +251,11 @@ namespace WebBuss.Controllers
         {
             if (EVMETORContext.Current.CurrentUser != null)
             {
-                var isPicKey = Session["token"];
+                var isPicKey = Session["tokenCode"];
                 if (isPicKey != null)
                 {
                     // This only assigns the parameter, so the caller sees no change.
-                    sysGuidId = Session["token"].ToString();
+                    sysGuidId = Session["tokenCode"].ToString();
                 }
             }
         }

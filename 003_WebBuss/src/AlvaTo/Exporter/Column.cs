@@ -1,12 +1,6 @@
-using Aspectran.Base;
-using Aspectran.Core;
-using Aspectran.Core.Activity;
-using Aspectran.Utils;
-using Aspectran.Utils.Annotation.Resource;
 using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using EVMETOR.Jays;
 using System;
 using System.Web;
 namespace AlvaTo.Exporter

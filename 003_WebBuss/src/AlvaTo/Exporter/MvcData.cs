@@ -1,17 +1,9 @@
-using Aspectran.Base;
-using Aspectran.Core;
-using Aspectran.Core.Activity;
-using Aspectran.Core.Context;
-using Aspectran.Utils;
-using Aspectran.Utils.Logging;
-using Aspectran.Utils.Security;
 using Newtonsoft.Json.Linq;
 using System.Web;
 using System.Collections.Specialized; 
 using System.Web.SessionState;
 using System.Web.Mvc;
 using AlvaTo;
-using EVMETOR.Jays;
 namespace AlvaTo.Exporter
 {
     public class MvcData : IDataGetter

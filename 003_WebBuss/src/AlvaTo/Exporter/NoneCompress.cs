@@ -1,9 +1,3 @@
-using Aspectran.Base;
-using Aspectran.Core;
-using Aspectran.Core.Activity;
-using Aspectran.Core.Component.Bean.Aware;
-using Aspectran.Utils;
-using Aspectran.Utils.Annotation.Resource;
 using log4net;
 using System;
 using System.IO;

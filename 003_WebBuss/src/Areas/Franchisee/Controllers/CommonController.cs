@@ -10,7 +10,6 @@ using AlvaTo.Models.BaseData;
 using AlvaTo.Models.Sys;
 using AlvaTo.Supplier.Sys;
 using AlvaTo.Utils;
-using AlvaTo.Utils.Mappers;
 using AlvaTo.BaseData;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using System.Web;
 using System.Web.Mvc;
-using AlvaTo.Franchisee.Bills;
 using WbResHepler = AlvaTo.Utils.Utility;
 using WbResModel = AlvaTo.Models.BaseData.ReportResponseModel;
 using AlvaTo.Models.Order;

@@ -8,7 +8,6 @@ using EVMETOR.SR9.Middleware.ReportManage;
 using AlvaTo.BaseData;
 using AlvaTo.Common;
 using AlvaTo.Models;
-using AlvaTo.Models.Base;
 using AlvaTo.Models.BaseData;
 using AlvaTo.Models.Report;
 using AlvaTo.Models.Sys;

@@ -13,7 +13,6 @@ using AlvaTo.Utils;
 using MimeLio;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using AlvaTo.Models.Sys.BusModel;
 using System.Web;
 using System;
 
@@ -187,7 +186,7 @@ namespace WebBuss.Areas.Supplier.Controllers
             string operId = EVMETORContext.Current.CurrentUser.OperId;
             try
             {
-                IList<SheetDetailInfoModel> columnSettigns = JsonConvert.DeserializeObject<List<SheetDetailInfoModel>>(requestParas.ColSettings);
+                List<SheetDetailInfoModel> columnSettigns = JsonConvert.DeserializeObject<List<SheetDetailInfoModel>>(requestParas.ColSettings);
                 // The service's response replaces the default one, so its Success and Message are
                 // what the client receives.
                 responseData = _columnSettingService.SaveColSetting(reportCode, requestParas.GridID, operId, columnSettigns);

@@ -1,13 +1,5 @@
 using System.Web.Mvc;
-using AlvaTo.Models.Commodity.Query;
-using AlvaTo.Models.Command;
-using AlvaTo.Models.Separate;
-using AlvaTo.Models.SKU;
-using AlvaTo.Models.Supplier.Query;
-using AlvaTo.Models.Unite;
-using AlvaTo.Models.Warehouse.Query;
 using AlvaTo.Supplier.Business;
-using AlvaTo.SystemManage.SysSetting;
 using AlvaTo.Utils;
 using WebBuss.Filters;
 

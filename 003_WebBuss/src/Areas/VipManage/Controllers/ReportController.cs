@@ -536,20 +536,20 @@ namespace WebBuss.Areas.VipManage.Controllers
 
         }
 
-        public string GetReportPrintCache(string Key)
+        public string GetReportPrintCache(string key)
         {
             WebResponseModel web = new WebResponseModel { Success = true, Data = new List<BaseReportModel>(), Message = "" };
-            if (string.IsNullOrEmpty(Key.Trim()) || Session[Key.Trim()] == null)
+            if (string.IsNullOrEmpty(key.Trim()) || Session[key.Trim()] == null)
             {
                 web.Success = false;
                 web.Message = "打印数据超时或丢失。";
                 return web.ToJson();
             }
-            Key = Key.Trim();
+            key = key.Trim();
 
             try
             {
-                BaseReportModel rptModel = Session[Key] as BaseReportModel;
+                BaseReportModel rptModel = Session[key] as BaseReportModel;
                 IList<SheetDetailInfoModel> ColList = GetColSettingList(rptModel.PrintTitle);
 
                 bool isEdit = 0 == ColList.Count() ? false : true;

@@ -1,7 +1,6 @@
 using System.Web;
 using System.Web.Mvc;
 using WebBuss.App_Start;
-using EVMETOR.Core.Common;
 
 
 namespace WebBuss.Areas.Wholesale.Controllers

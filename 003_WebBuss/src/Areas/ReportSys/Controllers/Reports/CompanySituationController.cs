@@ -1,9 +1,6 @@
 using System;
 using System.Web.Mvc;
 using AlvaTo.Models;
-using AlvaTo.Models.SKU;
-using AlvaTo.Models.Step;
-using AlvaTo.Models.Unite;
 using AlvaTo.ReportManage.Report;
 using AlvaTo.Utils;
 using WebBuss.Filters;

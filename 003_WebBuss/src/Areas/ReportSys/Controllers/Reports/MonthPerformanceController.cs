@@ -1,14 +1,6 @@
 using System.Web.Mvc;
 using AlvaTo.Models;
-using AlvaTo.Models.Commodity.Query;
-using AlvaTo.Models.Command;
-using AlvaTo.Models.Separate;
-using AlvaTo.Models.SKU;
-using AlvaTo.Models.Supplier.Query;
-using AlvaTo.Models.Unite;
-using AlvaTo.Models.Warehouse.Query;
 using AlvaTo.ReportManage.Report;
-using AlvaTo.SystemManage.SysSetting;
 using AlvaTo.Utils;
 using WebBuss.Filters;
 

@@ -1,12 +1,6 @@
 using System.Web.Mvc;
 using AlvaTo.Models;
-using AlvaTo.Models.Separate;
-using AlvaTo.Models.SKU;
-using AlvaTo.Models.Step;
-using AlvaTo.Models.Supplier.Query;
-using AlvaTo.Models.Unite;
 using AlvaTo.Supplier.Business;
-using AlvaTo.SystemManage.SysSetting;
 using AlvaTo.Utils;
 using WebBuss.Filters;
 
