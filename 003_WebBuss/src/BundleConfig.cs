@@ -235,13 +235,13 @@ namespace WebBuss
             bundles.Add(
                 new ScriptBundle("~/js/evmetor-vipMember")
                     .Include(
-                                "~/Areas/VipMember/Script/plugins/jquery-evmetor.comdata.js",
-                                "~/Areas/VipMember/Script/plugins/jquery-evmetor.select.js",
-                                "~/Areas/VipMember/Script/plugins/jquery-evmetor.report.js",
-                                "~/Areas/VipMember/Script/plugins/jquery-evmetor.columnSetting.js",
+                                "~/Areas/VipManage/Script/plugins/jquery-evmetor.comdata.js",
+                                "~/Areas/VipManage/Script/plugins/jquery-evmetor.select.js",
+                                "~/Areas/VipManage/Script/plugins/jquery-evmetor.report.js",
+                                "~/Areas/VipManage/Script/plugins/jquery-evmetor.columnSetting.js",
                                 "~/Scripts/plugins/jquery-evmetor.sheet.js",
                                 "~/Scripts/plugins/jquery-evmetor.print.js",
-                                "~/Areas/VipMember/Script/plugins/jquery-evmetor.highcharts.js"
+                                "~/Areas/VipManage/Script/plugins/jquery-evmetor.highcharts.js"
 
                                 )
                     );

@@ -43,7 +43,7 @@ namespace MimeLio.VipMember.Business
             string status = WebRequestModelExtensions.GetQueryCondiction<string>(rules, "status");
 
             string sql = $@"
-                SELECT RTRIM(type_id) AS TypeNo,type_name AS TypeName,'' AS ParentId FROM t_rm_vip_type WHERE 1=1 
+                SELECT ROW_NUMBER() OVER(ORDER BY type_id) AS nums,RTRIM(type_id) AS TypeNo,type_name AS TypeName,'' AS ParentId FROM t_rm_vip_type WHERE 1=1 
             ";
           
             var pageIndex = request.PageIndex;

@@ -81,9 +81,9 @@ namespace WebBuss.Areas.VipManage.Controllers
                 string amountSettingRule = "#,##0.00";
                 string RatioSettingRule = "#0.00%";
                 string FullDateFormat = "yyyy-MM-dd";
-                string FullDateTimeFormat = "yyyy-MM-dd hh:mm:ss";
-                string FullDateTimeSimpFormat = "yyyy-MM-dd hh:mm";
-                string OnlyTimeFormat = "hh:mm:ss";
+                string FullDateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+                string FullDateTimeSimpFormat = "yyyy-MM-dd HH:mm";
+                string OnlyTimeFormat = "HH:mm:ss";
                 string FullMonthFormat = "yyyy-MM";
                 if (sysModel != null)
                 {
@@ -286,7 +286,7 @@ namespace WebBuss.Areas.VipManage.Controllers
                             exportStyle = string.Format("style='mso-number-format:\"@\"'");
                         }
 
-                        html.Append(string.Format("<td align='{0}' {2}>{1}</td>", characterIndex[Key].align, htmlValue, exportStyle));
+                        html.Append(string.Format("<td align='{0}' {2}>{1}</td>", characterIndex[Key].align, HttpUtility.HtmlEncode(htmlValue), exportStyle));
                     }
                     html.Append("</tr>");
                     index++;
@@ -347,7 +347,7 @@ namespace WebBuss.Areas.VipManage.Controllers
                             {
                                 exportStyle = string.Format("style='mso-number-format:\"@\"'");
                             }
-                            html.Append(string.Format("<td align='{0}' {2}>{1}</td>", characterIndex[Key].align, htmlValue, exportStyle));
+                            html.Append(string.Format("<td align='{0}' {2}>{1}</td>", characterIndex[Key].align, HttpUtility.HtmlEncode(htmlValue), exportStyle));
                         }
                         html.Append("</tr>");
 
@@ -381,12 +381,12 @@ namespace WebBuss.Areas.VipManage.Controllers
             }
             int rowNum = 0;
 
-            string formatter = "";
-            string runF = "";
             foreach (JToken obj in LastHeadRow)
             {
                 if (rowNum >= CurrentColNum && rowNum < CurrentColNum + colspanInt)
                 {
+                    string formatter = "";
+                    string runF = "left";
                     if (((JObject)obj)["align"] != null)
                     {
                         if (((JObject)obj)["align"].ToString().Trim().ToLower() == "right")
@@ -539,7 +539,7 @@ namespace WebBuss.Areas.VipManage.Controllers
         public string GetReportPrintCache(string key)
         {
             WebResponseModel web = new WebResponseModel { Success = true, Data = new List<BaseReportModel>(), Message = "" };
-            if (string.IsNullOrEmpty(key.Trim()) || Session[key.Trim()] == null)
+            if (string.IsNullOrWhiteSpace(key) || Session[key.Trim()] == null)
             {
                 web.Success = false;
                 web.Message = "打印数据超时或丢失。";
@@ -673,9 +673,9 @@ namespace WebBuss.Areas.VipManage.Controllers
                 //标准单据显示设置
                 SysCommonModel sysModel = _sysParameterService.GetSysCommonModel();
                 string fullDateFormat = "yyyy-MM-dd";
-                string fullDateTimeFormat = "yyyy-MM-dd hh:mm:ss";
-                string fullDateTimeSimpFormat = "yyyy-MM-dd hh:mm";
-                string onlyTimeFormat = "hh:mm:ss";
+                string fullDateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+                string fullDateTimeSimpFormat = "yyyy-MM-dd HH:mm";
+                string onlyTimeFormat = "HH:mm:ss";
                 string monthFormat = "yyyy-MM";
 
                 int index = 1;
@@ -745,7 +745,7 @@ namespace WebBuss.Areas.VipManage.Controllers
                             }
                         }
 
-                        html.Append(string.Format("<td style='text-align:{0};'>{1}</td>", columnIndex[Key].align, htmlValue));
+                        html.Append(string.Format("<td style='text-align:{0};'>{1}</td>", columnIndex[Key].align, HttpUtility.HtmlEncode(htmlValue)));
                     }
                     html.Append("</tr>");
                     index++;
@@ -795,7 +795,7 @@ namespace WebBuss.Areas.VipManage.Controllers
                                 }
                             }
 
-                            html.Append(string.Format("<td style='text-align:{0};'>{1}</td>", columnIndex[Key].align, htmlValue));
+                            html.Append(string.Format("<td style='text-align:{0};'>{1}</td>", columnIndex[Key].align, HttpUtility.HtmlEncode(htmlValue)));
                         }
 
                         html.Append("</tr>");
@@ -818,7 +818,7 @@ namespace WebBuss.Areas.VipManage.Controllers
             catch (Exception ex)
             {
                 web.Success = false;
-                web.Message = string.Format("朱知错误，显示打印数据失败！原因：" + ex.Message);
+                web.Message = string.Format("未知错误，显示打印数据失败！原因：" + ex.Message);
             }
 
 
