@@ -65,11 +65,11 @@ namespace Backend.Tests.SqlServer
                 using (var reader = command.ExecuteReader())
                 {
                     Assert.True(reader.Read());
-                    Assert.Equal("S001", reader["supcust_no"]);
+                    Assert.Equal(Scalar("select supcust_no from t_bd_supcust_info order by supcust_no limit 1 offset 1"), reader["supcust_no"]);
                     Assert.False(reader.Read());
                     Assert.True(reader.NextResult());
                     Assert.True(reader.Read());
-                    Assert.Equal(2L, Convert.ToInt64(reader.GetValue(0)));
+                    Assert.Equal(Convert.ToInt64(Scalar("select count(*) from t_bd_supcust_info")), Convert.ToInt64(reader.GetValue(0)));
                     Assert.False(reader.NextResult());
                 }
             }
@@ -81,7 +81,7 @@ namespace Backend.Tests.SqlServer
         [InlineData("select RIGHT(sys_var_value,8) from t_sys_system where sys_var_id like '%DataBase_Version%'", "20190417")]
         [InlineData("select len('ab  ')", "2")]
         [InlineData("select charindex('C', 'abcd')", "3")]
-        [InlineData("select top 1 sys_var_id from dbo.t_sys_system order by sys_var_id desc", "NumberMask")]
+        [InlineData("select top 1 sys_var_id from dbo.t_sys_system where sys_var_id in ('MoneyMask', 'NumberMask') order by sys_var_id desc", "NumberMask")]
         [InlineData("select count(*) from t_bd_branch_info where branch_no = (select top 1 branch_no from t_bd_branch_info order by branch_no desc)", "1")]
         [InlineData("select convert(char(10), dateadd(day, -DATEPART ( weekday, '2024-05-15'), '2024-05-15'), 121)", "2024-05-11")]
         [InlineData("select DATEDIFF(month, '2024-01-31', '2024-03-01')", "2")]

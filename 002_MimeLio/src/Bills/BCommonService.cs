@@ -287,7 +287,7 @@ namespace MimeLio.Bills
 					                                  and  (left(branch_no,3) = t2.branch_no)),0)
                             from t_bd_item_info t1,t_pc_branch_price t2 
                             where t1.item_no = t2.item_no                            
-                            AND t2.branch_no = @branchNo                             
+                            AND t2.branch_no like @branchNo                           
                             and t1.item_subno like @itemSubNo and t2.status <> '4' and t2.status <> '5' and t2.status <> '6'
                             and (t1.item_no like @KeyWord or t1.item_subno like @KeyWord or t1.item_name like @KeyWord ) ";
             }

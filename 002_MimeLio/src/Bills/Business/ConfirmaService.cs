@@ -130,7 +130,7 @@ namespace MimeLio.Bills.Business
                 query.oper_date = oper_date;
                 query.oper_id = EVMETORContext.Current.CurrentUser.OperId;
                 query.oper_name = EVMETORContext.Current.CurrentUser.OperName;
-                query.sysvalue = sysval.ToString();
+                query.sysvalue = Convert.ToString(sysval);
                 return query;
             }
             else
@@ -150,7 +150,7 @@ namespace MimeLio.Bills.Business
                     return null;
                 }
                 query.sheet_new = false;
-                query.sysvalue = sysval.ToString();
+                query.sysvalue = Convert.ToString(sysval);
                 return query;
 
             }

@@ -86,9 +86,9 @@ namespace WebBuss.Areas.Bills.Controllers
                 string ratioFormat = "#0.00%";
                 //日期格式
                 string dateFormat = "yyyy-MM-dd";
-                string dateTimeFormat = "yyyy-MM-dd hh:mm:ss";
-                string dateTimeSimpFormat = "yyyy-MM-dd hh:mm";
-                string timeFormat = "hh:mm:ss";
+                string dateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+                string dateTimeSimpFormat = "yyyy-MM-dd HH:mm";
+                string timeFormat = "HH:mm:ss";
                 string monthFormat = "yyyy-MM";
                 if (sysModel != null)
                 {
@@ -282,7 +282,7 @@ namespace WebBuss.Areas.Bills.Controllers
                             style = string.Format("style='mso-number-format:\"@\"'");
                         }
 
-                        html.Append(string.Format("<td align='{0}' {2}>{1}</td>", HeadBindNameList[key].align, cellValue, style));
+                        html.Append(string.Format("<td align='{0}' {2}>{1}</td>", HeadBindNameList[key].align, HttpUtility.HtmlEncode(cellValue), style));
                     }
                     html.Append("</tr>");
                     rowNum++;
@@ -339,7 +339,7 @@ namespace WebBuss.Areas.Bills.Controllers
                             {//不是小数 以0开头  不是"0"  字符串无减号   解决 001 这样的字段自动变成1
                                 style = string.Format("style='mso-number-format:\"@\"'");
                             }
-                            html.Append(string.Format("<td align='{0}' {2}>{1}</td>", HeadBindNameList[key].align, cellValue, style));
+                            html.Append(string.Format("<td align='{0}' {2}>{1}</td>", HeadBindNameList[key].align, HttpUtility.HtmlEncode(cellValue), style));
                         }
                         html.Append("</tr>");
                     }
@@ -383,8 +383,10 @@ namespace WebBuss.Areas.Bills.Controllers
             string childTextAlign = "";
             foreach (var childColunm in LastHeadRow)
             {
-                if (j >= CurrentColNum && j < (CurrentColNum + colspan))
+                if (j >= CurrentColNum && j < (CurrentColNum + colspan) && (childColunm["hidden"] == null || childColunm["hidden"].ToString().ToUpper() != "TRUE"))
                 {
+                    childFormatter = "";
+                    childTextAlign = "left";
                     if (childColunm["align"] != null)
                     {
                         if (childColunm["align"].ToString().Trim().ToLower() == "right")
@@ -509,7 +511,7 @@ namespace WebBuss.Areas.Bills.Controllers
         public string GetReportPrintCache(string Key)
         {
             WebResponseModel response = new WebResponseModel { Success = true, Data = new List<BaseReportModel>(), Message = "" };
-            if (string.IsNullOrEmpty(Key.Trim()) || Session[Key.Trim()] == null)
+            if (string.IsNullOrWhiteSpace(Key) || Session[Key.Trim()] == null)
             {
                 response.Success = false;
                 response.Message = "打印数据超时或丢失。";
@@ -648,9 +650,9 @@ namespace WebBuss.Areas.Bills.Controllers
                 SysCommonModel sysModel = _sysParameterService.GetSysCommonModel();
                 //日期格式
                 string dateFormat = "yyyy-MM-dd";
-                string dateTimeFormat = "yyyy-MM-dd hh:mm:ss";
-                string dateTimeSimpFormat = "yyyy-MM-dd hh:mm";
-                string timeFormat = "hh:mm:ss";
+                string dateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+                string dateTimeSimpFormat = "yyyy-MM-dd HH:mm";
+                string timeFormat = "HH:mm:ss";
                 string monthFormat = "yyyy-MM";
                 DateTime dt = DateTime.Now;
                 for (int r = 0; r < DataRows.Count; r++)
@@ -707,7 +709,7 @@ namespace WebBuss.Areas.Bills.Controllers
                             }
                         }
 
-                        returnTable.Append(string.Format("<td style='text-align:{0};'>{1}</td>", HeadBindNameList[key].align, cellValue));
+                        returnTable.Append(string.Format("<td style='text-align:{0};'>{1}</td>", HeadBindNameList[key].align, HttpUtility.HtmlEncode(cellValue)));
                     }
                     returnTable.Append("</tr>");
                     rowNum++;
@@ -751,7 +753,7 @@ namespace WebBuss.Areas.Bills.Controllers
                                 }
                             }
 
-                            returnTable.Append(string.Format("<td style='text-align:{0};'>{1}</td>", HeadBindNameList[key].align, cellValue));
+                            returnTable.Append(string.Format("<td style='text-align:{0};'>{1}</td>", HeadBindNameList[key].align, HttpUtility.HtmlEncode(cellValue)));
                         }
                         returnTable.Append("</tr>");
                         rowNum++;
@@ -768,7 +770,7 @@ namespace WebBuss.Areas.Bills.Controllers
             catch (Exception ex)
             {
                 response.Success = false;
-                response.Message = string.Format("朱知错误，显示打印数据失败！原因：" + ex.Message);
+                response.Message = string.Format("未知错误，显示打印数据失败！原因：" + ex.Message);
             }
 
             return response.ToJson();
