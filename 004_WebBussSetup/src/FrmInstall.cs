@@ -134,7 +134,7 @@ namespace WebBussSetup
                         SILogger.WriteLog("开始进行解压...");
                         // The archive is opened with the GB2312 code page so that entry names with
                         // Chinese characters are extracted under their proper names.
-                        using (ZipFile zip = ZipFile.Read(zipfile, Encoding.GetEncoding("gb2312")))
+                        using (ZipFile zip = ZipFile.Read(zipfile, new ReadOptions { Encoding = Encoding.GetEncoding("gb2312") }))
                         {
                             zip.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(ZipFile_ExtractProgress);
                             zip.ExtractAll(SetupConfig.Location, ExtractExistingFileAction.OverwriteSilently);
@@ -175,7 +175,7 @@ namespace WebBussSetup
                     if (File.Exists(zipfile))
                     {
                         SILogger.WriteLog("开始进行解压...");
-                        using (ZipFile zip = ZipFile.Read(zipfile, Encoding.GetEncoding("gb2312")))
+                        using (ZipFile zip = ZipFile.Read(zipfile, new ReadOptions { Encoding = Encoding.GetEncoding("gb2312") }))
                         {
                             zip.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(ZipFile_ExtractProgress);
                             zip.ExtractAll(SetupConfig.Location, ExtractExistingFileAction.OverwriteSilently);
@@ -218,8 +218,8 @@ namespace WebBussSetup
                     //检查默认目录下的IIS端口占用情况
                     string siteName;
                     // An install stops here if the chosen port is already bound to another IIS
-                    // site; siteName is used only in the message.
-                    if (SIIisHelper.CheckPort(SetupConfig.SitePort, out siteName))
+                    // site; the site being installed may already hold it (its port is taken below).
+                    if (SIIisHelper.CheckPort(SetupConfig.SitePort, out siteName) && siteName != website)
                     {
                         throw new Exception(String.Format("端口[{0}]已被网站[{1}]占用，请在[高级设置]中改用其它端口重新安装", SetupConfig.SitePort, siteName));
                     }
@@ -291,14 +291,15 @@ namespace WebBussSetup
                 {
                     SILogger.WriteLog("升级出错：" + exc.Message);
                     SILogger.WriteErrorFile(exc);
+                    _errMsg = exc.Message;
                 }
                 else
                 {
                     SILogger.WriteLog("安装出错：" + exc.Message);
                     SILogger.WriteErrorFile(exc);
                     // Only a failed fresh install reports -1, which is what triggers the rollback.
-                    // A failed upgrade is logged but reports nothing, so the completion handler
-                    // treats it as finished and no rollback runs.
+                    // A failed upgrade keeps its message in _errMsg, shown on completion without a
+                    // rollback.
                     bgwInstall.ReportProgress(-1, exc.Message);
                 }
             }
@@ -318,7 +319,11 @@ namespace WebBussSetup
             {
                 if (BUpgrade)
                 {
-                    btnFinish.Text = "升级完成";
+                    if (_errMsg != String.Empty)
+                    {
+                        WriteInfo("升级出错：" + _errMsg);
+                    }
+                    btnFinish.Text = _errMsg == String.Empty ? "升级完成" : "升级失败";
                 }
                 else
                 {
@@ -456,9 +461,8 @@ namespace WebBussSetup
             SILogger.WriteLog(string.Format("备份{0} 文件夹 到{1}", upfilePath, SILogger.LogPath + "\\upfile"));
             if (Directory.Exists(upfilePath))
             {
-                // The files are copied to "back" under the log path, while the log message names
-                // "upfile"; RestoreUpfile reads from "upfile".
-                FolderHelper.Copy(upfilePath, SILogger.LogPath + "\\back", true);
+                // RestoreUpfile reads the backup from "upfile" under the log path.
+                FolderHelper.Copy(upfilePath, SILogger.LogPath + "\\upfile", true);
 
                 Thread.Sleep(300);
                 SILogger.WriteLog("备份upfile文件成功");
@@ -483,7 +487,7 @@ namespace WebBussSetup
                 Directory.CreateDirectory(upfilePath);
             }
 
-            FolderHelper.Copy(upfilePath, webPath, true);
+            FolderHelper.Copy(upfilePath, webPath + "\\upfile", true);
 
             Thread.Sleep(300);
             SILogger.WriteLog("还原upfile文件成功");
@@ -953,8 +957,8 @@ namespace WebBussSetup
                 SILogger.WriteLog("--开始修改数据库连接字符串");
                 // A server name ending in ",1443" has that six-character suffix and 5 characters
                 // cut from the end, which leaves a trailing comma. Both user ID and password are
-                // stored DES-encrypted, and the user ID is always "sa", not DBUser.
-                string webConnStr = string.Format("Persist Security Info=False;Data Source={0};database={1};User ID={2};Password={3};Packet Size=4096;Pooling=true;Max Pool Size=500;Min Pool Size=1", SISqlServer.ServerName.EndsWith(",1443")?SISqlServer.ServerName.Substring(0, SISqlServer.ServerName.Length - 5) : SISqlServer.ServerName, SetupConfig.DBName, LicenseHelper.DESEncrypt("sa"), LicenseHelper.DESEncrypt(SetupConfig.DBUsrPwd));
+                // stored DES-encrypted.
+                string webConnStr = string.Format("Persist Security Info=False;Data Source={0};database={1};User ID={2};Password={3};Packet Size=4096;Pooling=true;Max Pool Size=500;Min Pool Size=1", SISqlServer.ServerName.EndsWith(",1443")?SISqlServer.ServerName.Substring(0, SISqlServer.ServerName.Length - 5) : SISqlServer.ServerName, SetupConfig.DBName, LicenseHelper.DESEncrypt(SetupConfig.DBUser), LicenseHelper.DESEncrypt(SetupConfig.DBUsrPwd));
                 SIXmlHelper configxml = new SIXmlHelper(XmlType.WebConfig, SetupConfig.Location);
                 configxml.ModifyWebConfigConnectionString("DefaultConnection", webConnStr);
                 configxml.ModifyWebConfigAuthentication(SetupConfig.SitePort.ToString());
@@ -1009,7 +1013,7 @@ namespace WebBussSetup
             string regPath = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\" + SetupConfig.ProductGuid;
             long hr = 0;
             hr += SIRegHelper.SetRegistryKey(regPath, "DisplayName", SetupConfig.AppName + " " + SetupConfig.ProductName);
-            hr += SIRegHelper.SetRegistryKey(regPath, "UninstallString", Application.StartupPath + "\\Setup " + SetupConfig.ProductGuid);
+            hr += SIRegHelper.SetRegistryKey(regPath, "UninstallString", "\"" + SetupConfig.Location + "\\Install\\Setup.exe\" -u " + SetupConfig.ProductGuid);
             AppVersion version = AppVersion.TryParse(Assembly.GetExecutingAssembly().GetName().Version.ToString(), true);
             hr += SIRegHelper.SetRegistryKey(regPath, "DisplayVersion", version.ToString());
             hr += SIRegHelper.SetRegistryKey(regPath, "Publisher", "深圳市思迅软件股份有限公司");

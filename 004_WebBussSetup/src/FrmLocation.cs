@@ -238,6 +238,7 @@ namespace WebBussSetup
             string productGuid = SetupConfig.RegKey;
             bool first = true;
             bool isInstalled = false;
+            _installedCustList.Clear();
             for (int i = 1; i <= 10; i++)
             {
                 string custKey = productGuid + "\\" + i.ToString();
@@ -296,10 +297,11 @@ namespace WebBussSetup
                     }
                 }
             }
-            // With no slot taken, nothing is auto-selected, so the info line is cleared.
+            // With no slot taken, nothing is auto-selected, so the info line and selection are cleared.
             if (isInstalled == false)
             {
                 this.lbinfo.Text = "";
+                SetupConfig.ProductGuid = "";
             }
         }
 

@@ -78,10 +78,10 @@ namespace WebBussSetup
                                 // holds no running Setup.exe while it is removed.
                                 SIFunc.CopyFolder(SetupConfig.Location + "\\Install\\", path + "\\Install\\", true);
 
-                                // With the default shell execute, the relative "Setup.exe" is
-                                // looked up in WorkingDirectory, so the TEMP copy runs instead of
-                                // the installed one.
-                                System.Diagnostics.Process.Start(new ProcessStartInfo { FileName = "Setup.exe", Arguments = "-s " + appGuid, WorkingDirectory = path + "\\Install\\" });
+                                // The TEMP copy is started by its full path, so it runs instead of
+                                // the installed one (Mono looks a relative name up in the current
+                                // folder, not in WorkingDirectory).
+                                System.Diagnostics.Process.Start(new ProcessStartInfo { FileName = Path.Combine(path, "Install", "Setup.exe"), Arguments = "-s " + appGuid, WorkingDirectory = Path.Combine(path, "Install") });
                                 return;
                             }
                             else
@@ -163,8 +163,8 @@ namespace WebBussSetup
                 SetupConfig.ProductGuid = guid;
                 SetupConfig.Location = SIRegHelper.GetRegistryKey(regPath, "InstallLocation", "");
                 SetupConfig.Brand = SIRegHelper.GetRegistryKey(regPath, "Brand", "");
-                SetupConfig.AppName = SIRegHelper.GetRegistryKey(regPath, "ProductName", "");
-                SetupConfig.ProductName = SIRegHelper.GetRegistryKey(regPath, "FullName", "");
+                SetupConfig.AppName = SIRegHelper.GetRegistryKey(SIRegHelper.GetRegistryKey(regPath, "RegisterInfo", ""), "AppName", "");
+                SetupConfig.ProductName = SIRegHelper.GetRegistryKey(regPath, "ProductName", "");
                 SetupConfig.AppCode = SIRegHelper.GetRegistryKey(regPath, "AppCode", "");
                 SetupConfig.Version = SIRegHelper.GetRegistryKey(regPath, "DisplayVersion", "");
                 SetupConfig.RegKey = SIRegHelper.GetRegistryKey(regPath, "RegisterInfo", "");
