@@ -5,7 +5,7 @@ using AlvaTo.Utils;
 namespace AlvaTo
 {
     /// <summary>
-    /// 公共枚举。报表存储过程的参数值：sum_flag 1=汇总 2=明细，is_chart 0=表格 1=图形；
+    /// 公共枚举。报表存储过程的参数值：sum_flag 0=汇总(掩码表) 2=明细(实体表)，is_chart 0=表格 1=图形；
     /// 同一取值的各个名称为各模块沿用的叫法。
     /// </summary>
     public static class CommonEnum
@@ -15,10 +15,10 @@ namespace AlvaTo
         /// </summary>
         public enum ReportFlag
         {
-            Total = 1,
-            SUM = 1,
-            TotalData = 1,
-            ReportFlagMask = 1,
+            Total = 0,
+            SUM = 0,
+            TotalData = 0,
+            ReportFlagMask = 0,
             Detaile = 2,
             Master = 2,
             ResultData = 2,

@@ -97,7 +97,9 @@ namespace SqlServerStandIn
             if (_connection == null) throw new InvalidOperationException("ExecuteReader: Connection property has not been initialized.");
             if (_connection.State != ConnectionState.Open) throw new InvalidOperationException("ExecuteReader requires an open and available Connection. The connection's current state is " + _connection.State + ".");
             if (CommandType == CommandType.StoredProcedure)
-                throw new NotSupportedException("The SQL Server stand-in does not run stored procedures (they belong to the customer's database): " + CommandText);
+                throw new NotSupportedException("The SQL Server stand-in does not run stored procedures (they belong to the customer's database): " + CommandText
+                    + string.Concat(_parameters.Cast<DbParameter>().Select(p => " " + p.ParameterName + "=" + (p.Value == null || p.Value is DBNull
+                        ? "NULL" : "'" + Convert.ToString(p.Value, CultureInfo.InvariantCulture).Replace("'", "''") + "'"))));
             if (CommandType != CommandType.Text)
                 throw new NotSupportedException("The SQL Server stand-in runs CommandType.Text only.");
             if (_connection.CurrentTransaction != null && _transaction == null)

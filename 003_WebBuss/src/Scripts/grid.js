@@ -4,7 +4,7 @@
 // web.grid({table, form, url, columns:[{field, title, formatter(value,row)}], rows})
 //   fills <table id=table> from url, which answers {total, rows, footer}. The non-empty fields of
 //   <form id=form> are sent as the filter rules [{Field, Value, Operator}] (Operator from the
-//   field's data-op, default "eq"), with page, rows, sort and order. Submitting the form loads page 1.
+//   field's data-op, default "eq"; Group from its data-group, default 0), with page, rows, sort and order. Submitting the form loads page 1.
 var web = (function () {
     function post(url, params) {
         var body = params instanceof FormData ? params : new URLSearchParams(params || {});
@@ -33,7 +33,7 @@ var web = (function () {
         Array.prototype.forEach.call(form.elements, function (el) {
             if (!el.name || el.value === "" || ((el.type === "checkbox" || el.type === "radio") && !el.checked)) return;
             rules.push({ Field: el.name, Value: el.value, Operator: el.getAttribute("data-op") || "eq",
-                         Group: 0, Index: rules.length, Connector: "and" });
+                         Group: +(el.getAttribute("data-group") || 0), Index: rules.length, Connector: "and" });
         });
         return rules;
     }

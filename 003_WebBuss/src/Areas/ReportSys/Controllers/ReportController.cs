@@ -101,9 +101,9 @@ namespace WebBuss.Areas.ReportSys.Controllers
                 string amountbit = "#,##0.00";
                 string numPercentbit = "#0.00%";
                 string dateFormat = "yyyy-MM-dd";
-                string dateTimeFormat = "yyyy-MM-dd hh:mm:ss";
-                string dateTimeSimpFormat = "yyyy-MM-dd hh:mm";
-                string timeFormatHodler = "hh:mm:ss";
+                string dateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+                string dateTimeSimpFormat = "yyyy-MM-dd HH:mm";
+                string timeFormatHodler = "HH:mm:ss";
                 string DateMonthHolder = "yyyy-MM";
                 if (sysCommonModel != null)
                 {
@@ -249,32 +249,32 @@ namespace WebBuss.Areas.ReportSys.Controllers
                         else if (HeadBindNameList[key].formatter == "utils.formatDate")
                         {
                             dataType = string.Format("style='mso-number-format:\"@\"'");
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(dateFormat);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(dateFormat) : "";
                         }
                         else if (HeadBindNameList[key].formatter == "utils.formatTime")
                         {
                             dataType = string.Format("style='mso-number-format:\"@\"'");
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(dateTimeFormat);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(dateTimeFormat) : "";
                         }
                         else if (HeadBindNameList[key].formatter == "utils.formatTimeSimp")
                         {
                             dataType = string.Format("style='mso-number-format:\"@\"'");
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(dateTimeSimpFormat);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(dateTimeSimpFormat) : "";
                         }
                         else if (HeadBindNameList[key].formatter == "utils.formatOnlyTime")
                         {
                             dataType = string.Format("style='mso-number-format:\"@\"'");
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(timeFormatHodler);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(timeFormatHodler) : "";
                         }
                         else if (HeadBindNameList[key].formatter == "utils.formatMonth")
                         {
                             dataType = string.Format("style='mso-number-format:\"@\"'");
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(DateMonthHolder);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(DateMonthHolder) : "";
                         }
                         else if (!string.IsNullOrEmpty(HeadBindNameList[key].formatter))
                         {
@@ -297,7 +297,7 @@ namespace WebBuss.Areas.ReportSys.Controllers
                         {
                             dataType = string.Format("style='mso-number-format:\"@\"'");
                         }
-                        content.Append(string.Format("<td align='{0}' {2}>{1}</td>", HeadBindNameList[key].align, value, dataType));
+                        content.Append(string.Format("<td align='{0}' {2}>{1}</td>", HeadBindNameList[key].align, HttpUtility.HtmlEncode(value), dataType));
                     }
                     content.Append("</tr>");
                     i++;
@@ -351,7 +351,7 @@ namespace WebBuss.Areas.ReportSys.Controllers
                         {
                             dataType = string.Format("style='mso-number-format:\"@\"'");
                         }
-                        content.Append(string.Format("<td align='{0}' {2}>{1}</td>", HeadBindNameList[key].align, value, dataType));
+                        content.Append(string.Format("<td align='{0}' {2}>{1}</td>", HeadBindNameList[key].align, HttpUtility.HtmlEncode(value), dataType));
                     }
                     content.Append("</tr>");
                 }
@@ -387,7 +387,8 @@ namespace WebBuss.Areas.ReportSys.Controllers
             {
                 if (tempIndex >= CurrentColNum && tempIndex < CurrentColNum + colspanNum)
                 {
-
+                    datatype = "";
+                    align = "left";
                     if (c["align"] != null)
                     {
                         if (c["align"].ToString().Trim().ToLower() == "right")
@@ -428,7 +429,7 @@ namespace WebBuss.Areas.ReportSys.Controllers
             if (reportSevice != null)
             {
                 MethodInfo reportMethod = reportSevice.GetMethod(action);
-                object[] objParams = { new ReportQueryModel { Rules = GetCondictionRules(filter), PageIndex = 1, PageSize = 100 } };
+                object[] objParams = { new ReportQueryModel { Rules = GetCondictionRules(filter), PageIndex = 1, PageSize = int.MaxValue } };
                 object obj = Activator.CreateInstance(reportSevice);
                 ReportResponseModel reportResponse = (ReportResponseModel)reportMethod.Invoke(obj, objParams);
 
@@ -557,7 +558,7 @@ namespace WebBuss.Areas.ReportSys.Controllers
                 Message = ""
             };
 
-            if (string.IsNullOrEmpty(Key.Trim()) || Session[Key.Trim()] == null)
+            if (string.IsNullOrWhiteSpace(Key) || Session[Key.Trim()] == null)
             {
                 responseModel.Success = false;
                 responseModel.Message = "打印数据超时或丢失。";
@@ -715,9 +716,9 @@ namespace WebBuss.Areas.ReportSys.Controllers
 
                 SysCommonModel sysCommonModel = _sysParameterService.GetSysCommonModel();
                 string dateFormat = "yyyy-MM-dd";
-                string dateTimeFormat = "yyyy-MM-dd hh:mm:ss";
-                string dateTimeSimpFormat = "yyyy-MM-dd hh:mm";
-                string timeFormatHodler = "hh:mm:ss";
+                string dateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+                string dateTimeSimpFormat = "yyyy-MM-dd HH:mm";
+                string timeFormatHodler = "HH:mm:ss";
                 string DateMonthHolder = "yyyy-MM";
                 for (int y = 0; y < rows.Count; y++)
                 {
@@ -744,28 +745,28 @@ namespace WebBuss.Areas.ReportSys.Controllers
                         }
                         else if (HeadBindNameList[key].formatter == "utils.formatDate")
                         {
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(dateFormat);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(dateFormat) : "";
                         }
                         else if (HeadBindNameList[key].formatter == "utils.formatTime")
                         {
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(dateTimeFormat);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(dateTimeFormat) : "";
                         }
                         else if (HeadBindNameList[key].formatter == "utils.formatTimeSimp")
                         {
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(dateTimeSimpFormat);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(dateTimeSimpFormat) : "";
                         }
                         else if (HeadBindNameList[key].formatter == "utils.formatOnlyTime")
                         {
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(timeFormatHodler);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(timeFormatHodler) : "";
                         }
                         else if (HeadBindNameList[key].formatter == "utils.formatMonth")
                         {
-                            DateTime date = Convert.ToDateTime(value);
-                            value = date.ToString(DateMonthHolder);
+                            DateTime date;
+                            value = DateTime.TryParse(value, out date) ? date.ToString(DateMonthHolder) : "";
                         }
                         else if (!string.IsNullOrEmpty(HeadBindNameList[key].formatter) && HeadBindNameList[key].formatter.IndexOf("yyyy-MM") > -1)
                         {
@@ -775,7 +776,7 @@ namespace WebBuss.Areas.ReportSys.Controllers
                                 value = Convert.ToDateTime(date2).ToString(HeadBindNameList[key].formatter);
                             }
                         }
-                        content.Append(string.Format("<td style='text-align:{0};'>{1}</td>", HeadBindNameList[key].align, value));
+                        content.Append(string.Format("<td style='text-align:{0};'>{1}</td>", HeadBindNameList[key].align, HttpUtility.HtmlEncode(value)));
                     }
                     content.Append("</tr>");
                     i++;
@@ -816,7 +817,7 @@ namespace WebBuss.Areas.ReportSys.Controllers
                                 }
                             }
                         }
-                        content.Append(string.Format("<td style='text-align:{0};'>{1}</td>", HeadBindNameList[key].align, value));
+                        content.Append(string.Format("<td style='text-align:{0};'>{1}</td>", HeadBindNameList[key].align, HttpUtility.HtmlEncode(value)));
 
                     }
                     content.Append("</tr>");
@@ -839,7 +840,7 @@ namespace WebBuss.Areas.ReportSys.Controllers
             catch (Exception ex)
             {
                 responseModel.Success = false;
-                responseModel.Message = string.Format("朱知错误，显示打印数据失败！原因：" + ex.Message);
+                responseModel.Message = string.Format("未知错误，显示打印数据失败！原因：" + ex.Message);
             }
             return Utility.ToJson(responseModel);
         }
