@@ -146,7 +146,7 @@ namespace MimeLio.Franchisee.Business
                             isnull(dp.confirm_flag,'0') as confirm_flag,
                             (select comments from t_fm_supcust_dp dp where dp.sheet_no = fm.sheet_no and dp.trans_no = 'ZP') as comments,
                             CASE
-							     WHEN (select 1 from t_fm_internal_flow where paid_sheetno = fm.sheet_no) > 0 
+							     WHEN (select count(1) from t_fm_internal_flow where paid_sheetno = fm.sheet_no) > 0 
 								    THEN isnull((select case
 														    when SUM(should_amt -  already_amt) > 0 then '部分付款'
 														    when SUM(should_amt -  already_amt)<>0 then '未付款'else '已付款' end 
@@ -257,8 +257,8 @@ namespace MimeLio.Franchisee.Business
                         (case when branch_no = 'ALL' then '所有机构' else
                             (select branch_name from t_bd_branch_info where t_im_sheet_master.branch_no =t_bd_branch_info.branch_no) end ) as  branch_name,
                         d_branch_no,
-                        (case when branch_no = 'ALL' then '所有机构' else
-                            (select branch_name from t_bd_branch_info where t_im_sheet_master.branch_no =t_bd_branch_info.branch_no) end ) as  d_branch_name,
+                        (case when d_branch_no = 'ALL' then '所有机构' else
+                            (select branch_name from t_bd_branch_info where t_im_sheet_master.d_branch_no =t_bd_branch_info.branch_no) end ) as  d_branch_name,
                         approve_flag,other3
                         from t_im_sheet_master
                         where trans_no = 'MO' and sheet_no = @sheet_no ";

@@ -447,7 +447,7 @@ namespace MimeLio.Wholesale.Order
                 {
                     return new WebResponseModel { Success = false, Message = "收货失败，指定的数据不存在!" };
                 }
-                if (sheet.other2 != "2")
+                if (sheet.other2 != "2" && sheet.other2 != "3")
                 {
                     return new WebResponseModel { Success = false, Message = "收货失败，单据未发货!" };
                 }
@@ -484,7 +484,7 @@ namespace MimeLio.Wholesale.Order
                 {
                     return new WebResponseModel { Success = false, Message = "申请退货失败，指定的数据不存在!" };
                 }
-                if (!(entity.other2.Equals("3")) && !(entity.other2.Equals("8")))
+                if (!(entity.other2.Equals("3")) && !(entity.other2.Equals("8")) && !(entity.other2.Equals("9")))
                 {
                     return new WebResponseModel { Success = false, Message = "申请退货失败，单据未收货!" };
                 }

@@ -96,9 +96,9 @@ namespace WebBuss.Areas.Franchisee.Controllers
                 string AmtBit = "#,##0.00";
                 string RatioBit = "#0.00%";
                 string DateFormat = "yyyy-MM-dd";
-                string DateTimeFormat = "yyyy-MM-dd hh:mm:ss";
-                string DateTimeFormats = "yyyy-MM-dd hh:mm";
-                string TimeFormat = "hh:mm:ss";
+                string DateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+                string DateTimeFormats = "yyyy-MM-dd HH:mm";
+                string TimeFormat = "HH:mm:ss";
                 string MonthFormat = "yyyy-MM";
                 if (systemParaModel != null)
                 {
@@ -283,7 +283,7 @@ namespace WebBuss.Areas.Franchisee.Controllers
                             //如果为0开头 特殊处理为字符串
                             Col_align_value = string.Format("style='mso-number-format:\"@\"'");
                         }
-                        builder.Append(string.Format("<td align='{0}' {2}>{1}</td>", Column_list[col].align, col_value, Col_align_value));
+                        builder.Append(string.Format("<td align='{0}' {2}>{1}</td>", Column_list[col].align, HttpUtility.HtmlEncode(col_value), Col_align_value));
                     }
                     builder.Append("</tr>");
                     rowNumber++;
@@ -340,7 +340,7 @@ namespace WebBuss.Areas.Franchisee.Controllers
                                 //如果为0开头 特殊处理为字符串
                                 Col_align_value = string.Format("style='mso-number-format:\"@\"'");
                             }
-                            builder.Append(string.Format("<td align='{0}' {2}>{1}</td>", Column_list[col].align, col_value, Col_align_value));
+                            builder.Append(string.Format("<td align='{0}' {2}>{1}</td>", Column_list[col].align, HttpUtility.HtmlEncode(col_value), Col_align_value));
                         }
                         builder.Append("</tr>");
                     }
@@ -392,6 +392,8 @@ namespace WebBuss.Areas.Franchisee.Controllers
             {
                 if (current_col >= CurrentColNum && current_col < CurrentColNum + result)
                 {
+                    formatter = "";
+                    vAlign = "left";
                     if (item["align"] != null)
                     {
                         if (item["align"].ToString().Trim().ToLower() == "right")
@@ -532,7 +534,7 @@ namespace WebBuss.Areas.Franchisee.Controllers
         public string GetReportPrintCache(string Key)
         {
             WebResponseModel result = new WebResponseModel { Success = true, Data = new List<BaseReportModel>(), Message = "" };
-            if (string.IsNullOrEmpty(Key.Trim()) || this.Session[Key.Trim()] == null)
+            if (string.IsNullOrWhiteSpace(Key) || this.Session[Key.Trim()] == null)
             {
                 result.Success = false;
                 result.Message = "打印数据超时或丢失。";
@@ -665,9 +667,9 @@ namespace WebBuss.Areas.Franchisee.Controllers
                 string col_value = "";
                 SysCommonModel systemParaModel = _sysParameterService.GetSysCommonModel();  //系统精度
                 string DateFormat = "yyyy-MM-dd";
-                string DateTimeFormat = "yyyy-MM-dd hh:mm:ss";
-                string DateTimeFormats = "yyyy-MM-dd hh:mm";
-                string TimeFormat = "hh:mm:ss";
+                string DateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+                string DateTimeFormats = "yyyy-MM-dd HH:mm";
+                string TimeFormat = "HH:mm:ss";
                 string MonthFormat = "yyyy-MM";
                 DateTime dtetime_result = System.DateTime.Now;
                 for (int i = 0; i < Report_Body_Data.Count; i++)
@@ -722,7 +724,7 @@ namespace WebBuss.Areas.Franchisee.Controllers
                                 col_value = Convert.ToDateTime(convertValue).ToString(Column_list[col].formatter);
                             }
                         }
-                        builder.Append(string.Format("<td style='text-align:{0};'>{1}</td>", Column_list[col].align, col_value));
+                        builder.Append(string.Format("<td style='text-align:{0};'>{1}</td>", Column_list[col].align, HttpUtility.HtmlEncode(col_value)));
                     }
                     builder.Append("</tr>");
                     rowNumber++;
@@ -766,7 +768,7 @@ namespace WebBuss.Areas.Franchisee.Controllers
                                     }
                                 }
                             }
-                            builder.Append(string.Format("<td style='text-align:{0};'>{1}</td>", Column_list[col].align, col_value));
+                            builder.Append(string.Format("<td style='text-align:{0};'>{1}</td>", Column_list[col].align, HttpUtility.HtmlEncode(col_value)));
                         }
                         builder.Append("</tr>");
                         rowNumber++;
@@ -792,7 +794,7 @@ namespace WebBuss.Areas.Franchisee.Controllers
             catch (Exception e)
             {
                 result.Success = false;
-                result.Message = string.Format("朱知错误，显示打印数据失败！原因：{0}", e.Message);
+                result.Message = string.Format("未知错误，显示打印数据失败！原因：{0}", e.Message);
             }
 
             return Utility.ToJson(result);

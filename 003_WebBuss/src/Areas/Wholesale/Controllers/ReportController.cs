@@ -370,6 +370,8 @@ namespace WebBuss.Areas.Wholesale.Controllers
             {
                 if (headdex >= CurrentColNum && headdex < CurrentColNum + colspan)
                 {
+                    _colFormatString = "";
+                    alignvalue = "left";
                     if (((JObject)jr)["align"] != null)
                     {
                         if (((JObject)jr)["align"].ToString().Trim().ToLower() == "right")
@@ -508,7 +510,7 @@ namespace WebBuss.Areas.Wholesale.Controllers
         public string GetReportPrintCache(string Key)
         {
             WebResponseModel jsonData = new WebResponseModel { Success = true, Data = new List<BaseReportModel>(), Message = "" };
-            if (string.IsNullOrEmpty(Key.Trim()) || Session[Key.Trim()] == null)
+            if (string.IsNullOrWhiteSpace(Key) || Session[Key.Trim()] == null)
             {
                 jsonData.Success = false;
                 jsonData.Message = "打印数据超时或丢失。";
@@ -757,7 +759,7 @@ namespace WebBuss.Areas.Wholesale.Controllers
                 catch (Exception ex)
                 {
                     jsonData.Success = false;
-                    jsonData.Message = string.Format("朱知错误，显示打印数据失败！原因：" + ex.Message);
+                    jsonData.Message = string.Format("未知错误，显示打印数据失败！原因：" + ex.Message);
                 }
                 return Utility.ToJson(jsonData);
             }

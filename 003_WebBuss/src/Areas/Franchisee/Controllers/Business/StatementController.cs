@@ -30,13 +30,13 @@ namespace WebBuss.Areas.Franchisee.Controllers.Business
         public ActionResult Detail(string id)
         {
             // The first two letters of the id, in any case, pick the view: NG and MO sheets get
-            // their own models and views. An id shorter than two characters makes Substring throw.
-            if (!string.IsNullOrWhiteSpace(id) && (id).Substring(0, 2).ToUpper().Equals("NG"))
+            // their own models and views.
+            if (!string.IsNullOrWhiteSpace(id) && id.ToUpper().StartsWith("NG"))
             {
                 ChargeMasterModel model = _statementService.GetNGSheetAndDetails(id);
                 return View("Detail_NG", model);
             }
-            else if (!string.IsNullOrWhiteSpace(id) && (id).Substring(0, 2).ToUpper().Equals("MO"))
+            else if (!string.IsNullOrWhiteSpace(id) && id.ToUpper().StartsWith("MO"))
             {
                 var model2 = _statementService.GetMOSheetAndDetails(id);
                 return View("Detail_Mo", model2);
