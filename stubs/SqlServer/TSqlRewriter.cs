@@ -210,7 +210,7 @@ namespace SqlServerStandIn
                     while (exprEnd > exprStart && t[exprEnd].Trivia) exprEnd--;
                     if (exprStart < 0) continue;
                     var expr = t.GetRange(exprStart, exprEnd - exprStart + 1);
-                    var rebuilt = new List<Token>(expr) { W(" AS "), n };
+                    var rebuilt = new List<Token>(expr) { W(" AS "), n, W(" ") };
                     t.RemoveRange(name, exprEnd - name + 1);
                     t.InsertRange(name, rebuilt);
                 }

@@ -135,7 +135,7 @@ namespace MimeLio.Supplier.Business
                             t_pm_sheet_master.sheet_amt,
                             t_pm_sheet_master.memo as other2
                             FROM t_pm_sheet_master  
-                            WHERE t_pm_sheet_master.trans_no = 'PI'
+                            WHERE t_pm_sheet_master.trans_no = 'RO'
                             and t_pm_sheet_master.sheet_no = @sheet_no ";
             }
 

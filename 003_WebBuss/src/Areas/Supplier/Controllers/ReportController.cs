@@ -80,9 +80,9 @@ namespace WebBuss.Areas.Supplier.Controllers
                 string AmtNumberformat = "#,##0.00";
                 string RatiotNumberformat = "#0.00%";
                 string datetimeformat = "yyyy-MM-dd";
-                string datetimeformatwithtime = "yyyy-MM-dd hh:mm:ss";
-                string datetimeformatwithtimesimp = "yyyy-MM-dd hh:mm";
-                string timeFormat = "hh:mm:ss";
+                string datetimeformatwithtime = "yyyy-MM-dd HH:mm:ss";
+                string datetimeformatwithtimesimp = "yyyy-MM-dd HH:mm";
+                string timeFormat = "HH:mm:ss";
                 string monthPickFormat = "yyyy-MM";
                 if (syscommonmodel != null)
                 {
@@ -388,6 +388,7 @@ namespace WebBuss.Areas.Supplier.Controllers
             {
                 if (currentColNum >= CurrentColNum && currentColNum < (CurrentColNum + colspan))
                 {
+                    formatter = ""; align = "left";
                     if (coilmns_item["align"] != null)
                     {
                         if (coilmns_item["align"].ToString().Trim().ToLower() == "right")
@@ -436,7 +437,7 @@ namespace WebBuss.Areas.Supplier.Controllers
                         PageSize=int.MaxValue
                     }
                 };
-                Object obj = Activator.CreateInstance(t);
+                Object obj = EVMETORContext.Current.Container.Get(t.GetInterfaces().First(i => i.Namespace.StartsWith("AlvaTo.Supplier.", StringComparison.Ordinal)));
                 ReportResponseModel gridModel = (ReportResponseModel)methodInfo.Invoke(obj, parameters);
                 return gridModel;
             }
@@ -544,7 +545,7 @@ namespace WebBuss.Areas.Supplier.Controllers
                 Message = ""
             };
 
-            if (string.IsNullOrEmpty(Key.Trim()) || Session[Key.Trim()] == null)
+            if (string.IsNullOrWhiteSpace(Key) || Session[Key.Trim()] == null)
             {
                 result.Success = false;
                 result.Message = "打印数据超时或丢失。";
@@ -709,9 +710,9 @@ namespace WebBuss.Areas.Supplier.Controllers
                 SysCommonModel syscommonmodel = _sysParameterService.GetSysCommonModel();
 
                 string datetimeformat = "yyyy-MM-dd";
-                string datetimeformatwithtime = "yyyy-MM-dd hh:mm:ss";
-                string datetimeformatwithtimesimp = "yyyy-MM-dd hh:mm";
-                string timeFormat = "hh:mm:ss";
+                string datetimeformatwithtime = "yyyy-MM-dd HH:mm:ss";
+                string datetimeformatwithtimesimp = "yyyy-MM-dd HH:mm";
+                string timeFormat = "HH:mm:ss";
                 string monthPickFormat = "yyyy-MM";
                 DateTime temptime = DateTime.Now;
 
@@ -829,7 +830,7 @@ namespace WebBuss.Areas.Supplier.Controllers
             catch (Exception ex)
             {
                 result.Success = false;
-                result.Message = "朱知错误，显示打印数据失败！原因：" + ex.Message;
+                result.Message = "未知错误，显示打印数据失败！原因：" + ex.Message;
             }
             return Utility.ToJson(result);
         }

@@ -14,6 +14,7 @@ using MimeLio;
 
 namespace WebBuss.Areas.Supplier.Controllers.Business
 {
+    [EVMETORAuthorize]
     public class OnlineorderController : BaseController
     {
         #region 初始化
@@ -34,7 +35,7 @@ namespace WebBuss.Areas.Supplier.Controllers.Business
             return View();
         }
 
-        [WebLog("采购订单", EnumOption.单据新增)]
+        [WebLog("线上采购订单", EnumOption.单据新增)]
         public ActionResult Edit(string id)
         {
             OrderModel sheetInfo = _orderService.GetSheetInfo(id);
@@ -42,7 +43,7 @@ namespace WebBuss.Areas.Supplier.Controllers.Business
             sheetInfo.other2 = string.Format("供应商[{0}]自助制单", vender_id);
             return View(sheetInfo);
         }
-        [WebLog("采购订单", EnumOption.报表明细)]
+        [WebLog("线上采购订单", EnumOption.报表明细)]
         public ActionResult Detail(string id)
         {
             OrderModel sheetInfo = _orderService.GetSheetInfo(id);

@@ -40,10 +40,9 @@ namespace WebBuss.Areas.Supplier.Controllers.Business
         }
 
         /// <summary>
-        /// The log label on this detail action reads as a receipt order, not a return order, though
-        /// it shows a return sheet.
+        /// Shows one return sheet; logged as a report detail of the return orders.
         /// </summary>
-        [WebLog("采购收货单", EnumOption.报表明细, "")]
+        [WebLog("采购退货单", EnumOption.报表明细, "")]
         public ActionResult Detail(string id)
         {
             // The id from the route is passed unchanged to GetSheetInfo, which may be null when no

@@ -36,47 +36,47 @@ namespace WebBuss.Areas.Supplier.Controllers.Business
         public ActionResult Detail(string id)
         {
             ViewData["operType"] = EVMETORContext.Current.CurrentUser.OperType;
-            if(!string.IsNullOrWhiteSpace(id) && id.Substring(0, 2).ToUpper().Equals("FG"))
+            if(!string.IsNullOrWhiteSpace(id) && id.PadRight(2).Substring(0, 2).ToUpper().Equals("FG"))
             {
                 ChargeMasterModel f_model = _statementService.GetFGSheetAndDetails(id);
                 return View("Detail_FG",f_model);
             }
-            else if (!string.IsNullOrWhiteSpace(id) && id.Substring(0, 2).ToUpper().Equals("PB"))
+            else if (!string.IsNullOrWhiteSpace(id) && id.PadRight(2).Substring(0, 2).ToUpper().Equals("PB"))
             {
                 ChargeMasterModel f_model = _statementService.GetPBSheetAndDetails(id);
                 return View("Detail_PB", f_model);
             }
-            else if (!string.IsNullOrWhiteSpace(id) && id.Substring(0, 2).ToUpper().Equals("KB"))
+            else if (!string.IsNullOrWhiteSpace(id) && id.PadRight(2).Substring(0, 2).ToUpper().Equals("KB"))
             {
                 KBMasterModel f_model = _statementService.GetKBSheetAndDetails(id);
                 return View("Detail_KB", f_model);
             }
-            else if (!string.IsNullOrWhiteSpace(id) && id.Substring(0, 2).ToUpper().Equals("PI"))
+            else if (!string.IsNullOrWhiteSpace(id) && id.PadRight(2).Substring(0, 2).ToUpper().Equals("PI"))
             {
                 PIROMasterModel f_model = _statementService.GetPIMasterAndDetails(id);
                 return View("Detail_PI", f_model);
             }
-            else if (!string.IsNullOrWhiteSpace(id) && id.Substring(0, 2).ToUpper().Equals("RO"))
+            else if (!string.IsNullOrWhiteSpace(id) && id.PadRight(2).Substring(0, 2).ToUpper().Equals("RO"))
             {
                 PIROMasterModel f_model = _statementService.GetROMasterAndDetails(id);
                 return View("Detail_RO", f_model);
             }
-            else if (!string.IsNullOrWhiteSpace(id) && id.Substring(0, 2).ToUpper().Equals("DX"))
+            else if (!string.IsNullOrWhiteSpace(id) && id.PadRight(2).Substring(0, 2).ToUpper().Equals("DX"))
             {
                 AllMasterModel f_model = _statementService.GetDXMasterAndDetails(id);
                 return View("Detail_DX", f_model);
             }
-            else if (!string.IsNullOrWhiteSpace(id) && id.Substring(0, 2).ToUpper().Equals("KL"))
+            else if (!string.IsNullOrWhiteSpace(id) && id.PadRight(2).Substring(0, 2).ToUpper().Equals("KL"))
             {
                 AllMasterModel f_model = _statementService.GetKLMasterAndDetails(id);
                 return View("Detail_KL", f_model);
             }
-            else if (!string.IsNullOrWhiteSpace(id) && id.Substring(0, 2).ToUpper().Equals("LY"))
+            else if (!string.IsNullOrWhiteSpace(id) && id.PadRight(2).Substring(0, 2).ToUpper().Equals("LY"))
             {
                 AllMasterModel f_model = _statementService.GetLYMasterAndDetails(id);
                 return View("Detail_LY", f_model);
             }
-            else if (!string.IsNullOrWhiteSpace(id) && id.Substring(0, 2).ToUpper().Equals("ZL"))
+            else if (!string.IsNullOrWhiteSpace(id) && id.PadRight(2).Substring(0, 2).ToUpper().Equals("ZL"))
             {
                 AllMasterModel f_model = _statementService.GetZLMasterAndDetails(id);
                 return View("Detail_ZL", f_model);

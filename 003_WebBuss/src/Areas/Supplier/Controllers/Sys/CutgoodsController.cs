@@ -49,10 +49,9 @@ namespace WebBuss.Areas.Supplier.Controllers.Sys
         {
 
             CutgoodsModel entity = _service.GetSheetAndDetails(id);
-            // Only the first detail line's confirm flag is checked. If it is "1", the sheet is
-            // treated as confirmed and sent to the read-only list. A sheet with no lines stays on
-            // this view.
-            if (entity.Details.Count > 0 && entity.Details[0].confirm == "1")
+            // A sheet with a confirmed reply is sent to the read-only list. A sheet with no lines
+            // stays on this view.
+            if (entity.Details.Any(d => d.confirm == "1"))
             {
                 return Redirect("/Supplier/Sys/Cutgoods/List?id=" + id);
             }

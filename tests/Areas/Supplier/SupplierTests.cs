@@ -1,0 +1,408 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using AlvaTo.Models.Sys;
+using AlvaTo.Utils;
+using Backend.Tests.Web;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Backend.Tests.Areas.Supplier
+{
+    /// <summary>
+    /// The supplier portal (Supplier area, jobs 11-30) over HTTP against the started site, signed in as the
+    /// seeded supplier user S00001 (supplier S001; rows in stubs/SqlServer/seed_supplier.sql). Where the
+    /// stand-in cannot run a job's SQL (stored procedures, GroupedPaginationQuery's SqlConnection and ##
+    /// temp table, writes through a SqlTransaction, the customer's function f_get_supplierType), the test
+    /// shows the request reached the database layer: the site's error log names the refused procedure or
+    /// the service method whose command it was building.
+    /// </summary>
+    [Collection("Web site")]
+    public class SupplierTests
+    {
+        private const string Biz = "/Supplier/Business/";
+        private const string Sys = "/Supplier/Sys/";
+        private const string Grouped = "at MimeLio.DatabaseHelperExtension.GroupedPaginationQuery";
+        private readonly SiteFixture _site;
+        private readonly HttpClient _client;
+
+        public SupplierTests(SiteFixture site)
+        {
+            _site = site;
+            var cookie = new UserCookieModel
+            {
+                UserId = "S00001",
+                OperClass = "1",
+                TokenId = Guid.NewGuid().ToString(),
+                SessionId = "",
+                EncryptPwd = SIEncrypt.Encrypt("123456"),
+                ExpiredTime = DateTime.Now.AddDays(1)
+            };
+            _client = site.Client("S00001", Utility.ToJson(cookie));
+        }
+
+        private static string Text(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
+
+        private HttpResponseMessage Get(string path) => _client.GetAsync(path).Result;
+
+        private HttpResponseMessage Post(string path, IDictionary<string, string> form) => _client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
+
+        private static string Rules(params string[] fieldValues)
+        {
+            var rules = new JArray();
+            for (int i = 0; i < fieldValues.Length; i += 2)
+                rules.Add(new JObject { ["Field"] = fieldValues[i], ["Value"] = fieldValues[i + 1], ["Operator"] = "eq" });
+            return rules.ToString();
+        }
+
+        /// <summary>A grid request as grid.js sends it: the query fields as filter rules, page and rows.</summary>
+        private HttpResponseMessage GridResponse(string path, int page, int rows, params string[] fieldValues) =>
+            Post(path, new Dictionary<string, string> { ["page"] = page.ToString(), ["rows"] = rows.ToString(), ["filter"] = Rules(fieldValues) });
+
+        private JObject Grid(string path, params string[] fieldValues) => JObject.Parse(Text(GridResponse(path, 1, 20, fieldValues)));
+
+        private static readonly string[] Month = { "beginDate", DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"), "endDate", DateTime.Today.ToString("yyyy-MM-dd") };
+
+        /// <summary>Save as web.save posts it: json = {jsonEntity, action, keyid}.</summary>
+        private HttpResponseMessage SaveResponse(string path, string action, object keyId, object model)
+        {
+            var json = new JObject { ["jsonEntity"] = JObject.FromObject(model).ToString(), ["action"] = action };
+            if (keyId != null) json["keyid"] = JToken.FromObject(keyId);
+            return Post(path, new Dictionary<string, string> { ["json"] = json.ToString() });
+        }
+
+        private JObject Save(string path, string action, object keyId, object model) => JObject.Parse(Text(SaveResponse(path, action, keyId, model)));
+
+        private static string[] Column(JObject grid, string field) => grid["rows"].Select(r => (string)r[field]).ToArray();
+
+        /// <summary>The error log entry of the last failed request to path (log4net, Log4NetExceptionFilter).</summary>
+        private string Logged(string path)
+        {
+            var file = Path.Combine(_site.SiteRoot, "App_Data", "Logs", "error.log");
+            string log;
+            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                log = new StreamReader(stream).ReadToEnd();
+            var entries = Regex.Split(log, @"(?=\d{4}-\d\d-\d\d \d\d:\d\d:\d\d,\d+ \[)");
+            return entries.Last(e => e.Contains("请求出错：POST " + path) || e.Contains("请求出错：GET " + path));
+        }
+
+        /// <summary>The request failed inside the database layer, and the log shows where.</summary>
+        private void AssertReached(HttpResponseMessage response, string path, params string[] frames)
+        {
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            var entry = Logged(path);
+            foreach (var frame in frames) Assert.Contains(frame, entry);
+        }
+
+        // ---- the pages, each opened from the menu, and the lists that run on the stand-in ----
+
+        [Theory]
+        [InlineData("Business/Onlineorder", "sheetNo", "WP001S0001,WP001S0002")]
+        [InlineData("Business/PurchasePrice", "sheetNo", "IP001S0001,IP001S0002")]
+        [InlineData("Business/Stock", "itemNo", "690001,690001,690002,690003")]
+        [InlineData("Business/Product", "itemNo", "690001,690001,690002,690003")]
+        [InlineData("Business/Statement", "sheetNo", "CP001S0001,CP001S0002")]
+        [InlineData("Business/Release", "sheetNo", "RL0001,RL0002")]
+        [InlineData("Business/CutRevert", "itemno", "CG0001,CG0003")] // and CG0002 once Job27 has submitted it
+        [InlineData("Sys/Cutgoods", "itemno", "CG0001,CG0002,CG0003")]
+        [InlineData("Sys/Introduce", "sheetNo", "RL0002")]
+        public void ListPage_OpensFromTheMenuAndListsTheSuppliersSheets(string page, string field, string expected)
+        {
+            var url = "/Supplier/" + page + "/Index";
+            Assert.Contains(url, Text(Post("/Account/GetMenu", new Dictionary<string, string>())));
+            var html = Text(Get(url));
+            Assert.Contains("name=\"" + field + "\"", html);
+            var grid = Grid("/Supplier/" + page + "/GetList", Month.Concat(new[] { "EnableSupp", "1" }).ToArray());
+            var keys = Column(grid, expected.StartsWith("69") ? "item_no" : "sheet_no");
+            Assert.Equal(expected.Split(','), keys.Where(expected.Split(',').Contains).OrderBy(k => k));
+        }
+
+        // ---- one test a job ----
+
+        [Fact]
+        public void Job11_PortalShowsTheUserAndTheDashboardReachesTheSalesProcedures()
+        {
+            Assert.Contains("经营方式：A", Text(Get("/Supplier/Home/PortalIndex")));
+            var total = Post("/Supplier/Common/GetIndexTotal", new Dictionary<string, string> { ["branch"] = "001", ["type"] = "1" });
+            AssertReached(total, "/Supplier/Common/GetIndexTotal", "does not run stored procedures", "pr_rep_sale_total_query", "SCommonService.GetIndexTotal");
+            var chart = Post("/Supplier/Common/GetIndexChart", new Dictionary<string, string> { ["branch"] = "001" });
+            AssertReached(chart, "/Supplier/Common/GetIndexChart", "pr_rep_sale_num_query", "SCommonService.GetIndexChart");
+        }
+
+        [Fact]
+        public void Job12_PickersAndParameters()
+        {
+            Assert.Equal(2, (int)JObject.Parse(Text(Post("/Supplier/Common/GetSysCommon", new Dictionary<string, string>())))["Data"]["store_pricebit"]);
+            Assert.Equal("S001", (string)JObject.Parse(Text(Get("/Supplier/Common/GetCurrentId")))["operId"]);
+            var goods = Grid("/Supplier/Common/GetCommonData", "type", "Goods", "sub", "all", "keyCode", "6900%");
+            Assert.Equal(new[] { "690001", "690002", "690003" }, goods["rows"].Select(r => (string)r["No"]));
+            var products = Grid("/Supplier/Common/GetProductData", "branchNo", "001", "keyCode", "690001");
+            Assert.Equal(new[] { "60" }, Column(products, "stock_qty")); // the batches of the supplier at the store
+            Assert.Contains("\"S10101\"", Text(Get("/Supplier/Common/GetProductTreeData")));
+        }
+
+        [Fact]
+        public void Job13_ColumnSettingsAreSavedReadAndCleared()
+        {
+            var columns = "[[{\"field\":\"item_no\",\"title\":\"商品编码\"},{\"field\":\"stock_qty\",\"title\":\"库存\"}]]";
+            var settings = "[{\"Columncode\":\"item_no\",\"Titlelabel\":\"商品编码\",\"Headname\":\"编码\",\"Displayflag\":\"1\",\"IsDisplay\":true,\"Printflag\":\"1\",\"IsPrint\":true}," +
+                           "{\"Columncode\":\"stock_qty\",\"Titlelabel\":\"库存\",\"Headname\":\"库存\",\"Displayflag\":\"0\",\"IsDisplay\":false,\"Printflag\":\"1\",\"IsPrint\":true}]";
+            Func<JObject> read = () => JObject.Parse(Text(Post("/Supplier/Common/GetColSettingList", new Dictionary<string, string> { ["ReportName"] = "列设置测试", ["GridColumns"] = columns })));
+            Assert.True((bool)JObject.Parse(Text(Post("/Supplier/Common/SaveColSetting", new Dictionary<string, string> { ["ReportName"] = "列设置测试", ["GridID"] = "list", ["ColSettings"] = settings })))["Success"]);
+            var saved = read()["rows"];
+            Assert.Equal(new[] { "编码", "库存" }, saved.Select(c => (string)c["Headname"]));
+            Assert.Equal(new[] { true, false }, saved.Select(c => (bool)c["IsDisplay"]));
+            Assert.True((bool)JObject.Parse(Text(Post("/Supplier/Common/ClearColSetting", new Dictionary<string, string> { ["ReportName"] = "列设置测试", ["ColSettings"] = settings })))["Success"]);
+            Assert.All(read()["rows"], c => Assert.True((bool)c["IsDisplay"]));
+        }
+
+        [Fact]
+        public void Job14_ExportOfAServiceTheContainerMakesAndPrint()
+        {
+            // ReleaseService takes its helpers in its constructor: the export resolves it from the container
+            var xls = Export("Business/Release/FindData", "[[{\"field\":\"sheet_no\",\"title\":\"单号\"},{\"field\":\"item_name\",\"title\":\"名称\"}]]");
+            Assert.Contains("<td align='left' >RL0001</td><td align='left' >葡萄汁</td>", xls);
+            var key = (string)JObject.Parse(Text(Post("/Supplier/Report/SaveReportPrintCache", new Dictionary<string, string>
+            {
+                ["PrintTitle"] = "商品库存", ["ShowTitle"] = "库存", ["QueryAddress"] = "Business/Stock/FindData", ["Filter"] = Rules("itemNo", "690002"),
+                ["GridColumns"] = "[[{\"field\":\"item_no\",\"title\":\"商品编码\"},{\"field\":\"stock_qty\",\"title\":\"库存\",\"formatter\":\"utils.formatQty\",\"align\":\"right\"}]]"
+            })))["Data"];
+            var print = JObject.Parse(Text(Post("/Supplier/Report/GetReportPrintCache", new Dictionary<string, string> { ["Key"] = key })));
+            Assert.Equal("库存", (string)print["Data"]["TABLEHEADTITLE"]);
+            Assert.Contains("<td style='text-align:left;'>690002</td><td style='text-align:right;'>36.00</td>", (string)print["Data"]["TABLEHTML"]);
+        }
+
+        [Fact]
+        public void Job15_Orders()
+        {
+            var list = GridResponse(Biz + "Order/GetList", 1, 20, Month.Concat(new[] { "branchNo", "001", "sheetNo", "PO001" }).ToArray());
+            AssertReached(list, Biz + "Order/GetList", Grouped, "OrderService.FindData");
+            Assert.Contains("首批补货", Text(Get(Biz + "Order/Detail/PO001S0001")));
+            Assert.Contains("供应商[S001]自助制单", Text(Get(Biz + "Order/Edit")));
+            Assert.Contains("PO001S0004", Column(Grid(Biz + "Order/TopList"), "sheet_no"));
+            var add = SaveResponse(Biz + "Order/Save", "Add", null, new { branch_no = "001", Details = new[] { new { item_no = "690001", real_qty = 12, valid_price = 5.5, sub_amt = 66 } } });
+            AssertReached(add, Biz + "Order/Save", "OrderService.AddSheet");
+        }
+
+        [Fact]
+        public void Job16_OnlineOrders()
+        {
+            Assert.Equal(new[] { "690001" }, Column(Grid(Biz + "Onlineorder/GetDetailList?sheetNo=WP001S0001"), "item_no"));
+            Assert.Equal("单据审核失败，单据已审核!", (string)Save(Biz + "Onlineorder/Save", "Submit", "WP001S0002", new { sheet_no = "WP001S0002" })["Message"]);
+            var submit = SaveResponse(Biz + "Onlineorder/Save", "Submit", "WP001S0001", new { sheet_no = "WP001S0001" });
+            AssertReached(submit, Biz + "Onlineorder/Save", "OnlineorderService.SubmitSheet");
+            Assert.Equal("0", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'WP001S0001'"));
+        }
+
+        [Fact]
+        public void Job17_PriceAdjustmentIsSubmittedOnce()
+        {
+            Assert.Contains("name=\"valid_date\"", Text(Get(Biz + "PurchasePrice/Edit/IP001S0001")));
+            Assert.Equal("单据提交成功!", (string)Save(Biz + "PurchasePrice/Save", "Submit", "IP001S0001", new { sheet_no = "IP001S0001" })["Message"]);
+            Assert.Equal("1", _site.Query("select approve_flag from t_pc_price_flow_master where sheet_no = 'IP001S0001'"));
+            Assert.Contains("状态：已提交", Text(Get(Biz + "PurchasePrice/Edit/IP001S0002")));
+        }
+
+        [Theory]
+        [InlineData("Receiving", "ReceivingService.FindData")]
+        [InlineData("ReturnOrder", "ReturnService.FindData")]
+        [InlineData("Sale", "SaleService.FindData")]
+        [InlineData("SaleSum", "SaleSumService.FindData")]
+        public void Jobs18To21_GroupedListsReachTheirQuery(string controller, string frame)
+        {
+            Assert.Contains("name=\"beginDate\"", Text(Get(Biz + controller + "/Index")));
+            var list = GridResponse(Biz + controller + "/GetList", 1, 20, Month.Concat(new[] { "itemNo", "690001" }).ToArray());
+            AssertReached(list, Biz + controller + "/GetList", Grouped, frame);
+        }
+
+        [Fact]
+        public void Job19_ReturnDetailShowsTheReturnAndIsLoggedAsOne()
+        {
+            Assert.Contains("破损退货", Text(Get(Biz + "ReturnOrder/Detail/RO001S0001")));
+            Assert.Equal("采购退货单 报表明细", _site.Query("select memo from t_fm_supcust_weblog where userid = 'S001' order by oper_date desc limit 1"));
+        }
+
+        [Fact]
+        public void Job20_SalePageShowsTheAccountingSettings()
+        {
+            Assert.Contains("经营方式：A　核算方式：0", Text(Get(Biz + "Sale/Index")));
+        }
+
+        [Fact]
+        public void Job22_StockOfOneStore()
+        {
+            var grid = Grid(Biz + "Stock/GetList", "branchNo", "001", "itemNo", "6900");
+            Assert.Equal(new[] { "120", "36" }, Column(grid, "stock_qty"));
+        }
+
+        [Fact]
+        public void Job23_ProductFileOfOneStore()
+        {
+            var grid = Grid(Biz + "Product/GetList", "branchNo", "000", "itemNo", "6900");
+            Assert.Equal(new[] { "停售", "正常" }, Column(grid, "status_name"));
+        }
+
+        [Fact]
+        public void Job24_StatementIsAnsweredOnceAndItsVouchersOpen()
+        {
+            Assert.Contains("本月对账", Text(Get(Biz + "Statement/Detail/CP001S0001")));
+            Assert.Equal("操作成功!", (string)Save(Biz + "Statement/Save", "Add", null, new { sheet_no = "CP001S0001", confirm_flag = "2", comments = "同意" })["Message"]);
+            Assert.Equal("2|同意", _site.Query("select approve_acc || '|' || approve_acc_desc from t_fm_recpay_master where sheet_no = 'CP001S0001'"));
+            Assert.Contains("DP001S0001", Column(Grid(Biz + "Statement/TopList"), "sheet_no"));
+            foreach (var voucher in new[] { "FG001S0001", "PB001S0001", "KB001S0001", "DX001S0001", "KL001S0001", "LY001S0001", "ZL001S0001" })
+                Assert.Contains(voucher, Text(Get(Biz + "Statement/Detail/" + voucher)));
+            // the receipt and return vouchers (PI/RO): the stand-in cannot parse their detail SQL ("alias = (subquery)FROM")
+            AssertReached(Get(Biz + "Statement/Detail/PI001S0001"), Biz + "Statement/Detail/PI001S0001", "SQLite error", "StatementService.GetPIMasterAndDetails");
+        }
+
+        [Fact]
+        public void Job25_ReleaseRefusesAKnownItemAndABadPicture()
+        {
+            Assert.Contains("葡萄汁", Text(Get(Biz + "Release/Edit/RL0001")));
+            Assert.Equal("添加失败，商品货号已存在!", (string)Save(Biz + "Release/Save", "Add", null, new { item_no = "690101", item_name = "葡萄汁" })["Message"]);
+            var upload = new MultipartFormDataContent();
+            upload.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }) { Headers = { { "Content-Type", "text/plain" } } }, "file", "a.txt");
+            Assert.Equal("2", Text(_client.PostAsync(Biz + "Release/UpLoad", upload).Result));
+            var submit = SaveResponse(Biz + "Release/Save", "Submit", "RL0001", new { sheet_no = "RL0001" });
+            AssertReached(submit, Biz + "Release/Save", "ReleaseService.SubmitSheet");
+        }
+
+        [Fact]
+        public void Job26_ChopGoodsReply()
+        {
+            Assert.Equal("/Supplier/Business/CutRevert/Detail?id=CG0003", Get(Biz + "CutRevert/Edit/CG0003").Headers.Location?.OriginalString);
+            Assert.Contains("节日备货", Text(Get(Biz + "CutRevert/Edit/CG0001")));
+            Assert.Subset(new HashSet<string>(Column(Grid(Biz + "CutRevert/TopList"), "sheet_no")), new HashSet<string> { "CG0001", "CG0003" });
+            var submit = SaveResponse(Biz + "CutRevert/Save", "Submit", null, new { sheet_no = "CG0001", Details = new[] { new { purchase_price = 5.2, flag = 0 } } });
+            AssertReached(submit, Biz + "CutRevert/Save", "CutRevertService.Submit");
+        }
+
+        [Fact]
+        public void Job27_ChopGoodsRequestIsSubmittedThenCannotBeDeleted()
+        {
+            Assert.Equal("提交成功!", (string)Save(Sys + "Cutgoods/Save", "Submit", "CG0002", new { sheet_no = "CG0002" })["Message"]);
+            Assert.Equal("删除失败，单据已审核!", (string)Save(Sys + "Cutgoods/Save", "Delete", "CG0002", new { sheet_no = "CG0002" })["Message"]);
+            Assert.Equal(new[] { "S001" }, Column(Grid(Sys + "Cutgoods/GetDetailList?sheetNo=CG0003"), "main_sup"));
+            Assert.Contains("CG0003", Text(Get(Sys + "Cutgoods/List/CG0003")));
+        }
+
+        [Fact]
+        public void Job28_NoticeIsMarkedReadWhenOpened()
+        {
+            Assert.Contains("芒果汁", Text(Get(Sys + "Introduce/Edit/RL0002")));
+            Assert.Equal("1", _site.Query("select item_status from t_web_release_item_info where sheet_no = 'RL0002'"));
+            var submit = SaveResponse(Sys + "Introduce/Save", "Submit", null, new { sheet_no = "RL0002", item_no = "690102", item_name = "芒果汁" });
+            AssertReached(submit, Sys + "Introduce/Save", "IntroduceService.SubmitSheet");
+        }
+
+        [Fact]
+        public void Job29_Articles()
+        {
+            AssertReached(GridResponse(Sys + "Article/GetList", 1, 20, Month), Sys + "Article/GetList", "no such function: f_get_supplierType");
+            Assert.Contains("下月召开供应商大会", Text(Get(Sys + "Article/Detail/1")));
+            Assert.Equal("1", _site.Query("select count(*) from t_web_article_read where article_id = 1 and userid = 'S001'"));
+            Assert.DoesNotContain("供应商大会通知", Text(Get(Sys + "Article/GetNoReadList")));
+            Assert.Equal("提交成功!", (string)Save(Sys + "Article/Save", "Submit", 2, new { ArticleId = 2 })["Message"]);
+            Assert.Equal("/Supplier/Sys/Article/Detail?id=2", Get(Sys + "Article/Edit/2").Headers.Location?.OriginalString);
+        }
+
+        [Fact]
+        public void Job30_Comments()
+        {
+            var list = JObject.Parse(Text(GridResponse(Sys + "Comment/GetCommentList", 1, 20, "articleId", "1")));
+            Assert.Equal(2, (int)list["totalCount"]);
+            Assert.Equal(new[] { "请提前发议程", "会准时参加" }, list["items"].Select(c => (string)c["Comment"]));
+            var add = SaveResponse(Sys + "Comment/Save", "Add", null, new { ArticleId = 1, Comment = "好", CommentLevel = 5 });
+            AssertReached(add, Sys + "Comment/Save", "CommentService.Add");
+        }
+
+        // ---- the rules the jobs rest on ----
+
+        [Theory]
+        [InlineData("Business/Onlineorder/GetList", 2)]
+        [InlineData("Business/Statement/GetList", 2)]
+        [InlineData("Sys/Cutgoods/GetList", 3)]
+        public void Paging_GivesTheAskedPageAndTheWholeTotal(string path, int total)
+        {
+            var page2 = JObject.Parse(Text(GridResponse("/Supplier/" + path, 2, 1, Month)));
+            Assert.Equal(total, (int)page2["total"]);
+            Assert.Single(page2["rows"]);
+            Assert.Equal(2, (int)page2["rows"][0]["nums"]);
+        }
+
+        [Theory]
+        [InlineData("Business/Order/GetDetailList?sheetNo=PO001S0001", "item_no", "real_qty", "24")]
+        [InlineData("Business/Order/GetDetailList?sheetNo=PO001S0001", "item_no", "sub_amt", "138")]
+        [InlineData("Business/Onlineorder/GetDetailList?sheetNo=WP001S0002", "item_no", "confirm_amt", "66")]
+        [InlineData("Business/PurchasePrice/GetDetailList?sheetNo=IP001S0001", "item_no", "stock_qty", "156")]
+        [InlineData("Business/Statement/GetDetailList?sheetNo=CP001S0001", "branch_name", "should_amt", "89")]
+        public void Footer_SumsTheLinesUnderTheLabel(string path, string label, string field, string sum)
+        {
+            var footer = Grid("/Supplier/" + path)["footer"][0];
+            Assert.Equal("合计：", (string)footer[label]);
+            Assert.Equal(sum, (string)footer[field]);
+        }
+
+        private string Export(string address, string columns, string filter = null)
+        {
+            var response = Post("/Supplier/Report/ExportExcel", new Dictionary<string, string>
+            {
+                ["GridTitle"] = "导出", ["GridColumns"] = columns, ["QueryAddress"] = address, ["Filter"] = filter ?? Rules("beginDate", "2000-01-01", "endDate", "2099-12-31")
+            });
+            Assert.Equal("application/vnd.ms-excel", response.Content.Headers.ContentType.MediaType);
+            return Text(response);
+        }
+
+        [Theory]
+        [InlineData("utils.formatTime", "<td align='left' style='mso-number-format:\"@\"'>2020-06-01 15:30:00</td>")]
+        [InlineData("utils.formatTimeSimp", "<td align='left' style='mso-number-format:\"@\"'>2020-06-01 15:30</td>")]
+        [InlineData("utils.formatOnlyTime", "<td align='left' style='mso-number-format:\"@\"'>15:30:00</td>")]
+        [InlineData("utils.formatDate", "<td align='left' style='mso-number-format:\"@\"'>2020-06-01</td>")]
+        public void Export_WritesEachFormatterAsItsCellFormat(string formatter, string cell)
+        {
+            // CG0004 was made at 15:30
+            var columns = "[[{\"field\":\"sheet_no\",\"title\":\"单号\"},{\"field\":\"oper_date\",\"title\":\"日期\",\"formatter\":\"" + formatter + "\"}]]";
+            var xls = Export("Merchant/Cutgoods/FindData", columns, Rules("itemno", "690003", "beginDate", "2020-06-01", "endDate", "2020-06-01"));
+            Assert.Contains("<td align='left' >CG0004</td>" + cell, xls);
+        }
+
+        [Fact]
+        public void Export_GroupedHeaderChildrenKeepTheirOwnFormat()
+        {
+            var columns = "[[{\"field\":\"sheet_no\",\"title\":\"单号\",\"rowspan\":2},{\"title\":\"金额与状态\",\"colspan\":2}]," +
+                          "[{\"field\":\"sheet_amt\",\"title\":\"金额\",\"formatter\":\"utils.formatAmount\",\"align\":\"right\"},{\"field\":\"order_sta\",\"title\":\"状态\"}]]";
+            var xls = Export("Business/Onlineorder/FindData", columns);
+            Assert.Contains("<td align='left' >WP001S0001</td><td align='right' style='vnd.ms-excel.numberformat: #,##0.00'>55</td><td align='left' >未审核</td>", xls);
+        }
+
+        [Fact]
+        public void SheetState_AChopGoodsSheetWithAnyConfirmedReplyIsShownAsConfirmed()
+        {
+            // CG0005: the cheaper reply (listed first) is not the confirmed one
+            Assert.Equal("/Supplier/Sys/Cutgoods/List?id=CG0005", Get(Sys + "Cutgoods/Detail/CG0005").Headers.Location?.OriginalString);
+        }
+
+        [Theory]
+        [InlineData("Business/Onlineorder/Save", "Update", null, "{\"sheet_no\":\"WP001S0002\",\"web_status\":\"1\",\"Details\":[]}", "采购订单修改失败，单据已审核!")]
+        [InlineData("Business/PurchasePrice/Save", "Update", null, "{\"sheet_no\":\"IP001S0002\",\"Details\":[]}", "调价申请单修改失败，单据已提交!")]
+        [InlineData("Business/PurchasePrice/Save", "Submit", "IP001S0002", "{\"sheet_no\":\"IP001S0002\"}", "单据提交失败，单据已提交!")]
+        [InlineData("Business/Release/Save", "Update", null, "{\"sheet_no\":\"RL0002\",\"item_no\":\"690102\"}", "采购订单修改失败，单据已审核!")]
+        [InlineData("Business/Release/Save", "Submit", "RL0002", "{\"sheet_no\":\"RL0002\"}", "采购订单提交失败，单据已审核!")]
+        [InlineData("Sys/Cutgoods/Save", "Modify", null, "{\"sheet_no\":\"CG0001\"}", "砍货信息修改失败，单据已审核!")]
+        [InlineData("Sys/Article/Save", "Update", null, "{\"ArticleId\":1,\"ArticleTitle\":\"t\"}", "提交失败，数据已提交!")]
+        [InlineData("Sys/Article/Save", "Submit", 1, "{\"ArticleId\":1}", "提交失败，数据已提交!")]
+        [InlineData("Business/Statement/Save", "Add", null, "{\"sheet_no\":\"CP001S0002\",\"confirm_flag\":\"3\"}", "单据已批注，不能重复操作!")]
+        [InlineData("Business/Statement/Save", "Add", null, "{\"confirm_flag\":\"3\"}", "单据编号不正确!")]
+        [InlineData("Business/Order/Save", "Update", null, "{\"sheet_no\":\"PO001S0001\"}", "未知操作!")]
+        public void SheetState_RefusesWhatTheSheetStateOrTheActionForbids(string path, string action, object keyId, string model, string message)
+        {
+            var answer = Save("/Supplier/" + path, action, keyId, JObject.Parse(model));
+            Assert.False((bool)answer["Success"]);
+            Assert.Equal(message, (string)answer["Message"]);
+        }
+    }
+}
