@@ -47,6 +47,8 @@ namespace Backend.Tests.Web
             start.EnvironmentVariables["WEB_PORT"] = webPort.ToString();
             start.EnvironmentVariables["FASTCGI_PORT"] = fastCgiPort.ToString();
             start.EnvironmentVariables["SITE_ROOT"] = SiteRoot;
+            // The site's own temp folder (ASP.NET compiles its views there), whatever other fixtures do to TEMP.
+            start.EnvironmentVariables["TEMP"] = start.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(_work, "tmp")).FullName;
             _site = Process.Start(start);
             WaitUntilUp();
             _tickets = TicketMaker.For(SiteRoot, _work);

@@ -253,10 +253,8 @@ namespace Backend.Tests.Areas.Supplier
             Assert.Equal("操作成功!", (string)Save(Biz + "Statement/Save", "Add", null, new { sheet_no = "CP001S0001", confirm_flag = "2", comments = "同意" })["Message"]);
             Assert.Equal("2|同意", _site.Query("select approve_acc || '|' || approve_acc_desc from t_fm_recpay_master where sheet_no = 'CP001S0001'"));
             Assert.Contains("DP001S0001", Column(Grid(Biz + "Statement/TopList"), "sheet_no"));
-            foreach (var voucher in new[] { "FG001S0001", "PB001S0001", "KB001S0001", "DX001S0001", "KL001S0001", "LY001S0001", "ZL001S0001" })
+            foreach (var voucher in new[] { "FG001S0001", "PB001S0001", "KB001S0001", "DX001S0001", "KL001S0001", "LY001S0001", "ZL001S0001", "PI001S0001" })
                 Assert.Contains(voucher, Text(Get(Biz + "Statement/Detail/" + voucher)));
-            // the receipt and return vouchers (PI/RO): the stand-in cannot parse their detail SQL ("alias = (subquery)FROM")
-            AssertReached(Get(Biz + "Statement/Detail/PI001S0001"), Biz + "Statement/Detail/PI001S0001", "SQLite error", "StatementService.GetPIMasterAndDetails");
         }
 
         [Fact]
