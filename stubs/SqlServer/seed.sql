@@ -38,7 +38,8 @@ insert into t_sys_webuser (web_id, web_name, web_pwd, supcust_flag, report_flag,
     ('F00001', 'F00001', '<9630-', '0', '0', '0', '0', '1', null, null, null, null, '001', null, '1', null, '1');
 
 -- menus. Supplier: class 'S', other1 lists the sale_way codes that see the entry (SOperatorService.
--- GetOperatorMenus). Report and Sheet: the fixed entry M000 (ROperatorService.GetOperatorMenus).
+-- GetOperatorMenus). Report: the fixed entry M000 (ROperatorService.GetOperatorMenus). Sheet, Wholesale
+-- and Branch: the classes 'B', 'W' and 'F' (WebUserService.GetUserMenuList).
 -- Roots have parent_id '-1'; menu_type 1 = title, 2 = link.
 insert into t_web_menu (menu_id, menu_name, menu_type, menu_class, menu_icon, menu_url, parent_id, is_show_page, is_show_admin, sort_no, other1) values
     ('S100', '业务查询', '1', 'S', null, '', '-1', 1, 0, 100, 'ABCDEF'),
@@ -46,4 +47,15 @@ insert into t_web_menu (menu_id, menu_name, menu_type, menu_class, menu_icon, me
     ('S102', '商品查询', '2', 'S', null, '/Supplier/Business/Product/Index', 'S100', 1, 0, 102, 'ABCDEF'),
     ('S103', '库存查询', '2', 'S', null, '/Supplier/Business/Stock/Index', 'S100', 1, 0, 103, 'ABCDEF'),
     ('S104', '结算单', '2', 'S', null, '/Supplier/Business/Statement/Index', 'S100', 1, 0, 104, 'ABCDEF'),
-    ('M000', '报表中心', '2', 'R', null, '/ReportSys/Home/Index', '-1', 1, 0, 1, null);
+    ('M000', '报表中心', '2', 'R', null, '/ReportSys/Home/Index', '-1', 1, 0, 1, null),
+    ('B100', '门店单据', '1', 'B', null, '', '-1', 1, 0, 200, null),
+    ('B101', '要货申请', '2', 'B', null, '/Bills/Business/Requisition/List', 'B100', 1, 0, 201, null),
+    ('B102', '门店收货', '2', 'B', null, '/Bills/Business/Receiving/List', 'B100', 1, 0, 202, null),
+    ('B103', '配送确认', '2', 'B', null, '/Bills/Business/Confirma/List', 'B100', 1, 0, 203, null),
+    ('B104', '存货盘点', '2', 'B', null, '/Bills/Business/Checking/Stocktaking', 'B100', 1, 0, 204, null),
+    ('W100', '批发业务', '1', 'W', null, '', '-1', 1, 0, 300, null),
+    ('W101', '批发订单', '2', 'W', null, '/Wholesale/Business/Order/List', 'W100', 1, 0, 301, null),
+    ('W102', '结算单', '2', 'W', null, '/Wholesale/Business/Settlement/List', 'W100', 1, 0, 302, null),
+    ('F100', '加盟业务', '1', 'F', null, '', '-1', 1, 0, 400, null),
+    ('F101', '要货申请', '2', 'F', null, '/Franchisee/Business/Requisition/List', 'F100', 1, 0, 401, null),
+    ('F102', '对账单', '2', 'F', null, '/Franchisee/Business/Statement/List', 'F100', 1, 0, 402, null);

@@ -122,7 +122,9 @@ namespace Backend.Tests.Web
         [Theory]
         [InlineData("S00001", "S101")]
         [InlineData("R00001", "M000")]
-        [InlineData("B00001", "M000")]
+        [InlineData("B00001", "B101")]
+        [InlineData("W00001", "W101")]
+        [InlineData("F00001", "F101")]
         public void Menu_ListsTheEntriesOfTheUsersLoginSystems(string user, string menuId)
         {
             var menus = JArray.Parse(Text(Get(SignedIn(user), "/Account/GetMenu")));

@@ -89,8 +89,8 @@ namespace MimeLio.Common
         }
 
         /// <summary>
-        /// 当前用户在当前登录系统下的菜单：供应商系统按经营方式取菜单，报表与单据系统取报表操作员菜单；
-        /// 入口页(不属于任何系统)取该网站用户已开通的供应商、报表、单据系统的菜单。批发、加盟系统没有操作员菜单。
+        /// 当前用户在当前登录系统下的菜单：供应商系统按经营方式取菜单，报表系统取报表操作员菜单，
+        /// 单据、批发、加盟系统取该类别的网站菜单；入口页(不属于任何系统)取该网站用户已开通的各系统的菜单。
         /// </summary>
         /// <returns></returns>
         public IList<RoleMenuModel> GetUserMenuList()
@@ -108,8 +108,12 @@ namespace MimeLio.Common
                     AddMenus(menus, container.Get<ISOperatorService>().GetOperatorMenus(user.OperType));
                     break;
                 case CommonEnum.SystemType.Report:
-                case CommonEnum.SystemType.Sheet:
                     AddMenus(menus, container.Get<IROperatorService>().GetOperatorMenus(user.OperId));
+                    break;
+                case CommonEnum.SystemType.Sheet:
+                case CommonEnum.SystemType.Wholesale:
+                case CommonEnum.SystemType.Branch:
+                    AddMenus(menus, GetClassMenus(SystemMenuClass[Utility.GetLoginSystem()]));
                     break;
                 case CommonEnum.SystemType.Default:
                     if (user.SupcustFlag == "1")
@@ -126,11 +130,47 @@ namespace MimeLio.Common
                     }
                     if (user.SheetFlag == "1")
                     {
-                        AddMenus(menus, container.Get<IROperatorService>().GetOperatorMenus(user.LoginSheet));
+                        AddMenus(menus, GetClassMenus(SystemMenuClass[CommonEnum.SystemType.Sheet]));
+                    }
+                    if (user.WholesaleFlag == "1")
+                    {
+                        AddMenus(menus, GetClassMenus(SystemMenuClass[CommonEnum.SystemType.Wholesale]));
+                    }
+                    if (user.BranchFlag == "1")
+                    {
+                        AddMenus(menus, GetClassMenus(SystemMenuClass[CommonEnum.SystemType.Branch]));
                     }
                     break;
             }
             return menus;
+        }
+
+        /// <summary>
+        /// 单据、批发、加盟系统的网站菜单类别(t_web_menu.menu_class)
+        /// </summary>
+        private static readonly IDictionary<CommonEnum.SystemType, string> SystemMenuClass = new Dictionary<CommonEnum.SystemType, string>
+        {
+            { CommonEnum.SystemType.Sheet, "B" },
+            { CommonEnum.SystemType.Wholesale, "W" },
+            { CommonEnum.SystemType.Branch, "F" }
+        };
+
+        /// <summary>
+        /// 某一类别的网站菜单
+        /// </summary>
+        private static IList<RoleMenuModel> GetClassMenus(string menuClass)
+        {
+            return EVMETORContext.Current.Container.Get<IWebMenuService>().GetListByClass(menuClass).Select(r => new RoleMenuModel
+            {
+                Id = r.MenuId,
+                Name = r.MenuName,
+                Url = r.MenuUrl,
+                ParentId = r.ParentId,
+                IconCls = r.MenuIcon,
+                Type = r.MenuType,
+                Order = r.SortNo,
+                IsShowPage = r.IsShowPage
+            }).ToList();
         }
 
         /// <summary>

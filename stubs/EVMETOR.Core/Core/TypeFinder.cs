@@ -60,6 +60,19 @@ namespace EVMETOR.Core
 
         private static bool IsAssignable(Type assignTypeFrom, Type type)
         {
+            try
+            {
+                return IsAssignableOrThrow(assignTypeFrom, type);
+            }
+            catch (TypeLoadException)
+            {
+                // a type whose parent cannot be loaded here (e.g. it needs an assembly that is absent) is no match
+                return false;
+            }
+        }
+
+        private static bool IsAssignableOrThrow(Type assignTypeFrom, Type type)
+        {
             if (!assignTypeFrom.IsGenericTypeDefinition)
                 return assignTypeFrom.IsAssignableFrom(type);
 
