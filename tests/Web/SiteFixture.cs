@@ -9,6 +9,8 @@ using System.Threading;
 using System.Web.Hosting;
 using System.Web.Security;
 using System.Xml.Linq;
+using AlvaTo.Models.Sys;
+using AlvaTo.Utils;
 using Xunit;
 
 namespace Backend.Tests.Web
@@ -55,6 +57,21 @@ namespace Backend.Tests.Web
         }
 
         /// <summary>A client without redirects, signed in with a forms cookie made as Login makes it.</summary>
+        /// <summary>A client signed in as a seeded web user, with the cookie data Login writes (password 123456).</summary>
+        public HttpClient SignedIn(string userId, int days = 1)
+        {
+            var cookie = new UserCookieModel
+            {
+                UserId = userId,
+                OperClass = "1",
+                TokenId = Guid.NewGuid().ToString(),
+                SessionId = "",
+                EncryptPwd = SIEncrypt.Encrypt("123456"),
+                ExpiredTime = DateTime.Now.AddDays(days)
+            };
+            return Client(userId, Utility.ToJson(cookie));
+        }
+
         public HttpClient Client(string userName = null, string userData = null)
         {
             var cookies = new CookieContainer();

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using AlvaTo.Models.Sys;
 using AlvaTo.Utils;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -24,19 +23,7 @@ namespace Backend.Tests.Web
             _site = site;
         }
 
-        private HttpClient SignedIn(string userId, int days = 1)
-        {
-            var cookie = new UserCookieModel
-            {
-                UserId = userId,
-                OperClass = "1",
-                TokenId = Guid.NewGuid().ToString(),
-                SessionId = "",
-                EncryptPwd = SIEncrypt.Encrypt("123456"),
-                ExpiredTime = DateTime.Now.AddDays(days)
-            };
-            return _site.Client(userId, Utility.ToJson(cookie));
-        }
+        private HttpClient SignedIn(string userId, int days = 1) => _site.SignedIn(userId, days);
 
         private static HttpResponseMessage Get(HttpClient client, string path) => client.GetAsync(path).Result;
 

@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using AlvaTo.Models.Sys;
-using AlvaTo.Utils;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -29,16 +27,7 @@ namespace Backend.Tests.Areas.Bills
         public BillsTests(SiteFixture site)
         {
             _site = site;
-            var cookie = new UserCookieModel
-            {
-                UserId = "B00001",
-                OperClass = "1",
-                TokenId = Guid.NewGuid().ToString(),
-                SessionId = "",
-                EncryptPwd = SIEncrypt.Encrypt("123456"),
-                ExpiredTime = DateTime.Now.AddDays(1)
-            };
-            _client = site.Client("B00001", Utility.ToJson(cookie));
+            _client = site.SignedIn("B00001");
         }
 
         private HttpResponseMessage Get(string path, HttpClient client = null) => (client ?? _client).GetAsync(path).Result;

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using AlvaTo.Models.Sys;
-using AlvaTo.Utils;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -30,16 +28,7 @@ namespace Backend.Tests.Areas.ReportSys
         public ReportSysJobTests(SiteFixture site)
         {
             _site = site;
-            var cookie = new UserCookieModel
-            {
-                UserId = "R00001",
-                OperClass = "1",
-                TokenId = Guid.NewGuid().ToString(),
-                SessionId = "",
-                EncryptPwd = SIEncrypt.Encrypt("123456"),
-                ExpiredTime = DateTime.Now.AddDays(1)
-            };
-            _client = site.Client("R00001", Utility.ToJson(cookie));
+            _client = site.SignedIn("R00001");
         }
 
         private HttpResponseMessage Get(string path) => _client.GetAsync(path).Result;

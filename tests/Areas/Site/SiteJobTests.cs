@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using AlvaTo.Models.Sys;
-using AlvaTo.Utils;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using NPOI.HSSF.UserModel;
@@ -29,15 +27,7 @@ namespace Backend.Tests.Areas.Site
             _site = site;
         }
 
-        private HttpClient SignedIn(string userId)
-        {
-            var cookie = new UserCookieModel
-            {
-                UserId = userId, OperClass = "1", TokenId = Guid.NewGuid().ToString(), SessionId = "",
-                EncryptPwd = SIEncrypt.Encrypt("123456"), ExpiredTime = DateTime.Now.AddDays(1)
-            };
-            return _site.Client(userId, Utility.ToJson(cookie));
-        }
+        private HttpClient SignedIn(string userId) => _site.SignedIn(userId);
 
         private static HttpResponseMessage Send(HttpClient client, string path, IDictionary<string, string> form = null) =>
             form == null ? client.GetAsync(path).Result : client.PostAsync(path, new FormUrlEncodedContent(form)).Result;

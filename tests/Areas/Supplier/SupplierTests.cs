@@ -5,8 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using AlvaTo.Models.Sys;
-using AlvaTo.Utils;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -33,16 +31,7 @@ namespace Backend.Tests.Areas.Supplier
         public SupplierTests(SiteFixture site)
         {
             _site = site;
-            var cookie = new UserCookieModel
-            {
-                UserId = "S00001",
-                OperClass = "1",
-                TokenId = Guid.NewGuid().ToString(),
-                SessionId = "",
-                EncryptPwd = SIEncrypt.Encrypt("123456"),
-                ExpiredTime = DateTime.Now.AddDays(1)
-            };
-            _client = site.Client("S00001", Utility.ToJson(cookie));
+            _client = site.SignedIn("S00001");
         }
 
         private static string Text(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;

@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using AlvaTo.Models.Sys;
-using AlvaTo.Utils;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 
@@ -23,12 +21,7 @@ namespace Backend.Tests.Areas.Wholesale
         public Portal(SiteFixture site, string webUser)
         {
             _site = site;
-            var cookie = new UserCookieModel
-            {
-                UserId = webUser, OperClass = "1", TokenId = Guid.NewGuid().ToString(), SessionId = "",
-                EncryptPwd = SIEncrypt.Encrypt("123456"), ExpiredTime = DateTime.Now.AddDays(1)
-            };
-            _client = site.Client(webUser, Utility.ToJson(cookie));
+            _client = site.SignedIn(webUser);
         }
 
         public static readonly string MonthStart = DateTime.Today.AddMonths(-1).ToString("yyyy-MM-01");
