@@ -18,7 +18,7 @@ namespace Backend.Tests.Setup
         }
 
         [Theory]
-        [InlineData("思迅超市", "WebBuss_SXCS")]
+        [InlineData("示例超市", "WebBuss_SLCS")]
         [InlineData("Acme 2", "WebBuss_ACME2")]
         [InlineData("★", "WebBuss_3")]
         [InlineData("", null)]

@@ -63,7 +63,7 @@ namespace Backend.Tests.Setup
             string dir = Path.Combine(Root, name);
             Directory.CreateDirectory(dir);
             SIIisHelper.StateFile = Path.Combine(dir, "iis.xml");
-            SetupConfig.Brand = "思迅";
+            SetupConfig.Brand = "WebBuss";
             SetupConfig.AppName = "WebBuss";
             SetupConfig.ProductName = "供应链系统";
             SetupConfig.AppCode = "ISSYYTV3";

@@ -5,6 +5,7 @@ using System.Net.Http;
 using AlvaTo.Utils;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Backend.Tests.Web.SiteRequests;
 
 namespace Backend.Tests.Web
 {
@@ -23,20 +24,10 @@ namespace Backend.Tests.Web
             _site = site;
         }
 
-        private HttpClient SignedIn(string userId, int days = 1) => _site.SignedIn(userId, days);
+        private static JObject Post(HttpClient client, string path, object form) =>
+            JObject.Parse(Text(PostForm(client, path, form.GetType().GetProperties().ToDictionary(p => p.Name, p => (string)p.GetValue(form)))));
 
-        private static HttpResponseMessage Get(HttpClient client, string path) => client.GetAsync(path).Result;
-
-        private static string Text(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
-
-        private static JObject Post(HttpClient client, string path, object form)
-        {
-            var fields = form.GetType().GetProperties().ToDictionary(p => p.Name, p => (string)p.GetValue(form));
-            return JObject.Parse(Text(client.PostAsync(path, new FormUrlEncodedContent(fields)).Result));
-        }
-
-        private static JObject Save(HttpClient client, string path, object model) =>
-            Post(client, path, new { json = new JObject { ["jsonEntity"] = JObject.FromObject(model).ToString() }.ToString() });
+        private static JObject Save(HttpClient client, string path, object model) => JObject.Parse(Text(SaveResponse(client, path, null, null, model)));
 
         private static string Location(HttpResponseMessage response) =>
             response.StatusCode == HttpStatusCode.Found ? response.Headers.Location.OriginalString : null;
@@ -54,7 +45,7 @@ namespace Backend.Tests.Web
             Assert.Equal(3, (int)refused["Code"]);
             Assert.Equal("验证码不正确!", (string)refused["Message"]);
 
-            var signedIn = SignedIn("S00001");
+            var signedIn = _site.SignedIn("S00001");
             Assert.Equal("/Home/Index", Location(Get(signedIn, "/Account/Logined")));
             Assert.Equal("/Home/Index", Location(Get(signedIn, "/")));
             Assert.Contains("用户 登录系统", _site.Query("select memo from t_fm_supcust_weblog where userid = 'S00001'"));
@@ -63,7 +54,7 @@ namespace Backend.Tests.Web
         [Fact]
         public void SignOut_EndsTheSignInAndLogsIt()
         {
-            var client = SignedIn("R00001");
+            var client = _site.SignedIn("R00001");
             Assert.Equal(HttpStatusCode.OK, Get(client, "/Home/Index").StatusCode);
             Assert.Equal("/", Location(Get(client, "/Account/LogOut")));
             Assert.Equal("/account/quit", Location(Get(client, "/Home/Index")));
@@ -74,7 +65,7 @@ namespace Backend.Tests.Web
         [Fact]
         public void ChangePassword_ChecksTheOldOneAndStoresTheNewOne()
         {
-            var client = SignedIn("W00001");
+            var client = _site.SignedIn("W00001");
             Assert.Contains("W00001", Text(Get(client, "/Account/UpdatePassword")));
             var wrong = Save(client, "/Account/SetPassword", new { OldPassword = "111111", NewPassword = "654321", ConfirmPassword = "654321" });
             Assert.False((bool)wrong["Success"]);
@@ -87,7 +78,7 @@ namespace Backend.Tests.Web
         [Fact]
         public void Branding_UploadsTheLogoAndSavesItWithTheSiteName()
         {
-            var client = SignedIn("F00001");
+            var client = _site.SignedIn("F00001");
             Assert.Contains("name=\"SystemName\"", Text(Get(client, "/Account/SysConfig")));
             JObject Upload(string name)
             {
@@ -114,7 +105,7 @@ namespace Backend.Tests.Web
         [InlineData("F00001", "F101")]
         public void Menu_ListsTheEntriesOfTheUsersLoginSystems(string user, string menuId)
         {
-            var menus = JArray.Parse(Text(Get(SignedIn(user), "/Account/GetMenu")));
+            var menus = JArray.Parse(Text(Get(_site.SignedIn(user), "/Account/GetMenu")));
             var ids = menus.SelectTokens("$..ID").Select(t => (string)t);
             Assert.Contains(menuId, ids);
         }
@@ -125,7 +116,7 @@ namespace Backend.Tests.Web
         [InlineData("B00001", null)]
         public void MainFrame_LoadsTheMenuAndOpensTheStartPageOfTheUsersSystem(string user, string startPage)
         {
-            var client = SignedIn(user);
+            var client = _site.SignedIn(user);
             var frame = Text(Get(client, "/Home/Index"));
             Assert.Contains("/Account/GetMenu", frame);
             Assert.Contains("<iframe name=\"main\"", frame);
@@ -141,7 +132,7 @@ namespace Backend.Tests.Web
         [InlineData("X00009", 1)]
         public void MainFrame_SendsToQuitWithoutAValidUser(string user, int days)
         {
-            var client = user == null ? _site.Client() : SignedIn(user, days);
+            var client = user == null ? _site.Client() : _site.SignedIn(user, days);
             Assert.Equal("/account/quit", Location(Get(client, "/Home/Index")));
         }
 
@@ -154,7 +145,7 @@ namespace Backend.Tests.Web
         [InlineData("/ReportSys/Common/GetBranchAll", "S00001", "/account/quit")]
         public void CurrentUser_IsTheOperatorOfTheAreasLoginSystem(string path, string user, string expected)
         {
-            var response = Get(SignedIn(user), path);
+            var response = Get(_site.SignedIn(user), path);
             if (expected != null && expected.StartsWith("/"))
             {
                 Assert.Equal(expected, Location(response));

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Backend.Tests.Web.SiteRequests;
 
 namespace Backend.Tests.Areas.Bills
 {
@@ -30,43 +30,14 @@ namespace Backend.Tests.Areas.Bills
             _client = site.SignedIn("B00001");
         }
 
-        private HttpResponseMessage Get(string path, HttpClient client = null) => (client ?? _client).GetAsync(path).Result;
+        private HttpResponseMessage Get(string path, HttpClient client = null) => SiteRequests.Get(client ?? _client, path);
 
-        private HttpResponseMessage PostForm(string path, IDictionary<string, string> form) =>
-            _client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
+        private HttpResponseMessage PostForm(string path, IDictionary<string, string> form) => SiteRequests.PostForm(_client, path, form);
 
-        private static string Text(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
+        private JObject Grid(string path, params string[] fieldValues) => SiteRequests.Grid(_client, path, fieldValues);
 
-        /// <summary>A grid request as grid.js sends it: the query fields as filter rules.</summary>
-        private JObject Grid(string path, params string[] fieldValues)
-        {
-            var rules = new JArray();
-            for (int i = 0; i < fieldValues.Length; i += 2)
-                rules.Add(new JObject { ["Field"] = fieldValues[i], ["Value"] = fieldValues[i + 1], ["Operator"] = "eq" });
-            var form = new Dictionary<string, string> { ["page"] = "1", ["rows"] = "20", ["filter"] = rules.ToString() };
-            return JObject.Parse(Text(PostForm(path, form)));
-        }
-
-        /// <summary>Save as web.save posts it: json = {jsonEntity, action, keyid}.</summary>
-        private HttpResponseMessage Save(string controller, string action, object keyId, object model = null)
-        {
-            var json = new JObject
-            {
-                ["jsonEntity"] = JObject.FromObject(model ?? new { }).ToString(),
-                ["action"] = action,
-                ["keyid"] = keyId == null ? null : JToken.FromObject(keyId)
-            };
-            return PostForm(Business + controller + "/Save", new Dictionary<string, string> { ["json"] = json.ToString() });
-        }
-
-        private static string[] Column(JObject grid, string field) => grid["rows"].Select(r => (string)r[field]).ToArray();
-
-        private string ErrorLog()
-        {
-            var file = Path.Combine(_site.SiteRoot, "App_Data", "Logs", "error.log");
-            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                return new StreamReader(stream).ReadToEnd();
-        }
+        private HttpResponseMessage Save(string controller, string action, object keyId, object model = null) =>
+            SaveResponse(_client, Business + controller + "/Save", action, keyId, model ?? new { });
 
         // Job 43: the portal lists the sheet pages, and each opens for the sheet user.
         [Fact]
@@ -178,7 +149,7 @@ namespace Backend.Tests.Areas.Bills
 
             var approve = Save("Confirma", "Verify", "IQ0019900001");
             Assert.Equal(HttpStatusCode.InternalServerError, approve.StatusCode);
-            Assert.Contains("POST /Bills/Business/Confirma/Save\n" + Refused + "pr_iq_sheet_differ", ErrorLog());
+            Assert.Contains("POST /Bills/Business/Confirma/Save\n" + Refused + "pr_iq_sheet_differ", _site.ErrorLog());
         }
 
         // Job 49: goods receiving; a purchase order is picked, and approving runs pr_sheet_approve_check (refused by the stand-in).
@@ -193,7 +164,7 @@ namespace Backend.Tests.Areas.Bills
 
             var approve = JObject.Parse(Text(Save("Receiving", "Verify", "PI0019900001")));
             Assert.Equal("单据审核失败!", (string)approve["Message"]);
-            Assert.Contains("收货单审核出错：\n" + Refused + "pr_sheet_approve_check", ErrorLog());
+            Assert.Contains("收货单审核出错：\n" + Refused + "pr_sheet_approve_check", _site.ErrorLog());
             Assert.Equal("0", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'PI0019900001'"));
         }
 
@@ -209,7 +180,7 @@ namespace Backend.Tests.Areas.Bills
             Assert.Contains("配送中心", Text(Get(Business + "Requisition/Print/YH0019900001")));
 
             Assert.Equal("单据审核失败!", (string)JObject.Parse(Text(Save("Requisition", "Verify", "YH0019900001")))["Message"]);
-            Assert.Contains("要货单审核出错：\n" + Refused + "pr_sheet_approve_check", ErrorLog());
+            Assert.Contains("要货单审核出错：\n" + Refused + "pr_sheet_approve_check", _site.ErrorLog());
 
             const string count = "select count(*) from t_pm_sheet_master where trans_no = 'YH'";
             var before = _site.Query(count);
@@ -219,7 +190,7 @@ namespace Backend.Tests.Areas.Bills
                 Details = new[] { new { item_no = "9900000000011", real_qty = 12, valid_price = 4.6, sub_amt = 55.2 } }
             });
             Assert.Equal(HttpStatusCode.InternalServerError, add.StatusCode);
-            Assert.Contains("at MimeLio.Bills.Business.RequisitionService.AddSheet", ErrorLog());
+            Assert.Contains("at MimeLio.Bills.Business.RequisitionService.AddSheet", _site.ErrorLog());
             Assert.Equal(before, _site.Query(count));
         }
 

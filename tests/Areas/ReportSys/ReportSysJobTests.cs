@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -8,6 +7,7 @@ using System.Text.RegularExpressions;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Backend.Tests.Web.SiteRequests;
 
 namespace Backend.Tests.Areas.ReportSys
 {
@@ -31,19 +31,16 @@ namespace Backend.Tests.Areas.ReportSys
             _client = site.SignedIn("R00001");
         }
 
-        private HttpResponseMessage Get(string path) => _client.GetAsync(path).Result;
-
         private string Page(string path)
         {
-            var response = Get(path);
+            var response = Get(_client, path);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            return response.Content.ReadAsStringAsync().Result;
+            return Text(response);
         }
 
-        private HttpResponseMessage PostForm(string path, IDictionary<string, string> form) =>
-            _client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
+        private HttpResponseMessage PostForm(string path, IDictionary<string, string> form) => SiteRequests.PostForm(_client, path, form);
 
-        private string Post(string path, IDictionary<string, string> form) => PostForm(path, form).Content.ReadAsStringAsync().Result;
+        private string Post(string path, IDictionary<string, string> form) => Text(PostForm(path, form));
 
         /// <summary>The filter rules a report page sends: its fields ("Field=Value", group 0) and the advanced
         /// rule branch_no begins with 00 (group -9999).</summary>
@@ -62,20 +59,12 @@ namespace Backend.Tests.Areas.ReportSys
         private static Dictionary<string, string> Chart(string filter) =>
             new Dictionary<string, string> { ["filter"] = filter, ["chartType"] = "column", ["x"] = "branch_name", ["y"] = "1_pos_amt", ["yTitle"] = "金额" };
 
-        private string ErrorLog()
-        {
-            var file = Path.Combine(_site.SiteRoot, "App_Data", "Logs", "error.log");
-            if (!File.Exists(file)) return "";
-            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                return new StreamReader(stream).ReadToEnd();
-        }
-
         /// <summary>The stored procedure call the stand-in refused while the request ran: its name and parameters.</summary>
         private Call Refused(string path, IDictionary<string, string> form)
         {
-            var before = ErrorLog().Length;
+            var before = _site.ErrorLog().Length;
             PostForm(path, form);
-            var match = Regex.Matches(ErrorLog().Substring(before), @"does not run stored procedures \(they belong to the customer's database\): (\S+)([^\r\n]*)")
+            var match = Regex.Matches(_site.ErrorLog().Substring(before), @"does not run stored procedures \(they belong to the customer's database\): (\S+)([^\r\n]*)")
                 .Cast<Match>().LastOrDefault();
             Assert.True(match != null, "no stored procedure reached the database for " + path);
             return new Call(match.Groups[1].Value, match.Groups[2].Value);
@@ -193,7 +182,7 @@ namespace Backend.Tests.Areas.ReportSys
             };
             var export = PostForm("/ReportSys/Report/ExportExcel", form);
             Assert.Equal("application/vnd.ms-excel", export.Content.Headers.ContentType.MediaType);
-            Assert.Contains("<th >门店</th><th >销售金额</th>", export.Content.ReadAsStringAsync().Result);
+            Assert.Contains("<th >门店</th><th >销售金额</th>", Text(export));
 
             var key = (string)JObject.Parse(Post("/ReportSys/Report/SaveReportPrintCache", form))["Data"];
             Assert.Contains("/ReportSys/Report/GetReportPrintCache", Page("/ReportSys/Report/Index?Key=" + key));
@@ -267,7 +256,7 @@ namespace Backend.Tests.Areas.ReportSys
 
             var wrongMonth = PostForm(Reports + "CashQuery/GetData", Grid(Filter(Reports + "CashQuery/List", "Month=2019-13")));
             Assert.Equal(HttpStatusCode.InternalServerError, wrongMonth.StatusCode);
-            Assert.Contains("String was not recognized as a valid DateTime.", wrongMonth.Content.ReadAsStringAsync().Result);
+            Assert.Contains("String was not recognized as a valid DateTime.", Text(wrongMonth));
 
             Assert.Contains("/ReportSys/Reports/CashQuery/GetDemoData", Page(Reports + "CashQuery/List2"));
         }
@@ -377,7 +366,7 @@ namespace Backend.Tests.Areas.ReportSys
             Assert.False(section.Has("@bigcls_no"));
 
             var wrongMonth = PostForm(Reports + "MonthPerformance/GetDataByBranch", Grid(Filter(Reports + "MonthPerformance/ByBranch", "Month=201903")));
-            Assert.Contains("String was not recognized as a valid DateTime.", wrongMonth.Content.ReadAsStringAsync().Result);
+            Assert.Contains("String was not recognized as a valid DateTime.", Text(wrongMonth));
         }
 
         // ---- rules ----

@@ -10,6 +10,7 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using Xunit;
+using static Backend.Tests.Web.SiteRequests;
 
 namespace Backend.Tests.Areas.Site
 {
@@ -27,12 +28,8 @@ namespace Backend.Tests.Areas.Site
             _site = site;
         }
 
-        private HttpClient SignedIn(string userId) => _site.SignedIn(userId);
-
         private static HttpResponseMessage Send(HttpClient client, string path, IDictionary<string, string> form = null) =>
-            form == null ? client.GetAsync(path).Result : client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
-
-        private static string Text(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
+            form == null ? Get(client, path) : PostForm(client, path, form);
 
         [Fact]
         public void LockState_PagesShowTheStateComputedFromTheContextsLockData()
@@ -42,7 +39,7 @@ namespace Backend.Tests.Areas.Site
             Assert.Equal("", Text(Send(anonymous, "/Home/GetLockerState")));
             Assert.Contains("/Home/GetLockerState", Text(Send(anonymous, "/Home/Register")));
             Assert.Equal("/account/quit", Send(anonymous, "/Home/LockerInfo").Headers.Location.OriginalString);
-            var page = Send(SignedIn("R00001"), "/Home/LockerInfo");
+            var page = Send(_site.SignedIn("R00001"), "/Home/LockerInfo");
             Assert.Equal(HttpStatusCode.OK, page.StatusCode);
             Assert.Contains("序列号不存在", Text(page));
         }
@@ -67,7 +64,7 @@ namespace Backend.Tests.Areas.Site
         [InlineData("xlsx", "xlsx", typeof(XSSFWorkbook))]
         public void Download_SendsTheRowsOfTheDataActionAsTheWorkbookAskedFor(string fileType, string suffix, Type workbookType)
         {
-            var response = Send(SignedIn("B00001"), "/Home/Download", BranchDownload(fileType));
+            var response = Send(_site.SignedIn("B00001"), "/Home/Download", BranchDownload(fileType));
 
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("门店." + suffix, Uri.UnescapeDataString(response.Content.Headers.ContentDisposition.FileNameStar));
@@ -86,7 +83,7 @@ namespace Backend.Tests.Areas.Site
         [InlineData(null)]
         public void Download_SendsNothingWithoutDataFromAnActionOfThisSite(string dataAction)
         {
-            Assert.Equal(HttpStatusCode.NoContent, Send(SignedIn("B00001"), "/Home/Download", BranchDownload("xls", dataAction)).StatusCode);
+            Assert.Equal(HttpStatusCode.NoContent, Send(_site.SignedIn("B00001"), "/Home/Download", BranchDownload("xls", dataAction)).StatusCode);
         }
 
         [Fact]
@@ -122,7 +119,7 @@ namespace Backend.Tests.Areas.Site
         [Fact]
         public void MemberReport_ExportsAndPrintsTheMemberList()
         {
-            var client = SignedIn("R00001");
+            var client = _site.SignedIn("R00001");
             Assert.Contains("Business/MemberList/FindData", Text(Send(client, "/VipManage/Report/Index")));
             var file = Send(client, "/VipManage/Report/ExportExcel",
                 MemberReport("Business/MemberList/FindData", "[{\"Field\":\"card_id\",\"Value\":\"V000\"}]"));
@@ -149,7 +146,7 @@ namespace Backend.Tests.Areas.Site
         [InlineData("Business/MemberCard/FindData", null)]         // no such service
         public void MemberReport_ExportsWhatTheQueryAddressNamesInMimeLioVipMember(string queryAddress, string expected)
         {
-            var excel = Text(Send(SignedIn("R00001"), "/VipManage/Report/ExportExcel", MemberReport(queryAddress)));
+            var excel = Text(Send(_site.SignedIn("R00001"), "/VipManage/Report/ExportExcel", MemberReport(queryAddress)));
             if (expected == null) Assert.Equal("", excel);
             else Assert.Contains(expected, excel);
         }

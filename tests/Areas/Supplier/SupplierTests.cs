@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -8,6 +7,7 @@ using System.Text.RegularExpressions;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Backend.Tests.Web.SiteRequests;
 
 namespace Backend.Tests.Areas.Supplier
 {
@@ -34,48 +34,26 @@ namespace Backend.Tests.Areas.Supplier
             _client = site.SignedIn("S00001");
         }
 
-        private static string Text(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
+        private HttpResponseMessage Get(string path) => SiteRequests.Get(_client, path);
 
-        private HttpResponseMessage Get(string path) => _client.GetAsync(path).Result;
+        private HttpResponseMessage Post(string path, IDictionary<string, string> form) => PostForm(_client, path, form);
 
-        private HttpResponseMessage Post(string path, IDictionary<string, string> form) => _client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
-
-        private static string Rules(params string[] fieldValues)
-        {
-            var rules = new JArray();
-            for (int i = 0; i < fieldValues.Length; i += 2)
-                rules.Add(new JObject { ["Field"] = fieldValues[i], ["Value"] = fieldValues[i + 1], ["Operator"] = "eq" });
-            return rules.ToString();
-        }
-
-        /// <summary>A grid request as grid.js sends it: the query fields as filter rules, page and rows.</summary>
         private HttpResponseMessage GridResponse(string path, int page, int rows, params string[] fieldValues) =>
-            Post(path, new Dictionary<string, string> { ["page"] = page.ToString(), ["rows"] = rows.ToString(), ["filter"] = Rules(fieldValues) });
+            SiteRequests.GridResponse(_client, path, page, rows, fieldValues);
 
-        private JObject Grid(string path, params string[] fieldValues) => JObject.Parse(Text(GridResponse(path, 1, 20, fieldValues)));
+        private JObject Grid(string path, params string[] fieldValues) => SiteRequests.Grid(_client, path, fieldValues);
 
         private static readonly string[] Month = { "beginDate", DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"), "endDate", DateTime.Today.ToString("yyyy-MM-dd") };
 
-        /// <summary>Save as web.save posts it: json = {jsonEntity, action, keyid}.</summary>
-        private HttpResponseMessage SaveResponse(string path, string action, object keyId, object model)
-        {
-            var json = new JObject { ["jsonEntity"] = JObject.FromObject(model).ToString(), ["action"] = action };
-            if (keyId != null) json["keyid"] = JToken.FromObject(keyId);
-            return Post(path, new Dictionary<string, string> { ["json"] = json.ToString() });
-        }
+        private HttpResponseMessage SaveResponse(string path, string action, object keyId, object model) =>
+            SiteRequests.SaveResponse(_client, path, action, keyId, model);
 
         private JObject Save(string path, string action, object keyId, object model) => JObject.Parse(Text(SaveResponse(path, action, keyId, model)));
-
-        private static string[] Column(JObject grid, string field) => grid["rows"].Select(r => (string)r[field]).ToArray();
 
         /// <summary>The error log entry of the last failed request to path (log4net, Log4NetExceptionFilter).</summary>
         private string Logged(string path)
         {
-            var file = Path.Combine(_site.SiteRoot, "App_Data", "Logs", "error.log");
-            string log;
-            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                log = new StreamReader(stream).ReadToEnd();
-            var entries = Regex.Split(log, @"(?=\d{4}-\d\d-\d\d \d\d:\d\d:\d\d,\d+ \[)");
+            var entries = Regex.Split(_site.ErrorLog(), @"(?=\d{4}-\d\d-\d\d \d\d:\d\d:\d\d,\d+ \[)");
             return entries.Last(e => e.Contains("请求出错：POST " + path) || e.Contains("请求出错：GET " + path));
         }
 

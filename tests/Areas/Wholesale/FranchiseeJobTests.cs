@@ -4,6 +4,7 @@ using System.Net;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Backend.Tests.Web.SiteRequests;
 
 namespace Backend.Tests.Areas.Wholesale
 {
@@ -27,10 +28,10 @@ namespace Backend.Tests.Areas.Wholesale
             Assert.Equal("/Franchisee/Home/PortalIndex", _user.Get("/Home/PortalIndex").Headers.Location.OriginalString);
             Assert.Contains("href=\"/Franchisee/Business/Requisition/List\"", _user.Page("/Franchisee/Home/PortalIndex"));
 
-            var requisitions = Portal.Column(_user.Post("/Franchisee/Business/Requisition/GetIndexTop", new Dictionary<string, string>()), "sheet_no").ToList();
+            var requisitions = Column(_user.Post("/Franchisee/Business/Requisition/GetIndexTop", new Dictionary<string, string>()), "sheet_no").ToList();
             Assert.Contains("YH0000000001", requisitions);
             Assert.DoesNotContain("YH0000000009", requisitions);   // store 002's
-            var statements = Portal.Column(_user.Post("/Franchisee/Business/Statement/GetIndexList", new Dictionary<string, string>()), "sheet_no").ToList();
+            var statements = Column(_user.Post("/Franchisee/Business/Statement/GetIndexList", new Dictionary<string, string>()), "sheet_no").ToList();
             Assert.Contains("ZP0000000001", statements);
             Assert.DoesNotContain("ZP0000000002", statements);     // confirmed
             Assert.DoesNotContain("ZP0000000003", statements);     // approved
@@ -41,10 +42,10 @@ namespace Backend.Tests.Areas.Wholesale
         {
             Assert.Contains("name=\"keyCode\"", _user.Page("/Franchisee/Common/SelectCommon"));
             var centres = _user.Grid("/Franchisee/Common/GetCommonData", "type", "Branch", "sub", "dc", "keyCode", "%");
-            Assert.Contains("000001", Portal.Column(centres, "No"));
-            Assert.DoesNotContain("002", Portal.Column(centres, "No"));
+            Assert.Contains("000001", Column(centres, "No"));
+            Assert.DoesNotContain("002", Column(centres, "No"));
             var suppliers = _user.Grid("/Franchisee/Common/GetCommonData", "type", "Supp", "keyCode", "C00%");
-            Assert.Equal(new[] { "C001", "C002" }, Portal.Column(suppliers, "No"));
+            Assert.Equal(new[] { "C001", "C002" }, Column(suppliers, "No"));
             Assert.Equal(2, (int)_user.Post("/Franchisee/Common/GetSysCommon", new Dictionary<string, string>())["Data"]["store_pricebit"]);
         }
 
@@ -71,7 +72,7 @@ namespace Backend.Tests.Areas.Wholesale
             var excel = _user.Send("/Franchisee/Report/ExportExcel", new Dictionary<string, string>
             { ["GridTitle"] = "对账单", ["GridColumns"] = columns, ["QueryAddress"] = "Business/FStatement/FindData", ["Filter"] = filter });
             Assert.Equal("application/vnd.ms-excel", excel.Content.Headers.ContentType.MediaType);
-            var table = Portal.Body(excel);
+            var table = Text(excel);
             Assert.Contains(" 15:30:00</td>", table);
             Assert.Contains(">配送&amp;结算</td>", table);
 
@@ -86,7 +87,7 @@ namespace Backend.Tests.Areas.Wholesale
         public void Requisitions_AreListedOpenedRepricedAndSentForAudit()
         {
             Assert.Contains("name=\"sheetNo\"", _user.Page("/Franchisee/Business/Requisition/List"));
-            var list = Portal.Column(_user.Grid("/Franchisee/Business/Requisition/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today), "sheet_no").ToList();
+            var list = Column(_user.Grid("/Franchisee/Business/Requisition/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today), "sheet_no").ToList();
             Assert.Contains("YH0000000001", list);
             Assert.Contains("YH0000000002", list);
             Assert.DoesNotContain("YH0000000009", list);
@@ -126,8 +127,8 @@ namespace Backend.Tests.Areas.Wholesale
         public void Statements_AreListedOpenedWithTheirVouchersAndConfirmed()
         {
             var open = _user.Grid("/Franchisee/Business/Statement/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today, "confirmFlag", "0");
-            Assert.Equal(new[] { "ZP0000000001", "ZP0000000003", "ZP0000000004" }, Portal.Column(open, "sheet_no"));
-            Assert.Equal(new[] { "ZP0000000002" }, Portal.Column(_user.Grid("/Franchisee/Business/Statement/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today, "confirmFlag", "1"), "sheet_no"));
+            Assert.Equal(new[] { "ZP0000000001", "ZP0000000003", "ZP0000000004" }, Column(open, "sheet_no"));
+            Assert.Equal(new[] { "ZP0000000002" }, Column(_user.Grid("/Franchisee/Business/Statement/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today, "confirmFlag", "1"), "sheet_no"));
             Assert.Contains("部分付款", _user.Page("/Franchisee/Business/Statement/Detail/ZP0000000001"));
             Assert.Contains("物流费", _user.Page("/Franchisee/Business/Statement/Detail/NG0000000001"));
             Assert.Contains("调入机构：一号门店 (001)", _user.Page("/Franchisee/Business/Statement/Detail/MO0000000001"));

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
+using static Backend.Tests.Web.SiteRequests;
 
 namespace Backend.Tests.Areas.Wholesale
 {
@@ -27,56 +26,32 @@ namespace Backend.Tests.Areas.Wholesale
         public static readonly string MonthStart = DateTime.Today.AddMonths(-1).ToString("yyyy-MM-01");
         public static readonly string Today = DateTime.Today.ToString("yyyy-MM-dd");
 
-        public HttpResponseMessage Get(string path) => _client.GetAsync(path).Result;
+        public HttpResponseMessage Get(string path) => SiteRequests.Get(_client, path);
 
         public string Page(string path)
         {
             var response = Get(path);
             if (response.StatusCode != HttpStatusCode.OK) throw new InvalidOperationException(path + ": " + response.StatusCode);
-            return Body(response);
+            return SiteRequests.Text(response);
         }
 
-        public HttpResponseMessage Send(string path, IDictionary<string, string> form) =>
-            _client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
+        public HttpResponseMessage Send(string path, IDictionary<string, string> form) => PostForm(_client, path, form);
 
-        public string Text(string path, IDictionary<string, string> form) => Body(Send(path, form));
-
-        public static string Body(HttpResponseMessage response) => response.Content.ReadAsStringAsync().Result;
+        public string Text(string path, IDictionary<string, string> form) => SiteRequests.Text(Send(path, form));
 
         public JObject Post(string path, IDictionary<string, string> form) => JObject.Parse(Text(path, form));
 
         /// <summary>A grid's data endpoint with its query form's fields as filter rules, as web.grid sends them.</summary>
-        public JObject Grid(string path, params string[] fieldValues)
-        {
-            var rules = new JArray();
-            for (int i = 0; i < fieldValues.Length; i += 2)
-                rules.Add(new JObject { ["Field"] = fieldValues[i], ["Value"] = fieldValues[i + 1], ["Operator"] = "eq", ["Group"] = 0, ["Index"] = rules.Count });
-            return Post(path, new Dictionary<string, string> { ["page"] = "1", ["rows"] = "20", ["filter"] = rules.ToString() });
-        }
+        public JObject Grid(string path, params string[] fieldValues) => SiteRequests.Grid(_client, path, fieldValues);
 
         /// <summary>json={"jsonEntity": model, "action", "keyid"}, as web.save posts it (WebRequestModel).</summary>
-        public HttpResponseMessage Save(string path, object model, string action = null, string keyId = null)
-        {
-            var json = new JObject { ["jsonEntity"] = JObject.FromObject(model).ToString() };
-            if (action != null) json["action"] = action;
-            if (keyId != null) json["keyid"] = keyId;
-            return Send(path, new Dictionary<string, string> { ["json"] = json.ToString() });
-        }
+        public HttpResponseMessage Save(string path, object model, string action = null, string keyId = null) =>
+            SaveResponse(_client, path, action, keyId, model);
 
         public JObject SaveJson(string path, object model, string action = null, string keyId = null) =>
-            JObject.Parse(Body(Save(path, model, action, keyId)));
+            JObject.Parse(SiteRequests.Text(Save(path, model, action, keyId)));
 
-        public static IEnumerable<string> Column(JObject grid, string field) => grid["rows"].Select(r => (string)r[field]);
-
-        /// <summary>The site's error log (log4net, App_Data/Logs/error.log).</summary>
-        public string ErrorLog()
-        {
-            var file = Path.Combine(_site.SiteRoot, "App_Data", "Logs", "error.log");
-            if (!File.Exists(file)) return "";
-            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            using (var reader = new StreamReader(stream))
-                return reader.ReadToEnd();
-        }
+        public string ErrorLog() => _site.ErrorLog();
 
         public string Query(string sql) => _site.Query(sql);
     }

@@ -4,6 +4,7 @@ using System.Net;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Backend.Tests.Web.SiteRequests;
 
 namespace Backend.Tests.Areas.Wholesale
 {
@@ -29,11 +30,11 @@ namespace Backend.Tests.Areas.Wholesale
             Assert.Contains("href=\"/Wholesale/Business/Order/List\"", page);
             Assert.Contains("href=\"/Wholesale/Business/Settlement/List\"", page);
 
-            var orders = Portal.Column(_user.Post("/Wholesale/Business/Order/GetIndexTop", new Dictionary<string, string>()), "sheet_no").ToList();
+            var orders = Column(_user.Post("/Wholesale/Business/Order/GetIndexTop", new Dictionary<string, string>()), "sheet_no").ToList();
             Assert.Contains("SS0000000002", orders);
             Assert.DoesNotContain("SS0000000001", orders);   // not submitted
             Assert.DoesNotContain("SS0000000009", orders);   // another customer's
-            var statements = Portal.Column(_user.Post("/Wholesale/Business/Settlement/GetIndexTop", new Dictionary<string, string>()), "sheet_no").ToList();
+            var statements = Column(_user.Post("/Wholesale/Business/Settlement/GetIndexTop", new Dictionary<string, string>()), "sheet_no").ToList();
             Assert.Contains("RP0000000002", statements);
             Assert.DoesNotContain("RP0000000003", statements); // approved
         }
@@ -45,7 +46,7 @@ namespace Backend.Tests.Areas.Wholesale
             var all = _user.Grid("/Wholesale/Common/GetProductData", "branchNo", "000001");
             Assert.True((int)all["total"] >= 3);
             var juice = _user.Grid("/Wholesale/Common/GetProductData", "branchNo", "000001", "keyCode", "1000", "cls", "0301");
-            Assert.Equal(new[] { "10001", "10002" }, Portal.Column(juice, "item_no"));
+            Assert.Equal(new[] { "10001", "10002" }, Column(juice, "item_no"));
             Assert.Equal(7.5m, (decimal)juice["rows"][0]["sale_price"]);  // price type 1 of C001: base_price1
             Assert.Equal(120m, (decimal)juice["rows"][0]["stock_qty"]);
 
@@ -91,7 +92,7 @@ namespace Backend.Tests.Areas.Wholesale
             };
             var excel = _user.Send("/Wholesale/Report/ExportExcel", report);
             Assert.Equal("application/vnd.ms-excel", excel.Content.Headers.ContentType.MediaType);
-            var table = Portal.Body(excel);
+            var table = Text(excel);
             Assert.Contains(">SS0000000001</td>", table);
             Assert.DoesNotContain("SS0000000009", table);
             Assert.DoesNotContain("SS0000000002", table);   // submitted: not status 0
@@ -112,9 +113,9 @@ namespace Backend.Tests.Areas.Wholesale
         {
             Assert.Contains("name=\"status\"", _user.Page("/Wholesale/Business/Order/List"));
             var list = _user.Grid("/Wholesale/Business/Order/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today);
-            Assert.Subset(new HashSet<string>(Portal.Column(list, "sheet_no")), new HashSet<string> { "SS0000000001", "SS0000000002", "SS0000000005" });
-            Assert.DoesNotContain("SS0000000009", Portal.Column(list, "sheet_no"));
-            Assert.Equal(new[] { "SS0000000004" }, Portal.Column(_user.Grid("/Wholesale/Business/Order/GetList", "status", "FK0"), "sheet_no"));
+            Assert.Subset(new HashSet<string>(Column(list, "sheet_no")), new HashSet<string> { "SS0000000001", "SS0000000002", "SS0000000005" });
+            Assert.DoesNotContain("SS0000000009", Column(list, "sheet_no"));
+            Assert.Equal(new[] { "SS0000000004" }, Column(_user.Grid("/Wholesale/Business/Order/GetList", "status", "FK0"), "sheet_no"));
             Assert.Contains("name=\"valid_date\"", _user.Page("/Wholesale/Business/Order/Edit/SS0000000001"));
             Assert.Contains("批发路1号", _user.Page("/Wholesale/Business/Order/Edit"));   // a new order: the customer's address
 
@@ -152,7 +153,7 @@ namespace Backend.Tests.Areas.Wholesale
         {
             Assert.Contains("name=\"beginDate\"", _user.Page("/Wholesale/Business/Settlement/List"));
             var list = _user.Grid("/Wholesale/Business/Settlement/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today);
-            Assert.Equal(new[] { "RP0000000001", "RP0000000002", "RP0000000003" }, Portal.Column(list, "sheet_no"));
+            Assert.Equal(new[] { "RP0000000001", "RP0000000002", "RP0000000003" }, Column(list, "sheet_no"));
             Assert.Contains("部分付款", _user.Page("/Wholesale/Business/Settlement/Detail/RP0000000001"));
 
             var confirmed = _user.SaveJson("/Wholesale/Business/Settlement/Save", new { sheet_no = "RP0000000001", confirm_flag = "3", comments = "金额不符" });
