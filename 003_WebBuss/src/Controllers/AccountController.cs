@@ -324,7 +324,6 @@ namespace WebBuss.Controllers
             return View();
         }
 
-        [EVMETORAuthorize]
         public string SaveLogo()
         {
             var request = new WebRequestModel();

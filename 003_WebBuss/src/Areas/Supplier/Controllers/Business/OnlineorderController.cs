@@ -14,7 +14,6 @@ using MimeLio;
 
 namespace WebBuss.Areas.Supplier.Controllers.Business
 {
-    [EVMETORAuthorize]
     public class OnlineorderController : BaseController
     {
         #region 初始化

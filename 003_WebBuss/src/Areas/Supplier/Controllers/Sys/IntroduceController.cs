@@ -14,7 +14,6 @@ using System;
 
 namespace WebBuss.Areas.Supplier.Controllers.Sys
 {
-    [EVMETORAuthorize]
     public class IntroduceController : WebBuss.App_Start.BaseController
     {
         private IIntroduceService _service;
