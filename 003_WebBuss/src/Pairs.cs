@@ -1,32 +1,24 @@
+using System;
+
 namespace WebBuss
 {
     /// <summary>
     /// A flag and its message sent back as JSON (EVMETORAuthorize: the sign-in was lost).
     /// </summary>
-    public class bf<T1, T2>
+    public class bf<T1, T2> : Tuple<T1, T2>
     {
-        public bf(T1 item1, T2 item2)
+        public bf(T1 item1, T2 item2) : base(item1, item2)
         {
-            Item1 = item1;
-            Item2 = item2;
         }
-
-        public T1 Item1 { get; set; }
-        public T2 Item2 { get; set; }
     }
 
     /// <summary>
     /// Two values sent back as JSON (Wholesale print: the title and the table).
     /// </summary>
-    public class m<T1, T2>
+    public class m<T1, T2> : Tuple<T1, T2>
     {
-        public m(T1 item1, T2 item2)
+        public m(T1 item1, T2 item2) : base(item1, item2)
         {
-            Item1 = item1;
-            Item2 = item2;
         }
-
-        public T1 Item1 { get; set; }
-        public T2 Item2 { get; set; }
     }
 }

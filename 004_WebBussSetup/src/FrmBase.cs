@@ -10,7 +10,7 @@ namespace WebBussSetup
     public class FrmBase : Form
     {
         protected PictureBox picCloser;
-        protected Label lblTitle;
+        private Label lblTitle;
         private Panel pnlBanner;
 
         public FrmBase()
@@ -83,6 +83,21 @@ namespace WebBussSetup
             b.UseVisualStyleBackColor = false;
             b.Click += click;
             return b;
+        }
+
+        /// <summary>
+        /// 页面上的说明文字
+        /// </summary>
+        protected static Label NewLabel(string name, string text, int x, int y, FontStyle style)
+        {
+            Label l = new Label();
+            l.AutoSize = true;
+            l.Font = new Font("微软雅黑", 14F, style);
+            l.ForeColor = SystemColors.ControlDarkDark;
+            l.Location = new Point(x, y);
+            l.Name = name;
+            l.Text = text;
+            return l;
         }
 
         /// <summary>

@@ -24,12 +24,7 @@ namespace WebBussSetup
         {
             _frmStart = frmStart;
             _frmL = frmL;
-            lblTip = new Label();
-            lblTip.AutoSize = true;
-            lblTip.Font = new Font("微软雅黑", 14F, FontStyle.Bold);
-            lblTip.ForeColor = SystemColors.ControlDarkDark;
-            lblTip.Location = new Point(24, 125);
-            lblTip.Text = "数据库设置：";
+            lblTip = NewLabel("lblTip", "数据库设置：", 24, 125, FontStyle.Bold);
             txtServer = NewField(this, "txtServer", "服务器：", 170, SISqlServer.ServerName);
             txtDBName = NewField(this, "txtDBName", "数据库名称：", 210, SetupConfig.DBName);
             txtDBUser = NewField(this, "txtDBUser", "登录名：", 250, SetupConfig.DBUser == "" ? "sa" : SetupConfig.DBUser);

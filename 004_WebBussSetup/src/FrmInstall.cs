@@ -218,8 +218,8 @@ namespace WebBussSetup
                     //检查默认目录下的IIS端口占用情况
                     string siteName;
                     // An install stops here if the chosen port is already bound to another IIS
-                    // site; the site being installed may already hold it (its port is taken below).
-                    if (SIIisHelper.CheckPort(SetupConfig.SitePort, out siteName) && siteName != website)
+                    // site; siteName is used only in the message.
+                    if (SIIisHelper.CheckPort(SetupConfig.SitePort, out siteName))
                     {
                         throw new Exception(String.Format("端口[{0}]已被网站[{1}]占用，请在[高级设置]中改用其它端口重新安装", SetupConfig.SitePort, siteName));
                     }

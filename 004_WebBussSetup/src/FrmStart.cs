@@ -39,12 +39,7 @@ namespace WebBussSetup
                 port++;
             }
 
-            lblTip = new Label();
-            lblTip.AutoSize = true;
-            lblTip.Font = new Font("微软雅黑", 14F, FontStyle.Bold);
-            lblTip.ForeColor = SystemColors.ControlDarkDark;
-            lblTip.Location = new Point(24, 125);
-            lblTip.Text = "客户[" + SetupConfig.CustName + "]，位置" + SetupConfig.iLocation + "：";
+            lblTip = NewLabel("lblTip", "客户[" + SetupConfig.CustName + "]，位置" + SetupConfig.iLocation + "：", 24, 125, FontStyle.Bold);
             grpAdvanced = new GroupBox();
             grpAdvanced.Font = new Font("微软雅黑", 10.5F);
             grpAdvanced.Location = new Point(24, 165);
@@ -94,7 +89,11 @@ namespace WebBussSetup
             SetupConfig.SitePort = port;
             SetupConfig.IsDesktopLink = chkDesktopLink.Checked;
             // 产品是本安装包的 AppCode（位置页可能已把 AppCodeEnum 设成所选已安装客户的产品）
-            SetupConfig.AppCode = SetupConfig.AppCode;
+            ProDuctEnum code;
+            if (Enum.TryParse(SetupConfig.AppCode, out code))
+            {
+                SetupConfig.AppCodeEnum = code;
+            }
 
             FrmDB frmDB = new FrmDB(this, _frmL);
             frmDB.ShowDialog(this);

@@ -15,13 +15,7 @@ namespace WebBussSetup
 
         public FrmWelcome()
         {
-            lblInfo = new Label();
-            lblInfo.AutoSize = true;
-            lblInfo.Font = new Font("微软雅黑", 14F);
-            lblInfo.ForeColor = SystemColors.ControlDarkDark;
-            lblInfo.Location = new Point(40, 160);
-            lblInfo.Name = "lblInfo";
-            lblInfo.Text = "欢迎使用 " + SetupConfig.AppName + " " + SetupConfig.ProductName + " " + SetupConfig.Version + "\r\n\r\n请选择要进行的操作：";
+            lblInfo = NewLabel("lblInfo", "欢迎使用 " + SetupConfig.AppName + " " + SetupConfig.ProductName + " " + SetupConfig.Version + "\r\n\r\n请选择要进行的操作：", 40, 160, FontStyle.Regular);
             btnInstall = NewButton("btnInstall", "安装", 200, 300, 150, btnInstall_Click);
             btnUpgrade = NewButton("btnUpgrade", "升级/卸载", 400, 300, 150, btnUpgrade_Click);
             Controls.Add(lblInfo);

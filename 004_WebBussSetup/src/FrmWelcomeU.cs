@@ -27,13 +27,7 @@ namespace WebBussSetup
                 SetupConfig.CustName = SIRegHelper.GetRegistryKey(slotKey, "CustName", SetupConfig.CustName);
             }
 
-            lblInfo = new Label();
-            lblInfo.AutoSize = true;
-            lblInfo.Font = new Font("微软雅黑", 14F);
-            lblInfo.ForeColor = SystemColors.ControlDarkDark;
-            lblInfo.Location = new Point(40, 160);
-            lblInfo.Name = "lblInfo";
-            lblInfo.Text = "确定卸载[" + SetupConfig.CustName + "]的" + SetupConfig.ProductName + "吗？\r\n\r\n目录：" + SetupConfig.Location;
+            lblInfo = NewLabel("lblInfo", "确定卸载[" + SetupConfig.CustName + "]的" + SetupConfig.ProductName + "吗？\r\n\r\n目录：" + SetupConfig.Location, 40, 160, FontStyle.Regular);
             btnUninstall = NewButton("btnUninstall", "卸载", 468, 416, 90, btnUninstall_Click);
             btnCancel = NewButton("btnCancel", "取消", 615, 416, 90, btnCancel_Click);
             Controls.Add(lblInfo);

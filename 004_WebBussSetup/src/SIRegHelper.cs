@@ -13,34 +13,19 @@ namespace WebBussSetup
         {
             string path = keyPath.Trim().TrimEnd('\\');
             int i = path.IndexOf('\\');
-            string hive = i < 0 ? path : path.Substring(0, i);
-            string sub = i < 0 ? "" : path.Substring(i + 1);
             RegistryKey root;
-            switch (hive.ToUpper())
+            switch (i < 0 ? "" : path.Substring(0, i).ToUpper())
             {
                 case "HKEY_LOCAL_MACHINE":
-                case "HKLM":
                     root = Registry.LocalMachine;
                     break;
                 case "HKEY_CURRENT_USER":
-                case "HKCU":
                     root = Registry.CurrentUser;
-                    break;
-                case "HKEY_CLASSES_ROOT":
-                case "HKCR":
-                    root = Registry.ClassesRoot;
-                    break;
-                case "HKEY_USERS":
-                case "HKU":
-                    root = Registry.Users;
                     break;
                 default:
                     throw new ArgumentException("注册表路径错误：" + keyPath);
             }
-            if (sub == "")
-            {
-                throw new ArgumentException("注册表路径错误：" + keyPath);
-            }
+            string sub = path.Substring(i + 1);
             return create ? root.CreateSubKey(sub) : root.OpenSubKey(sub, true);
         }
 

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Xml;
 
 namespace WebBussSetup
@@ -21,9 +19,7 @@ namespace WebBussSetup
 
         public SIXmlHelper(XmlType type, string folder)
         {
-            // web.config 的大小写不论（IIS 如此）
-            _file = Directory.GetFiles(folder).FirstOrDefault(f => string.Equals(Path.GetFileName(f), "web.config", StringComparison.OrdinalIgnoreCase))
-                ?? Path.Combine(folder, "web.config");
+            _file = Path.Combine(folder, "web.config");
             _doc.PreserveWhitespace = true;
             if (File.Exists(_file))
             {
@@ -39,10 +35,6 @@ namespace WebBussSetup
         {
             XmlElement add = Child(Child(_doc.DocumentElement, "connectionStrings"), "add", "name", name);
             add.SetAttribute("connectionString", connStr);
-            if (!add.HasAttribute("providerName"))
-            {
-                add.SetAttribute("providerName", "System.Data.SqlClient");
-            }
         }
 
         /// <summary>

@@ -8,28 +8,12 @@ namespace WebBussSetup
     /// </summary>
     public static class SetupConfig
     {
-        private static string _appCode = "";
-
         public static string Brand { get; set; } = "";
         public static string AppName { get; set; } = "";
-
         /// <summary>
-        /// 产品代码（写入 web.config 的 SysKey）；同时给出 AppCodeEnum
+        /// 产品代码（写入 web.config 的 SysKey）
         /// </summary>
-        public static string AppCode
-        {
-            get { return _appCode; }
-            set
-            {
-                _appCode = value ?? "";
-                ProDuctEnum code;
-                if (System.Enum.TryParse(_appCode, out code))
-                {
-                    AppCodeEnum = code;
-                }
-            }
-        }
-
+        public static string AppCode { get; set; } = "";
         public static ProDuctEnum AppCodeEnum { get; set; }
         public static string Version { get; set; } = "";
         public static string WebSite { get; set; } = "";

@@ -8,7 +8,6 @@ namespace IWshRuntimeLibrary
 {
     public interface IWshShortcut
     {
-        string FullName { get; }
         string TargetPath { get; set; }
         string Arguments { get; set; }
         string WorkingDirectory { get; set; }
@@ -31,12 +30,13 @@ namespace IWshRuntimeLibrary
 
         private class Shortcut : IWshShortcut
         {
+            private readonly string _path;
+
             public Shortcut(string path)
             {
-                FullName = path;
+                _path = path;
             }
 
-            public string FullName { get; private set; }
             public string TargetPath { get; set; } = "";
             public string Arguments { get; set; } = "";
             public string WorkingDirectory { get; set; } = "";
@@ -45,7 +45,7 @@ namespace IWshRuntimeLibrary
 
             public void Save()
             {
-                string file = FullName.Replace('\\', Path.DirectorySeparatorChar);
+                string file = _path.Replace('\\', Path.DirectorySeparatorChar);
                 string dir = Path.GetDirectoryName(file);
                 if (!string.IsNullOrEmpty(dir))
                 {

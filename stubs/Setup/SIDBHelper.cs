@@ -30,22 +30,14 @@ namespace WebBussSetup
         public static string UserName { get; set; } = "";
         public static string Password { get; set; } = "";
 
-        public static string ConnectionString
-        {
-            get
-            {
-                DbConnectionStringBuilder b = new DbConnectionStringBuilder();
-                b["Data Source"] = Server;
-                b["Initial Catalog"] = DataBaseName;
-                b["User ID"] = UserName;
-                b["Password"] = Password;
-                return b.ConnectionString;
-            }
-        }
-
         internal static DbConnection Open()
         {
-            string cs = ConnectionString;
+            DbConnectionStringBuilder b = new DbConnectionStringBuilder();
+            b["Data Source"] = Server;
+            b["Initial Catalog"] = DataBaseName;
+            b["User ID"] = UserName;
+            b["Password"] = Password;
+            string cs = b.ConnectionString;
             DbConnection conn = StandIn.Handles(cs) ? StandIn.CreateConnection(cs) : new SqlConnection(cs);
             conn.Open();
             return conn;

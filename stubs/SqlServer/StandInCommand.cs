@@ -247,30 +247,23 @@ namespace SqlServerStandIn
             {
                 case DbType.DateTime:
                 case DbType.DateTime2:
-                case DbType.DateTimeOffset:
                 case DbType.Date:
                     {
                         DateTime d;
                         if (v is DateTime dt) d = dt;
-                        else if (v is DateTimeOffset dto) d = dto.DateTime;
                         else if (v is string s && string.IsNullOrWhiteSpace(s)) d = new DateTime(1900, 1, 1);   // SQL Server reads '' as 1900-01-01
                         else if (!TSqlFunctions.TryDate(v, out d))
                             throw new FormatException("Failed to convert parameter value from a " + v.GetType().Name + " to a DateTime (" + p.ParameterName + ").");
                         return p.DbType == DbType.Date ? d.ToString("yyyy-MM-dd", Inv) : TSqlFunctions.FormatDate(d);
                     }
                 case DbType.Byte:
-                case DbType.SByte:
                 case DbType.Int16:
                 case DbType.Int32:
                 case DbType.Int64:
-                case DbType.UInt16:
-                case DbType.UInt32:
-                case DbType.UInt64:
                     if (v is bool b1) return b1 ? 1L : 0L;
                     return Convert.ToInt64(v is string s1 ? s1.Trim() : v, Inv);
                 case DbType.Decimal:
                 case DbType.Currency:
-                case DbType.VarNumeric:
                 case DbType.Double:
                 case DbType.Single:
                     {
@@ -286,15 +279,12 @@ namespace SqlServerStandIn
                 case DbType.AnsiStringFixedLength:
                 case DbType.String:
                 case DbType.StringFixedLength:
-                case DbType.Xml:
                     {
                         string s3 = v is DateTime dt3 ? TSqlFunctions.FormatDate(dt3) : v is byte[]? Convert.ToBase64String((byte[])v) : Convert.ToString(v, Inv);
                         // SqlClient cuts a string to the parameter's Size
                         if (p.Size > 0 && s3.Length > p.Size) s3 = s3.Substring(0, p.Size);
                         return s3;
                     }
-                case DbType.Guid:
-                    return v.ToString().ToUpperInvariant();
                 default:
                     if (v is DateTime dt4) return TSqlFunctions.FormatDate(dt4);
                     if (v is decimal m) return m == decimal.Truncate(m) ? (object)(long)m : (double)m;

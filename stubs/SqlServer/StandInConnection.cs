@@ -59,17 +59,13 @@ namespace SqlServerStandIn
         {
             if (CurrentTransaction != null)
                 throw new InvalidOperationException("SqlConnection does not support parallel transactions.");
-            var level = isolationLevel == IsolationLevel.Unspecified || isolationLevel == IsolationLevel.ReadUncommitted
-                || isolationLevel == IsolationLevel.RepeatableRead || isolationLevel == IsolationLevel.Snapshot
-                || isolationLevel == IsolationLevel.Chaos
-                ? IsolationLevel.ReadCommitted : isolationLevel;
+            // SQLite takes Serializable and ReadCommitted; SQL Server's default is ReadCommitted
+            var level = isolationLevel == IsolationLevel.Serializable ? IsolationLevel.Serializable : IsolationLevel.ReadCommitted;
             CurrentTransaction = new StandInTransaction(this, _inner.BeginTransaction(level), isolationLevel);
             return CurrentTransaction;
         }
 
         protected override DbCommand CreateDbCommand() => new StandInCommand { Connection = this };
-
-        protected override DbProviderFactory DbProviderFactory => StandInFactory.Instance;
 
         protected override void Dispose(bool disposing)
         {
@@ -121,20 +117,5 @@ namespace SqlServerStandIn
             if (disposing && Inner != null && _connection.State == ConnectionState.Open) Rollback();
             base.Dispose(disposing);
         }
-    }
-
-    /// <summary>Lets DbProviderFactories-style code (data adapters, command builders) work on the stand-in.</summary>
-    internal sealed class StandInFactory : DbProviderFactory
-    {
-        public static readonly StandInFactory Instance = new StandInFactory();
-        public override DbCommand CreateCommand() => new StandInCommand();
-        public override DbParameter CreateParameter() => new System.Data.SqlClient.SqlParameter();
-        public override DbDataAdapter CreateDataAdapter() => new StandInDataAdapter();
-    }
-
-    internal sealed class StandInDataAdapter : DbDataAdapter
-    {
-        public StandInDataAdapter() { }
-        public StandInDataAdapter(DbCommand selectCommand) { SelectCommand = selectCommand; }
     }
 }

@@ -28,7 +28,7 @@ namespace SqlServerStandIn
         static readonly HashSet<string> StatementWords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "SELECT", "INSERT", "UPDATE", "DELETE", "CREATE", "ALTER", "DROP", "IF", "BEGIN", "TRUNCATE",
-            "DECLARE", "EXEC", "EXECUTE", "PRINT", "RETURN", "WITH"
+            "DECLARE", "EXEC", "EXECUTE", "PRINT", "RETURN"
         };
 
         readonly List<Token> _t;
@@ -83,7 +83,7 @@ namespace SqlServerStandIn
                 else _pos = save;
                 return node;
             }
-            if (tok.Is("BEGIN") && !IsBeginTransaction())
+            if (tok.Is("BEGIN"))
             {
                 _pos++;
                 return new BlockNode(ParseSequence(true));
@@ -97,12 +97,6 @@ namespace SqlServerStandIn
             if (_pos >= _t.Count) throw new InvalidOperationException("IF or ELSE without a statement in the batch.");
             var one = ParseOne();
             return one is BlockNode b ? b.Nodes : new List<BatchNode> { one };
-        }
-
-        bool IsBeginTransaction()
-        {
-            int j = NextSig(_t, _pos);
-            return j >= 0 && (_t[j].Is("TRAN") || _t[j].Is("TRANSACTION"));
         }
 
         List<Token> ReadCondition()
@@ -127,7 +121,7 @@ namespace SqlServerStandIn
             var stmt = new List<Token>();
             int depth = 0, caseDepth = 0;
             string verb = null;
-            bool sawValues = false, cteMain = false;
+            bool sawValues = false;
             Token prevSig = null;
             while (_pos < _t.Count)
             {
@@ -142,7 +136,7 @@ namespace SqlServerStandIn
                     else if (verb != null)
                     {
                         if (caseDepth == 0 && (tok.Is("END") || tok.Is("ELSE"))) break;
-                        if (StatementWords.Contains(tok.Text) && StartsNewStatement(tok, verb, sawValues, ref cteMain, prevSig)) break;
+                        if (StatementWords.Contains(tok.Text) && StartsNewStatement(tok, verb, sawValues, prevSig)) break;
                     }
                     if (tok.Is("VALUES")) sawValues = true;
                 }
@@ -157,37 +151,12 @@ namespace SqlServerStandIn
             return stmt;
         }
 
-        bool StartsNewStatement(Token tok, string verb, bool sawValues, ref bool cteMain, Token prevSig)
+        static bool StartsNewStatement(Token tok, string verb, bool sawValues, Token prevSig)
         {
-            string w = tok.Text.ToUpperInvariant();
+            if (!tok.Is("SELECT")) return true;
             bool afterSetOperator = prevSig != null && (prevSig.Is("UNION") || prevSig.Is("ALL") || prevSig.Is("EXCEPT") || prevSig.Is("INTERSECT"));
-            switch (w)
-            {
-                case "SELECT":
-                    if (afterSetOperator) return false;
-                    if (verb == "INSERT" && !sawValues) return false;     // INSERT ... SELECT
-                    if (verb == "CREATE") return false;                   // CREATE VIEW ... AS SELECT
-                    if (verb == "WITH" && !cteMain) { cteMain = true; return false; }
-                    return true;
-                case "INSERT":
-                case "UPDATE":
-                case "DELETE":
-                    if (prevSig != null && prevSig.Is("ON")) return false; // ON DELETE / ON UPDATE
-                    if (verb == "WITH" && !cteMain) { cteMain = true; return false; }
-                    return true;
-                case "DROP":
-                    return verb != "ALTER";                                // ALTER TABLE ... DROP COLUMN
-                case "WITH":
-                    {
-                        // a common table expression: WITH name AS ( / WITH name ( cols ) AS (
-                        int a = NextSig(_t, _pos);
-                        if (a < 0 || _t[a].Kind != TokenKind.Word && _t[a].Kind != TokenKind.Quoted) return false;
-                        int b = NextSig(_t, a);
-                        return b >= 0 && (_t[b].Is("AS") || _t[b].IsPunct("("));
-                    }
-                default:
-                    return true;
-            }
+            return !afterSetOperator
+                && !(verb == "INSERT" && !sawValues);    // INSERT ... SELECT
         }
 
         void SkipTriviaAndSemicolons()

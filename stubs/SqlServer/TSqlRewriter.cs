@@ -5,21 +5,20 @@
 //  1. dbo.x, [dbo].x            -> x                      (SQLite has no schema dbo)
 //  2. isnull( / left( / right(  -> ifnull( / tsql_left( / tsql_right(
 //                                                         (ISNULL, LEFT, RIGHT are SQLite keywords)
-//     @@IDENTITY, SCOPE_IDENTITY() -> last_insert_rowid()
-//  3. dateadd(day, ...) / datediff / datepart / datename  -> first argument quoted: dateadd('day', ...)
+//     @@IDENTITY                -> last_insert_rowid()
+//  3. dateadd(day, ...) / datediff / datepart            -> first argument quoted: dateadd('day', ...)
 //     convert(varchar(20), x, 120)                        -> convert('varchar(20)', x, 120)
-//  4. SELECT [DISTINCT] TOP n ... -> SELECT [DISTINCT] ... LIMIT n   (at the end of that query)
+//  4. SELECT TOP n ...          -> SELECT ... LIMIT n   (at the end of that query)
 //  5. SELECT alias = expr, ...  -> SELECT expr AS alias, ...
 //  6. DELETE t WHERE ...        -> DELETE FROM t WHERE ...;  INSERT t (...) -> INSERT INTO t (...)
 //  7. 'text' + x / x + 'text'   -> 'text' || x / x || 'text'   (+ next to a text literal concatenates; SQLite's
 //     + would add numbers. Only a literal operand is recognised: column + column stays +.)
-//  8. DDL: varchar(max)/nvarchar(max)/varbinary(max) -> varchar/nvarchar/varbinary;
+//  8. DDL: varchar(max)         -> varchar;
 //     DEFAULT getdate()         -> DEFAULT (strftime('%Y-%m-%d %H:%M:%f','now','localtime'));
-//     col type IDENTITY[(s,i)] with PRIMARY KEY (col) -> col INTEGER PRIMARY KEY AUTOINCREMENT;
-//     a table CONSTRAINT ... PRIMARY KEY/UNIQUE/FOREIGN KEY (...) written without the comma before it
-//     gets the comma.
+//     col type IDENTITY with PRIMARY KEY (col) -> col INTEGER PRIMARY KEY AUTOINCREMENT;
+//     a table CONSTRAINT ... PRIMARY KEY (...) written without the comma before it gets the comma.
 //  9. sysobjects / syscolumns   -> a derived table over sqlite_master (id = lower-case object name,
-//     type/xtype 'U' table, 'V' view, 'TR' trigger); object_id('t') -> that id, or NULL if t does not exist.
+//     type 'U' table, 'V' view); object_id('t') -> that id, or NULL if t does not exist.
 // Control flow (IF [NOT] EXISTS(...) ... [ELSE ...], BEGIN ... END) is run by StandInCommand (TSqlBatch).
 using System;
 using System.Collections.Generic;
@@ -33,12 +32,11 @@ namespace SqlServerStandIn
 
         const string SysObjects =
             "(select lower(name) as id, name collate nocase as name, " +
-            "case type when 'table' then 'U' when 'view' then 'V' when 'trigger' then 'TR' else type end as type, " +
-            "case type when 'table' then 'U' when 'view' then 'V' when 'trigger' then 'TR' else type end as xtype " +
+            "case type when 'table' then 'U' when 'view' then 'V' else type end as type " +
             "from sqlite_master where type <> 'index')";
 
         const string SysColumns =
-            "(select lower(m.name) as id, c.name collate nocase as name, c.cid + 1 as colid " +
+            "(select lower(m.name) as id, c.name collate nocase as name " +
             "from sqlite_master m join pragma_table_info(m.name) c where m.type in ('table','view'))";
 
         static readonly HashSet<string> NotAnAlias = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -112,7 +110,6 @@ namespace SqlServerStandIn
                 if (t[i].Is("isnull")) t[i] = W("ifnull");
                 else if (t[i].Is("left")) t[i] = W("tsql_left");
                 else if (t[i].Is("right")) t[i] = W("tsql_right");
-                else if (t[i].Is("scope_identity")) t[i] = W("last_insert_rowid");
             }
         }
 
@@ -122,7 +119,7 @@ namespace SqlServerStandIn
             for (int i = 0; i < t.Count; i++)
             {
                 if (t[i].Kind != TokenKind.Word) continue;
-                bool datePart = t[i].Is("dateadd") || t[i].Is("datediff") || t[i].Is("datepart") || t[i].Is("datename");
+                bool datePart = t[i].Is("dateadd") || t[i].Is("datediff") || t[i].Is("datepart");
                 bool convert = t[i].Is("convert");
                 if (!(datePart || convert) || !IsCall(t, i, out int open)) continue;
                 int close = MatchParen(t, open);
@@ -150,14 +147,11 @@ namespace SqlServerStandIn
             {
                 if (!t[i].Is("SELECT")) continue;
                 int top = Next(t, i);
-                if (top >= 0 && (t[top].Is("DISTINCT") || t[top].Is("ALL"))) top = Next(t, top);
                 if (top < 0 || !t[top].Is("TOP")) continue;
                 int count = Next(t, top);
                 if (count < 0) continue;
                 int countEnd = t[count].IsPunct("(") ? MatchParen(t, count) : count;
                 if (countEnd < 0) continue;
-                int after = Next(t, countEnd);
-                if (after >= 0 && (t[after].Is("PERCENT") || t[after].Is("WITH"))) continue;
                 // the end of this query: the parenthesis that closes it, or the end of the statement
                 int end = countEnd + 1, depth = 0;
                 bool compound = false;
@@ -254,7 +248,7 @@ namespace SqlServerStandIn
             for (int i = 0; i < t.Count; i++)
             {
                 // varchar(max)
-                if ((t[i].Is("varchar") || t[i].Is("nvarchar") || t[i].Is("varbinary")) && IsCall(t, i, out int open))
+                if (t[i].Is("varchar") && IsCall(t, i, out int open))
                 {
                     int m = Next(t, open), close = m >= 0 ? Next(t, m) : -1;
                     if (m >= 0 && t[m].Is("max") && close >= 0 && t[close].IsPunct(")"))
@@ -291,9 +285,8 @@ namespace SqlServerStandIn
                 if (!t[i].Is("CONSTRAINT") || Depth(t, open, i) != 1) continue;
                 int name = Next(t, i), kind = name >= 0 ? Next(t, name) : -1;
                 if (kind < 0) continue;
-                int paren = Next(t, kind);
-                if (t[kind].Is("PRIMARY") || t[kind].Is("FOREIGN")) paren = Next(t, paren);
-                bool tableLevel = (t[kind].Is("PRIMARY") || t[kind].Is("FOREIGN") || t[kind].Is("UNIQUE")) && paren >= 0 && t[paren].IsPunct("(");
+                int paren = Next(t, Next(t, kind));
+                bool tableLevel = t[kind].Is("PRIMARY") && paren >= 0 && t[paren].IsPunct("(");
                 int p = Prev(t, i);
                 if (tableLevel && !t[p].IsPunct(",") && !t[p].IsPunct("("))
                 {
@@ -333,11 +326,8 @@ namespace SqlServerStandIn
             }
             if (pkStart > identity)
                 t.RemoveRange(pkStart, pkEnd - pkStart + 1);
-            // col <type> IDENTITY[(seed, increment)]  ->  col INTEGER PRIMARY KEY AUTOINCREMENT
-            int idEnd = identity;
-            int seed = Next(t, identity);
-            if (seed >= 0 && t[seed].IsPunct("(")) idEnd = MatchParen(t, seed);
-            t.RemoveRange(col + 1, idEnd - col);
+            // col <type> IDENTITY  ->  col INTEGER PRIMARY KEY AUTOINCREMENT
+            t.RemoveRange(col + 1, identity - col);
             t.Insert(col + 1, W(" INTEGER PRIMARY KEY AUTOINCREMENT"));
         }
 
@@ -376,8 +366,7 @@ namespace SqlServerStandIn
                     if (close < 0) continue;
                     var arg = TSqlLexer.Join(t.GetRange(open + 1, close - open - 1));
                     t.RemoveRange(i, close - i + 1);
-                    t.Insert(i, W("(select lower(name) from sqlite_master where type <> 'index' and (lower(name) = lower(" + arg +
-                                  ") or 'dbo.' || lower(name) = lower(" + arg + ")))"));
+                    t.Insert(i, W("(select lower(name) from sqlite_master where type <> 'index' and lower(name) = lower(" + arg + "))"));
                 }
             }
         }

@@ -30,8 +30,7 @@ namespace Backend.Tests.Setup
         /// <summary>Welcome, install, a free slot, customer name, site settings, database settings, install, finish.</summary>
         private User Install(Scene s, int slot, string cust, int port)
         {
-            string guid;
-            return Install(s, slot, cust, port, out guid);
+            return Install(s, slot, cust, port, out _);
         }
 
         private User Install(Scene s, int slot, string cust, int port, out string productGuid)
@@ -168,8 +167,7 @@ namespace Backend.Tests.Setup
         public void UninstallFromTheSetupKeepsUploadedFilesForTheNextInstall()
         {
             Scene s = _fx.NewScene("uninstall");
-            Install(s, 1, "Acme Shop", 28084);
-            string guid = SIRegHelper.GetRegistryKey(Slot(1), "ProductGuid", "");
+            Install(s, 1, "Acme Shop", 28084, out string guid);
             Directory.CreateDirectory(Path.Combine(s.Site(1), "upfile"));
             File.WriteAllText(Path.Combine(s.Site(1), "upfile", "logo.png"), "logo");
 
@@ -187,8 +185,7 @@ namespace Backend.Tests.Setup
         public void UninstallThroughTheUninstallEntry()
         {
             Scene s = _fx.NewScene("entry");
-            Install(s, 3, "Acme Shop", 28085);
-            string guid = SIRegHelper.GetRegistryKey(Slot(3), "ProductGuid", "");
+            Install(s, 3, "Acme Shop", 28085, out string guid);
             string entry = SIRegHelper.GetRegistryKey(Uninstall + guid, "UninstallString", "");
             Assert.True(File.Exists(entry.Split('"')[1]));
             Assert.Equal(" -u " + guid, entry.Split('"')[2]);
@@ -215,8 +212,7 @@ namespace Backend.Tests.Setup
             SIIisHelper.CreateNewIISWebServer("Other", s.Dir, 28086);
             if (mistake == "package") File.Delete(Scene.Cab);
 
-            string guid;
-            User user = Install(s, 1, "Acme Shop", mistake == "port" ? 28086 : 28087, out guid);
+            User user = Install(s, 1, "Acme Shop", mistake == "port" ? 28086 : 28087, out string guid);
 
             Assert.Equal("关闭", user.FinishText);
             Assert.Contains(mistake == "port" ? "端口[28086]已被网站[Other]占用，请在[高级设置]中改用其它端口重新安装" : "安装包资源文件data1.cab丢失，安装无法继续进行，请检查安装包完整性！", user.Messages);

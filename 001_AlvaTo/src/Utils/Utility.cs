@@ -32,7 +32,7 @@ namespace AlvaTo.Utils
         /// <returns></returns>
         public static DbParameter[] CreateParameter(this IEnumerable<DbParameter> paras)
         {
-            return paras == null ? new DbParameter[0] : paras.ToArray();
+            return paras.ToArray();
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ SELECT COUNT(1) FROM ({0}) AS paged_count;", sql);
         public static object GetColumnValue(DataRow[] rows, string columnName)
         {
             decimal total = 0;
-            foreach (var row in rows ?? new DataRow[0])
+            foreach (var row in rows)
             {
                 if (row.Table.Columns.Contains(columnName))
                 {
@@ -90,11 +90,7 @@ SELECT COUNT(1) FROM ({0}) AS paged_count;", sql);
         /// </summary>
         public static string GetColumnValueToString(DataRow[] rows, string columnName)
         {
-            if (rows == null || rows.Length == 0)
-            {
-                return string.Empty;
-            }
-            return GetColumnValueToString(rows[0], columnName);
+            return rows.Length == 0 ? string.Empty : GetColumnValueToString(rows[0], columnName);
         }
 
         /// <summary>
@@ -102,11 +98,7 @@ SELECT COUNT(1) FROM ({0}) AS paged_count;", sql);
         /// </summary>
         public static string GetColumnValueToString(DataRow row, string columnName)
         {
-            if (row == null || !row.Table.Columns.Contains(columnName))
-            {
-                return string.Empty;
-            }
-            return Extensions.TryStr(row[columnName]);
+            return row.Table.Columns.Contains(columnName) ? Extensions.TryStr(row[columnName]) : string.Empty;
         }
 
         /// <summary>
@@ -170,14 +162,14 @@ SELECT COUNT(1) FROM ({0}) AS paged_count;", sql);
             {
                 footer[titleField] = "合计：";
             }
-            foreach (var field in sumFields ?? new string[0])
+            foreach (var field in sumFields)
             {
                 var property = typeof(T).GetProperty(field);
                 if (property == null)
                 {
                     continue;
                 }
-                footer[field] = rows == null ? 0 : rows.Sum(r => Extensions.TryDec(property.GetValue(r, null)));
+                footer[field] = rows.Sum(r => Extensions.TryDec(property.GetValue(r, null)));
             }
             return footer;
         }
@@ -254,12 +246,7 @@ SELECT COUNT(1) FROM ({0}) AS paged_count;", sql);
 
         private static HttpCookie GetCookie(string name)
         {
-            var context = HttpContext.Current;
-            if (context == null)
-            {
-                return null;
-            }
-            return context.Request.Cookies[name];
+            return HttpContext.Current == null ? null : HttpContext.Current.Request.Cookies[name];
         }
     }
 }

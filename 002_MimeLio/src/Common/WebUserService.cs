@@ -54,9 +54,8 @@ namespace MimeLio.Common
                                 RTRIM(login_sheet) AS LoginSheet, RTRIM(login_branch) AS LoginBranch, index_flag AS IndexFlag,
                                 RTRIM(sheet_branch) AS sheet_branch, web_status AS WebStatus
                             FROM t_sys_webuser WHERE web_id = @web_id";
-                var list = _helper.ExecuteQueryAsList<WebUserModel>(sql, CommandType.Text,
-                    new SqlParameter("@web_id", userId) { SqlDbType = SqlDbType.VarChar, Size = 6 });
-                return list == null ? null : list.FirstOrDefault();
+                return _helper.ExecuteQueryAsList<WebUserModel>(sql, CommandType.Text,
+                    new SqlParameter("@web_id", userId) { SqlDbType = SqlDbType.VarChar, Size = 6 }).FirstOrDefault();
             });
         }
 
@@ -73,10 +72,9 @@ namespace MimeLio.Common
                 return new WebResponseModel { Success = false, Message = "请输入用户名!" };
             }
             var sql = @"SELECT RTRIM(web_id) AS WebId, web_status AS WebStatus FROM t_sys_webuser WHERE web_name = @web_name AND web_pwd = @web_pwd";
-            var list = _helper.ExecuteQueryAsList<WebUserModel>(sql, CommandType.Text,
+            var user = _helper.ExecuteQueryAsList<WebUserModel>(sql, CommandType.Text,
                 new SqlParameter("@web_name", userName.Trim()) { SqlDbType = SqlDbType.VarChar, Size = 30 },
-                new SqlParameter("@web_pwd", encryptedPassword ?? string.Empty) { SqlDbType = SqlDbType.VarChar, Size = 20 });
-            var user = list == null ? null : list.FirstOrDefault();
+                new SqlParameter("@web_pwd", encryptedPassword ?? string.Empty) { SqlDbType = SqlDbType.VarChar, Size = 20 }).FirstOrDefault();
             if (user == null)
             {
                 return new WebResponseModel { Success = false, Message = "用户名或密码错误!" };

@@ -10,11 +10,9 @@ namespace WebBuss.Filters
     /// </summary>
     public class ApplicationIntializationErrorFilter : IAuthorizationFilter
     {
-        public const string ErrorKey = "app_initialization_error";
-
         public void OnAuthorization(AuthorizationContext filterContext)
         {
-            var error = filterContext.HttpContext.Application[ErrorKey] as Exception;
+            var error = filterContext.HttpContext.Application["app_initialization_error"] as Exception;
             if (error == null)
             {
                 return;

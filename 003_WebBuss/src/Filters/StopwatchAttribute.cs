@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.Web.Mvc;
 using MimeLio;
@@ -10,7 +9,6 @@ namespace WebBuss.Filters
     /// Config.ActionExecutingThreshold milliseconds (WebBuss.xml; 0 or less turns it off). The
     /// Stopwatch lives in HttpContext.Items because one instance serves every request.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = true, AllowMultiple = false)]
     public class StopwatchAttribute : ActionFilterAttribute
     {
         private const string StopwatchKey = "WebBuss.Filters.Stopwatch";

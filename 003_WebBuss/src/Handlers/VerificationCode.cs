@@ -15,7 +15,7 @@ namespace WebBuss.Handlers
     /// </summary>
     public static class VerificationCode
     {
-        public const string SessionKey = "verification_code";
+        private const string SessionKey = "verification_code";
         private const string Chars = "23456789ABCDEFGHJKLMNPQRSTUVWXYZ";
         private const int Length = 4;
 

@@ -14,29 +14,20 @@ namespace EVMETOR.Core.Caching
     /// <summary>Keeps the values in process memory (MemoryCache.Default) until they are removed.</summary>
     public class MemoryCacheManager : ICacheManager
     {
-        private static ObjectCache Cache
-        {
-            get { return MemoryCache.Default; }
-        }
-
         public T TryGet<T>(string key, Func<T> acquire)
         {
-            if (key == null) throw new ArgumentNullException(nameof(key));
-
-            var cached = Cache.Get(key);
+            var cached = MemoryCache.Default.Get(key);
             if (cached is T) return (T)cached;
-            if (acquire == null) return default(T);
 
             T value = acquire();
             if (value != null)
-                Cache.Set(key, value, ObjectCache.InfiniteAbsoluteExpiration);
+                MemoryCache.Default.Set(key, value, ObjectCache.InfiniteAbsoluteExpiration);
             return value;
         }
 
         public void Remove(string key)
         {
-            if (key == null) throw new ArgumentNullException(nameof(key));
-            Cache.Remove(key);
+            MemoryCache.Default.Remove(key);
         }
     }
 }

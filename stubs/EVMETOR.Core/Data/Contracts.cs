@@ -57,11 +57,6 @@ namespace EVMETOR.Core.Data
         {
         }
 
-        public SqlCommandModel(string sql)
-        {
-            Sql = sql;
-        }
-
         public SqlCommandModel(string sql, params DbParameter[] parameters)
         {
             Sql = sql;

@@ -16,9 +16,6 @@ namespace EVMETOR.Core.Data
         /// <summary>Reads every remaining row of the reader into a new instance of type.</summary>
         public static IEnumerable<object> ToList(IDataReader reader, Type type)
         {
-            if (reader == null) throw new ArgumentNullException(nameof(reader));
-            if (type == null) throw new ArgumentNullException(nameof(type));
-
             var targets = MatchColumns(reader, type);
             var list = new List<object>();
             while (reader.Read())
@@ -73,15 +70,14 @@ namespace EVMETOR.Core.Data
             return targets;
         }
 
-        internal static object ConvertValue(object raw, Type targetType, string column)
+        private static object ConvertValue(object raw, Type targetType, string column)
         {
             if (targetType.IsInstanceOfType(raw)) return raw;
 
             var type = Nullable.GetUnderlyingType(targetType) ?? targetType;
             try
             {
-                if (type == typeof(string))
-                    return raw is byte[] ? Convert.ToBase64String((byte[])raw) : Convert.ToString(raw, CultureInfo.CurrentCulture);
+                if (type == typeof(string)) return Convert.ToString(raw, CultureInfo.CurrentCulture);
 
                 var text = raw as string;
                 if (text != null)
@@ -91,15 +87,9 @@ namespace EVMETOR.Core.Data
                         return targetType.IsValueType && targetType == type ? Activator.CreateInstance(type) : null;
                     if (type.IsEnum) return Enum.Parse(type, text, true);
                     if (type == typeof(bool)) return ParseBool(text);
-                    if (type == typeof(Guid)) return Guid.Parse(text);
-                    if (type == typeof(char)) return text[0];
-                    if (type == typeof(DateTime)) return DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces);
-                    if (type == typeof(TimeSpan)) return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
                     return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
                 }
-                if (type.IsEnum) return Enum.ToObject(type, raw);
-                if (type == typeof(Guid) && raw is byte[]) return new Guid((byte[])raw);
-                return Convert.ChangeType(raw, type, CultureInfo.InvariantCulture);
+                return type.IsEnum ? Enum.ToObject(type, raw) : Convert.ChangeType(raw, type, CultureInfo.InvariantCulture);
             }
             catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException)
             {
@@ -124,7 +114,6 @@ namespace EVMETOR.Core.Data
         /// <summary>The rows of the table as T (see DataReaderConverter).</summary>
         public static IList<T> ToList<T>(this DataTable table)
         {
-            if (table == null) throw new ArgumentNullException(nameof(table));
             using (var reader = table.CreateDataReader())
             {
                 return DataReaderConverter.ToList(reader, typeof(T)).Cast<T>().ToList();

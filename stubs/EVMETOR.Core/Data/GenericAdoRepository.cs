@@ -1,8 +1,6 @@
 // Stands in for the maker's framework (EVMETOR.Core.Data): the ADO.NET repository of a mapped entity.
-using System;
 using System.Data;
 using System.Linq;
-using EVMETOR.Core.Data.Mapping;
 
 namespace EVMETOR.Core.Data
 {
@@ -23,13 +21,7 @@ namespace EVMETOR.Core.Data
 
         public T GetById(T keyEntity)
         {
-            if (keyEntity == null) throw new ArgumentNullException(nameof(keyEntity));
-
-            var mapping = EntityMappingCollection.Find(typeof(T));
-            if (mapping == null)
-                throw new InvalidOperationException(string.Format("No entity mapping is registered for {0}.", typeof(T).FullName));
-
-            var sql = mapping.SelectUniqueSql;
+            var sql = QueryMapping.Of(typeof(T)).SelectUniqueSql;
             return _helper.ExecuteQueryAsList<T>(sql, CommandType.Text, _helper.GetParametersFromEntity(keyEntity, sql)).FirstOrDefault();
         }
     }

@@ -120,18 +120,6 @@ namespace EVMETOR.Core.Data
             });
         }
 
-        /// <summary>Rows as instances of type (for callers that only know the type at run time).</summary>
-        internal List<object> QueryObjects(Type type, string cmdText, params DbParameter[] paras)
-        {
-            return Execute(cmdText, CommandType.Text, paras, cmd =>
-            {
-                using (var reader = cmd.ExecuteReader())
-                {
-                    return DataReaderConverter.ToList(reader, type).ToList();
-                }
-            });
-        }
-
         /// <summary>A parameter holding value, typed after the property it is compared with or written to.</summary>
         internal static DbParameter CreateParameter(string name, object value, Type propertyType)
         {
@@ -262,21 +250,14 @@ namespace EVMETOR.Core.Data
             return char.IsLetterOrDigit(c) || c == '_' || c == '#' || c == '$';
         }
 
-        internal static DbType? DbTypeOf(Type type)
+        private static DbType? DbTypeOf(Type type)
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
             if (type == typeof(string)) return DbType.String;
             if (type == typeof(decimal)) return DbType.Decimal;
             if (type == typeof(int)) return DbType.Int32;
-            if (type == typeof(long)) return DbType.Int64;
-            if (type == typeof(short)) return DbType.Int16;
-            if (type == typeof(byte)) return DbType.Byte;
             if (type == typeof(bool)) return DbType.Boolean;
             if (type == typeof(DateTime)) return DbType.DateTime;
-            if (type == typeof(double)) return DbType.Double;
-            if (type == typeof(float)) return DbType.Single;
-            if (type == typeof(Guid)) return DbType.Guid;
-            if (type == typeof(byte[])) return DbType.Binary;
             return null;
         }
 

@@ -34,20 +34,10 @@ namespace EVMETOR.Core.Data
             _mapping = mapping;
         }
 
-        public JoinClause<T> MakeJoin()
+        /// <summary>The join step of the chain; the project joins no other table.</summary>
+        public FromClause<T> MakeJoin()
         {
-            return new JoinClause<T>(_mapping);
-        }
-    }
-
-    /// <summary>The join step of the chain; the project joins no other table.</summary>
-    public class JoinClause<T>
-    {
-        private readonly EntityMapping _mapping;
-
-        internal JoinClause(EntityMapping mapping)
-        {
-            _mapping = mapping;
+            return this;
         }
 
         public SelectClause<T> MakeSelect()
@@ -56,6 +46,7 @@ namespace EVMETOR.Core.Data
         }
     }
 
+    /// <summary>The select list; the entity types named in it are all mapped on the table of the FROM clause.</summary>
     public class SelectClause<T>
     {
         private readonly EntityMapping _mapping;
@@ -70,7 +61,7 @@ namespace EVMETOR.Core.Data
         /// <summary>Every mapped column of TE, each named after its property.</summary>
         public SelectClause<TE> Select<TE>(Expression<Func<TE, TE>> allColumns)
         {
-            var mapping = QueryMapping.SameTable(_mapping, typeof(TE));
+            var mapping = QueryMapping.Of(typeof(TE));
             _columns.AddRange(mapping.PropertyMappingCollection.Select(p => string.Format("[{0}] AS [{1}]", p.ColumnName, p.Property.Name)));
             return new SelectClause<TE>(mapping, _columns);
         }
@@ -78,7 +69,7 @@ namespace EVMETOR.Core.Data
         /// <summary>The column of one property, named alias.</summary>
         public SelectClause<TE> Select<TE, TP>(string alias, Expression<Func<TE, TP>> column)
         {
-            var mapping = QueryMapping.SameTable(_mapping, typeof(TE));
+            var mapping = QueryMapping.Of(typeof(TE));
             _columns.Add(string.Format("[{0}] AS [{1}]", QueryMapping.Column(mapping, column).ColumnName, alias));
             return new SelectClause<TE>(mapping, _columns);
         }
@@ -90,14 +81,10 @@ namespace EVMETOR.Core.Data
             return this;
         }
 
-        /// <summary>Ends the select list (all mapped columns when nothing was selected); the parameters are made for helper's database.</summary>
+        /// <summary>Ends the select list.</summary>
         public WhereClause<T> MakeWhere(IDatabaseHelper helper)
         {
-            if (helper == null) throw new ArgumentNullException(nameof(helper));
-            var columns = _columns.Count > 0
-                ? _columns
-                : _mapping.PropertyMappingCollection.Select(p => string.Format("[{0}] AS [{1}]", p.ColumnName, p.Property.Name)).ToList();
-            return new WhereClause<T>(_mapping, string.Format("SELECT {0} FROM [{1}]", string.Join(", ", columns), _mapping.TableName));
+            return new WhereClause<T>(string.Format("SELECT {0} FROM [{1}]", string.Join(", ", _columns), _mapping.TableName));
         }
     }
 
@@ -120,45 +107,14 @@ namespace EVMETOR.Core.Data
         /// </summary>
         public WhereClause Where(string condition)
         {
-            var text = (condition ?? string.Empty).Trim();
-            if (text.Length == 0) return this;
-
-            var connector = LeadingConnector(text);
+            var text = condition.Trim();
+            var connector = new[] { "and", "or" }.FirstOrDefault(c => text.Length > c.Length
+                && text.StartsWith(c, StringComparison.OrdinalIgnoreCase) && (char.IsWhiteSpace(text[c.Length]) || text[c.Length] == '('));
             if (_conditions.Length == 0)
-            {
                 _conditions.Append(connector == null ? text : text.Substring(connector.Length).TrimStart());
-            }
             else
-            {
                 _conditions.Append(connector == null ? " AND " : " ").Append(text);
-            }
             return this;
-        }
-
-        private static string LeadingConnector(string text)
-        {
-            foreach (var connector in new[] { "and", "or" })
-            {
-                if (text.Length > connector.Length
-                    && text.StartsWith(connector, StringComparison.OrdinalIgnoreCase)
-                    && (char.IsWhiteSpace(text[connector.Length]) || text[connector.Length] == '('))
-                    return text.Substring(0, connector.Length);
-            }
-            return null;
-        }
-
-        /// <summary>Adds "column op @pN" with the value as parameter @pN (N = the parameter count); a null value compares with IS NULL.</summary>
-        internal void AddComparison(PropertyMapping column, WhereOperator op, object value)
-        {
-            if (op != WhereOperator.Equal) throw new NotSupportedException("Operator " + op + " is not supported.");
-            if (value == null)
-            {
-                Where(string.Format("[{0}] IS NULL", column.ColumnName));
-                return;
-            }
-            var name = string.Format("@p{0}", Parameters.Count);
-            Parameters.Add(MsSqlHelper.CreateParameter(name, value, column.Property.PropertyType));
-            Where(string.Format("[{0}] = {1}", column.ColumnName, name));
         }
 
         public override string ToString()
@@ -169,12 +125,9 @@ namespace EVMETOR.Core.Data
 
     public class WhereClause<T> : WhereClause
     {
-        private readonly EntityMapping _mapping;
-
-        internal WhereClause(EntityMapping mapping, string selectSql)
+        internal WhereClause(string selectSql)
             : base(selectSql)
         {
-            _mapping = mapping;
         }
 
         /// <summary>column = the value of the same property of sample.</summary>
@@ -183,13 +136,13 @@ namespace EVMETOR.Core.Data
             return Where(WhereOperator.Equal, sample, column);
         }
 
-        /// <summary>column (op) the value of the same property of sample.</summary>
+        /// <summary>"column = @pN" with the value of the same property of sample as parameter @pN (N = the parameter count).</summary>
         public WhereClause<T> Where<TE, TP>(WhereOperator op, TE sample, Expression<Func<TE, TP>> column)
         {
-            if (sample == null) throw new ArgumentNullException(nameof(sample));
-            var mapping = QueryMapping.SameTable(_mapping, typeof(TE));
-            var property = QueryMapping.Column(mapping, column);
-            AddComparison(property, op, property.Property.GetValue(sample, null));
+            var property = QueryMapping.Column(QueryMapping.Of(typeof(TE)), column);
+            var name = string.Format("@p{0}", Parameters.Count);
+            Parameters.Add(MsSqlHelper.CreateParameter(name, property.Property.GetValue(sample, null), property.Property.PropertyType));
+            Where(string.Format("[{0}] = {1}", property.ColumnName, name));
             return this;
         }
     }
@@ -204,26 +157,11 @@ namespace EVMETOR.Core.Data
             return mapping;
         }
 
-        /// <summary>The mapping of type, which must be on the table of the FROM clause (no join is made).</summary>
-        internal static EntityMapping SameTable(EntityMapping from, Type type)
-        {
-            var mapping = Of(type);
-            if (!string.Equals(mapping.TableName, from.TableName, StringComparison.OrdinalIgnoreCase))
-                throw new NotSupportedException(string.Format("{0} is not on table {1} of the FROM clause.", type.FullName, from.TableName));
-            return mapping;
-        }
-
+        /// <summary>The mapped property that column (x => x.Property) names.</summary>
         internal static PropertyMapping Column(EntityMapping mapping, LambdaExpression column)
         {
-            var body = column.Body;
-            while (body.NodeType == ExpressionType.Convert || body.NodeType == ExpressionType.ConvertChecked)
-                body = ((UnaryExpression)body).Operand;
-            var member = body as MemberExpression;
-            var property = member == null ? null
-                : mapping.PropertyMappingCollection.FirstOrDefault(p => p.Property.Name == member.Member.Name);
-            if (property == null)
-                throw new ArgumentException(string.Format("{0} does not name a mapped property of {1}.", column, mapping.EntityType.FullName));
-            return property;
+            var name = ((MemberExpression)column.Body).Member.Name;
+            return mapping.PropertyMappingCollection.First(p => p.Property.Name == name);
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stands in for the maker's framework (EVMETOR.Core.Utils): XML serialisation of settings objects.
-using System;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -12,8 +11,6 @@ namespace EVMETOR.Core.Utils
         /// <summary>The object as XML (XmlSerializer: public read/write properties, [XmlIgnore] left out), UTF-8, indented.</summary>
         public static string SerializeObjectToXml(object obj)
         {
-            if (obj == null) throw new ArgumentNullException(nameof(obj));
-
             var serializer = new XmlSerializer(obj.GetType());
             var settings = new XmlWriterSettings { Encoding = new UTF8Encoding(false), Indent = true };
             using (var stream = new MemoryStream())

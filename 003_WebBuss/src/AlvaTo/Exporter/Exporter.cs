@@ -10,8 +10,8 @@ namespace AlvaTo.Exporter
 {
     /// <summary>
     /// 通用导出：takes the data of the request (IDataGetter), lets the export (IExport) write the
-    /// file, passes it through the compressor (ICompress) and sends it as a download. With no data or
-    /// no export there is nothing to send, and the answer is 204 No Content.
+    /// file, passes it through the compressor (ICompress) and sends it as a download. With no data
+    /// there is nothing to send, and the answer is 204 No Content.
     /// Request fields: dataAction, dataParams (MvcData), titles (the grid's column rows
     /// [[{field, title, rowspan, colspan, hidden, exportVarChar}]]), fileName, fileType (xls or xlsx).
     /// </summary>
@@ -40,7 +40,7 @@ namespace AlvaTo.Exporter
         {
             var context = HttpContext.Current;
             var data = _dataGetter.GetData(context);
-            if (data == null || _export == null)
+            if (data == null)
             {
                 context.Response.StatusCode = 204;
                 return;

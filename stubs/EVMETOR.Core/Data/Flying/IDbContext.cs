@@ -15,7 +15,7 @@ namespace EVMETOR.Core.Data.Flying
         /// <summary>Deletes the row of the mapped type T whose primary key equals key.</summary>
         void DeleteByKey<T>(object key);
 
-        /// <summary>The rows of the mapped type T; leading Where filters that compare properties with values run in SQL, the rest in memory.</summary>
+        /// <summary>The rows of the mapped type T, read when Query is called; the query's operators then run on them in memory.</summary>
         IQueryable<T> Query<T>();
     }
 }

@@ -67,8 +67,6 @@ namespace EVMETOR.Core.Data.Mapping
         public PropertyInfo Property { get; }
         public string ColumnName { get; internal set; }
         public bool IsPrimaryKey { get; internal set; }
-        internal bool IsRequired { get; set; }
-        internal int MaxLength { get; set; }
         internal bool HasValueOnEmptyString { get; set; }
         internal object EmptyStringValue { get; set; }
 

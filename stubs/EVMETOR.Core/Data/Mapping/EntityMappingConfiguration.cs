@@ -20,24 +20,13 @@ namespace EVMETOR.Core.Data.Mapping
 
         protected void Table(string tableName)
         {
-            if (string.IsNullOrWhiteSpace(tableName)) throw new ArgumentException("A table name is required.", nameof(tableName));
-            _tableName = tableName.Trim();
+            _tableName = tableName;
         }
 
+        /// <summary>The property that property (x => x.Property) names.</summary>
         protected PropertyMappingConfiguration Property<TProperty>(Expression<Func<T, TProperty>> property)
         {
-            if (property == null) throw new ArgumentNullException(nameof(property));
-
-            var body = property.Body;
-            while (body.NodeType == ExpressionType.Convert || body.NodeType == ExpressionType.ConvertChecked)
-                body = ((UnaryExpression)body).Operand;
-            var member = body as MemberExpression;
-            var info = member == null ? null : member.Member as PropertyInfo;
-            if (info == null || member.Expression != property.Parameters[0])
-                throw new ArgumentException("The expression must name a property of " + typeof(T).FullName + ".", nameof(property));
-
-            // The property as seen from T, so that GetValue/SetValue work on T's instances.
-            info = typeof(T).GetProperty(info.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) ?? info;
+            var info = (PropertyInfo)((MemberExpression)property.Body).Member;
             return new PropertyMappingConfiguration(new PropertyMapping(info), AddProperty);
         }
 
@@ -50,7 +39,6 @@ namespace EVMETOR.Core.Data.Mapping
         /// <summary>Builds the EntityMapping from the columns added so far and registers it for T.</summary>
         protected void AddToEntityMapping()
         {
-            if (_tableName == null) throw new InvalidOperationException("Table(...) was not called for " + typeof(T).FullName + ".");
             EntityMappingCollection.Mappings[typeof(T).FullName] = new EntityMapping(typeof(T), _tableName, _properties.ToList());
         }
     }
@@ -69,20 +57,19 @@ namespace EVMETOR.Core.Data.Mapping
 
         public PropertyMappingConfiguration HasColumnName(string columnName)
         {
-            if (string.IsNullOrWhiteSpace(columnName)) throw new ArgumentException("A column name is required.", nameof(columnName));
-            _mapping.ColumnName = columnName.Trim();
+            _mapping.ColumnName = columnName;
             return this;
         }
 
+        /// <summary>Nothing here checks values against the declared column: the required flag is not kept.</summary>
         public PropertyMappingConfiguration HasRequired(bool required = true)
         {
-            _mapping.IsRequired = required;
             return this;
         }
 
+        /// <summary>Nothing here checks values against the declared column: the length is not kept.</summary>
         public PropertyMappingConfiguration HasMaxLength(int maxLength)
         {
-            _mapping.MaxLength = maxLength;
             return this;
         }
 
