@@ -19,7 +19,7 @@
 //     a table CONSTRAINT ... PRIMARY KEY (...) written without the comma before it gets the comma.
 //  9. sysobjects / syscolumns   -> a derived table over sqlite_master (id = lower-case object name,
 //     type 'U' table, 'V' view); object_id('t') -> that id, or NULL if t does not exist.
-// Control flow (IF [NOT] EXISTS(...) ... [ELSE ...], BEGIN ... END) is run by StandInCommand (TSqlBatch).
+// Control flow (IF [NOT] EXISTS(...) ... [ELSE ...], BEGIN ... END) is run by Session (TSqlBatch).
 using System;
 using System.Collections.Generic;
 using System.Linq;

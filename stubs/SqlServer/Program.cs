@@ -1,0 +1,10 @@
+namespace SqlServerStandIn
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            return 0;
+        }
+    }
+}

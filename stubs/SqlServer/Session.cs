@@ -1,0 +1,229 @@
+// Stand-in for SQL Server: one client session of the stand-in server (TdsServer.cs). It has its own SQLite
+// connection on the database file, so its transaction and its # and ## temp tables belong to it alone.
+// A batch runs statement by statement (TSqlBatch), each rewritten only where SQLite cannot parse it
+// (TSqlRewriter); IF/ELSE and BEGIN..END are run here. Each statement gives back its rows or its row count.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using System.Linq;
+using Mono.Data.Sqlite;
+
+namespace SqlServerStandIn
+{
+    /// <summary>What one statement gave back: a result set, or the rows it changed (Count, -1 when it changes none).</summary>
+    internal sealed class StatementResult
+    {
+        public string Verb;
+        public ResultSet Rows;
+        public int Count = -1;
+    }
+
+    internal sealed class ResultSet
+    {
+        public string[] Names;
+        public string[] DeclaredTypes;
+        public List<object[]> Rows = new List<object[]>();
+    }
+
+    internal sealed partial class Session : IDisposable
+    {
+        static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+        readonly SqliteConnection _db;
+        SqliteTransaction _transaction;
+
+        public Session(string file)
+        {
+            TSqlFunctions.Register();
+            // SQL Server waits for locks; SQLite gives up at once unless told to wait (seconds)
+            _db = new SqliteConnection("Data Source=" + file + ";Default Timeout=30");
+            _db.Open();
+            using (var cmd = _db.CreateCommand())
+            {
+                cmd.CommandText = "PRAGMA busy_timeout = 30000";
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        public bool InTransaction => _transaction != null;
+
+        public void Begin()
+        {
+            if (_transaction != null) throw new SqlError(266, "Transaction count after EXECUTE indicates a mismatching number of BEGIN and COMMIT statements.");
+            _transaction = _db.BeginTransaction();
+        }
+
+        public void Commit()
+        {
+            if (_transaction == null) throw new SqlError(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION.");
+            _transaction.Commit();
+            _transaction.Dispose();
+            _transaction = null;
+        }
+
+        public void Rollback()
+        {
+            if (_transaction == null) throw new SqlError(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
+            _transaction.Rollback();
+            _transaction.Dispose();
+            _transaction = null;
+        }
+
+        /// <summary>A pooled connection taken again: its transaction is rolled back (unless kept) and its temp tables go.</summary>
+        public void Reset(bool keepTransaction)
+        {
+            if (!keepTransaction && _transaction != null) Rollback();
+            var temps = new List<string>();
+            using (var cmd = Command("SELECT name FROM sqlite_temp_master WHERE type = 'table'", null))
+            using (var reader = cmd.ExecuteReader())
+                while (reader.Read()) temps.Add(reader.GetString(0));
+            foreach (var name in temps)
+                using (var cmd = Command("DROP TABLE temp.\"" + name.Replace("\"", "\"\"") + "\"", null)) cmd.ExecuteNonQuery();
+        }
+
+        /// <summary>Runs a T-SQL batch with its parameters; the results of its statements, in order.</summary>
+        public List<StatementResult> Execute(string sql, IList<DbParameter> parameters)
+        {
+            var results = new List<StatementResult>();
+            Interpret(TSqlBatch.Parse(sql ?? string.Empty), parameters, results);
+            return results;
+        }
+
+        void Interpret(List<BatchNode> nodes, IList<DbParameter> parameters, List<StatementResult> results)
+        {
+            foreach (var node in nodes)
+            {
+                if (node is IfNode ifNode)
+                {
+                    var condition = "SELECT CASE WHEN " + TSqlRewriter.Rewrite(ifNode.Condition) + " THEN 1 ELSE 0 END";
+                    bool holds;
+                    using (var cmd = Command(condition, parameters)) holds = Convert.ToInt64(cmd.ExecuteScalar(), Inv) == 1;
+                    if (holds) Interpret(ifNode.Then, parameters, results);
+                    else if (ifNode.Else != null) Interpret(ifNode.Else, parameters, results);
+                    continue;
+                }
+                var tokens = ((StatementNode)node).Tokens;
+                var verb = tokens.FirstOrDefault(t => !t.Trivia)?.Text.ToUpperInvariant();
+                if (verb == null || verb == "SET" && IsSessionOption(tokens)) continue;
+                if (TrySelectInto(tokens, parameters, results)) continue;
+                using (var cmd = Command(TSqlRewriter.Rewrite(tokens), parameters))
+                using (var reader = cmd.ExecuteReader())
+                {
+                    do
+                    {
+                        if (reader.FieldCount > 0) results.Add(new StatementResult { Verb = "SELECT", Rows = Read(reader) });
+                    } while (reader.NextResult());
+                    if (verb == "INSERT" || verb == "UPDATE" || verb == "DELETE")
+                        results.Add(new StatementResult { Verb = verb, Count = Math.Max(reader.RecordsAffected, 0) });
+                }
+            }
+        }
+
+        /// <summary>SET NOCOUNT, SET ANSI_..., SET TRANSACTION ISOLATION LEVEL and the like: session options SQLite has no use for.</summary>
+        static bool IsSessionOption(List<Token> tokens)
+        {
+            var second = tokens.Where(t => !t.Trivia).Skip(1).FirstOrDefault();
+            return second != null && second.Kind == TokenKind.Word && !second.Text.StartsWith("@");
+        }
+
+        static ResultSet Read(SqliteDataReader reader)
+        {
+            var set = new ResultSet { Names = new string[reader.FieldCount], DeclaredTypes = new string[reader.FieldCount] };
+            for (int i = 0; i < reader.FieldCount; i++)
+            {
+                set.Names[i] = reader.GetName(i);
+                set.DeclaredTypes[i] = reader.GetDataTypeName(i);
+            }
+            while (reader.Read())
+            {
+                var values = new object[reader.FieldCount];
+                for (int i = 0; i < values.Length; i++)
+                {
+                    // a value SQLite holds in another type than the column declares comes back as it is held
+                    try { values[i] = reader.GetValue(i); }
+                    catch (FormatException) { values[i] = reader.GetString(i); }
+                    catch (InvalidCastException) { values[i] = reader.GetString(i); }
+                }
+                set.Rows.Add(values);
+            }
+            return set;
+        }
+
+        internal SqliteCommand Command(string sql, IList<DbParameter> parameters)
+        {
+            var cmd = new SqliteCommand(sql, _db) { CommandTimeout = 3600, Transaction = _transaction };
+            if (parameters != null)
+                foreach (var p in parameters)
+                {
+                    if (p.Direction == ParameterDirection.ReturnValue) continue;
+                    var name = p.ParameterName ?? string.Empty;
+                    cmd.Parameters.Add(new SqliteParameter(name.StartsWith("@") ? name : "@" + name, ConvertValue(p)));
+                }
+            return cmd;
+        }
+
+        /// <summary>The value of p for SQLite, converted as SQL Server converts it to p's type.</summary>
+        internal static object ConvertValue(DbParameter p)
+        {
+            object v = p.Value;
+            if (v == null || v is DBNull) return DBNull.Value;
+            if (v is Enum) v = Convert.ChangeType(v, Enum.GetUnderlyingType(v.GetType()), Inv);
+            switch (p.DbType)
+            {
+                case DbType.DateTime:
+                case DbType.DateTime2:
+                case DbType.Date:
+                    {
+                        DateTime d;
+                        if (v is DateTime dt) d = dt;
+                        else if (v is string s && string.IsNullOrWhiteSpace(s)) d = new DateTime(1900, 1, 1);   // SQL Server reads '' as 1900-01-01
+                        else if (!TSqlFunctions.TryDate(v, out d))
+                            throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
+                        return p.DbType == DbType.Date ? d.ToString("yyyy-MM-dd", Inv) : TSqlFunctions.FormatDate(d);
+                    }
+                case DbType.Byte:
+                case DbType.Int16:
+                case DbType.Int32:
+                case DbType.Int64:
+                    if (v is bool b1) return b1 ? 1L : 0L;
+                    return Convert.ToInt64(v is string s1 ? s1.Trim() : v, Inv);
+                case DbType.Decimal:
+                case DbType.Currency:
+                case DbType.Double:
+                case DbType.Single:
+                    {
+                        if (v is bool b2) return b2 ? 1L : 0L;
+                        if (v is double || v is float) return Convert.ToDouble(v, Inv);
+                        var dec = Convert.ToDecimal(v is string s2 ? s2.Trim() : v, Inv);
+                        if (dec == decimal.Truncate(dec) && dec >= long.MinValue && dec <= long.MaxValue) return (long)dec;
+                        return (double)dec;
+                    }
+                case DbType.Boolean:
+                    return Convert.ToBoolean(v, Inv) ? 1L : 0L;
+                default:
+                    if (v is DateTime dt4) return TSqlFunctions.FormatDate(dt4);
+                    if (v is decimal m) return m == decimal.Truncate(m) ? (object)(long)m : (double)m;
+                    return v;
+            }
+        }
+
+        public void Dispose()
+        {
+            _transaction?.Dispose();
+            _db.Dispose();
+        }
+    }
+
+    /// <summary>An error as SQL Server reports it: its number and message (sent back as an ERROR token).</summary>
+    internal sealed class SqlError : Exception
+    {
+        public int Number { get; }
+        public byte Class { get; }
+        public SqlError(int number, string message, byte @class = 16) : base(message)
+        {
+            Number = number;
+            Class = @class;
+        }
+    }
+}
