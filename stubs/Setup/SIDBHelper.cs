@@ -1,11 +1,10 @@
 // Stand-in for the installer's SQL Server helpers (SIDBHelper runs statements on the customer's database, SISqlServer
-// names the server). Statements run for real: on SQL Server through SqlClient, or, when the server name is a SQLite
-// file (*.db), on the SQL Server stand-in (stubs/SqlServer, SqlServerStandIn.StandIn).
+// names the server). Statements run for real on SQL Server through SqlClient (on this machine the SQL Server
+// stand-in, stubs/SqlServer, serves it).
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
-using SqlServerStandIn;
 
 namespace WebBussSetup
 {
@@ -13,7 +12,7 @@ namespace WebBussSetup
     {
         public static string ServerName { get; set; } = "";
 
-        /// <summary>The server's version text, e.g. "10.50.1600.1" (the stand-in answers with its SQLite version).</summary>
+        /// <summary>The server's version text, e.g. "10.50.1600.1" .</summary>
         public static string GetServerVersion(bool master)
         {
             using (DbConnection conn = SIDBHelper.Open())
@@ -38,7 +37,7 @@ namespace WebBussSetup
             b["User ID"] = UserName;
             b["Password"] = Password;
             string cs = b.ConnectionString;
-            DbConnection conn = StandIn.Handles(cs) ? StandIn.CreateConnection(cs) : new SqlConnection(cs);
+            DbConnection conn = new SqlConnection(cs);
             conn.Open();
             return conn;
         }

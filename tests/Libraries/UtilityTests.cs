@@ -6,6 +6,7 @@ using System.Linq;
 using AlvaTo.Utils;
 using EVMETOR.Core.Data;
 using MimeLio;
+using Backend.Tests.SqlServer;
 using Xunit;
 
 namespace Backend.Tests.Libraries
@@ -27,17 +28,15 @@ namespace Backend.Tests.Libraries
         [Fact]
         public void PagedSqlReturnsTheRequestedRowsAndTheTotal()
         {
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
-            File.WriteAllBytes(file, new byte[0]);
-            try
+            using (var db = new FreshDatabase())
             {
-                IDatabaseHelper helper = new MsSqlHelper("Data Source=" + file);
-                helper.ExecuteNonQuery("CREATE TABLE t_bd_item_info (item_no varchar(20))", CommandType.Text);
+                IDatabaseHelper helper = new MsSqlHelper(db.ConnectionString);
+                helper.ExecuteNonQuery("CREATE TABLE t_paged_item (item_no varchar(20))", CommandType.Text);
                 foreach (var no in new[] { "05", "01", "04", "02", "03" })
                 {
-                    helper.ExecuteNonQuery("INSERT INTO t_bd_item_info (item_no) VALUES (@item_no)", CommandType.Text, new SqlParameter("@item_no", no));
+                    helper.ExecuteNonQuery("INSERT INTO t_paged_item (item_no) VALUES (@item_no)", CommandType.Text, new SqlParameter("@item_no", no));
                 }
-                var sql = "SELECT ROW_NUMBER() OVER(ORDER BY item_no) AS nums, item_no FROM t_bd_item_info WHERE item_no LIKE @item_no"
+                var sql = "SELECT ROW_NUMBER() OVER(ORDER BY item_no) AS nums, item_no FROM t_paged_item WHERE item_no LIKE @item_no"
                     .StringToPagedDataSql();
                 var paras = new[] { new SqlParameter("@item_no", "0".LikeQueryDefault()), new SqlParameter("@begin", 3), new SqlParameter("@end", 4) };
 
@@ -46,10 +45,6 @@ namespace Backend.Tests.Libraries
 
                 Assert.Equal(5, total);
                 Assert.Equal(new[] { "03", "04" }, page.Rows.Cast<DataRow>().Select(r => r["item_no"].ToString()));
-            }
-            finally
-            {
-                File.Delete(file);
             }
         }
     }

@@ -47,7 +47,7 @@ namespace Backend.Tests.Setup
                 using (user = new User(f =>
                     f is FrmCustName ? () => { User.Type(f, "txtCustName", cust); User.Click(f, "btnOK"); } :
                     f is FrmStart ? () => { guid = SetupConfig.ProductGuid; User.Type(f, "txtLocation", s.Site(slot)); User.Type(f, "txtSitePort", port.ToString()); User.Click(f, "btnNext"); } :
-                    f is FrmDB ? () => { User.Type(f, "txtServer", s.Db); User.Type(f, "txtDBName", "shop"); User.Type(f, "txtDBUsrPwd", "secret"); User.Click(f, "btnInstall"); } :
+                    f is FrmDB ? () => { User.Type(f, "txtServer", s.Server.Address); User.Type(f, "txtDBName", "shop"); User.Type(f, "txtDBUsrPwd", "secret"); User.Click(f, "btnInstall"); } :
                     (Action)null))
                 {
                     User.Click(loc, "lc" + slot);
@@ -110,14 +110,14 @@ namespace Backend.Tests.Setup
             Assert.Equal(17, Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Uninstall.Substring(19) + guid).ValueCount);
             XElement config = XElement.Parse(WebConfig(s, 1));
             string conn = (string)config.Descendants("add").Single(a => (string)a.Attribute("name") == "DefaultConnection").Attribute("connectionString");
-            Assert.Contains("Data Source=" + s.Db + ";database=shop;User ID=" + AlvaTo.Utils.SIEncrypt.DESEncrypt("sa") + ";", conn);
+            Assert.Contains("Data Source=" + s.Server.Address + ";database=shop;User ID=" + AlvaTo.Utils.SIEncrypt.DESEncrypt("sa") + ";", conn);
             Assert.Equal("ISSYYTV3", (string)config.Descendants("add").Single(a => (string)a.Attribute("key") == "SysKey").Attribute("value"));
             Assert.Equal(".ASPXAUTH_28081", (string)config.Descendants("forms").Single().Attribute("name"));
             int port;
             Assert.True(SIIisHelper.IsWebsiteExist("WebBuss_ACMESHOP", out port));
             Assert.Equal(28081, port);
             Assert.True(File.Exists(Shortcut));
-            SIDBHelper.Server = s.Db;
+            SIDBHelper.Server = s.Server.Address;
             Assert.Equal("http://127.0.0.1:28081", SIDBHelper.GetSingle("select sys_var_value from t_sys_system where sys_var_id = 'web_serverip'"));
             Manage("btnUninstall");
         }

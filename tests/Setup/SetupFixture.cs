@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Ionic.Zip;
+using Backend.Tests.SqlServer;
 using WebBussSetup;
 using Xunit;
 
@@ -25,6 +26,7 @@ namespace Backend.Tests.Setup
         private readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
         private readonly Thread _ui;
         private bool _stuck;
+        private readonly List<StandInServer> _servers = new List<StandInServer>();
 
         public SetupFixture()
         {
@@ -76,6 +78,7 @@ namespace Backend.Tests.Setup
             SetupConfig.DBUser = "";
             SISqlServer.ServerName = "";
             Scene scene = new Scene(dir);
+            _servers.Add(scene.Server);
             scene.Pack("version 1");
             return scene;
         }
@@ -83,6 +86,7 @@ namespace Backend.Tests.Setup
         public void Dispose()
         {
             _work.CompleteAdding();
+            _servers.ForEach(server => server.Dispose());
             if (_xvfb != null && !_xvfb.HasExited) _xvfb.Kill();
             try { Directory.Delete(Root, true); } catch (IOException) { }
             // Mono has no Favorites folder, so the installer's favourite lands at the file system root.
@@ -93,22 +97,16 @@ namespace Backend.Tests.Setup
     public sealed class Scene
     {
         public readonly string Dir;
-        public string Db => Path.Combine(Dir, "shop.db");
+        public readonly StandInServer Server;
         public string Site(int slot) => Path.Combine(Dir, "WebLC" + slot);
         public static string Cab => Path.Combine(Application.StartupPath, "Data1.cab");
 
-        /// <summary>The customer's database: a fresh SQL Server stand-in file (stubs/SqlServer/make-db.sh).</summary>
+        /// <summary>The customer's database shop: a fresh SQL Server stand-in database (make-db.sh) on its own stand-in server.</summary>
         public Scene(string dir)
         {
             Dir = dir;
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "stubs", "SqlServer", "make-db.sh"))) repo = Path.GetDirectoryName(repo.TrimEnd('/'));
-            using (Process p = Process.Start(new ProcessStartInfo("sh", "\"" + Path.Combine(repo, "stubs", "SqlServer", "make-db.sh") + "\" \"" + Db + "\"") { UseShellExecute = false, RedirectStandardOutput = true }))
-            {
-                p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                Assert.Equal(0, p.ExitCode);
-            }
+            StandInServer.MakeDatabase(Path.Combine(Dir, "shop.db"));
+            Server = new StandInServer(Dir);
         }
 
         /// <summary>Data1.cab next to the running installer: a site with web.config, a page and the installer under Install/.</summary>

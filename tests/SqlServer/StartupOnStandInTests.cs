@@ -52,7 +52,7 @@ namespace Backend.Tests.SqlServer
             new DatabaseUpgradeTask().Execute();
 
             Assert.Equal("20190417", EVMETORContext.LastBaseVersion);
-            Assert.Equal(5L, Scalar(@"select count(*) from sqlite_master where type = 'table' and name in
+            Assert.Equal(5L, Scalar(@"select count(*) from sysobjects where type = 'U' and name in
                 ('t_web_version_log', 't_web_supp_sheet_detail_info', 't_web_article', 't_web_article_read', 't_web_article_comment')"));
             Assert.Equal("2.09.06.1", Scalar("select sys_var_value from t_sys_system where sys_var_id = 'web_version'"));
             var logged = Convert.ToInt64(Scalar("select count(*) from t_web_version_log where web_sys_name = 'web_issyytv3'"));
@@ -63,7 +63,7 @@ namespace Backend.Tests.SqlServer
 
             Assert.Equal("2.09.06.1", EVMETORContext.LastUpdateVersion.ToString());
             Assert.Equal(logged + 1, Convert.ToInt64(Scalar("select count(*) from t_web_version_log")));
-            Assert.Equal("2.09.06.1", Scalar("select prevVersionNo from t_web_version_log order by flowId desc limit 1"));
+            Assert.Equal("2.09.06.1", Scalar("select top 1 prevVersionNo from t_web_version_log order by flowId desc"));
         }
 
         [Theory]

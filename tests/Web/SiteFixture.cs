@@ -11,6 +11,7 @@ using System.Web.Security;
 using System.Xml.Linq;
 using AlvaTo.Models.Sys;
 using AlvaTo.Utils;
+using Backend.Tests.SqlServer;
 using Xunit;
 
 namespace Backend.Tests.Web
@@ -28,6 +29,8 @@ namespace Backend.Tests.Web
         public string BaseUrl { get; }
         public string SiteRoot { get; }
         public string Database => Path.Combine(SiteRoot, "App_Data", "WebBuss.db");
+        /// <summary>What start-site.sh and the servers it started print (the SQL Server stand-in's console among them).</summary>
+        public string LogFile => Path.Combine(_work, "site.log");
 
         public SiteFixture()
         {
@@ -38,16 +41,20 @@ namespace Backend.Tests.Web
             SiteRoot = Path.Combine(_work, "site");
             Copy(Path.Combine(repo, "003_WebBuss", "src"), SiteRoot);
 
-            var webPort = FreePort();
-            var fastCgiPort = FreePort();
+            var webPort = StandInServer.FreePort();
+            var fastCgiPort = StandInServer.FreePort();
+            var sqlPort = StandInServer.FreePort();
+            var config = Path.Combine(SiteRoot, "Web.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("Data Source=127.0.0.1,1433;", "Data Source=127.0.0.1," + sqlPort + ";"));
             BaseUrl = "http://127.0.0.1:" + webPort;
-            var start = new ProcessStartInfo("bash", "-c \"exec bash scripts/start-site.sh > '" + Path.Combine(_work, "site.log") + "' 2>&1\"")
+            var start = new ProcessStartInfo("bash", "-c \"exec bash scripts/start-site.sh > '" + LogFile + "' 2>&1\"")
             {
                 WorkingDirectory = repo,
                 UseShellExecute = false
             };
             start.EnvironmentVariables["WEB_PORT"] = webPort.ToString();
             start.EnvironmentVariables["FASTCGI_PORT"] = fastCgiPort.ToString();
+            start.EnvironmentVariables["SQL_PORT"] = sqlPort.ToString();
             start.EnvironmentVariables["SITE_ROOT"] = SiteRoot;
             // The site's own temp folder (ASP.NET compiles its views there), whatever other fixtures do to TEMP.
             start.EnvironmentVariables["TEMP"] = start.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(_work, "tmp")).FullName;
@@ -113,7 +120,7 @@ namespace Backend.Tests.Web
                     Thread.Sleep(1000);
                 }
             }
-            var log = File.ReadAllText(Path.Combine(_work, "site.log"));
+            var log = File.ReadAllText(LogFile);
             Dispose();
             throw new InvalidOperationException("The site did not start:\n" + log);
         }
@@ -126,15 +133,6 @@ namespace Backend.Tests.Web
                 _site.WaitForExit(30000);
             }
             try { Directory.Delete(_work, true); } catch (IOException) { }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static void Copy(string from, string to)

@@ -48,9 +48,13 @@ namespace Backend.Tests.Web
         public static string[] Column(JObject grid, string field) => grid["rows"].Select(r => (string)r[field]).ToArray();
 
         /// <summary>The site's error log (log4net, App_Data/Logs/error.log), read while the site writes it; "" before any error.</summary>
-        public static string ErrorLog(this SiteFixture site)
+        public static string ErrorLog(this SiteFixture site) => ReadShared(Path.Combine(site.SiteRoot, "App_Data", "Logs", "error.log"));
+
+        /// <summary>The console of the site's servers; the SQL Server stand-in names there each procedure call it refused.</summary>
+        public static string ServerLog(this SiteFixture site) => ReadShared(site.LogFile);
+
+        private static string ReadShared(string file)
         {
-            var file = Path.Combine(site.SiteRoot, "App_Data", "Logs", "error.log");
             if (!File.Exists(file)) return "";
             using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (var reader = new StreamReader(stream))

@@ -1,7 +1,7 @@
 // Stands in for the maker's framework (EVMETOR.Core.Data): the ADO.NET helper for SQL Server.
-// Every connection is opened by CreateConnection: the SQL Server stand-in (stubs/SqlServer) when the
-// connection string names a SQLite file, otherwise SqlClient. The callers' parameters (SqlParameter)
-// are copied into the command's own parameter type, and output values are copied back.
+// Every connection is a SqlConnection on the connection string (on this machine the SQL Server stand-in,
+// stubs/SqlServer, serves it). The callers' parameters (SqlParameter) are copied into the command, and
+// output values are copied back.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -10,7 +10,6 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Linq;
 using EVMETOR.Core.Data.Mapping;
-using SqlServerStandIn;
 
 namespace EVMETOR.Core.Data
 {
@@ -28,15 +27,9 @@ namespace EVMETOR.Core.Data
         /// <summary>Seconds a command may run (ADO.NET default 30).</summary>
         public int CommandTimeout { get; set; }
 
-        /// <summary>The one place where connections are made.</summary>
-        internal static DbConnection CreateConnection(string connectionString)
-        {
-            return StandIn.Handles(connectionString) ? StandIn.CreateConnection(connectionString) : new SqlConnection(connectionString);
-        }
-
         private DbConnection OpenConnection()
         {
-            var connection = CreateConnection(ConnectionString);
+            var connection = new SqlConnection(ConnectionString);
             try
             {
                 connection.Open();

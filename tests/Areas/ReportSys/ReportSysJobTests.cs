@@ -15,8 +15,8 @@ namespace Backend.Tests.Areas.ReportSys
     /// The report system (ReportSys area, jobs 51-63) over HTTP against the started site, signed in as the
     /// seeded report user R00001 (operator 1001; t_sys_report_web rows and picker data in
     /// stubs/SqlServer/seed_report.sql). The report data comes from the customer's stored procedures,
-    /// which the stand-in refuses: those tests read the refusal in the site's error log, which names the
-    /// procedure looked up for the page's Url and the parameters the service computed from the request.
+    /// which the stand-in does not hold (error 2812): those tests read the call in the stand-in's console,
+    /// which names the procedure looked up for the page's Url and the parameters the service computed from the request.
     /// </summary>
     [Collection("Web site")]
     public class ReportSysJobTests
@@ -62,9 +62,9 @@ namespace Backend.Tests.Areas.ReportSys
         /// <summary>The stored procedure call the stand-in refused while the request ran: its name and parameters.</summary>
         private Call Refused(string path, IDictionary<string, string> form)
         {
-            var before = _site.ErrorLog().Length;
+            var before = _site.ServerLog().Length;
             PostForm(path, form);
-            var match = Regex.Matches(_site.ErrorLog().Substring(before), @"does not run stored procedures \(they belong to the customer's database\): (\S+)([^\r\n]*)")
+            var match = Regex.Matches(_site.ServerLog().Substring(before), @"Msg 2812: Could not find stored procedure '[^']*'\. Call: (\S+)([^\r\n]*)")
                 .Cast<Match>().LastOrDefault();
             Assert.True(match != null, "no stored procedure reached the database for " + path);
             return new Call(match.Groups[1].Value, match.Groups[2].Value);

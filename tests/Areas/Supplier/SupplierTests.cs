@@ -95,7 +95,7 @@ namespace Backend.Tests.Areas.Supplier
         {
             Assert.Contains("经营方式：A", Text(Get("/Supplier/Home/PortalIndex")));
             var total = Post("/Supplier/Common/GetIndexTotal", new Dictionary<string, string> { ["branch"] = "001", ["type"] = "1" });
-            AssertReached(total, "/Supplier/Common/GetIndexTotal", "does not run stored procedures", "pr_rep_sale_total_query", "SCommonService.GetIndexTotal");
+            AssertReached(total, "/Supplier/Common/GetIndexTotal", "Could not find stored procedure 'pr_rep_sale_total_query'.", "SCommonService.GetIndexTotal");
             var chart = Post("/Supplier/Common/GetIndexChart", new Dictionary<string, string> { ["branch"] = "001" });
             AssertReached(chart, "/Supplier/Common/GetIndexChart", "pr_rep_sale_num_query", "SCommonService.GetIndexChart");
         }
