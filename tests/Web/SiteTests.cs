@@ -57,8 +57,9 @@ namespace Backend.Tests.Web
             var client = _site.SignedIn("R00001");
             Assert.Equal(HttpStatusCode.OK, Get(client, "/Home/Index").StatusCode);
             Assert.Equal("/", Location(Get(client, "/Account/LogOut")));
-            Assert.Equal("/account/quit", Location(Get(client, "/Home/Index")));
-            Assert.Contains("您已退出系统", Text(Get(client, "/Account/Quit")));
+            var quit = Location(Get(client, "/Home/Index"));
+            Assert.Equal("/account/quit", quit);
+            Assert.Contains("您已退出系统", Text(Get(client, quit)));
             Assert.Contains("用户 退出系统", _site.Query("select memo from t_fm_supcust_weblog where userid = 'R00001'"));
         }
 

@@ -214,7 +214,7 @@ namespace WebBuss.Controllers
             Session.Abandon();
             HttpContext.User = null;
             FormsAuthentication.SignOut();
-            return View();
+            return View("~/Views/Account/Quit.cshtml");
         }
 
         [EVMETORAuthorize]
