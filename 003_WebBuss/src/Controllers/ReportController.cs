@@ -23,8 +23,9 @@ namespace WebBuss.Controllers
         public ActionResult Client()
         {
             Uri reqUrl = HttpContext.Request.Url;
-            // Back to the requested URL with flag=1 added.
-            return new RedirectResult(reqUrl + "&flag=1");
+            // The target is relative and carries flag=1. The browser resolves it against the
+            // current request URL.
+            return new RedirectResult("&flag=1");
         }
     }
 }

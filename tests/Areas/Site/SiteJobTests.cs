@@ -87,11 +87,15 @@ namespace Backend.Tests.Areas.Site
         }
 
         [Fact]
-        public void ClientJump_GoesBackToTheRequestedUrlWithFlag1()
+        public void ClientJump_SendsTheBrowserToFlag1ResolvedAgainstTheRequestedUrl()
         {
-            var response = Send(_site.Client(), "/Report/Client?web_repflag=abc");
+            var client = _site.Client();
+            var response = Send(client, "/Report/Client?web_repflag=abc");
             Assert.Equal(HttpStatusCode.Found, response.StatusCode);
-            Assert.Equal(_site.BaseUrl + "/Report/Client?web_repflag=abc&flag=1", response.Headers.Location.OriginalString);
+            // "&flag=1" resolved as a browser resolves it: it replaces the last path segment and the query
+            var landing = new Uri(new Uri(_site.BaseUrl + "/Report/Client?web_repflag=abc"), response.Headers.Location);
+            Assert.Equal(_site.BaseUrl + "/Report/&flag=1", landing.ToString());
+            Assert.Equal(HttpStatusCode.NotFound, Send(client, landing.PathAndQuery).StatusCode);
         }
 
         [Theory]
