@@ -3,7 +3,7 @@
 // web.save(url, model, action)   posts json={"jsonEntity":"<model JSON>","action":...,"keyid":...} (WebRequestModel);
 // web.grid({table, form, url, columns:[{field, title, formatter(value,row)}], rows})
 //   fills <table id=table> from url, which answers {total, rows, footer}. The non-empty fields of
-//   <form id=form> are sent as the filter rules [{Field, Value, Operator}] (Operator from the
+//   <form id=form> (and a select's chosen empty option) are sent as the filter rules [{Field, Value, Operator}] (Operator from the
 //   field's data-op, default "eq"; Group from its data-group, default 0), with page, rows, sort and order. Submitting the form loads page 1.
 var web = (function () {
     function post(url, params) {
@@ -31,7 +31,7 @@ var web = (function () {
         var rules = [];
         if (!form) return rules;
         Array.prototype.forEach.call(form.elements, function (el) {
-            if (!el.name || el.value === "" || ((el.type === "checkbox" || el.type === "radio") && !el.checked)) return;
+            if (!el.name || (el.value === "" && el.type !== "select-one") || ((el.type === "checkbox" || el.type === "radio") && !el.checked)) return;
             rules.push({ Field: el.name, Value: el.value, Operator: el.getAttribute("data-op") || "eq",
                          Group: +(el.getAttribute("data-group") || 0), Index: rules.length, Connector: "and" });
         });
