@@ -56,6 +56,7 @@ insert into t_im_batch (branch_no, item_no, supcust_no, settle_qty) values ('001
 insert into t_sys_operator (oper_id, oper_name, oper_pw, oper_status, oper_type, branch_no, data_grant, oper_range) values
     ('S901', '采购员甲', '', '1', '用户', '000', '0', '0');
 insert into t_sys_branch_grant (oper_id, branch_no, data_grant) values ('S001', '001', '1'), ('S001', '000', '1');
+insert into t_sys_grant_other (data_grant, data_no, data_type, oper_id) values ('1', 'S001', 'S', 'S001'), ('1', '10', 'D', 'S001');
 
 -- purchase orders PO (approved ones within the date range, one not approved), online orders WP
 -- (one not approved, one approved that became PO001S0004), a receipt PI and a return RO
@@ -132,18 +133,20 @@ insert into t_fm_recpay_zl_detail (sheet_no, branch_no, item_no, sale_qty, sale_
     ('ZL001S0001', '001', '690003', 100, 150, strftime('%Y-%m-%d %H:%M:%f','now','localtime','-2 days'));
 
 -- chop-goods requests: one open to all suppliers, one not submitted, one the supplier already replied to,
--- an old one made at a fixed afternoon time (the export's time formats are read from it), and an old one
--- whose second-cheapest reply was confirmed
+-- an old one made at a fixed afternoon time (the export's time formats are read from it), an old one
+-- whose second-cheapest reply was confirmed, and one confirmed within the confirm list's last three months
 insert into t_web_chopgoods_info (sheet_no, item_no, item_size, purchase_qty, delivery_cycle, begin_date, end_date, oper_date, oper_id, usertype, approve_flag, confirm_status, read_flag, main_sup, memo) values
     ('CG0001', '690001', '1L', 500, 7, strftime('%Y-%m-%d %H:%M:%f','now','localtime','-3 days'), strftime('%Y-%m-%d %H:%M:%f','now','localtime','+10 days'), strftime('%Y-%m-%d %H:%M:%f','now','localtime','-3 days'), 'S901', '0', '1', '0', '0', null, '节日备货'),
     ('CG0002', '690003', '550ml', 1000, 5, strftime('%Y-%m-%d %H:%M:%f','now','localtime','-2 days'), strftime('%Y-%m-%d %H:%M:%f','now','localtime','+8 days'), strftime('%Y-%m-%d %H:%M:%f','now','localtime','-2 days'), 'S901', '0', '0', '0', '0', null, null),
     ('CG0003', '690002', '1L', 300, 3, strftime('%Y-%m-%d %H:%M:%f','now','localtime','-6 days'), strftime('%Y-%m-%d %H:%M:%f','now','localtime','+4 days'), strftime('%Y-%m-%d %H:%M:%f','now','localtime','-6 days'), 'S901', 'A', '1', '0', '0', null, null),
     ('CG0004', '690003', '550ml', 200, 3, '2020-06-01 15:30:00.000', '2020-06-10 15:30:00.000', '2020-06-01 15:30:00.000', 'S901', '0', '0', '0', '0', null, '一张旧单 (下午的时刻)'),
-    ('CG0005', '690002', '1L', 100, 3, '2020-05-01 10:00:00.000', '2020-05-10 10:00:00.000', '2020-05-01 10:00:00.000', 'S901', '0', '1', '1', '0', 'S002', '已确认');
+    ('CG0005', '690002', '1L', 100, 3, '2020-05-01 10:00:00.000', '2020-05-10 10:00:00.000', '2020-05-01 10:00:00.000', 'S901', '0', '1', '1', '0', 'S002', '已确认'),
+    ('CG0006', '690001', '1L', 200, 5, strftime('%Y-%m-%d %H:%M:%f','now','localtime','-40 days'), strftime('%Y-%m-%d %H:%M:%f','now','localtime','-30 days'), strftime('%Y-%m-%d %H:%M:%f','now','localtime','-40 days'), 'S901', '0', '1', '1', '0', 'S001', null);
 insert into t_web_supplier_reply (sheet_no, main_sup, purchase_price, flag, promotion_flag, confirm, memo) values
     ('CG0003', 'S001', 5.9, 1, '买十送一', '0', '三天到货'),
     ('CG0005', 'S001', 5.0, 0, null, '0', null),
-    ('CG0005', 'S002', 6.0, 0, null, '1', null);
+    ('CG0005', 'S002', 6.0, 0, null, '1', null),
+    ('CG0006', 'S001', 5.2, 0, null, '1', '一周到货');
 
 -- new-product release sheets of the supplier: one not submitted, one submitted (seen as a notice)
 insert into t_web_release_item_info (sheet_no, sup_no, item_no, item_name, item_size, product_area, shelf_life, sale_price, popularize_price, promotion_begin, promotion_end, oper_date, approve_flag, item_status, item_sup_flag, delivery_mode, contact_mode, memo) values
