@@ -32,6 +32,7 @@ namespace SqlServerStandIn
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         readonly SqliteConnection _db;
         SqliteTransaction _transaction;
+        bool _inTransaction;
 
         public Session(string file)
         {
@@ -46,34 +47,46 @@ namespace SqlServerStandIn
             }
         }
 
-        public bool InTransaction => _transaction != null;
+        public bool InTransaction => _inTransaction;
 
+        /// <summary>
+        /// A transaction as READ COMMITTED has it: its reads take no lasting lock, so the SQLite transaction
+        /// (which locks the whole file) starts only at its first write (Command), and holds until commit or rollback.
+        /// </summary>
         public void Begin()
         {
-            if (_transaction != null) throw new SqlError(266, "Transaction count after EXECUTE indicates a mismatching number of BEGIN and COMMIT statements.");
-            _transaction = _db.BeginTransaction();
+            if (_inTransaction) throw new SqlError(266, "Transaction count after EXECUTE indicates a mismatching number of BEGIN and COMMIT statements.");
+            _inTransaction = true;
         }
 
         public void Commit()
         {
-            if (_transaction == null) throw new SqlError(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION.");
-            _transaction.Commit();
-            _transaction.Dispose();
-            _transaction = null;
+            if (!_inTransaction) throw new SqlError(3902, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION.");
+            End(t => t.Commit());
         }
 
         public void Rollback()
         {
-            if (_transaction == null) throw new SqlError(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
-            _transaction.Rollback();
-            _transaction.Dispose();
-            _transaction = null;
+            if (!_inTransaction) throw new SqlError(3903, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
+            End(t => t.Rollback());
+        }
+
+        void End(Action<SqliteTransaction> end)
+        {
+            _inTransaction = false;
+            if (_transaction == null) return;
+            try { end(_transaction); }
+            finally
+            {
+                _transaction.Dispose();
+                _transaction = null;
+            }
         }
 
         /// <summary>A pooled connection taken again: its transaction is rolled back (unless kept) and its temp tables go.</summary>
         public void Reset(bool keepTransaction)
         {
-            if (!keepTransaction && _transaction != null) Rollback();
+            if (!keepTransaction && _inTransaction) Rollback();
             var temps = new List<string>();
             using (var cmd = Command("SELECT name FROM sqlite_temp_master WHERE type = 'table'", null))
             using (var reader = cmd.ExecuteReader())
@@ -152,6 +165,8 @@ namespace SqlServerStandIn
 
         internal SqliteCommand Command(string sql, IList<DbParameter> parameters)
         {
+            var verb = sql.TrimStart().Split(' ', '\n', '\r', '\t')[0].ToUpperInvariant();
+            if (_inTransaction && _transaction == null && verb != "SELECT" && verb != "PRAGMA") _transaction = _db.BeginTransaction();
             var cmd = new SqliteCommand(sql, _db) { CommandTimeout = 3600, Transaction = _transaction };
             if (parameters != null)
                 foreach (var p in parameters)

@@ -162,3 +162,7 @@ insert into t_web_article_comment (article_id, article_comment, comment_level, o
     (1, '会准时参加', 5, 'S001', strftime('%Y-%m-%d %H:%M:%f','now','localtime','-3 days'), '0', '', '2000-01-01 00:00:00.000'),
     (1, '请提前发议程', 4, 'S001', strftime('%Y-%m-%d %H:%M:%f','now','localtime','-2 days'), '0', '', '2000-01-01 00:00:00.000');
 insert into t_web_article_read (article_id, userid, read_date) values (3, 'S001', strftime('%Y-%m-%d %H:%M:%f','now','localtime','-1 days'));
+-- the daily sales of S001's goods that the sales and sales summary lists total (SaleService, SaleSumService)
+insert into t_da_jxc_daysum (branch_no, item_no, main_sup, oper_date, pos_qty, pos_amt, pos_ret_qty, pos_ret_amt, pos_send_qty, so_qty, so_amt, sale_price) values
+    ('001', '690001', 'S001', strftime('%Y-%m-%d 00:00:00.000','now','localtime','-3 days'), 10, 80, 0, 0, 0, 0, 0, 8),
+    ('001', '690001', 'S001', strftime('%Y-%m-%d 00:00:00.000','now','localtime','-2 days'), 6, 48, -1, -8, 0, 0, 0, 8);

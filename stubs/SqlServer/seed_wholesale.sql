@@ -42,7 +42,8 @@ insert into t_im_branch_stock (branch_no, item_no, stock_qty) values
     ('000', '10001', 120), ('000', '10002', 80), ('000', '20001', 300);
 
 -- wholesale orders of C001, other2: 0 not submitted, 1 awaiting shipment, 2 shipped (awaiting receipt),
--- 3 received, 9 returned, D cancelled (may be submitted again); SO0000000004 is the shipment of SS0000000004 (a refund needs it) and is unpaid
+-- 3 received, 9 returned, D cancelled (may be submitted again); SO0000000004 is the shipment of SS0000000004 (a refund needs it) and is unpaid;
+-- SS0000000007, received with its shipment SO0000000007, is the one the refund job returns
 insert into t_wm_sheet_master (sheet_no, branch_no, trans_no, db_no, order_man, oper_date, valid_date, oper_id,
                                supcust_no, sheet_amt, other1, other2, other3, other4, order_status, voucher_no) values
     ('SS0000000001', '000001', 'SS', '-', '1001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-5 days'), strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '+5 days'), '1001', 'C001', 150, '新订单', '0', 'WEB', '批发路1号', '0', null),
@@ -52,7 +53,9 @@ insert into t_wm_sheet_master (sheet_no, branch_no, trans_no, db_no, order_man, 
     ('SS0000000005', '000001', 'SS', '-', '1001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-1 days'), strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '+9 days'), '1001', 'C001', 24, '已退货', '9', 'WEB', '批发路1号', '0', null),
     ('SS0000000006', '000001', 'SS', '-', '1001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-1 days'), strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '+9 days'), '1001', 'C001', 30, '作废后重提', 'D', 'WEB', '批发路1号', '0', null),
     ('SS0000000009', '000001', 'SS', '-', '1001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-2 days'), null, '1001', 'C002', 60, '别的客户', '0', 'WEB', '', '0', null),
-    ('SO0000000004', '000001', 'SO', '-', '1001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-2 days'), null, '1001', 'C001', 48, '', '', '', '', '0', 'SS0000000004');
+    ('SO0000000004', '000001', 'SO', '-', '1001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-2 days'), null, '1001', 'C001', 48, '', '', '', '', '0', 'SS0000000004'),
+    ('SS0000000007', '000001', 'SS', '-', '1001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-2 days'), strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '+8 days'), '1001', 'C001', 24, '待退货', '3', 'WEB', '批发路1号', '0', null),
+    ('SO0000000007', '000001', 'SO', '-', '1001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-2 days'), null, '1001', 'C001', 24, '', '', '', '', '0', 'SS0000000007');
 insert into t_wm_sheet_detail (flow_id, sheet_no, item_no, real_qty, large_qty, valid_price, sub_amt, other1, num2) values
     (1, 'SS0000000001', '10001', 12, 1, 7.5, 90, '', 90),
     (2, 'SS0000000001', '10002', 12, 1, 5, 60, '', 60),
@@ -61,7 +64,8 @@ insert into t_wm_sheet_detail (flow_id, sheet_no, item_no, real_qty, large_qty, 
     (5, 'SS0000000004', '20001', 12, 0.5, 4, 48, '', 48),
     (6, 'SS0000000005', '20001', 6, 0.25, 4, 24, '', 24),
     (7, 'SS0000000009', '10001', 8, 0.6667, 7.5, 60, '', 60),
-    (8, 'SS0000000006', '20001', 6, 0.25, 5, 30, '', 30);
+    (8, 'SS0000000006', '20001', 6, 0.25, 5, 30, '', 30),
+    (9, 'SS0000000007', '20001', 6, 0.25, 4, 24, '', 24);
 insert into t_fm_recpay_flow (voucher_no, trans_no, branch_no, oper_date, should_amt, already_amt, other_amt, paid_sheetno, other3) values
     ('SO0000000004', 'SO', '000001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-2 days'), 48, 0, 0, null, 'C001');
 

@@ -13,14 +13,11 @@ namespace Backend.Tests.Areas.Bills
     /// <summary>
     /// The store sheets portal (Bills area, jobs 43-50) over HTTP against the started site, signed in as
     /// the seeded sheet user B00001 (operator 1002 of store 001; rows in stubs/SqlServer/seed_bills.sql).
-    /// Where the stand-in cannot run a job's SQL (stored procedures), the test shows the request reached
-    /// the database with that command: the site's error log names the refused procedure.
     /// </summary>
     [Collection("Web site")]
     public class BillsTests
     {
         private const string Business = "/Bills/Business/";
-        private const string Refused = "System.NotSupportedException: The SQL Server stand-in does not run stored procedures (they belong to the customer's database): ";
         private readonly SiteFixture _site;
         private readonly HttpClient _client;
 
@@ -138,23 +135,23 @@ namespace Backend.Tests.Areas.Bills
             Assert.Equal("1|1001", _site.Query("select approve_flag || '|' || confirm_man from t_im_check_master where sheet_no = 'CR0019900002'"));
         }
 
-        // Job 48: transfer-in confirmations; approving one runs pr_iq_sheet_differ, which the stand-in refuses.
+        // Job 48: transfer-in confirmations; approving one runs pr_iq_sheet_differ, which approves it.
         [Fact]
-        public void Confirmation_ListsPicksAndReachesTheDifferenceProcedure()
+        public void Confirmation_ListsPicksAndApproves()
         {
             Assert.Contains("name=\"status\"", Text(Get(Business + "Confirma/List")));
             Assert.Equal(new[] { "IQ0019900001", "IQ0019900002" }, Column(Grid(Business + "Confirma/GetList", "status", "0", "sheetNo", "IQ00199"), "sheet_no"));
             Assert.Equal(new[] { "IO0019900002" }, Column(Grid(Business + "Confirma/GetPurchases", "sheetNo", "IO00199"), "sheet_no"));
             Assert.Contains("value=\"IO0019900002\"", Text(Get(Business + "Confirma/Edit/IQ0019900001")));
 
-            var approve = Save("Confirma", "Verify", "IQ0019900001");
-            Assert.Equal(HttpStatusCode.InternalServerError, approve.StatusCode);
-            Assert.Contains("POST /Bills/Business/Confirma/Save\n" + Refused + "pr_iq_sheet_differ", _site.ErrorLog());
+            var approve = JObject.Parse(Text(Save("Confirma", "Verify", "IQ0019900001")));
+            Assert.Equal("单据审核成功!", (string)approve["Message"]);
+            Assert.Equal(new[] { "IQ0019900002" }, Column(Grid(Business + "Confirma/GetList", "status", "0", "sheetNo", "IQ00199"), "sheet_no"));
         }
 
-        // Job 49: goods receiving; a purchase order is picked, and approving runs pr_sheet_approve_check (refused by the stand-in).
+        // Job 49: goods receiving; a purchase order is picked, and approving asks pr_sheet_approve_check first.
         [Fact]
-        public void Receiving_ListsPicksAndReachesTheApproveCheck()
+        public void Receiving_ListsPicksAndApproves()
         {
             Assert.Equal(new[] { "PI0019900001", "PI0019900002", "PI0019900003" }, Column(Grid(Business + "Receiving/GetList", "sheetNo", "PI00199"), "sheet_no"));
             Assert.Equal(new[] { "PO0019900001", "PO0019900002" }, Column(Grid(Business + "Receiving/GetPurchases", "sheetNo", "PO00199"), "sheet_no"));
@@ -163,35 +160,31 @@ namespace Backend.Tests.Areas.Bills
             Assert.Contains("bi_profit_price）：0", edit);
 
             var approve = JObject.Parse(Text(Save("Receiving", "Verify", "PI0019900001")));
-            Assert.Equal("单据审核失败!", (string)approve["Message"]);
-            Assert.Contains("收货单审核出错：\n" + Refused + "pr_sheet_approve_check", _site.ErrorLog());
-            Assert.Equal("0", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'PI0019900001'"));
+            Assert.Equal("单据审核成功!", (string)approve["Message"]);
+            Assert.Equal("1", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'PI0019900001'"));
         }
 
-        // Job 50: store requisitions; approving runs pr_sheet_approve_check and a new one gets its number from
-        // pr_getsheetno, both refused by the stand-in. The new sheet's write (through SqlTransaction, null on the
-        // stand-in) then ends in the service's own Rollback, which hides the refusal.
+        // Job 50: store requisitions; approving asks pr_sheet_approve_check first, and a new one gets its number
+        // from pr_getsheetno and is written through its SqlTransaction.
         [Fact]
-        public void Requisition_ListsShowsAndReachesTheApproveCheckAndSheetNumber()
+        public void Requisition_ListsShowsApprovesAndAdds()
         {
             Assert.Contains("/Bills/Business/Requisition/GetList", Text(Get(Business + "Requisition/List")));
             var list = Grid(Business + "Requisition/GetList", "sheetNo", "YH00199");
             Assert.Equal(new[] { "未审核", "未审核", "已审核" }, Column(list, "approve_flagName"));
             Assert.Contains("配送中心", Text(Get(Business + "Requisition/Print/YH0019900001")));
 
-            Assert.Equal("单据审核失败!", (string)JObject.Parse(Text(Save("Requisition", "Verify", "YH0019900001")))["Message"]);
-            Assert.Contains("要货单审核出错：\n" + Refused + "pr_sheet_approve_check", _site.ErrorLog());
+            Assert.Equal("单据审核成功!", (string)JObject.Parse(Text(Save("Requisition", "Verify", "YH0019900001")))["Message"]);
+            Assert.Equal("1", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'YH0019900001'"));
 
-            const string count = "select count(*) from t_pm_sheet_master where trans_no = 'YH'";
-            var before = _site.Query(count);
-            var add = Save("Requisition", "Add", null, new
+            var add = JObject.Parse(Text(Save("Requisition", "Add", null, new
             {
                 branch_no = "001", d_branch_no = "099", valid_date = "2030-01-31",
                 Details = new[] { new { item_no = "9900000000011", real_qty = 12, valid_price = 4.6, sub_amt = 55.2 } }
-            });
-            Assert.Equal(HttpStatusCode.InternalServerError, add.StatusCode);
-            Assert.Contains("at MimeLio.Bills.Business.RequisitionService.AddSheet", _site.ErrorLog());
-            Assert.Equal(before, _site.Query(count));
+            })));
+            Assert.True((bool)add["Success"], (string)add["Message"]);
+            Assert.Contains((string)add["Data"], Column(Grid(Business + "Requisition/GetList", "sheetNo", (string)add["Data"]), "sheet_no"));
+            Assert.Equal("55.2", _site.Query("select sheet_amt from t_pm_sheet_master where sheet_no = '" + (string)add["Data"] + "'"));
         }
 
         // Approve, edit and delete first look the sheet up and refuse an approved or missing one; an action Save

@@ -13,18 +13,15 @@ namespace Backend.Tests.Areas.Supplier
 {
     /// <summary>
     /// The supplier portal (Supplier area, jobs 11-30) over HTTP against the started site, signed in as the
-    /// seeded supplier user S00001 (supplier S001; rows in stubs/SqlServer/seed_supplier.sql). Where the
-    /// stand-in cannot run a job's SQL (stored procedures, GroupedPaginationQuery's SqlConnection and ##
-    /// temp table, writes through a SqlTransaction, the customer's function f_get_supplierType), the test
-    /// shows the request reached the database layer: the site's error log names the refused procedure or
-    /// the service method whose command it was building.
+    /// seeded supplier user S00001 (supplier S001; rows in stubs/SqlServer/seed_supplier.sql). The dashboard's
+    /// reporting procedures are not in the stand-in's database: that test shows the request reached the
+    /// database layer, whose error the site's error log names.
     /// </summary>
     [Collection("Web site")]
     public class SupplierTests
     {
         private const string Biz = "/Supplier/Business/";
         private const string Sys = "/Supplier/Sys/";
-        private const string Grouped = "at MimeLio.DatabaseHelperExtension.GroupedPaginationQuery";
         private readonly SiteFixture _site;
         private readonly HttpClient _client;
 
@@ -146,13 +143,13 @@ namespace Backend.Tests.Areas.Supplier
         [Fact]
         public void Job15_Orders()
         {
-            var list = GridResponse(Biz + "Order/GetList", 1, 20, Month.Concat(new[] { "branchNo", "001", "sheetNo", "PO001" }).ToArray());
-            AssertReached(list, Biz + "Order/GetList", Grouped, "OrderService.FindData");
             Assert.Contains("首批补货", Text(Get(Biz + "Order/Detail/PO001S0001")));
             Assert.Contains("供应商[S001]自助制单", Text(Get(Biz + "Order/Edit")));
             Assert.Contains("PO001S0004", Column(Grid(Biz + "Order/TopList"), "sheet_no"));
-            var add = SaveResponse(Biz + "Order/Save", "Add", null, new { branch_no = "001", Details = new[] { new { item_no = "690001", real_qty = 12, valid_price = 5.5, sub_amt = 66 } } });
-            AssertReached(add, Biz + "Order/Save", "OrderService.AddSheet");
+            var add = Save(Biz + "Order/Save", "Add", null, new { branch_no = "001", valid_date = DateTime.Today.AddDays(7), Details = new[] { new { item_no = "690001", real_qty = 12, valid_price = 5.5, sub_amt = 66 } } });
+            Assert.True((bool)add["Success"], (string)add["Message"]);
+            var list = Grid(Biz + "Order/GetList", Month.Concat(new[] { "branchNo", "001", "sheetNo", (string)add["Data"] }).ToArray());
+            Assert.Equal(new[] { (string)add["Data"] }, Column(list, "sheet_no").Where(n => !string.IsNullOrEmpty(n)));
         }
 
         [Fact]
@@ -160,9 +157,8 @@ namespace Backend.Tests.Areas.Supplier
         {
             Assert.Equal(new[] { "690001" }, Column(Grid(Biz + "Onlineorder/GetDetailList?sheetNo=WP001S0001"), "item_no"));
             Assert.Equal("单据审核失败，单据已审核!", (string)Save(Biz + "Onlineorder/Save", "Submit", "WP001S0002", new { sheet_no = "WP001S0002" })["Message"]);
-            var submit = SaveResponse(Biz + "Onlineorder/Save", "Submit", "WP001S0001", new { sheet_no = "WP001S0001" });
-            AssertReached(submit, Biz + "Onlineorder/Save", "OnlineorderService.SubmitSheet");
-            Assert.Equal("0", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'WP001S0001'"));
+            Assert.Equal("单据审核成功!", (string)Save(Biz + "Onlineorder/Save", "Submit", "WP001S0001", new { sheet_no = "WP001S0001" })["Message"]);
+            Assert.Equal("1", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'WP001S0001'"));
         }
 
         [Fact]
@@ -175,15 +171,15 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Theory]
-        [InlineData("Receiving", "ReceivingService.FindData")]
-        [InlineData("ReturnOrder", "ReturnService.FindData")]
-        [InlineData("Sale", "SaleService.FindData")]
-        [InlineData("SaleSum", "SaleSumService.FindData")]
-        public void Jobs18To21_GroupedListsReachTheirQuery(string controller, string frame)
+        [InlineData("Receiving", "sheet_no", "PI001S0001")]
+        [InlineData("ReturnOrder", "sheet_no", "RO001S0001")]
+        [InlineData("Sale", "item_no", "690001")]
+        [InlineData("SaleSum", "item_no", "690001")]
+        public void Jobs18To21_GroupedListsShowTheirRows(string controller, string field, string value)
         {
             Assert.Contains("name=\"beginDate\"", Text(Get(Biz + controller + "/Index")));
-            var list = GridResponse(Biz + controller + "/GetList", 1, 20, Month.Concat(new[] { "itemNo", "690001" }).ToArray());
-            AssertReached(list, Biz + controller + "/GetList", Grouped, frame);
+            var list = Grid(Biz + controller + "/GetList", Month.Concat(new[] { "itemNo", "690001" }).ToArray());
+            Assert.Contains(value, Column(list, field));
         }
 
         [Fact]
@@ -232,8 +228,8 @@ namespace Backend.Tests.Areas.Supplier
             var upload = new MultipartFormDataContent();
             upload.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }) { Headers = { { "Content-Type", "text/plain" } } }, "file", "a.txt");
             Assert.Equal("2", Text(_client.PostAsync(Biz + "Release/UpLoad", upload).Result));
-            var submit = SaveResponse(Biz + "Release/Save", "Submit", "RL0001", new { sheet_no = "RL0001" });
-            AssertReached(submit, Biz + "Release/Save", "ReleaseService.SubmitSheet");
+            Assert.Equal("保存成功!", (string)Save(Biz + "Release/Save", "Submit", "RL0001", new { sheet_no = "RL0001" })["Message"]);
+            Assert.Equal("1", _site.Query("select approve_flag from t_web_release_item_info where sheet_no = 'RL0001'"));
         }
 
         [Fact]
@@ -242,8 +238,9 @@ namespace Backend.Tests.Areas.Supplier
             Assert.Equal("/Supplier/Business/CutRevert/Detail?id=CG0003", Get(Biz + "CutRevert/Edit/CG0003").Headers.Location?.OriginalString);
             Assert.Contains("节日备货", Text(Get(Biz + "CutRevert/Edit/CG0001")));
             Assert.Subset(new HashSet<string>(Column(Grid(Biz + "CutRevert/TopList"), "sheet_no")), new HashSet<string> { "CG0001", "CG0003" });
-            var submit = SaveResponse(Biz + "CutRevert/Save", "Submit", null, new { sheet_no = "CG0001", Details = new[] { new { purchase_price = 5.2, flag = 0 } } });
-            AssertReached(submit, Biz + "CutRevert/Save", "CutRevertService.Submit");
+            var submit = Save(Biz + "CutRevert/Save", "Submit", null, new { sheet_no = "CG0001", Details = new[] { new { purchase_price = 5.2, flag = 0 } } });
+            Assert.True((bool)submit["Success"], (string)submit["Message"]);
+            Assert.Equal("5.2", _site.Query("select purchase_price from t_web_supplier_reply where sheet_no = 'CG0001' and main_sup = 'S001'"));
         }
 
         [Fact]
@@ -260,14 +257,16 @@ namespace Backend.Tests.Areas.Supplier
         {
             Assert.Contains("芒果汁", Text(Get(Sys + "Introduce/Edit/RL0002")));
             Assert.Equal("1", _site.Query("select item_status from t_web_release_item_info where sheet_no = 'RL0002'"));
-            var submit = SaveResponse(Sys + "Introduce/Save", "Submit", null, new { sheet_no = "RL0002", item_no = "690102", item_name = "芒果汁" });
-            AssertReached(submit, Sys + "Introduce/Save", "IntroduceService.SubmitSheet");
+            var submit = Save(Sys + "Introduce/Save", "Submit", null, new { sheet_no = "RL0002", item_no = "690102", item_name = "芒果汁" });
+            Assert.True((bool)submit["Success"], (string)submit["Message"]);
+            Assert.Equal("2", _site.Query("select item_status from t_web_release_item_info where sheet_no = 'RL0002'"));
         }
 
         [Fact]
         public void Job29_Articles()
         {
-            AssertReached(GridResponse(Sys + "Article/GetList", 1, 20, Month), Sys + "Article/GetList", "no such function: f_get_supplierType");
+            var articles = Grid(Sys + "Article/GetList", Month);
+            Assert.Equal(new[] { "全部", "购销" }, Column(articles, "UserTypeName").Distinct().OrderBy(n => n, StringComparer.Ordinal));
             Assert.Contains("下月召开供应商大会", Text(Get(Sys + "Article/Detail/1")));
             Assert.Equal("1", _site.Query("select count(*) from t_web_article_read where article_id = 1 and userid = 'S001'"));
             Assert.DoesNotContain("供应商大会通知", Text(Get(Sys + "Article/GetNoReadList")));
@@ -281,8 +280,9 @@ namespace Backend.Tests.Areas.Supplier
             var list = JObject.Parse(Text(GridResponse(Sys + "Comment/GetCommentList", 1, 20, "articleId", "1")));
             Assert.Equal(2, (int)list["totalCount"]);
             Assert.Equal(new[] { "请提前发议程", "会准时参加" }, list["items"].Select(c => (string)c["Comment"]));
-            var add = SaveResponse(Sys + "Comment/Save", "Add", null, new { ArticleId = 1, Comment = "好", CommentLevel = 5 });
-            AssertReached(add, Sys + "Comment/Save", "CommentService.Add");
+            var add = Save(Sys + "Comment/Save", "Add", null, new { ArticleId = 1, Comment = "好", CommentLevel = 5 });
+            Assert.True((bool)add["Success"], (string)add["Message"]);
+            Assert.Contains("好", JObject.Parse(Text(GridResponse(Sys + "Comment/GetCommentList", 1, 20, "articleId", "1")))["items"].Select(c => (string)c["Comment"]));
         }
 
         // ---- the rules the jobs rest on ----

@@ -97,30 +97,27 @@ namespace Backend.Tests.Areas.Wholesale
             var prices = _user.Post("/Franchisee/Business/Requisition/ChangeBranch", new Dictionary<string, string> { ["branchNo"] = "000001", ["items"] = "10001,20001" });
             Assert.Equal(new[] { "6.5", "3.0" }, prices["rows"].Select(r => ((decimal)r["price"]).ToString("0.0#")));
 
-            // audit first asks the customer's procedure pr_sheet_approve_check about the sheet (CommonService.SheetCheck),
-            // which the stand-in does not run: the audit fails and the refusal is logged
+            // audit first asks pr_sheet_approve_check about the sheet (CommonService.SheetCheck), then approves it
             var audit = _user.SaveJson("/Franchisee/Business/Requisition/Save", new { sheet_no = "YH0000000001" }, "Audit", "YH0000000001");
-            Assert.Equal("单据审核失败!", (string)audit["Message"]);
-            Assert.Contains("does not run stored procedures (they belong to the customer's database): pr_sheet_approve_check", _user.ErrorLog());
-            Assert.Equal("0", _user.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'YH0000000001'"));
+            Assert.Equal("单据审核成功!", (string)audit["Message"]);
+            Assert.Equal("1", _user.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'YH0000000001'"));
         }
 
         [Fact]
-        public void RequisitionWrites_ReachTheirTransactionWhichTheStandInDoesNotRun()
+        public void RequisitionWrites_InsertUpdateAndDeleteAreWrittenAndListed()
         {
-            // Insert (pr_getsheetno, then inserts), Update and Delete write through a SqlTransaction that
-            // is null on the stand-in: each stops there, after the checks that read the posted sheet
             var line = new { item_no = "10001", large_qty = 1, real_qty = 12, valid_price = 6.5, sub_amt = 78 };
-            var insert = _user.Save("/Franchisee/Business/Requisition/Save", new { branch_no = "001", d_branch_no = "000001", Details = new[] { line } }, "Insert");
-            var update = _user.Save("/Franchisee/Business/Requisition/Save", new { sheet_no = "YH0000000001", d_branch_no = "000001", Details = new[] { line } }, "Update");
-            var delete = _user.Save("/Franchisee/Business/Requisition/Save", new { sheet_no = "YH0000000001" }, "Delete", "YH0000000001");
-            Assert.All(new[] { insert, update, delete }, r => Assert.Equal(HttpStatusCode.InternalServerError, r.StatusCode));
+            var insert = _user.SaveJson("/Franchisee/Business/Requisition/Save", new { branch_no = "001", d_branch_no = "000001", Details = new[] { line } }, "Insert");
+            var sheetNo = (string)insert["Data"];
+            Assert.True((bool)insert["Success"], (string)insert["Message"]);
+            Assert.Contains(sheetNo, Column(_user.Grid("/Franchisee/Business/Requisition/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today), "sheet_no"));
+            var update = _user.SaveJson("/Franchisee/Business/Requisition/Save", new { sheet_no = sheetNo, d_branch_no = "000001", Details = new[] { line, line } }, "Update");
+            Assert.Equal("保存成功!", (string)update["Message"]);
+            Assert.Equal("156|2", _user.Query("select cast(sheet_amt as int) || '|' || (select count(*) from t_pm_sheet_detail where sheet_no = '" + sheetNo + "') from t_pm_sheet_master where sheet_no = '" + sheetNo + "'"));
 
-            var log = _user.ErrorLog();
-            Assert.Contains("at MimeLio.Bills.Business.FRequisitionService.AddSheet", log);
-            Assert.Contains("at MimeLio.Bills.Business.FRequisitionService.UpdateSheet", log);
-            Assert.Contains("at MimeLio.Bills.Business.FRequisitionService.DeleteSheet", log);
-            Assert.Equal("144|2", _user.Query("select cast(sheet_amt as int) || '|' || (select count(*) from t_pm_sheet_detail where sheet_no = 'YH0000000001') from t_pm_sheet_master where sheet_no = 'YH0000000001'"));
+            var delete = _user.SaveJson("/Franchisee/Business/Requisition/Save", new { sheet_no = sheetNo }, "Delete", sheetNo);
+            Assert.Equal("保存成功!", (string)delete["Message"]);
+            Assert.DoesNotContain(sheetNo, Column(_user.Grid("/Franchisee/Business/Requisition/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today), "sheet_no"));
         }
 
         [Fact]

@@ -128,24 +128,37 @@ namespace Backend.Tests.Areas.Wholesale
         }
 
         [Fact]
-        public void OrderWrites_ReachTheirTransactionWhichTheStandInDoesNotRun()
+        public void OrderWrites_AddModifyAndRefundAreWrittenAndListed()
         {
             // Add (pr_getsheetno, then inserts), Modify (update and inserts) and Refund (pr_getsheetno, then
-            // inserts) write through a SqlTransaction: the stand-in's transaction is no SqlTransaction, so
-            // the cast gives null and the write stops there, after the checks that read the posted sheet.
+            // inserts) write through their SqlTransaction; what they write reads back in the list
             var line = new { item_no = "10001", real_qty = 12, valid_price = 7.5, sub_amt = 90, purchase_spec = 12 };
-            var add = _user.Save("/Wholesale/Business/Order/Save", new { sheet_no = "", branch_no = "000001", other1 = "新", Details = new[] { line } }, "Add");
-            Assert.Equal(HttpStatusCode.InternalServerError, add.StatusCode);
-            var modify = _user.Save("/Wholesale/Business/Order/Save", new { sheet_no = "SS0000000001", other1 = "改", Details = new[] { line } }, "Modify");
-            Assert.Equal(HttpStatusCode.InternalServerError, modify.StatusCode);
-            var refund = _user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "SS0000000004", other1 = "破损" }, "Refund", "SS0000000004");
-            Assert.Equal("申请退货失败!", (string)refund["Message"]);
+            var add = _user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "", branch_no = "000001", other1 = "新", Details = new[] { line } }, "Add");
+            var sheetNo = (string)add["Data"];
+            Assert.True((bool)add["Success"], (string)add["Message"]);
+            Assert.Contains(sheetNo, Column(_user.Grid("/Wholesale/Business/Order/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today), "sheet_no"));
+            var modify = _user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = sheetNo, other1 = "改", Details = new[] { line, line } }, "Modify");
+            Assert.Equal("保存成功!", (string)modify["Message"]);
+            var refund = _user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "SS0000000007", other1 = "破损" }, "Refund", "SS0000000007");
+            Assert.Equal("申请退货成功!", (string)refund["Message"]);
 
-            var log = _user.ErrorLog();
-            Assert.Contains("at MimeLio.Wholesale.Order.WOrderService.AddSheet", log);
-            Assert.Contains("at MimeLio.Wholesale.Order.WOrderService.UpdateSheet", log);
-            Assert.Contains("批发订单退货出错", log);
-            Assert.Equal("新订单|3|0", _user.Query("select (select other1 from t_wm_sheet_master where sheet_no = 'SS0000000001') || '|' || (select other2 from t_wm_sheet_master where sheet_no = 'SS0000000004') || '|' || (select count(*) from t_wm_sheet_master where trans_no = 'RI')"));
+            Assert.Equal("改|180|2", _user.Query("select other1 || '|' || cast(sheet_amt as int) || '|' || (select count(*) from t_wm_sheet_detail where sheet_no = '" + sheetNo + "') from t_wm_sheet_master where sheet_no = '" + sheetNo + "'"));
+            Assert.Equal("7|" + (string)refund["Data"], _user.Query("select (select other2 from t_wm_sheet_master where sheet_no = 'SS0000000007') || '|' || sheet_no from t_wm_sheet_master where trans_no = 'RI' and voucher_no = 'SS0000000007'"));
+        }
+
+        [Fact]
+        public void OrderAdd_TwoNewOrdersGetTwoNumbersAndAFailingLineLeavesNoRow()
+        {
+            var line = new { item_no = "10001", real_qty = 12, valid_price = 7.5, sub_amt = 90, purchase_spec = 12 };
+            var first = (string)_user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "", branch_no = "000001", other1 = "一", Details = new[] { line } }, "Add")["Data"];
+            var second = (string)_user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "", branch_no = "000001", other1 = "二", Details = new[] { line } }, "Add")["Data"];
+            Assert.NotEqual(first, second);
+            Assert.Equal("一|二", _user.Query("select group_concat(other1, '|') from (select other1 from t_wm_sheet_master where sheet_no in ('" + first + "', '" + second + "') order by other1 = '二')"));
+
+            // the second line's pack size 0 fails its line after the header and the first line are written
+            var broken = _user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "", branch_no = "000001", other1 = "坏", Details = new[] { line, new { item_no = "10002", real_qty = 1, valid_price = 1.0, sub_amt = 1, purchase_spec = 0 } } }, "Add");
+            Assert.False((bool)broken["Success"]);
+            Assert.Equal("0", _user.Query("select count(*) from t_wm_sheet_master where other1 = '坏'"));
         }
 
         [Fact]
