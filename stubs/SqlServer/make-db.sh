@@ -1,6 +1,7 @@
 #!/bin/sh
 # Stand-in for the SQL Server database: creates a fresh SQLite database file from schema.sql, seed.sql and
-# then every seed_*.sql (the data of each portal) in name order (sqlite3 CLI). Usage: make-db.sh PATH   (an existing file at PATH is replaced)
+# then every seed_*.sql (the data of each portal) in name order (sqlite3 CLI). The stand-in server serves
+# DIR/NAME.db as the database NAME when started with --data DIR (README). Usage: make-db.sh PATH   (an existing file at PATH is replaced)
 set -eu
 if [ $# -ne 1 ]; then
     echo "usage: $0 PATH" >&2
