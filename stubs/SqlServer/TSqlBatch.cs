@@ -1,7 +1,8 @@
 // Stand-in for SQL Server: splits a T-SQL batch into statements and IF/ELSE, BEGIN..END control flow.
 // SQL Server runs statements of one batch that are not separated by ';' (the upgrade packages and
 // several services send such batches); SQLite needs each statement on its own, and has no IF.
-// A statement ends at ';' or where the next statement keyword starts at parenthesis depth 0.
+// A statement ends at ';' or where the next statement keyword starts at parenthesis depth 0; after
+// WITH name AS (...), the first statement keyword is the statement the common table expressions belong to.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -121,7 +122,7 @@ namespace SqlServerStandIn
             var stmt = new List<Token>();
             int depth = 0, caseDepth = 0;
             string verb = null;
-            bool sawValues = false;
+            bool sawValues = false, withBody = false;
             Token prevSig = null;
             while (_pos < _t.Count)
             {
@@ -136,7 +137,11 @@ namespace SqlServerStandIn
                     else if (verb != null)
                     {
                         if (caseDepth == 0 && (tok.Is("END") || tok.Is("ELSE"))) break;
-                        if (StatementWords.Contains(tok.Text) && StartsNewStatement(tok, verb, sawValues, prevSig)) break;
+                        if (StatementWords.Contains(tok.Text))
+                        {
+                            if (verb == "WITH" && !withBody) withBody = true;
+                            else if (StartsNewStatement(tok, verb, sawValues, prevSig)) break;
+                        }
                     }
                     if (tok.Is("VALUES")) sawValues = true;
                 }

@@ -2,6 +2,8 @@
 // functions (Mono.Data.Sqlite). Dates are held as ISO text 'yyyy-MM-dd HH:mm:ss.fff'.
 // isnull/left/right cannot carry those names in SQLite (keywords): TSqlRewriter renames the calls to
 // ifnull (SQLite's own), tsql_left and tsql_right. The datepart and type arguments arrive quoted.
+// tsql_add is the + operator as SQL Server has it (TSqlRewriter rule 7). f_get_supplierType is the
+// customer database's user function that the supplier article list calls.
 using System;
 using System.Globalization;
 using Mono.Data.Sqlite;
@@ -196,6 +198,58 @@ namespace SqlServerStandIn
                 int n = Convert.ToInt32(args[1], Inv);
                 if (n < 0) throw new InvalidOperationException("Invalid length parameter passed to the right function.");
                 return n >= s.Length ? s : s.Substring(s.Length - n);
+            }
+        }
+
+        // ---- operators ----
+
+        /// <summary>a + b: two texts are joined; otherwise numbers are added, a text that is a number converted first.</summary>
+        [SqliteFunction(Name = "tsql_add", Arguments = 2, FuncType = FunctionType.Scalar)]
+        public sealed class Add : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (IsNull(args[0]) || IsNull(args[1])) return DBNull.Value;
+                if (args[0] is string a && args[1] is string b) return a + b;
+                var x = Number(args[0]);
+                var y = Number(args[1]);
+                if (x is long l && y is long m) return l + m;
+                return Convert.ToDouble(x, Inv) + Convert.ToDouble(y, Inv);
+            }
+
+            static object Number(object v)
+            {
+                if (!(v is string s)) return v;
+                if (long.TryParse(s.Trim(), NumberStyles.AllowLeadingSign, Inv, out var l)) return l;
+                if (double.TryParse(s.Trim(), NumberStyles.Float, Inv, out var d)) return d;
+                throw new InvalidOperationException($"Conversion failed when converting the varchar value '{s}' to data type int.");
+            }
+        }
+
+        // ---- the customer database's functions ----
+
+        /// <summary>
+        /// dbo.f_get_supplierType(user_type): the names of the supplier business types (sale_way codes) listed in
+        /// user_type, joined with ','; '0' (all suppliers) gives 全部. The names are those the code shows for sale_way.
+        /// </summary>
+        [SqliteFunction(Name = "f_get_supplierType", Arguments = 1, FuncType = FunctionType.Scalar)]
+        public sealed class SupplierType : SqliteFunction
+        {
+            const string Codes = "ABCDEF";
+            static readonly string[] Names = { "购销", "代销", "联营", "租赁", "自产", "扣率代销" };
+
+            public override object Invoke(object[] args)
+            {
+                if (IsNull(args[0])) return DBNull.Value;
+                var types = Str(args[0]).Trim().ToUpperInvariant();
+                if (types == "0") return "全部";
+                var names = new System.Collections.Generic.List<string>();
+                foreach (var c in types)
+                {
+                    int i = Codes.IndexOf(c);
+                    if (i >= 0 && !names.Contains(Names[i])) names.Add(Names[i]);
+                }
+                return string.Join(",", names);
             }
         }
     }

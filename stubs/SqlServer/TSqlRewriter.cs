@@ -11,14 +11,22 @@
 //  4. SELECT TOP n ...          -> SELECT ... LIMIT n   (at the end of that query)
 //  5. SELECT alias = expr, ...  -> SELECT expr AS alias, ...
 //  6. DELETE t WHERE ...        -> DELETE FROM t WHERE ...;  INSERT t (...) -> INSERT INTO t (...)
-//  7. 'text' + x / x + 'text'   -> 'text' || x / x || 'text'   (+ next to a text literal concatenates; SQLite's
-//     + would add numbers. Only a literal operand is recognised: column + column stays +.)
+//  7. a + b                   -> tsql_add(a, b)   (binary +; SQL Server joins two texts and adds otherwise, SQLite's +
+//     only adds. Operands as T-SQL binds them: * / % tighter, + - left to right; a CASE ... END, a call or a
+//     parenthesised group is one operand.)
+//     a / b                     -> a / CAST(b AS REAL)   unless both are integer literals (SQLite's / of two
+//     integers truncates, and NUMERIC columns hold 10.0 as 10; the project divides numeric(16,4) columns only).
+//     Not in CREATE/ALTER.
 //  8. DDL: varchar(max)         -> varchar;
 //     DEFAULT getdate()         -> DEFAULT (strftime('%Y-%m-%d %H:%M:%f','now','localtime'));
 //     col type IDENTITY with PRIMARY KEY (col) -> col INTEGER PRIMARY KEY AUTOINCREMENT;
 //     a table CONSTRAINT ... PRIMARY KEY (...) written without the comma before it gets the comma.
 //  9. sysobjects / syscolumns   -> a derived table over sqlite_master (id = lower-case object name,
 //     type 'U' table, 'V' view); object_id('t') -> that id, or NULL if t does not exist.
+//     tempdb..sysobjects, object_id('tempdb..#t') -> the same over the session's temp tables.
+// 10. #t, ##t                   -> "#t", "##t"   (temp tables: SQLite TEMP tables of the session, so ## tables are
+//     not shared between sessions); CREATE TABLE #t -> CREATE TEMP TABLE "#t".
+// SELECT ... INTO is run by Session (Session.SelectInto.cs).
 // Control flow (IF [NOT] EXISTS(...) ... [ELSE ...], BEGIN ... END) is run by Session (TSqlBatch).
 using System;
 using System.Collections.Generic;
@@ -33,7 +41,7 @@ namespace SqlServerStandIn
         const string SysObjects =
             "(select lower(name) as id, name collate nocase as name, " +
             "case type when 'table' then 'U' when 'view' then 'V' else type end as type " +
-            "from sqlite_master where type <> 'index')";
+            "from {0} where type <> 'index')";
 
         const string SysColumns =
             "(select lower(m.name) as id, c.name collate nocase as name " +
@@ -59,9 +67,10 @@ namespace SqlServerStandIn
             TopToLimit(t);
             SelectAliasAssignments(t);
             AddFromAndInto(t);
-            ConcatenateStrings(t);
+            Operators(t);
             Ddl(t);
             SystemCatalog(t);
+            TempTables(t);
             return TSqlLexer.Join(t);
         }
 
@@ -229,15 +238,174 @@ namespace SqlServerStandIn
         }
 
         // Rule 7
-        static void ConcatenateStrings(List<Token> t)
+        static readonly HashSet<string> NotAnOperand = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
+            "SELECT", "FROM", "WHERE", "AND", "OR", "NOT", "CASE", "WHEN", "THEN", "ELSE", "AS", "ON", "BY", "IN", "IS",
+            "LIKE", "BETWEEN", "SET", "VALUES", "RETURN", "DISTINCT", "TOP", "ALL", "UNION", "JOIN", "HAVING", "EXISTS",
+            "INTO", "PRINT", "OVER", "ORDER", "GROUP", "ESCAPE"
+        };
+
+        static void Operators(List<Token> t)
+        {
+            int verb = t.FindIndex(x => !x.Trivia);
+            if (verb < 0 || t[verb].Is("CREATE") || t[verb].Is("ALTER")) return;
             for (int i = 0; i < t.Count; i++)
             {
-                if (!t[i].IsPunct("+")) continue;
-                int p = Prev(t, i), n = Next(t, i);
-                if (p >= 0 && t[p].Kind == TokenKind.String || n >= 0 && t[n].Kind == TokenKind.String)
-                    t[i] = new Token(TokenKind.Punct, "||");
+                if (!t[i].IsPunct("/") || !IsBinary(t, i, false)) continue;
+                int left = LeftOperand(t, i, false), right = RightOperand(t, i);
+                if (left < 0 || right < 0 || IntegerLiterals(t, left, i) && IntegerLiterals(t, i, right + 1)) continue;
+                t.Insert(right + 1, new Token(TokenKind.Punct, ")"));
+                t.Insert(right + 1, W(" AS REAL"));
+                t.Insert(i + 1, new Token(TokenKind.Punct, "("));
+                t.Insert(i + 1, W("CAST"));
             }
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (!t[i].IsPunct("+") || !IsBinary(t, i, true)) continue;
+                int left = LeftOperand(t, i, true), right = RightOperand(t, i);
+                if (left < 0 || right < 0) continue;
+                t.Insert(right + 1, new Token(TokenKind.Punct, ")"));
+                t[i] = new Token(TokenKind.Punct, ",");
+                t.Insert(left, new Token(TokenKind.Punct, "("));
+                t.Insert(left, W("tsql_add"));
+            }
+        }
+
+        static bool EndsOperand(Token x) =>
+            x.IsPunct(")") || x.Kind == TokenKind.Number || x.Kind == TokenKind.String || x.Kind == TokenKind.Quoted
+            || x.Kind == TokenKind.Word && !NotAnOperand.Contains(x.Text);
+
+        static bool IsName(Token x) => x.Kind == TokenKind.Quoted || x.Kind == TokenKind.Word && !NotAnOperand.Contains(x.Text);
+
+        /// <summary>True when t[i] is an operator between two operands (+ - only when additive).</summary>
+        static bool IsBinary(List<Token> t, int i, bool additive)
+        {
+            var x = t[i];
+            if (!(x.IsPunct("*") || x.IsPunct("/") || x.IsPunct("%") || additive && (x.IsPunct("+") || x.IsPunct("-")))) return false;
+            int p = Prev(t, i);
+            return p >= 0 && EndsOperand(t[p]);
+        }
+
+        static bool IsSign(List<Token> t, int i) => (t[i].IsPunct("-") || t[i].IsPunct("+") || t[i].IsPunct("~")) && !IsBinary(t, i, true);
+
+        /// <summary>Start of the left operand of the operator at op: the chain of terms before it at its precedence.</summary>
+        static int LeftOperand(List<Token> t, int op, bool additive)
+        {
+            int e = Prev(t, op);
+            while (true)
+            {
+                int s = PrimaryStart(t, e);
+                if (s < 0) return -1;
+                int p = Prev(t, s);
+                while (p >= 0 && IsSign(t, p)) { s = p; p = Prev(t, p); }
+                if (p < 0 || !IsBinary(t, p, additive)) return s;
+                e = Prev(t, p);
+            }
+        }
+
+        /// <summary>End of the right operand of the operator at op: a term and the * / % terms bound to it.</summary>
+        static int RightOperand(List<Token> t, int op)
+        {
+            int at = op;
+            while (true)
+            {
+                int s = Next(t, at);
+                while (s >= 0 && (t[s].IsPunct("-") || t[s].IsPunct("+") || t[s].IsPunct("~"))) s = Next(t, s);
+                int e = s < 0 ? -1 : PrimaryEnd(t, s);
+                if (e < 0) return -1;
+                int n = Next(t, e);
+                if (n < 0 || !(t[n].IsPunct("*") || t[n].IsPunct("/") || t[n].IsPunct("%"))) return e;
+                at = n;
+            }
+        }
+
+        static int PrimaryEnd(List<Token> t, int s)
+        {
+            var x = t[s];
+            if (x.IsPunct("(")) return MatchParen(t, s);
+            if (x.Is("CASE")) return CaseEnd(t, s);
+            if (x.Kind == TokenKind.Number || x.Kind == TokenKind.String) return s;
+            if (!IsName(x)) return -1;
+            if (x.Is("N") && s + 1 < t.Count && t[s + 1].Kind == TokenKind.String) return s + 1;
+            int e = s, n;
+            while ((n = Next(t, e)) >= 0 && t[n].IsPunct(".") && Next(t, n) >= 0 && IsName(t[Next(t, n)])) e = Next(t, n);
+            n = Next(t, e);
+            if (n < 0 || !t[n].IsPunct("(")) return e;
+            e = MatchParen(t, n);
+            int over = e < 0 ? -1 : Next(t, e);
+            if (over >= 0 && t[over].Is("OVER") && Next(t, over) >= 0 && t[Next(t, over)].IsPunct("(")) e = MatchParen(t, Next(t, over));
+            return e;
+        }
+
+        static int PrimaryStart(List<Token> t, int e)
+        {
+            var x = t[e];
+            if (x.IsPunct(")"))
+            {
+                int s = MatchBack(t, e), p = s < 0 ? -1 : Prev(t, s);
+                if (p >= 0 && t[p].Is("OVER") && Prev(t, p) >= 0 && t[Prev(t, p)].IsPunct(")"))
+                {
+                    s = MatchBack(t, Prev(t, p));
+                    p = s < 0 ? -1 : Prev(t, s);
+                }
+                return p >= 0 && IsName(t[p]) ? QualifiedStart(t, p) : s;
+            }
+            if (x.Is("END")) return CaseStart(t, e);
+            if (x.Kind == TokenKind.String) return e > 0 && t[e - 1].Is("N") ? e - 1 : e;
+            if (x.Kind == TokenKind.Number) return e;
+            return IsName(x) ? QualifiedStart(t, e) : -1;
+        }
+
+        static int QualifiedStart(List<Token> t, int e)
+        {
+            int p;
+            while ((p = Prev(t, e)) >= 0 && t[p].IsPunct(".") && Prev(t, p) >= 0 && IsName(t[Prev(t, p)])) e = Prev(t, p);
+            return e;
+        }
+
+        static int MatchBack(List<Token> t, int close)
+        {
+            int depth = 0;
+            for (int j = close; j >= 0; j--)
+            {
+                if (t[j].IsPunct(")")) depth++;
+                else if (t[j].IsPunct("(") && --depth == 0) return j;
+            }
+            return -1;
+        }
+
+        static int CaseEnd(List<Token> t, int s)
+        {
+            int depth = 0;
+            for (int j = s; j < t.Count; j++)
+            {
+                if (t[j].Is("CASE")) depth++;
+                else if (t[j].Is("END") && --depth == 0) return j;
+            }
+            return -1;
+        }
+
+        static int CaseStart(List<Token> t, int e)
+        {
+            int depth = 0;
+            for (int j = e; j >= 0; j--)
+            {
+                if (t[j].Is("END")) depth++;
+                else if (t[j].Is("CASE") && --depth == 0) return j;
+            }
+            return -1;
+        }
+
+        /// <summary>True when tokens from..to (exclusive) hold only integer literals, parentheses and operators.</summary>
+        static bool IntegerLiterals(List<Token> t, int from, int to)
+        {
+            for (int j = from; j < to; j++)
+            {
+                var x = t[j];
+                if (x.Trivia || x.Kind == TokenKind.Punct && "()+-*/%".Contains(x.Text)) continue;
+                if (x.Kind != TokenKind.Number || x.Text.IndexOfAny(new[] { '.', 'e', 'E' }) >= 0) return false;
+            }
+            return true;
         }
 
         // Rule 8
@@ -352,22 +520,44 @@ namespace SqlServerStandIn
             {
                 if (t[i].Kind != TokenKind.Word) continue;
                 int p = Prev(t, i);
-                if (p >= 0 && t[p].IsPunct(".")) continue;
-                if (t[i].Is("sysobjects") || t[i].Is("syscolumns"))
+                int tempdb = p;   // tempdb..sysobjects, tempdb.dbo.sysobjects
+                while (tempdb >= 0 && (t[tempdb].IsPunct(".") || t[tempdb].Is("dbo"))) tempdb = Prev(t, tempdb);
+                bool temp = tempdb >= 0 && tempdb < p && t[tempdb].Is("tempdb");
+                if (p >= 0 && t[p].IsPunct(".") && !temp) continue;
+                if (t[i].Is("sysobjects") || t[i].Is("syscolumns") && !temp)
                 {
                     int n = Next(t, i);
                     bool alias = n >= 0 && t[n].Kind == TokenKind.Word && !NotAnAlias.Contains(t[n].Text) || n >= 0 && t[n].Kind == TokenKind.Quoted;
-                    var table = t[i].Is("sysobjects") ? SysObjects : SysColumns;
+                    var table = t[i].Is("sysobjects") ? string.Format(SysObjects, temp ? "sqlite_temp_master" : "sqlite_master") : SysColumns;
                     t[i] = W(alias ? table : table + " " + t[i].Text.ToLowerInvariant());
+                    if (temp) t.RemoveRange(tempdb, i - tempdb);
                 }
                 else if (t[i].Is("object_id") && IsCall(t, i, out int open))
                 {
                     int close = MatchParen(t, open);
                     if (close < 0) continue;
-                    var arg = TSqlLexer.Join(t.GetRange(open + 1, close - open - 1));
+                    var arg = TSqlLexer.Join(t.GetRange(open + 1, close - open - 1)).Trim();
+                    var master = "sqlite_master";
+                    if (arg.StartsWith("'tempdb.", StringComparison.OrdinalIgnoreCase))
+                    {
+                        master = "sqlite_temp_master";
+                        arg = "'" + arg.Substring(arg.LastIndexOf('.') + 1);
+                    }
                     t.RemoveRange(i, close - i + 1);
-                    t.Insert(i, W("(select lower(name) from sqlite_master where type <> 'index' and lower(name) = lower(" + arg + "))"));
+                    t.Insert(i, W("(select lower(name) from " + master + " where type <> 'index' and lower(name) = lower(" + arg + "))"));
                 }
+            }
+        }
+
+        // Rule 10
+        static void TempTables(List<Token> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].Kind != TokenKind.Word || !t[i].Text.StartsWith("#")) continue;
+                t[i] = new Token(TokenKind.Quoted, "\"" + t[i].Text + "\"");
+                int table = Prev(t, i), create = table < 0 ? -1 : Prev(t, table);
+                if (create >= 0 && t[table].Is("TABLE") && t[create].Is("CREATE")) t.Insert(table, W("TEMP "));
             }
         }
     }
