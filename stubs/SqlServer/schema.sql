@@ -4,7 +4,8 @@
 -- 'yyyy-MM-dd HH:mm:ss.fff' text), quantities/prices/amounts numeric(16,4), flags char(1), codes and
 -- names varchar. The ERP tables (t_bd_*, t_fm_*, t_im_*, t_pc_*, t_pm_*, t_rm_*, t_sys_*, t_wm_*,
 -- t_da_*) belong to the customer's database; t_sys_webuser and the t_web_* tables below are the web
--- site's own tables that no upgrade package creates.
+-- site's own tables that no upgrade package creates. t_standin_sheet_no is the stand-in's own: the last serial
+-- that its pr_getsheetno (Procedures.cs) gave for each sheet type and branch.
 -- Not here: t_web_version_log, t_web_supp_sheet_detail_info, t_web_article, t_web_article_read and
 -- t_web_article_comment; the start-up upgrade (MimeLio.Preparation.DatabaseUpgradeTask) creates them.
 PRAGMA journal_mode = WAL;
@@ -384,4 +385,7 @@ create table t_sys_webuser (
     login_report varchar(20), login_wholesale varchar(20), login_sheet varchar(20), sheet_branch varchar(10),
     login_branch varchar(20), index_flag char(1), user_ip varchar(16), login_itme datetime,
     web_status char(1), valid_date datetime, primary key (web_id)
+);
+create table t_standin_sheet_no (
+    sheet_id varchar(30), branch_no varchar(6), last_no int, primary key (sheet_id, branch_no)
 );
