@@ -38,7 +38,7 @@ namespace SqlServerStandIn
         {
             TSqlFunctions.Register();
             // SQL Server waits for locks; SQLite gives up at once unless told to wait (seconds)
-            _db = new SqliteConnection("Data Source=" + file + ";Default Timeout=30");
+            _db = new SqliteConnection("Data Source=" + file + ";Default Timeout=30;Journal Mode=WAL");
             _db.Open();
             using (var cmd = _db.CreateCommand())
             {
