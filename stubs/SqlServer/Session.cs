@@ -118,7 +118,7 @@ namespace SqlServerStandIn
                 }
                 var tokens = ((StatementNode)node).Tokens;
                 var verb = tokens.FirstOrDefault(t => !t.Trivia)?.Text.ToUpperInvariant();
-                if (verb == null || verb == "SET" && IsSessionOption(tokens)) continue;
+                if (verb == null) continue;
                 if (TrySelectInto(tokens, parameters, results)) continue;
                 using (var cmd = Command(TSqlRewriter.Rewrite(tokens), parameters))
                 using (var reader = cmd.ExecuteReader())
@@ -131,13 +131,6 @@ namespace SqlServerStandIn
                         results.Add(new StatementResult { Verb = verb, Count = Math.Max(reader.RecordsAffected, 0) });
                 }
             }
-        }
-
-        /// <summary>SET NOCOUNT, SET ANSI_..., SET TRANSACTION ISOLATION LEVEL and the like: session options SQLite has no use for.</summary>
-        static bool IsSessionOption(List<Token> tokens)
-        {
-            var second = tokens.Where(t => !t.Trivia).Skip(1).FirstOrDefault();
-            return second != null && second.Kind == TokenKind.Word && !second.Text.StartsWith("@");
         }
 
         static ResultSet Read(SqliteDataReader reader)
@@ -178,49 +171,15 @@ namespace SqlServerStandIn
             return cmd;
         }
 
-        /// <summary>The value of p for SQLite, converted as SQL Server converts it to p's type.</summary>
+        /// <summary>The value of p for SQLite, as the stand-in keeps it: dates as text, decimals as integer or real, bits as 0/1.</summary>
         internal static object ConvertValue(DbParameter p)
         {
             object v = p.Value;
             if (v == null || v is DBNull) return DBNull.Value;
-            if (v is Enum) v = Convert.ChangeType(v, Enum.GetUnderlyingType(v.GetType()), Inv);
-            switch (p.DbType)
-            {
-                case DbType.DateTime:
-                case DbType.DateTime2:
-                case DbType.Date:
-                    {
-                        DateTime d;
-                        if (v is DateTime dt) d = dt;
-                        else if (v is string s && string.IsNullOrWhiteSpace(s)) d = new DateTime(1900, 1, 1);   // SQL Server reads '' as 1900-01-01
-                        else if (!TSqlFunctions.TryDate(v, out d))
-                            throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
-                        return p.DbType == DbType.Date ? d.ToString("yyyy-MM-dd", Inv) : TSqlFunctions.FormatDate(d);
-                    }
-                case DbType.Byte:
-                case DbType.Int16:
-                case DbType.Int32:
-                case DbType.Int64:
-                    if (v is bool b1) return b1 ? 1L : 0L;
-                    return Convert.ToInt64(v is string s1 ? s1.Trim() : v, Inv);
-                case DbType.Decimal:
-                case DbType.Currency:
-                case DbType.Double:
-                case DbType.Single:
-                    {
-                        if (v is bool b2) return b2 ? 1L : 0L;
-                        if (v is double || v is float) return Convert.ToDouble(v, Inv);
-                        var dec = Convert.ToDecimal(v is string s2 ? s2.Trim() : v, Inv);
-                        if (dec == decimal.Truncate(dec) && dec >= long.MinValue && dec <= long.MaxValue) return (long)dec;
-                        return (double)dec;
-                    }
-                case DbType.Boolean:
-                    return Convert.ToBoolean(v, Inv) ? 1L : 0L;
-                default:
-                    if (v is DateTime dt4) return TSqlFunctions.FormatDate(dt4);
-                    if (v is decimal m) return m == decimal.Truncate(m) ? (object)(long)m : (double)m;
-                    return v;
-            }
+            if (v is DateTime d) return TSqlFunctions.FormatDate(d);
+            if (v is decimal m) return m == decimal.Truncate(m) ? (object)(long)m : (double)m;
+            if (v is bool b) return b ? 1L : 0L;
+            return v;
         }
 
         public void Dispose()

@@ -1,6 +1,6 @@
 // Stand-in for SQL Server: TDS data types. TdsReader reads a request and its RPC parameters (the types SqlClient
-// sends: int, bigint, smallint, tinyint, bit, float, decimal/numeric, money, datetime, uniqueidentifier, char,
-// varchar, nchar, nvarchar (also max, PLP), text, ntext, varbinary); ColumnType announces a result column (or an
+// sends for the project's parameters: int, bigint, smallint, tinyint, bit, float, decimal/numeric, money, datetime,
+// char, varchar, nchar, nvarchar (also max, PLP), ntext); ColumnType announces a result column (or an
 // output parameter) and writes its values, typed from the values SQLite gives and, where none, the declared type.
 using System;
 using System.Collections.Generic;
@@ -103,31 +103,25 @@ namespace SqlServerStandIn
                         else p.Value = epoch.AddDays(Int()).AddMilliseconds(Math.Round((uint)Int() * 10 / 3.0));
                         break;
                     }
-                case 0x24:   // GUIDTYPE
-                    Byte();
-                    p.SqlDbType = SqlDbType.UniqueIdentifier;
-                    p.Value = Byte() == 0 ? DBNull.Value : (object)new Guid(Bytes(16));
-                    break;
-                case 0xA7: case 0xAF: case 0xE7: case 0xEF: case 0xA5: case 0xAD:   // varchar, char, nvarchar, nchar, varbinary, binary
+                case 0xA7: case 0xAF: case 0xE7: case 0xEF:   // varchar, char, nvarchar, nchar
                     {
                         int max = UShort();
-                        bool text = type != 0xA5 && type != 0xAD;
-                        if (text) Bytes(5);   // collation: the one the server announced
-                        p.SqlDbType = type == 0xA7 ? SqlDbType.VarChar : type == 0xAF ? SqlDbType.Char : type == 0xE7 ? SqlDbType.NVarChar
-                            : type == 0xEF ? SqlDbType.NChar : type == 0xA5 ? SqlDbType.VarBinary : SqlDbType.Binary;
+                        Bytes(5);   // collation: the one the server announced
+                        bool wide = type == 0xE7 || type == 0xEF;
+                        p.SqlDbType = type == 0xA7 ? SqlDbType.VarChar : type == 0xAF ? SqlDbType.Char : wide ? SqlDbType.NVarChar : SqlDbType.NChar;
                         byte[] data;
                         if (max == 0xFFFF) data = Plp();
                         else { int length = UShort(); data = length == 0xFFFF ? null : Bytes(length); }
-                        p.Value = data == null ? DBNull.Value : !text ? data : (object)((type == 0xE7 || type == 0xEF) ? Encoding.Unicode : Ansi).GetString(data);
+                        p.Value = data == null ? DBNull.Value : (object)(wide ? Encoding.Unicode : Ansi).GetString(data);
                         break;
                     }
-                case 0x23: case 0x63:   // text, ntext
+                case 0x63:   // ntext
                     {
                         Int();
                         Bytes(5);
-                        p.SqlDbType = type == 0x23 ? SqlDbType.Text : SqlDbType.NText;
+                        p.SqlDbType = SqlDbType.NText;
                         int length = Int();
-                        p.Value = length == -1 ? DBNull.Value : (object)(type == 0x23 ? Ansi : Encoding.Unicode).GetString(Bytes(length));
+                        p.Value = length == -1 ? DBNull.Value : (object)Encoding.Unicode.GetString(Bytes(length));
                         break;
                     }
                 default:
@@ -148,7 +142,7 @@ namespace SqlServerStandIn
 
     internal sealed class ColumnType
     {
-        enum Kind { Bit, Int, Float, Decimal, DateTime, Text, Binary }
+        enum Kind { Bit, Int, Float, Decimal, DateTime, Text }
 
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         // Chinese_PRC_CI_AS: LCID 0x0804 (code page 936), case, kana and width insensitive
@@ -184,7 +178,6 @@ namespace SqlServerStandIn
                 case double _: case float _: return new ColumnType { _kind = Kind.Float, _size = 8 };
                 case decimal d: return new ColumnType { _kind = Kind.Decimal, _size = 17, _scale = (byte)((decimal.GetBits(d)[3] >> 16) & 0xFF) };
                 case DateTime _: return new ColumnType { _kind = Kind.DateTime, _size = 8 };
-                case byte[] b: return new ColumnType { _kind = Kind.Binary, _max = b.Length > 8000 };
                 default: return new ColumnType { _kind = Kind.Text, _max = Convert.ToString(v, Inv).Length > 4000 };
             }
         }
@@ -201,7 +194,6 @@ namespace SqlServerStandIn
             }
             if (d.Contains("float") || d.Contains("real") || d.Contains("double")) return new ColumnType { _kind = Kind.Float, _size = 8 };
             if (d.Contains("date") || d.Contains("time")) return new ColumnType { _kind = Kind.DateTime, _size = 8 };
-            if (d.Contains("binary") || d.Contains("blob") || d.Contains("image")) return new ColumnType { _kind = Kind.Binary };
             return new ColumnType { _kind = Kind.Text };
         }
 
@@ -230,14 +222,10 @@ namespace SqlServerStandIn
                 case Kind.Float: s.WriteByte(0x6D); s.WriteByte(8); break;
                 case Kind.Decimal: s.WriteByte(0x6A); s.WriteByte(17); s.WriteByte(38); s.WriteByte(_scale); break;
                 case Kind.DateTime: s.WriteByte(0x6F); s.WriteByte(8); break;
-                case Kind.Text:
+                default:
                     s.WriteByte(0xE7);
                     Write(s, _max ? (ushort)0xFFFF : (ushort)8000);
                     s.Write(Collation, 0, Collation.Length);
-                    break;
-                default:
-                    s.WriteByte(0xA5);
-                    Write(s, _max ? (ushort)0xFFFF : (ushort)8000);
                     break;
             }
         }
@@ -245,7 +233,7 @@ namespace SqlServerStandIn
         public void WriteValue(Stream s, object v)
         {
             bool isNull = v == null || v is DBNull;
-            if (isNull && (_kind == Kind.Text || _kind == Kind.Binary))
+            if (isNull && _kind == Kind.Text)
             {
                 if (_max) Write(s, BitConverter.GetBytes(-1L));
                 else Write(s, (ushort)0xFFFF);
@@ -292,7 +280,7 @@ namespace SqlServerStandIn
                     }
                 default:
                     {
-                        var data = _kind == Kind.Binary ? (byte[])v : Encoding.Unicode.GetBytes(Text(v));
+                        var data = Encoding.Unicode.GetBytes(Text(v));
                         if (!_max)
                         {
                             Write(s, (ushort)data.Length);

@@ -324,7 +324,7 @@ namespace EVMETOR.Core.Data
         {
             DbParameter copy;
             var sqlSource = source as SqlParameter;
-            if (sqlSource != null && command is SqlCommand)
+            if (sqlSource != null)
             {
                 copy = (DbParameter)((ICloneable)sqlSource).Clone();
             }
