@@ -7,7 +7,7 @@
 //      that type is not in t_pm_sheet_master (receipts PI, requisitions YH), is approved or has no lines;
 //  pr_iq_sheet_differ(@sheet_no)  approves the transfer-in confirmation (t_im_sheet_master, trans_no IQ):
 //      one row (result, message), 'N' when it is missing or already approved.
-// Any other procedure is not held (the server answers error 2812).
+// The reporting procedures are in Reports.cs; any other procedure is not held (the server answers error 2812).
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -34,7 +34,7 @@ namespace SqlServerStandIn
                     results.Add(ApproveTransferIn(session, Value(parameters, "sheet_no")));
                     return true;
                 default:
-                    return false;
+                    return Reports.TryRun(session, name, parameters, results);
             }
         }
 

@@ -5,7 +5,10 @@
 -- names varchar. The ERP tables (t_bd_*, t_fm_*, t_im_*, t_pc_*, t_pm_*, t_rm_*, t_sys_*, t_wm_*,
 -- t_da_*) belong to the customer's database; t_sys_webuser and the t_web_* tables below are the web
 -- site's own tables that no upgrade package creates. t_standin_sheet_no is the stand-in's own: the last serial
--- that its pr_getsheetno (Procedures.cs) gave for each sheet type and branch.
+-- that its pr_getsheetno (Procedures.cs) gave for each sheet type and branch; t_standin_pos_flow (the till
+-- receipts: hour, payment and member card of each sale), t_standin_sale_plan (monthly sales plans per store and
+-- class) and t_bd_item_info.item_deptclsno (the item's section) hold the figures that the stand-in's reporting
+-- procedures (Reports.cs) need and no table of the project's holds.
 -- Not here: t_web_version_log, t_web_supp_sheet_detail_info, t_web_article, t_web_article_read and
 -- t_web_article_comment; the start-up upgrade (MimeLio.Preparation.DatabaseUpgradeTask) creates them.
 PRAGMA journal_mode = WAL;
@@ -60,7 +63,7 @@ create table t_bd_item_info (
     vip_price1 numeric(16,4), vip_price2 numeric(16,4), base_price4 numeric(16,4), last_modi_man varchar(20),
     order_man_rate numeric(16,4), auto_flag varchar(20), main_sale_flag varchar(20), trial_s_date datetime,
     trial_e_date datetime, trial_amt numeric(16,4), trial_reg varchar(20), branch_sale varchar(20),
-    card_discount varchar(20), primary key (item_no)
+    card_discount varchar(20), item_deptclsno varchar(12), primary key (item_no)
 );
 create table t_bd_payment_info (
     pay_flag char(1), pay_name varchar(60), pay_way varchar(20)
@@ -388,4 +391,11 @@ create table t_sys_webuser (
 );
 create table t_standin_sheet_no (
     sheet_id varchar(30), branch_no varchar(6), last_no int, primary key (sheet_id, branch_no)
+);
+create table t_standin_pos_flow (
+    flow_no varchar(30), branch_no varchar(6), item_no varchar(20), oper_date datetime, sale_qty numeric(16,4),
+    sale_amt numeric(16,4), pay_way varchar(20), card_id varchar(20)
+);
+create table t_standin_sale_plan (
+    branch_no varchar(6), item_clsno varchar(12), plan_month char(6), plan_amt numeric(16,4)
 );

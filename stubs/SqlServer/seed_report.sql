@@ -53,10 +53,10 @@ insert or ignore into t_bd_item_cls (item_clsno, item_clsname, item_flag, cls_pa
 insert or ignore into t_bd_item_deptcls (item_deptclsno, item_deptclsname, deptcls_parent) values
     ('10', '食品课', ''),
     ('20', '日化课', '');
-insert or ignore into t_bd_item_info (item_no, item_name, item_clsno, main_supcust, price, sale_price, unit_no, status) values
-    ('6901001', '苏打饼干', '0101', 'S002', 3.5, 5, '包', '1'),
-    ('6901002', '夹心饼干', '0101', 'S002', 4, 6, '包', '1'),
-    ('6902001', '洗衣粉', '0201', 'S002', 9, 12.5, '袋', '1');
+insert or ignore into t_bd_item_info (item_no, item_name, item_clsno, item_deptclsno, main_supcust, price, sale_price, unit_no, status) values
+    ('6901001', '苏打饼干', '0101', '10', 'S002', 3.5, 5, '包', '1'),
+    ('6901002', '夹心饼干', '0101', '10', 'S002', 4, 6, '包', '1'),
+    ('6902001', '洗衣粉', '0201', '20', 'S002', 9, 12.5, '袋', '1');
 insert or ignore into t_pm_sheet_master (sheet_no, trans_no, branch_no, supcust_no, oper_date, sheet_amt, approve_flag) values
     ('PI00010001', 'PI', '003', 'S002', '2017-03-02 09:10:00', 350, '1'),
     ('PI00010002', 'PI', '003', 'S002', '2017-03-05 14:20:00', 900, '1');
@@ -73,3 +73,35 @@ insert into t_rm_daysum (branch_no, item_no, supcust_no, oper_date, sale_qty, sa
     ('003', '6901002', 'S002', '2017-03-02 00:00:00', 5, 30, 1, 6, 0, 0),
     ('003', '6902001', 'S002', '2017-03-02 00:00:00', 4, 50, 0, 0, 1, 12.5),
     ('003', '6901001', 'S002', '2017-05-02 00:00:00', 99, 495, 0, 0, 0, 0);
+
+-- the sales that the reporting procedures (stubs/SqlServer/Reports) total: every day from the start of last year
+-- to the day the database is made, each store (001-003) sells each of the three goods above, 1 to 9 units at its
+-- sale price, with a return now and then; each such sale is one till receipt (t_standin_pos_flow) of an hour from
+-- 8 to 21, paid by cash (RMB), bank card (CRD) or stored-value card (SAV), with a member card on half of them;
+-- the plans give each store and big class a monthly figure from last January to this December
+insert into t_bd_payment_info (pay_way, pay_name, pay_flag) values ('CRD', '银行卡', '0'), ('SAV', '储值卡', '0');
+with recursive days(d) as (
+    select date('now', 'localtime', 'start of year', '-1 year')
+    union all select date(d, '+1 day') from days where d < date('now', 'localtime')),
+stores(branch_no, n) as (values ('001', 1), ('002', 2), ('003', 3)),
+goods(item_no, n) as (values ('6901001', 1), ('6901002', 2), ('6902001', 3))
+insert into t_rm_daysum (branch_no, item_no, supcust_no, oper_date, sale_qty, sale_amt, ret_qty, ret_amt, giv_qty, giv_amt)
+select s.branch_no, g.item_no, i.main_supcust, d || ' 00:00:00.000', q, q * i.sale_price, r, r * i.sale_price, 0, 0
+from (select d, s.branch_no, g.item_no, (cast(julianday(d) as int) * 7 + s.n * 3 + g.n * 5) % 9 + 1 as q,
+             case when (cast(julianday(d) as int) + g.n) % 11 = s.n then 1 else 0 end as r
+      from days, stores s, goods g) x
+join stores s on s.branch_no = x.branch_no join goods g on g.item_no = x.item_no join t_bd_item_info i on i.item_no = x.item_no;
+insert into t_standin_pos_flow (flow_no, branch_no, item_no, oper_date, sale_qty, sale_amt, pay_way, card_id)
+select d.branch_no || replace(substr(d.oper_date, 1, 10), '-', '') || d.item_no, d.branch_no, d.item_no,
+       datetime(d.oper_date, '+' || (8 + (cast(julianday(d.oper_date) as int) + length(d.item_no) * d.sale_qty) % 14) || ' hours'),
+       d.sale_qty - d.ret_qty, d.sale_amt - d.ret_amt,
+       case cast(julianday(d.oper_date) as int) % 3 when 0 then 'RMB' when 1 then 'CRD' else 'SAV' end,
+       case cast(d.sale_qty as int) % 4 when 0 then 'V0001' when 1 then 'V0002' else null end
+from t_rm_daysum d where d.oper_date >= date('now', 'localtime', 'start of year', '-1 year');
+with recursive months(m) as (
+    select date('now', 'localtime', 'start of year', '-1 year')
+    union all select date(m, '+1 month') from months where m < date('now', 'localtime', 'start of year', '+11 months'))
+insert into t_standin_sale_plan (branch_no, item_clsno, plan_month, plan_amt)
+select s.branch_no, c.item_clsno, strftime('%Y%m', m), 1500 + 300 * s.branch_no + 400 * c.item_clsno
+from months, (select branch_no from t_bd_branch_info where branch_no in ('001', '002', '003')) s,
+     (select item_clsno from t_bd_item_cls where cls_parent = '') c;
