@@ -162,6 +162,16 @@ namespace Backend.Tests.Areas.Bills
             var approve = JObject.Parse(Text(Save("Receiving", "Verify", "PI0019900001")));
             Assert.Equal("单据审核成功!", (string)approve["Message"]);
             Assert.Equal("1", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'PI0019900001'"));
+
+            // a line's free quantity (num2) and sale price (num3) read back as written
+            var add = JObject.Parse(Text(Save("Receiving", "Add", null, new
+            {
+                branch_no = "001", supcust_no = "S001", voucher_no = "PO0019900001", sheet_amt = 60,
+                Details = new[] { new { item_no = "9900000000011", large_qty = 1, real_qty = 12, num2 = 1, valid_price = 5, sub_amt = 60, num3 = 8, tax = 0.13 } }
+            })));
+            Assert.True((bool)add["Success"], (string)add["Message"]);
+            var line = JObject.Parse(Text(PostForm(Business + "Receiving/GetDetailList?sheetNo=" + (string)add["Data"], new Dictionary<string, string>())))["rows"][0];
+            Assert.Equal(new[] { 1m, 8m, 104m }, new[] { (decimal)line["num2"], (decimal)line["num3"], (decimal)line["sale_amount"] });
         }
 
         // Job 50: store requisitions; approving asks pr_sheet_approve_check first, and a new one gets its number

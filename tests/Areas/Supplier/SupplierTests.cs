@@ -146,19 +146,27 @@ namespace Backend.Tests.Areas.Supplier
             Assert.Contains("首批补货", Text(Get(Biz + "Order/Detail/PO001S0001")));
             Assert.Contains("供应商[S001]自助制单", Text(Get(Biz + "Order/Edit")));
             Assert.Contains("PO001S0004", Column(Grid(Biz + "Order/TopList"), "sheet_no"));
-            var add = Save(Biz + "Order/Save", "Add", null, new { branch_no = "001", valid_date = DateTime.Today.AddDays(7), Details = new[] { new { item_no = "690001", real_qty = 12, valid_price = 5.5, sub_amt = 66 } } });
+            var add = Save(Biz + "Order/Save", "Add", null, new { branch_no = "001", valid_date = DateTime.Today.AddDays(7), memo = "周末前到", Details = new[] { new { item_no = "690001", real_qty = 12, valid_price = 5.5, sub_amt = 66 } } });
             Assert.True((bool)add["Success"], (string)add["Message"]);
             var list = Grid(Biz + "Order/GetList", Month.Concat(new[] { "branchNo", "001", "sheetNo", (string)add["Data"] }).ToArray());
             Assert.Equal(new[] { (string)add["Data"] }, Column(list, "sheet_no").Where(n => !string.IsNullOrEmpty(n)));
+            Assert.Contains("周末前到", Text(Get(Biz + "Order/Detail/" + (string)add["Data"])));
         }
 
         [Fact]
         public void Job16_OnlineOrders()
         {
             Assert.Equal(new[] { "690001" }, Column(Grid(Biz + "Onlineorder/GetDetailList?sheetNo=WP001S0001"), "item_no"));
+            var update = Save(Biz + "Onlineorder/Save", "Update", "WP001S0001", new { sheet_no = "WP001S0001", branch_no = "001", valid_date = DateTime.Today.AddDays(7), memo = "改为两箱", order_amt = 110,
+                Details = new[] { new { item_no = "690001", real_qty = 20, valid_price = 5.5, sub_amt = 110 } } });
+            Assert.True((bool)update["Success"], (string)update["Message"]);
+            var detail = Text(Get(Biz + "Onlineorder/Detail/WP001S0001"));
+            Assert.Contains("改为两箱", detail);
+            Assert.Equal("110|110", _site.Query("select order_amt, sheet_amt from t_pm_sheet_master where sheet_no = 'WP001S0001'"));
             Assert.Equal("单据审核失败，单据已审核!", (string)Save(Biz + "Onlineorder/Save", "Submit", "WP001S0002", new { sheet_no = "WP001S0002" })["Message"]);
             Assert.Equal("单据审核成功!", (string)Save(Biz + "Onlineorder/Save", "Submit", "WP001S0001", new { sheet_no = "WP001S0001" })["Message"]);
             Assert.Equal("1", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'WP001S0001'"));
+            Assert.Equal("110|改为两箱", _site.Query("select order_amt, memo from t_pm_sheet_master where voucher_no = 'WP001S0001' and trans_no = 'PO'"));
         }
 
         [Fact]
@@ -248,7 +256,9 @@ namespace Backend.Tests.Areas.Supplier
         {
             Assert.Equal("提交成功!", (string)Save(Sys + "Cutgoods/Save", "Submit", "CG0002", new { sheet_no = "CG0002" })["Message"]);
             Assert.Equal("删除失败，单据已审核!", (string)Save(Sys + "Cutgoods/Save", "Delete", "CG0002", new { sheet_no = "CG0002" })["Message"]);
-            Assert.Equal(new[] { "S001" }, Column(Grid(Sys + "Cutgoods/GetDetailList?sheetNo=CG0003"), "main_sup"));
+            var replies = Grid(Sys + "Cutgoods/GetDetailList?sheetNo=CG0003");
+            Assert.Equal(new[] { "S001" }, Column(replies, "main_sup"));
+            Assert.Equal(new[] { "三天到货" }, Column(replies, "other1"));
             Assert.Contains("CG0003", Text(Get(Sys + "Cutgoods/List/CG0003")));
         }
 

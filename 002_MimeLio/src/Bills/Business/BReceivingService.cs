@@ -274,7 +274,7 @@ namespace MimeLio.Bills.Business
                     foreach (var t in model.Details)
                     {
                         cmd.CommandText =
-                        @"INSERT INTO t_pm_sheet_detail ( sheet_no, item_no, large_qty,real_qty, num2,valid_price, sub_amt,num3,tax) 
+                        @"INSERT INTO t_pm_sheet_detail ( sheet_no, item_no, large_qty,real_qty, send_qty,valid_price, sub_amt,sale_price,tax) 
                                         VALUES ( @sheet_no, @item_no, @large_qty, @real_qty, @num2, @valid_price, @sub_amt, @num3, @tax )";
                         cmd.Parameters.Clear();
                         cmd.Parameters.AddRange(new SqlParameter[] {
@@ -370,7 +370,7 @@ namespace MimeLio.Bills.Business
 
                     foreach (var t in model.Details)
                     {
-                        cmd.CommandText = @"INSERT INTO t_pm_sheet_detail ( sheet_no, item_no, large_qty,real_qty, num2,valid_price, sub_amt,num3,tax) 
+                        cmd.CommandText = @"INSERT INTO t_pm_sheet_detail ( sheet_no, item_no, large_qty,real_qty, send_qty,valid_price, sub_amt,sale_price,tax) 
                                         VALUES ( @sheet_no, @item_no, @large_qty, @real_qty, @num2, @valid_price, @sub_amt, @num3, @tax )";
                         cmd.Parameters.Clear();
                         cmd.Parameters.AddRange(new SqlParameter[] {

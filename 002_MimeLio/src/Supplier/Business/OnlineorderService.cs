@@ -471,7 +471,7 @@ namespace MimeLio.Supplier.Business
                     var cmd = transaction.Connection.CreateCommand();
                     cmd.Transaction = transaction;
                     cmd.CommandType = CommandType.Text;
-                    cmd.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, supcust_no, order_man, oper_id, valid_date, oper_date, trans_no, db_no, order_status, branch_no, sale_way, approve_flag, sheet_amt, order_amt, first_cx, rebate_flag,other1,voucher_no ) VALUES ( @sheet_no, @supcust_no, @order_man, @oper_id, @valid_date, @oper_date, @trans_no, @db_no, @order_status, @branch_no, @sale_way, @approve_flag, @sheet_amt, @order_amt, @first_cx, @rebate_flag,@other1,@voucher_no )";
+                    cmd.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, supcust_no, order_man, oper_id, valid_date, oper_date, trans_no, db_no, order_status, branch_no, sale_way, approve_flag, sheet_amt, order_amt, first_cx, rebate_flag,memo,voucher_no ) VALUES ( @sheet_no, @supcust_no, @order_man, @oper_id, @valid_date, @oper_date, @trans_no, @db_no, @order_status, @branch_no, @sale_way, @approve_flag, @sheet_amt, @order_amt, @first_cx, @rebate_flag,@other1,@voucher_no )";
                     cmd.Parameters.Clear();
                     cmd.Parameters.AddRange(new SqlParameter[]
                     {
@@ -565,7 +565,7 @@ namespace MimeLio.Supplier.Business
                         return new WebResponseModel { Success = false, Message = "采购订单修改失败，单据已审核!" };
                     }
                     cmd.Parameters.Clear();
-                    cmd.CommandText = "update t_pm_sheet_master set branch_no = @branch_no, valid_date = @valid_date,supcust_no = @supcust_no,sheet_amt = @sheet_amt,other1=@other1 WHERE sheet_no = @sheet_no AND trans_no = 'WP' AND supcust_no = @supcust_no";
+                    cmd.CommandText = "update t_pm_sheet_master set branch_no = @branch_no, valid_date = @valid_date,supcust_no = @supcust_no,sheet_amt = @sheet_amt,order_amt = @order_amt,memo=@other1 WHERE sheet_no = @sheet_no AND trans_no = 'WP' AND supcust_no = @supcust_no";
                     cmd.Parameters.AddRange(new SqlParameter[]
                     {
                         new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 },
@@ -573,6 +573,7 @@ namespace MimeLio.Supplier.Business
                         new SqlParameter("@valid_date", model.valid_date) { SqlDbType = SqlDbType.DateTime },
                         new SqlParameter("@supcust_no", supNo) { SqlDbType = SqlDbType.VarChar, Size = 8 },
                         new SqlParameter("@sheet_amt", model.sheet_amt) { SqlDbType = SqlDbType.VarChar, Size = 10 },
+                        new SqlParameter("@order_amt", model.order_amt) { SqlDbType = SqlDbType.Decimal, Size = 20 },
                         new SqlParameter("@other1", model.memo) { SqlDbType = SqlDbType.VarChar, Size = 255 },
                     });
                     cmd.ExecuteNonQuery();
@@ -676,7 +677,7 @@ namespace MimeLio.Supplier.Business
                     model.sheet_amt = model.Details.Sum(t => t.sub_amt);
                     string memo = $"供应商[{supNo}]自助制单";
 
-                    cmd.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, supcust_no, order_man, oper_id, valid_date, oper_date, trans_no, db_no, order_status, branch_no, sale_way, approve_flag, sheet_amt, order_amt, first_cx, rebate_flag,other1,voucher_no ) 
+                    cmd.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, supcust_no, order_man, oper_id, valid_date, oper_date, trans_no, db_no, order_status, branch_no, sale_way, approve_flag, sheet_amt, order_amt, first_cx, rebate_flag,memo,voucher_no ) 
                                             VALUES ( @sheet_no, @supcust_no, @order_man, @oper_id, @valid_date, @oper_date, @trans_no, @db_no, @order_status, @branch_no, @sale_way, @approve_flag, @sheet_amt, @order_amt, @first_cx, @rebate_flag,@other1,@voucher_no )";
                     cmd.Parameters.Clear();
                     cmd.Parameters.AddRange(new SqlParameter[]

@@ -267,7 +267,7 @@ namespace MimeLio.Supplier.Merchant
                                 reply.purchase_price,
                                 (case reply.flag when 0 then '否' else '是' end)as flag_name,
                                 reply.promotion_flag,
-                                reply.memo
+                                reply.memo as other1
                                 from t_web_supplier_reply reply
                                 where sheet_no = @sheet_no
                                 order by purchase_price ASC ";
