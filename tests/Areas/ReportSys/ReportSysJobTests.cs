@@ -321,28 +321,82 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job62_PurchasingSalesAndDistributionReportsReachTheirProcedures()
+        public void Job62_PurchasingSalesAndDistributionReportsListTheSeededSheetsSalesAndStocktakes()
         {
-            var transfer = Refused(Reports + "InvoicingAndDistribution/GetMonthlyBranchTransferSumData",
-                Grid(Filter(Reports + "InvoicingAndDistribution/MonthlyBranchTransferSum", "OtherBranchNo=002", "OrderNo=MO00010001")));
-            Assert.Equal("pr_rpt_branch_transfer", transfer.Procedure);
-            Assert.Equal(new[] { "002", "MO00010001", "%" }, new[] { "@d_branch_no", "@orderNo", "@item_no" }.Select(n => transfer[n]));
-            var month = Refused(Reports + "InvoicingAndDistribution/GetMonthInvoicingStatementsData",
-                Grid(Filter(Reports + "InvoicingAndDistribution/MonthInvoicingStatements", "Month=2019-03", "TypeNo=01")));
-            Assert.Equal(new[] { "201903", "01" }, new[] { month["@oper_nm"], month["@bigcls_no"] });
-
-            var pages = new Dictionary<string, string[]>
+            // the seed's days (stubs/SqlServer/seed_report_e.sql): this month to today, last month and its last day
+            var day = _site.Query("select date('now', 'localtime', 'start of month') || '|' || date('now', 'localtime') || '|' || " +
+                                  "date('now', 'localtime', 'start of month', '-1 month') || '|' || date('now', 'localtime', 'start of month', '-1 day')").Split('|');
+            string first = day[0], today = day[1], lastFirst = day[2], lastEnd = day[3], month = first.Substring(0, 7), lastMonth = lastFirst.Substring(0, 7);
+            string Dates(string from, string to) => $"substr(m.oper_date, 1, 10) between '{from}' and '{to}'";
+            const string receipts = "from t_pm_sheet_master m join t_pm_sheet_detail pd on pd.sheet_no = m.sheet_no join t_bd_item_info i on i.item_no = pd.item_no " +
+                                    "where m.trans_no = 'PI' and m.approve_flag = '1' and ";
+            const string transfers = "select m.branch_no, m.d_branch_no, d.item_no, sum(ifnull(d.sub_amt, d.real_qty * d.valid_price)) from t_im_sheet_master m " +
+                                     "join t_im_sheet_detail d on d.sheet_no = m.sheet_no where m.trans_no in ('MO', 'DO') and m.approve_flag = '1' and ";
+            string Invoicing(string m, string branch, string cls) =>
+                $"select branch_no, bigcls_no, sum(sale), sum(received) from (select d.branch_no, substr(i.item_clsno, 1, 2) as bigcls_no, d.sale_amt - d.ret_amt as sale, 0 as received " +
+                $"from t_rm_daysum d join t_bd_item_info i on i.item_no = d.item_no where substr(d.oper_date, 1, 7) = '{m}' " +
+                $"union all select m.branch_no, substr(i.item_clsno, 1, 2), 0, pd.sub_amt {receipts} substr(m.oper_date, 1, 7) = '{m}') " +
+                $"where branch_no like '{branch}' and bigcls_no like '{cls}%' group by branch_no, bigcls_no";
+            const string stocktakes = "select m.branch_no, d.item_no, sum(ifnull(d.recheck_qty, d.real_qty) * d.in_price) from t_im_check_master m " +
+                                      "join t_im_check_detail d on d.sheet_no = m.sheet_no where m.trans_no = 'CR' and m.approve_flag = '1' and ";
+            var pages = new[]
             {
-                ["SupplierDeliveryStatus"] = new[] { "GetSupplierDeliveryStatusForChart", "pr_rpt_supplier_delivery" },
-                ["MonthlyBranchTransferSum"] = new[] { "GetMonthlyBranchTransferSumForChart", "pr_rpt_branch_transfer" },
-                ["ReceivingSummary"] = new[] { "GetReceivingSummaryForChart", "pr_rpt_receiving_summary" },
-                ["MonthInvoicingStatements"] = new[] { "GetMonthInvoicingStatementsForData", "pr_rpt_month_invoicing" },
-                ["InventoryCorrectionsDaily"] = new[] { "GetInventoryCorrectionsDailyForChart", "pr_rpt_stock_correct" }
+                new { Page = "SupplierDeliveryStatus", Data = "GetSupplierDeliveryStatusData", Chart = "GetSupplierDeliveryStatusForChart",
+                      Label = "supcust_no", X = "supcust_name", Key = "supcust_no", Y = "order_amt", Keys = new[] { "supcust_no" }, Values = new[] { "order_amt", "sheet_amt" },
+                      Filters = new[] { new[] { "BeginDate=" + first, "EndDate=" + today }, new[] { "BeginDate=" + lastFirst, "EndDate=" + lastEnd, "BranchNo=002" } },
+                      Expected = new[] { "", " and m.branch_no = '002'" }.Select((branch, f) =>
+                          "select supcust_no, sum(case when trans_no = 'PO' then sheet_amt else 0 end), sum(case when trans_no = 'PI' then sheet_amt else 0 end) " +
+                          "from t_pm_sheet_master m where trans_no in ('PO', 'PI') and approve_flag = '1' and " + (f == 0 ? Dates(first, today) : Dates(lastFirst, lastEnd)) + branch + " group by supcust_no").ToArray() },
+                new { Page = "ReceivingSummary", Data = "GetReceivingSummaryData", Chart = "GetReceivingSummaryForChart",
+                      Label = "sheet_no", X = "supcust_name", Key = "supcust_no", Y = "sheet_amt", Keys = new[] { "sheet_no", "supcust_no", "item_no" }, Values = new[] { "sheet_amt" },
+                      Filters = new[] { new[] { "BeginDate=" + first, "EndDate=" + today }, new[] { "BeginDate=" + first, "EndDate=" + today, "OrderNo=PI002R170001", "SupcustNo=S002" } },
+                      Expected = new[] { "", " and m.sheet_no = 'PI002R170001' and m.supcust_no = 'S002'" }.Select(more =>
+                          "select m.sheet_no, m.supcust_no, pd.item_no, sum(pd.sub_amt) " + receipts + Dates(first, today) + more + " group by m.sheet_no, m.supcust_no, pd.item_no").ToArray() },
+                new { Page = "MonthlyBranchTransferSum", Data = "GetMonthlyBranchTransferSumData", Chart = "GetMonthlyBranchTransferSumForChart",
+                      Label = "branch_name", X = "branch_name", Key = "branch_no", Y = "sheet_amt", Keys = new[] { "branch_no", "d_branch_no", "item_no" }, Values = new[] { "sheet_amt" },
+                      Filters = new[] { new[] { "BeginDate=" + first, "EndDate=" + today }, new[] { "BeginDate=" + lastFirst, "EndDate=" + lastEnd, "OtherBranchNo=003" } },
+                      Expected = new[] { transfers + Dates(first, today), transfers + Dates(lastFirst, lastEnd) + " and m.d_branch_no = '003'" }
+                          .Select(q => q + " group by m.branch_no, m.d_branch_no, d.item_no").ToArray() },
+                new { Page = "MonthInvoicingStatements", Data = "GetMonthInvoicingStatementsData", Chart = "GetMonthInvoicingStatementsForData",
+                      Label = "bigcls_name", X = "branch_name", Key = "branch_no", Y = "sale_amt", Keys = new[] { "branch_no", "bigcls_no" }, Values = new[] { "sale_amt", "in_amt" },
+                      Filters = new[] { new[] { "Month=" + month }, new[] { "Month=" + lastMonth, "BranchNo=002", "TypeNo=02" } },
+                      Expected = new[] { Invoicing(month, "%", ""), Invoicing(lastMonth, "002", "02") } },
+                new { Page = "InventoryCorrectionsDaily", Data = "GetInventoryCorrectionsDailyData", Chart = "GetInventoryCorrectionsDailyForChart",
+                      Label = "cls_no", X = "branch_name", Key = "branch_no", Y = "sheet_amt", Keys = new[] { "branch_no", "item_no" }, Values = new[] { "sheet_amt" },
+                      Filters = new[] { new[] { "BeginDate=" + first }, new[] { "BeginDate=" + lastEnd, "BranchNo=001" } },
+                      Expected = new[] { $"substr(m.oper_date, 1, 10) = '{first}'", $"substr(m.oper_date, 1, 10) = '{lastEnd}' and m.branch_no = '001'" }
+                          .Select(q => stocktakes + q + " group by m.branch_no, d.item_no").ToArray() }
             };
+            string Amount(decimal v) => Math.Round(v, 2).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
             foreach (var p in pages)
             {
-                Page(Reports + "InvoicingAndDistribution/" + p.Key);
-                Assert.Equal(p.Value[1], Refused(Reports + "InvoicingAndDistribution/" + p.Value[0], Chart(Filter(Reports + "InvoicingAndDistribution/" + p.Key))).Procedure);
+                var url = Reports + "InvoicingAndDistribution/" + p.Page;
+                Assert.Contains("value=\"" + url + "\"", Page(url));
+                for (int f = 0; f < 2; f++)
+                {
+                    // the page's rules with the advanced rule branch_no begins with 00 (@as_where) where its rows have a store
+                    var rules = JArray.Parse(Filter(url, p.Filters[f]));
+                    if (p.Keys[0] != "branch_no") rules.Last.Remove();
+                    var expected = _site.Query(p.Expected[f]).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                        .Select(r => r.Split('|')).Select(r => string.Join("|", r.Take(p.Keys.Length).Concat(r.Skip(p.Keys.Length).Select(v => Amount(decimal.Parse(v, System.Globalization.CultureInfo.InvariantCulture))))))
+                        .OrderBy(r => r, StringComparer.Ordinal).ToList();
+                    Assert.NotEmpty(expected);
+                    var data = JObject.Parse(Post(url.Replace(p.Page, p.Data), new Dictionary<string, string> { ["page"] = "1", ["rows"] = "100", ["filter"] = rules.ToString() }));
+                    var rows = ((JArray)data["rows"]).Cast<JObject>().ToList();
+                    Assert.Equal(expected, rows.Select(r => string.Join("|", p.Keys.Select(k => (string)r[k]).Concat(p.Values.Select(v => Amount((decimal)r[v])))))
+                        .OrderBy(r => r, StringComparer.Ordinal));
+                    Assert.Equal(rows.Count, (int)data["total"]);
+                    var footer = data["footer"][0];
+                    Assert.Equal("合计：", (string)footer[p.Label]);
+                    foreach (var v in p.Values) Assert.Equal(Amount(rows.Sum(r => (decimal)r[v])), Amount((decimal)footer[v]));
+
+                    // the chart sums the rows' y by its key, named by x, in the rows' order
+                    var chart = JObject.Parse(Post(url.Replace(p.Page, p.Chart), new Dictionary<string, string>
+                        { ["filter"] = rules.ToString(), ["chartType"] = "column", ["x"] = p.X, ["y"] = p.Y, ["yTitle"] = "金额" }));
+                    var groups = rows.GroupBy(r => (string)r[p.Key]).ToList();
+                    Assert.Equal(groups.Select(g => (string)g.First()[p.X]), chart["Categories"].Select(c => (string)c));
+                    Assert.Equal(groups.Select(g => Amount(g.Sum(r => (decimal)r[p.Y]))), chart["Series"][0]["Data"].Select(v => Amount((decimal)v)));
+                }
             }
         }
 
