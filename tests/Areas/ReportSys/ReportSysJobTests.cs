@@ -200,24 +200,71 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job56_SalesAchievementRateReachesItsProcedures()
+        public void Job56_SalesAchievementRateSumsTheYearOfEachStoreClassAndSectionAgainstItsPlan()
         {
             var page = Page(Reports + "AchievingSalesRate/ByClass");
             Assert.Contains("name=\"Year\"", page);
             Assert.Contains("name=\"TypeNo\"", page);
             Assert.Contains("value=\"/ReportSys/Reports/AchievingSalesRate/ByClass\"", page);
 
-            // an empty branch is sent as % (all stores)
-            var filter = Filter(Reports + "AchievingSalesRate/ByClass", "Year=2019", "BranchNo=", "TypeNo=01");
-            var data = Refused(Reports + "AchievingSalesRate/GetDataByClass", Grid(filter));
-            Assert.Equal("pr_rpt_achieve_cls", data.Procedure);
-            Assert.Equal(new[] { "1001", "0", "0", "15", AsWhere, "%", "2019", "01" },
-                new[] { "@oper_id", "@sum_flag", "@page_id", "@page_count", "@as_where", "@branch_no", "@oper_nm", "@bigcls_no" }.Select(n => data[n]));
-            var chart = Refused(Reports + "AchievingSalesRate/GetDataByClassForChart", Chart(filter));
-            Assert.Equal(new[] { "2", "1", int.MaxValue.ToString() }, new[] { chart["@sum_flag"], chart["@page_id"], chart["@page_count"] });
+            string[][] Rows(string sql) => _site.Query(sql).Split('\n').Where(l => l != "").Select(l => l.Split('|')).ToArray();
+            decimal Num(string s) => Math.Round(decimal.Parse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture), 2);
+            decimal Cell(JToken t) => Math.Round((decimal)t, 2);
+            // a section's plan is that of the big classes of its goods
+            var sectionClasses = Rows("select distinct i.item_deptclsno, c.cls_parent from t_bd_item_info i join t_bd_item_cls c on c.item_clsno = i.item_clsno");
+            const string goods = " join t_bd_item_info i on i.item_no = d.item_no join t_bd_item_cls c on c.item_clsno = i.item_clsno";
+            // the default filter (this year, every store) and last year's figures of store 002 (class 02 on the class page)
+            foreach (var (year, branch, type) in new[] { (DateTime.Now.Year.ToString(), "", ""), ((DateTime.Now.Year - 1).ToString(), "002", "02") })
+            {
+                var store = branch == "" ? "%" : branch;
+                // the year's figures by store, big class and section: sales net of returns and gross profit (t_rm_daysum),
+                // receipts (t_standin_pos_flow); the plans by store and big class (t_standin_sale_plan)
+                var sales = Rows("select d.branch_no, c.cls_parent, i.item_deptclsno, sum(d.sale_amt - d.ret_amt), sum(d.sale_amt - d.ret_amt - (d.sale_qty - d.ret_qty) * i.price)"
+                    + $" from t_rm_daysum d{goods} where d.oper_date like '{year}%' and d.branch_no like '{store}' group by 1, 2, 3");
+                var receipts = Rows($"select d.branch_no, c.cls_parent, i.item_deptclsno, count(*) from t_standin_pos_flow d{goods} where d.oper_date like '{year}%' and d.branch_no like '{store}' group by 1, 2, 3");
+                var plans = Rows($"select branch_no, item_clsno, sum(plan_amt) from t_standin_sale_plan where plan_month like '{year}%' and branch_no like '{store}' group by 1, 2");
+                var pages = new[]
+                {
+                    (Name: "Branch", Key: "branch_no", Title: "branch_name", By: 0, Plan: (Func<string[], string, bool>)((p, k) => p[0] == k), Fields: new string[0]),
+                    (Name: "Class", Key: "bigcls_no", Title: "bigcls_name", By: 1, Plan: (Func<string[], string, bool>)((p, k) => p[1] == k), Fields: new[] { "TypeNo=" + type }),
+                    (Name: "Dept", Key: "bigdept_clsno", Title: "bigdept_clsname", By: 2, Plan: (Func<string[], string, bool>)((p, k) => sectionClasses.Any(m => m[0] == k && m[1] == p[1])), Fields: new string[0]),
+                };
+                foreach (var p in pages)
+                {
+                    var url = Reports + "AchievingSalesRate/By" + p.Name;
+                    var rules = JArray.Parse(Filter(url, new[] { "Year=" + year, "BranchNo=" + branch }.Concat(p.Fields).ToArray()));
+                    if (p.Key != "branch_no") rules.Last.Remove(); // the grid filter on branch_no only where the rows have it
+                    var grid = JObject.Parse(Post(Reports + "AchievingSalesRate/GetDataBy" + p.Name,
+                        new Dictionary<string, string> { ["page"] = "1", ["rows"] = "15", ["filter"] = rules.ToString() }));
+                    var keys = sales.Select(s => s[p.By]).Where(k => p.Name != "Class" || type == "" || k == type).Distinct().OrderBy(k => k, StringComparer.Ordinal).ToArray();
+                    Assert.NotEmpty(keys);
+                    Assert.Equal(keys, grid["rows"].Select(r => (string)r[p.Key]));
+                    Assert.Equal(keys.Length, (int)grid["total"]);
+                    foreach (var row in grid["rows"])
+                    {
+                        var k = (string)row[p.Key];
+                        var amount = sales.Where(s => s[p.By] == k).Sum(s => Num(s[3]));
+                        var plan = plans.Where(x => p.Plan(x, k)).Sum(x => Num(x[2]));
+                        Assert.Equal(amount, Cell(row["pos_amt"]));
+                        Assert.Equal(sales.Where(s => s[p.By] == k).Sum(s => Num(s[4])), Cell(row["pos_profit"]));
+                        Assert.Equal(receipts.Where(s => s[p.By] == k).Sum(s => Num(s[3])), Cell(row["pos_sum"]));
+                        Assert.Equal(plan, Cell(row["plan_amt"]));
+                        Assert.Equal(Math.Round(amount / plan, 4, MidpointRounding.AwayFromZero), (decimal)row["achieve_rate"]);
+                    }
+                    // the footer is the totals row: the rows' sums, no rate, and the row count
+                    var footer = grid["footer"][0];
+                    Assert.Equal("合计：", (string)footer[p.Title]);
+                    foreach (var c in new[] { "pos_amt", "pos_profit", "pos_sum", "plan_amt" })
+                        Assert.Equal(grid["rows"].Sum(r => Cell(r[c])), Cell(footer[c]));
+                    Assert.Equal("", (string)footer["achieve_rate"]);
+                    Assert.Equal(keys.Length, (int)footer["flow_count"]);
 
-            Assert.Equal("pr_rpt_achieve_branch", Refused(Reports + "AchievingSalesRate/GetDataByBranchForChart", Chart(Filter(Reports + "AchievingSalesRate/ByBranch"))).Procedure);
-            Assert.Equal("pr_rpt_achieve_dept", Refused(Reports + "AchievingSalesRate/GetDataByDeptForChart", Chart(Filter(Reports + "AchievingSalesRate/ByDept"))).Procedure);
+                    var chart = JObject.Parse(Post(Reports + "AchievingSalesRate/GetDataBy" + p.Name + "ForChart",
+                        new Dictionary<string, string> { ["filter"] = rules.ToString(), ["chartType"] = "column", ["x"] = p.Title, ["y"] = "pos_amt", ["yTitle"] = "金额" }));
+                    Assert.Equal(grid["rows"].Select(r => (string)r[p.Title]), chart["Categories"].Select(c => (string)c));
+                    Assert.Equal(grid["rows"].Select(r => Cell(r["pos_amt"])), chart["Series"][0]["Data"].Select(Cell));
+                }
+            }
         }
 
         [Fact]
@@ -247,12 +294,43 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job58_CashQueryTakesTheMonthAsYearAndMonth()
+        public void Job58_CashQuerySumsTheMonthsTillReceiptsByDayStoreCashierAndPayment()
         {
             Assert.Contains("name=\"OperNo\"", Page(Reports + "CashQuery/List"));
-            var call = Refused(Reports + "CashQuery/GetData", Grid(Filter(Reports + "CashQuery/List", "OperNo=1003", "BranchNo=001", "Month=2019-03")));
-            Assert.Equal("pr_zendalio_test1", call.Procedure);
-            Assert.Equal(new[] { "1003", "001", "201903", "2", "15" }, new[] { "@oper_id", "@branch_no", "@oper_nm", "@page_id", "@page_count" }.Select(n => call[n]));
+            string[][] Rows(string sql) => _site.Query(sql).Split('\n').Where(l => l != "").Select(l => l.Split('|')).ToArray();
+            decimal Num(string s) => Math.Round(decimal.Parse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture), 2);
+            decimal Cell(JToken t) => Math.Round((decimal)t, 2);
+            // the receipts name no cashier: the stand-in's t_standin_pos_cashier gives each store's cashier by hour
+            var cashiers = Rows("select branch_no, oper_id, begin_hour, end_hour from t_standin_pos_cashier");
+            var payments = Rows("select pay_way, pay_name from t_bd_payment_info").ToDictionary(r => r[0], r => r[1]);
+            // the default filter (this month, every cashier and store) and cashier 1003 of store 001 last month
+            var lastMonth = DateTime.Now.AddMonths(-1).ToString("yyyy-MM");
+            foreach (var (month, oper, branch) in new[] { (DateTime.Now.ToString("yyyy-MM"), "", ""), (lastMonth, "1003", "001") })
+            {
+                var expected = Rows($"select substr(oper_date, 1, 10), branch_no, cast(substr(oper_date, 12, 2) as int), pay_way, sale_amt from t_standin_pos_flow where oper_date like '{month}%' and branch_no like '{(branch == "" ? "%" : branch)}'")
+                    .Select(f => (Day: f[0], Branch: f[1], Oper: cashiers.Single(c => c[0] == f[1] && int.Parse(c[2]) <= int.Parse(f[2]) && int.Parse(f[2]) <= int.Parse(c[3]))[1], Pay: f[3], Amount: Num(f[4])))
+                    .Where(f => oper == "" || f.Oper == oper)
+                    .GroupBy(f => (f.Day, f.Branch, f.Oper, f.Pay))
+                    .OrderBy(g => g.Key.Day, StringComparer.Ordinal).ThenBy(g => g.Key.Branch, StringComparer.Ordinal).ThenBy(g => g.Key.Oper, StringComparer.Ordinal).ThenBy(g => g.Key.Pay, StringComparer.Ordinal)
+                    .Select(g => string.Join("|", g.Key.Day, g.Key.Branch, g.Key.Oper, payments[g.Key.Pay], g.Count(), g.Sum(f => f.Amount).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)))
+                    .ToArray();
+                Assert.NotEmpty(expected);
+                var filter = Filter(Reports + "CashQuery/List", "OperNo=" + oper, "BranchNo=" + branch, "Month=" + month);
+                JObject Take(int page, int rows) => JObject.Parse(Post(Reports + "CashQuery/GetData",
+                    new Dictionary<string, string> { ["page"] = page.ToString(), ["rows"] = rows.ToString(), ["filter"] = filter }));
+                var all = Take(1, 1000);
+                Assert.Equal(expected, all["rows"].Select(r => string.Join("|", (string)r["oper_date"], (string)r["branch_no"], (string)r["oper_id"], (string)r["column1"], (int)r["pos_sum"], Cell(r["pos_amt"]).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture))));
+                Assert.Equal(expected.Length, (int)all["total"]);
+                // page 2 of 15 rows
+                Assert.Equal(expected.Skip(15).Take(15).Select(e => e.Split('|')[0] + e.Split('|')[1] + e.Split('|')[2]),
+                    Take(2, 15)["rows"].Select(r => (string)r["oper_date"] + (string)r["branch_no"] + (string)r["oper_id"]));
+                // the footer copies the totals row: the sums, the row count and its empty texts (column1 too)
+                var footer = all["footer"][0];
+                Assert.Equal(all["rows"].Sum(r => Cell(r["pos_amt"])), Cell(footer["pos_amt"]));
+                Assert.Equal(all["rows"].Sum(r => (int)r["pos_sum"]), (int)footer["pos_sum"]);
+                Assert.Equal(expected.Length, (int)footer["flow_count"]);
+                Assert.Equal("", (string)footer["column1"]);
+            }
 
             var wrongMonth = PostForm(Reports + "CashQuery/GetData", Grid(Filter(Reports + "CashQuery/List", "Month=2019-13")));
             Assert.Equal(HttpStatusCode.InternalServerError, wrongMonth.StatusCode);
@@ -347,23 +425,65 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job63_MonthPerformanceTellsTypeFromSectionByItsUrl()
+        public void Job63_MonthPerformanceSumsTheMonthOfEachStoreClassOrSectionByItsUrl()
         {
             Assert.Contains("/ReportSys/Reports/MonthPerformance/ByType", Page(Reports + "MonthPerformance/Index"));
-            var branch = Refused(Reports + "MonthPerformance/GetDataByBranch", Grid(Filter(Reports + "MonthPerformance/ByBranch", "Month=2019-03")));
-            Assert.Equal("pr_rpt_month_per_branch", branch.Procedure);
-            Assert.Equal(new[] { "201903", "%", "0" }, new[] { branch["@oper_nm"], branch["@branch_no"], branch["@sum_flag"] });
 
-            Page(Reports + "MonthPerformance/ByType");
-            var type = Refused(Reports + "MonthPerformance/GetDataByType", Grid(Filter(Reports + "MonthPerformance/ByType", "Month=2019-03", "TypeNo=01")));
-            Assert.Equal("pr_rpt_month_per_type", type.Procedure);
-            Assert.Equal("01", type["@bigcls_no"]);
-            Assert.False(type.Has("@bigdept_clsno"));
-            Page(Reports + "MonthPerformance/BySection");
-            var section = Refused(Reports + "MonthPerformance/GetDataBySectionForChart", Chart(Filter(Reports + "MonthPerformance/BySection", "SectionNo=")));
-            Assert.Equal("pr_rpt_month_per_section", section.Procedure);
-            Assert.Equal("%", section["@bigdept_clsno"]);
-            Assert.False(section.Has("@bigcls_no"));
+            string[][] Rows(string sql) => _site.Query(sql).Split('\n').Where(l => l != "").Select(l => l.Split('|')).ToArray();
+            decimal Num(string s) => Math.Round(decimal.Parse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture), 2);
+            decimal Cell(JToken t) => Math.Round((decimal)t, 2);
+            var sectionClasses = Rows("select distinct i.item_deptclsno, c.cls_parent from t_bd_item_info i join t_bd_item_cls c on c.item_clsno = i.item_clsno");
+            const string goods = " join t_bd_item_info i on i.item_no = d.item_no join t_bd_item_cls c on c.item_clsno = i.item_clsno";
+            // the default filter (this month, every store, class or section) and June of last year in store 003 for
+            // class 02 or section 10: the Url tells the service to send the class (ByType) or the section (BySection)
+            foreach (var (month, branch, type, section) in new[] { (DateTime.Now.ToString("yyyy-MM"), "", "", ""), ((DateTime.Now.Year - 1) + "-06", "003", "02", "10") })
+            {
+                var store = branch == "" ? "%" : branch;
+                var sales = Rows("select d.branch_no, c.cls_parent, i.item_deptclsno, sum(d.sale_amt - d.ret_amt), sum(d.sale_amt - d.ret_amt - (d.sale_qty - d.ret_qty) * i.price)"
+                    + $" from t_rm_daysum d{goods} where d.oper_date like '{month}%' and d.branch_no like '{store}' group by 1, 2, 3");
+                var receipts = Rows($"select d.branch_no, c.cls_parent, i.item_deptclsno, count(*) from t_standin_pos_flow d{goods} where d.oper_date like '{month}%' and d.branch_no like '{store}' group by 1, 2, 3");
+                var plans = Rows($"select branch_no, item_clsno, sum(plan_amt) from t_standin_sale_plan where plan_month = '{month.Replace("-", "")}' and branch_no like '{store}' group by 1, 2");
+                var pages = new[]
+                {
+                    (Name: "Branch", Key: "branch_no", Title: "branch_name", By: 0, Only: "", Plan: (Func<string[], string, bool>)((p, k) => p[0] == k), Fields: new string[0]),
+                    (Name: "Type", Key: "bigcls_no", Title: "bigcls_name", By: 1, Only: type, Plan: (Func<string[], string, bool>)((p, k) => p[1] == k), Fields: new[] { "TypeNo=" + type }),
+                    (Name: "Section", Key: "bigdept_clsno", Title: "bigdept_clsname", By: 2, Only: section, Plan: (Func<string[], string, bool>)((p, k) => sectionClasses.Any(m => m[0] == k && m[1] == p[1])), Fields: new[] { "SectionNo=" + section }),
+                };
+                foreach (var p in pages)
+                {
+                    var rules = JArray.Parse(Filter(Reports + "MonthPerformance/By" + p.Name, new[] { "Month=" + month, "BranchNo=" + branch }.Concat(p.Fields).ToArray()));
+                    if (p.Key != "branch_no") rules.Last.Remove(); // the grid filter on branch_no only where the rows have it
+                    var grid = JObject.Parse(Post(Reports + "MonthPerformance/GetDataBy" + p.Name,
+                        new Dictionary<string, string> { ["page"] = "1", ["rows"] = "15", ["filter"] = rules.ToString() }));
+                    var keys = sales.Select(s => s[p.By]).Where(k => p.Only == "" || k == p.Only).Distinct().OrderBy(k => k, StringComparer.Ordinal).ToArray();
+                    Assert.NotEmpty(keys);
+                    Assert.Equal(keys, grid["rows"].Select(r => (string)r[p.Key]));
+                    Assert.Equal(keys.Length, (int)grid["total"]);
+                    foreach (var row in grid["rows"])
+                    {
+                        var k = (string)row[p.Key];
+                        var amount = sales.Where(s => s[p.By] == k).Sum(s => Num(s[3]));
+                        var plan = plans.Where(x => p.Plan(x, k)).Sum(x => Num(x[2]));
+                        Assert.Equal(month, (string)row["oper_date"]);
+                        Assert.Equal(amount, Cell(row["pos_amt"]));
+                        Assert.Equal(sales.Where(s => s[p.By] == k).Sum(s => Num(s[4])), Cell(row["pos_profit"]));
+                        Assert.Equal(receipts.Where(s => s[p.By] == k).Sum(s => Num(s[3])), Cell(row["pos_sum"]));
+                        Assert.Equal(plan, Cell(row["plan_amt"]));
+                        Assert.Equal(Math.Round(amount / plan, 4, MidpointRounding.AwayFromZero), (decimal)row["achieve_rate"]);
+                    }
+                    // the footer (CommonEnum.ToFooter of the totals row): the rows' sums and the row count
+                    var footer = grid["footer"][0];
+                    Assert.Equal("合计：", (string)footer["oper_date"]);
+                    foreach (var c in new[] { "pos_amt", "pos_profit", "pos_sum", "plan_amt" })
+                        Assert.Equal(grid["rows"].Sum(r => Cell(r[c])), Cell(footer[c]));
+                    Assert.Equal(keys.Length, (int)footer["flow_count"]);
+
+                    var chart = JObject.Parse(Post(Reports + "MonthPerformance/GetDataBy" + p.Name + "ForChart",
+                        new Dictionary<string, string> { ["filter"] = rules.ToString(), ["chartType"] = "column", ["x"] = p.Title, ["y"] = "pos_amt", ["yTitle"] = "金额" }));
+                    Assert.Equal(grid["rows"].Select(r => (string)r[p.Title]), chart["Categories"].Select(c => (string)c));
+                    Assert.Equal(grid["rows"].Select(r => Cell(r["pos_amt"])), chart["Series"][0]["Data"].Select(Cell));
+                }
+            }
 
             var wrongMonth = PostForm(Reports + "MonthPerformance/GetDataByBranch", Grid(Filter(Reports + "MonthPerformance/ByBranch", "Month=201903")));
             Assert.Contains("String was not recognized as a valid DateTime.", Text(wrongMonth));
