@@ -104,4 +104,4 @@ with recursive months(m) as (
 insert into t_standin_sale_plan (branch_no, item_clsno, plan_month, plan_amt)
 select s.branch_no, c.item_clsno, strftime('%Y%m', m), 1500 + 300 * s.branch_no + 400 * c.item_clsno
 from months, (select branch_no from t_bd_branch_info where branch_no in ('001', '002', '003')) s,
-     (select item_clsno from t_bd_item_cls where cls_parent = '') c;
+     (select item_clsno from t_bd_item_cls where item_clsno in ('01', '02')) c;
