@@ -13,9 +13,8 @@ namespace Backend.Tests.Areas.Supplier
 {
     /// <summary>
     /// The supplier portal (Supplier area, jobs 11-30) over HTTP against the started site, signed in as the
-    /// seeded supplier user S00001 (supplier S001; rows in stubs/SqlServer/seed_supplier.sql). The dashboard's
-    /// reporting procedures are not in the stand-in's database: that test shows the request reached the
-    /// database layer, whose error the site's error log names.
+    /// seeded supplier user S00001 (supplier S001; rows in stubs/SqlServer/seed_supplier.sql, and the daily
+    /// sales of its goods that the dashboard totals in stubs/SqlServer/seed_report_a.sql).
     /// </summary>
     [Collection("Web site")]
     public class SupplierTests
@@ -88,13 +87,29 @@ namespace Backend.Tests.Areas.Supplier
         // ---- one test a job ----
 
         [Fact]
-        public void Job11_PortalShowsTheUserAndTheDashboardReachesTheSalesProcedures()
+        public void Job11_PortalShowsTheUserAndTheDashboardTotalsTheSuppliersSales()
         {
             Assert.Contains("经营方式：A", Text(Get("/Supplier/Home/PortalIndex")));
-            var total = Post("/Supplier/Common/GetIndexTotal", new Dictionary<string, string> { ["branch"] = "001", ["type"] = "1" });
-            AssertReached(total, "/Supplier/Common/GetIndexTotal", "Could not find stored procedure 'pr_rep_sale_total_query'.", "SCommonService.GetIndexTotal");
-            var chart = Post("/Supplier/Common/GetIndexChart", new Dictionary<string, string> { ["branch"] = "001" });
-            AssertReached(chart, "/Supplier/Common/GetIndexChart", "pr_rep_sale_num_query", "SCommonService.GetIndexChart");
+            // pr_rep_sale_total_query: the sales of S001's goods (t_da_jxc_daysum) from the first day of the period
+            // (type 1 today, 2 this week from Monday, 3 this month), the goods at purchase price, the profit between,
+            // and the store's share of the supplier's sales in all stores
+            decimal R(decimal v) => Math.Round(v, 2, MidpointRounding.AwayFromZero);
+            var today = DateTime.Today;
+            decimal[] Sales(DateTime since, string branch) => _site.Query("select sum(j.pos_amt + j.so_amt + j.pos_ret_amt), sum((j.pos_qty + j.so_qty + j.pos_ret_qty) * i.price) " +
+                "from t_da_jxc_daysum j join t_bd_item_info i on i.item_no = j.item_no where j.main_sup = 'S001' and j.oper_date >= '" + since.ToString("yyyy-MM-dd") + "' and j.branch_no like '" + branch + "'")
+                .Split('|').Select(v => decimal.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            foreach (var (type, since, branch) in new[] { ("1", today, "002"), ("2", today.AddDays(-(((int)today.DayOfWeek + 6) % 7)), ""), ("3", today.AddDays(1 - today.Day), "001") })
+            {
+                var mine = Sales(since, branch == "" ? "%" : branch);
+                var data = JObject.Parse(Text(Post("/Supplier/Common/GetIndexTotal", new Dictionary<string, string> { ["branch"] = branch, ["type"] = type })))["Data"];
+                Assert.True(mine[0] > 0, "no sales of S001 seeded since " + since);
+                Assert.Equal(new[] { R(mine[0]), R(mine[0] - mine[1]), R(mine[1]), R(100 * mine[0] / Sales(since, "%")[0]), 0 },
+                    new[] { "pos_amt", "porfit_amt", "ys_amt", "pos_amt_rate", "pos_sum" }.Select(f => (decimal)data[f])); // no till receipt holds S001's goods
+            }
+            // pr_rep_sale_num_query: yesterday's and today's receipts holding the supplier's goods, hour by hour: none
+            var chart = JObject.Parse(Text(Post("/Supplier/Common/GetIndexChart", new Dictionary<string, string> { ["branch"] = "001" })));
+            Assert.Equal(new[] { "昨日客单量", "今日客单量" }, chart["Series"].Select(x => (string)x["name"]));
+            Assert.All(chart["Series"], x => Assert.Equal(new int[24], x["data"].Select(v => (int)v)));
         }
 
         [Fact]
