@@ -102,10 +102,33 @@ namespace Backend.Tests.Areas.ReportSys
             Assert.Contains("id=\"view-data-111\" value=\"null\"", center);
             Assert.Contains("/ReportSys/Common/GetIndexTotal", Page("/ReportSys/Home/PortalIndex"));
 
-            var total = Refused("/ReportSys/Common/GetIndexTotal", new Dictionary<string, string> { ["branch"] = "001", ["type"] = "2" });
-            Assert.Equal("pr_rep_sale_total_query", total.Procedure);
-            Assert.Equal(new[] { "1001", "2", "001" }, new[] { total["@oper_id"], total["@query_type"], total["@branch_no"] });
-            Assert.Equal("pr_rep_sale_num_query", Refused("/ReportSys/Common/GetIndexChart", new Dictionary<string, string> { ["branch"] = "001" }).Procedure);
+            // the dashboard (pr_rep_sale_total_query): the stores' sales (t_rm_daysum) from the first day of the period
+            // (type 1 today, 2 this week from Monday, 3 this month), their profit over the purchase price, the till
+            // receipts (t_standin_pos_flow) and the store's share of all stores' sales
+            decimal R(decimal v) => Math.Round(v, 2, MidpointRounding.AwayFromZero);
+            var today = DateTime.Today;
+            foreach (var (type, since, branch) in new[] { ("1", today, "%"), ("2", today.AddDays(-(((int)today.DayOfWeek + 6) % 7)), "001"), ("3", today.AddDays(1 - today.Day), "002") })
+            {
+                var from = since.ToString("yyyy-MM-dd");
+                var seed = _site.Query("select sum(d.sale_amt - d.ret_amt), sum((d.sale_qty - d.ret_qty) * i.price), " +
+                    "(select count(*) from t_standin_pos_flow where oper_date >= '" + from + "' and branch_no like '" + branch + "'), " +
+                    "(select sum(sale_amt - ret_amt) from t_rm_daysum where oper_date >= '" + from + "') " +
+                    "from t_rm_daysum d join t_bd_item_info i on i.item_no = d.item_no where d.oper_date >= '" + from + "' and d.branch_no like '" + branch + "'")
+                    .Split('|').Select(v => decimal.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                var data = JObject.Parse(Post("/ReportSys/Common/GetIndexTotal", new Dictionary<string, string> { ["branch"] = branch, ["type"] = type }))["Data"];
+                Assert.True(seed[0] > 0 && seed[2] > 0, "no sales seeded since " + from);
+                Assert.Equal(new[] { R(seed[0]), R(seed[0] - seed[1]), seed[2], R(seed[1]), R(100 * seed[0] / seed[3]) },
+                    new[] { "pos_amt", "porfit_amt", "pos_sum", "ys_amt", "pos_amt_rate" }.Select(f => (decimal)data[f]));
+            }
+            // the chart (pr_rep_sale_num_query): yesterday's and today's till receipts of the store, hour by hour
+            var receipts = _site.Query("select substr(oper_date, 1, 10), substr(oper_date, 12, 2), count(*) from t_standin_pos_flow where branch_no = '002' and oper_date >= '" +
+                today.AddDays(-1).ToString("yyyy-MM-dd") + "' group by 1, 2").Split('\n').Select(l => l.Split('|')).ToArray();
+            int[] Hours(DateTime day) => Enumerable.Range(0, 24).Select(h => receipts.Where(r => r[0] == day.ToString("yyyy-MM-dd") && int.Parse(r[1]) == h).Sum(r => int.Parse(r[2]))).ToArray();
+            var chart = JObject.Parse(Post("/ReportSys/Common/GetIndexChart", new Dictionary<string, string> { ["branch"] = "002" }));
+            Assert.Equal(new[] { "昨日客单量", "今日客单量" }, chart["Series"].Select(x => (string)x["name"]));
+            Assert.Equal(Hours(today.AddDays(-1)), chart["Series"][0]["data"].Select(v => (int)v));
+            Assert.Equal(Hours(today), chart["Series"][1]["data"].Select(v => (int)v));
+            Assert.True(Hours(today).Sum() > 0);
         }
 
         [Fact]
@@ -262,20 +285,57 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job59_CompanySituationDashboardReachesItsProcedures()
+        public void Job59_CompanySituationDashboardShowsTheSeededSalesOfTheMonth()
         {
             Page(Reports + "CompanySituation/Index");
-            var sale = Refused(Reports + "CompanySituation/GetSaleInfo", new Dictionary<string, string>());
-            Assert.Equal("pr_rep_sale_info", sale.Procedure);
-            Assert.Equal("1", sale["@flag_no"]);
-            var charts = new Dictionary<string, string>
+            decimal Dec(string v) => decimal.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
+            decimal R(decimal v) => Math.Round(v, 2, MidpointRounding.AwayFromZero);
+            JToken Answer(string action) => JObject.Parse(Post(Reports + "CompanySituation/" + action, new Dictionary<string, string>()));
+            string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");
+            var month = DateTime.Today.ToString("yyyy-MM-01");
+            var halfYear = DateTime.Today.AddMonths(-5).ToString("yyyy-MM-01");
+
+            // 销售概况: yesterday's and today's receipts and sales, today's sales per receipt, this month's sales
+            var q = _site.Query("select (select count(*) from t_standin_pos_flow where oper_date like '" + Day(-1) + "%'), (select sum(sale_amt - ret_amt) from t_rm_daysum where oper_date like '" + Day(-1) + "%'), " +
+                "(select count(*) from t_standin_pos_flow where oper_date like '" + Day(0) + "%'), (select sum(sale_amt - ret_amt) from t_rm_daysum where oper_date like '" + Day(0) + "%'), " +
+                "(select sum(sale_amt - ret_amt) from t_rm_daysum where oper_date >= '" + month + "')").Split('|').Select(Dec).ToArray();
+            var sale = Answer("GetSaleInfo")["Data"];
+            Assert.Equal(new[] { q[0], q[1], q[2], q[3], R(q[3] / q[2]), q[4] },
+                new[] { "before_sale", "before_saleamt", "curr_sale", "curr_saleamt", "curr_avg_price", "month_daleamt" }.Select(f => (decimal)sale[f]));
+
+            // 热销商品排行: the month's goods by quantity sold
+            var hot = _site.Query("select item_no, sum(sale_qty - ret_qty) from t_rm_daysum where oper_date >= '" + month + "' group by item_no order by 2 desc, sum(sale_amt - ret_amt) desc, item_no limit 10");
+            Assert.Equal(hot.Split('\n').Select(l => (l.Split('|')[0], Dec(l.Split('|')[1]))), Answer("GetHotItem")["Data"].Select(r => ((string)r["item_no"], (decimal)r["sale_qty"])));
+
+            // each chart's [label, value] pairs (a bar's labels in Categories) are the seed's sums grouped as the chart names them
+            Dictionary<string, decimal> Pairs(JToken chart, int series) => (chart["Categories"].Any()
+                    ? chart["Categories"].Zip(chart["Series"][series]["Data"], (c, v) => new[] { c, v })
+                    : chart["Series"][series]["Data"].Select(p => new[] { p[0], p[1] })).ToDictionary(p => (string)p[0], p => R((decimal)p[1]));
+            Dictionary<string, decimal> Seed(string sql) => _site.Query(sql).Split('\n').Select(l => l.Split('|')).ToDictionary(r => r[0], r => R(Dec(r[1])));
+            string Share(string amount, string table) => "round(100.0 * sum(" + amount + ") / (select sum(" + amount + ") from " + table + " where oper_date >= '" + month + "'), 2)";
+            var promoted = "exists (select 1 from t_rm_spec_price s where s.branch_no = d.branch_no and s.item_no = d.item_no and substr(d.oper_date, 1, 10) between substr(s.start_date, 1, 10) and substr(s.end_date, 1, 10))";
+            var charts = new (JToken Chart, int Series, string Sql)[]
             {
-                ["GetHotItem"] = "pr_rpt_hot_item", ["GetBranchInfoForChart"] = "pr_rep_sale_branch_info", ["GetHalfyearSaleInfoForChart"] = "pr_rep_halfyear_sale_info",
-                ["GetTimesaleInfoForChart"] = "pr_rep_timesale_info", ["GetVipInfoForChart"] = "pr_rep_vip_info", ["GetClsSaleForChart"] = "pr_rpt_cls_sale",
-                ["GetVipSaleForChart"] = "pr_rpt_vip_sale", ["GetPlanSaleForChart"] = "pr_rpt_plan_sale", ["GetPaySaleForChart"] = "pr_rpt_pay_sale"
+                (Answer("GetBranchInfoForChart"), 0, "select branch_no, sum(sale_amt - ret_amt) from t_rm_daysum where oper_date >= '" + month + "' group by 1"),
+                (Answer("GetHalfyearSaleInfoForChart")["Data"]["2"], 0, "select substr(oper_date, 1, 7), sum(sale_amt - ret_amt) from t_rm_daysum where oper_date >= '" + halfYear + "' group by 1"),
+                (Answer("GetHalfyearSaleInfoForChart")["Data"]["5"], 0, "select substr(oper_date, 1, 7), sum(case when " + promoted + " then sale_amt - ret_amt else 0 end) from t_rm_daysum d where oper_date >= '" + halfYear + "' group by 1"),
+                (Answer("GetTimesaleInfoForChart"), 0, "select substr(oper_date, 12, 2) || '时', sum(sale_amt) from t_standin_pos_flow where oper_date >= '" + month + "' group by 1"),
+                (Answer("GetVipInfoForChart"), 0, "select substr(oper_date, 1, 7), count(*) from t_standin_pos_flow where card_id in (select card_id from t_rm_vip_info) and oper_date >= '" + halfYear + "' group by 1"),
+                (Answer("GetClsSaleForChart"), 0, "select c.item_clsname, " + Share("sale_amt - ret_amt", "t_rm_daysum") + " from t_rm_daysum d join t_bd_item_info i on i.item_no = d.item_no " +
+                    "join t_bd_item_cls c on c.item_clsno = substr(i.item_clsno, 1, 2) where d.oper_date >= '" + month + "' group by 1"),
+                (Answer("GetVipSaleForChart"), 0, "select coalesce(t.type_name, '非会员'), " + Share("sale_amt", "t_standin_pos_flow") + " from t_standin_pos_flow f left join t_rm_vip_info v on v.card_id = f.card_id " +
+                    "left join t_rm_vip_type t on t.type_id = v.card_type where f.oper_date >= '" + month + "' group by 1"),
+                (Answer("GetPaySaleForChart"), 0, "select p.pay_name, " + Share("sale_amt", "t_standin_pos_flow") + " from t_standin_pos_flow f join t_bd_payment_info p on p.pay_way = f.pay_way where f.oper_date >= '" + month + "' group by 1"),
+                (Answer("GetPlanSaleForChart"), 0, "select c.item_clsname, sum(s.plan_amt) from t_standin_sale_plan s join t_bd_item_cls c on c.item_clsno = s.item_clsno where s.plan_month = '" + month.Substring(0, 4) + month.Substring(5, 2) + "' group by 1"),
+                (Answer("GetPlanSaleForChart"), 1, "select c.item_clsname, coalesce((select sum(d.sale_amt - d.ret_amt) from t_rm_daysum d join t_bd_item_info i on i.item_no = d.item_no " +
+                    "where i.item_clsno like c.item_clsno || '%' and d.oper_date >= '" + month + "'), 0) from t_bd_item_cls c where c.item_clsno in (select item_clsno from t_standin_sale_plan)")
             };
-            foreach (var c in charts)
-                Assert.Equal(c.Value, Refused(Reports + "CompanySituation/" + c.Key, new Dictionary<string, string>()).Procedure);
+            foreach (var (chart, series, sql) in charts)
+            {
+                var expected = Seed(sql);
+                Assert.True(expected.Values.Sum() > 0, sql);
+                Assert.Equal(expected.OrderBy(p => p.Key), Pairs(chart, series).OrderBy(p => p.Key));
+            }
         }
 
         [Fact]
