@@ -171,32 +171,57 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job55_ExportAndPrintTakeTheReportsColumnsAndEveryRow()
+        public void Job55_ExportAndPrintCarryEveryRowOfTheReportWithItsFooter()
         {
             Page("/ReportSys/Report/CommonReportList");
+            var year = DateTime.Now.ToString("yyyy");
             var columns = "[[{\"field\":\"branch_name\",\"title\":\"门店\"},{\"field\":\"pos_amt\",\"title\":\"销售金额\",\"formatter\":\"utils.formatAmount\"}]]";
             var form = new Dictionary<string, string>
             {
-                ["GridTitle"] = "门店达成", ["PrintTitle"] = "门店达成", ["ShowTitle"] = "门店达成", ["GridColumns"] = columns,
-                ["QueryAddress"] = "Report/BranchQuery/GetAnnualBusinessData", ["Filter"] = Filter(Reports + "BranchQuery/AnnualBusiness", "Year=2019")
+                ["GridTitle"] = "年度经营", ["PrintTitle"] = "年度经营", ["ShowTitle"] = "年度经营", ["GridColumns"] = columns,
+                ["QueryAddress"] = "Report/BranchQuery/GetAnnualBusinessData", ["Filter"] = Filter(Reports + "BranchQuery/AnnualBusiness", "Year=" + year)
             };
+            // the seed's stores and amounts of this year (pr_rpt_annual_business), as "name|amount" lines
+            var stores = _site.Query("select b.branch_name, sum(d.sale_amt - d.ret_amt) from t_rm_daysum d join t_bd_branch_info b on b.branch_no = d.branch_no" +
+                                     " where substr(d.oper_date, 1, 4) = '" + year + "' group by d.branch_no order by d.branch_no").Split('\n');
+            Assert.Equal(3, stores.Length);
+            decimal Amount(string text) => decimal.Parse(text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture);
+            string Line(string name, string amount) => name + "|" + Amount(amount).ToString("0.00");
+            // a table's rows (number in the first cell) and footer (empty first cell), each as "cell|cell"
+            string[] Cells(string row) => Regex.Matches(row, @"<td[^>]*>(.*?)</td>").Cast<Match>().Skip(1).Select(m => m.Groups[1].Value).ToArray();
+            string[] Rows(string html, string numbered) => Regex.Matches(html, "<tr>" + numbered + "(.*?)</tr>").Cast<Match>()
+                .Select(m => Cells("<td></td>" + m.Groups[1].Value)).Select(c => Line(c[0], c[1])).ToArray();
+            var expected = stores.Select(s => Line(s.Split('|')[0], s.Split('|')[1])).ToArray();
+            var sum = stores.Sum(s => Amount(s.Split('|')[1])).ToString("0.00");
+
             var export = PostForm("/ReportSys/Report/ExportExcel", form);
             Assert.Equal("application/vnd.ms-excel", export.Content.Headers.ContentType.MediaType);
-            Assert.Contains("<th >门店</th><th >销售金额</th>", Text(export));
+            var sheet = Text(export);
+            Assert.Contains("<th >门店</th><th >销售金额</th>", sheet);
+            Assert.Equal(expected, Rows(sheet, @"<td align='center'>\d+</td>"));
+            Assert.Equal(new[] { "合计：|" + sum }, Rows(sheet, "<td></td>"));
 
             var key = (string)JObject.Parse(Post("/ReportSys/Report/SaveReportPrintCache", form))["Data"];
             Assert.Contains("/ReportSys/Report/GetReportPrintCache", Page("/ReportSys/Report/Index?Key=" + key));
             var print = JObject.Parse(Post("/ReportSys/Report/GetReportPrintCache", new Dictionary<string, string> { ["Key"] = key }))["Data"];
-            Assert.Equal("门店达成", (string)print["title"]);
-            Assert.Contains("<th >销售金额</th>", (string)print["value"]);
+            Assert.Equal("年度经营", (string)print["title"]);
+            var printed = (string)print["value"];
+            Assert.Contains("<th >销售金额</th>", printed);
+            Assert.Equal(expected, Rows(printed, @"<td>\d+</td>"));
+            Assert.Equal(new[] { "合计：|" + sum }, Regex.Matches(printed, "<tr class='FooterTR'>(.*?)</tr>").Cast<Match>().Select(m => Cells(m.Groups[1].Value)).Select(c => Line(c[0], c[1])));
             Assert.Equal("打印数据超时或丢失。", (string)JObject.Parse(Post("/ReportSys/Report/GetReportPrintCache", new Dictionary<string, string>()))["Message"]);
 
-            // the export asks the service for every row (it took 100 before)
-            form["QueryAddress"] = "Report/AchievingSalesRate/GetReportByBranch";
-            form["Filter"] = Filter(Reports + "AchievingSalesRate/ByBranch", "Year=2019");
-            var call = Refused("/ReportSys/Report/ExportExcel", form);
-            Assert.Equal("pr_rpt_achieve_branch", call.Procedure);
-            Assert.Equal(int.MaxValue.ToString(), call["@page_count"]);
+            // the export asks the service for every row, not a page: the weeks of each store last month (pr_rpt_sale_week)
+            var lastMonth = DateTime.Now.AddMonths(-1).ToString("yyyy-MM");
+            form["QueryAddress"] = "Report/BranchQuery/GetSaleWeekData";
+            form["Filter"] = Filter(Reports + "BranchQuery/SaleWeek", "Month=" + lastMonth);
+            var weeks = _site.Query("select b.branch_name, sum(d.sale_amt - d.ret_amt) from t_rm_daysum d join t_bd_branch_info b on b.branch_no = d.branch_no" +
+                                    " where substr(d.oper_date, 1, 7) = '" + lastMonth + "' group by d.branch_no, (cast(substr(d.oper_date, 9, 2) as int) - 1) / 7" +
+                                    " order by d.branch_no, (cast(substr(d.oper_date, 9, 2) as int) - 1) / 7").Split('\n');
+            Assert.True(weeks.Length >= 12, "a month has four weeks or more at each of three stores");
+            var weekly = Text(PostForm("/ReportSys/Report/ExportExcel", form));
+            Assert.Equal(weeks.Select(s => Line(s.Split('|')[0], s.Split('|')[1])), Rows(weekly, @"<td align='center'>\d+</td>"));
+            Assert.Equal(new[] { "合计：|" + weeks.Sum(s => Amount(s.Split('|')[1])).ToString("0.00") }, Rows(weekly, "<td></td>"));
         }
 
         [Fact]
@@ -221,28 +246,86 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job57_BranchQueryReportsReachTheirProcedures()
+        public void Job57_BranchQueryReportsListTheSeededSalesWithFooterAndChart()
         {
-            var history = Refused(Reports + "BranchQuery/GetHistoryYearData", Grid(Filter(Reports + "BranchQuery/HistoryYear", "Year=2019", "BranchNo=001")));
-            Assert.Equal("pr_rpt_history_year", history.Procedure);
-            Assert.Equal(new[] { "2019", "001", AsWhere, "1001", "0", int.MaxValue.ToString() },
-                new[] { "@beginDate", "@bigcls_no", "@as_where", "@oper_id", "@page_id", "@page_count" }.Select(n => history[n]));
-            var promotion = Refused(Reports + "BranchQuery/GetItemPromotionData", Grid(Filter(Reports + "BranchQuery/ItemPromotion", "beginDate=2019-03-01", "endDate=2019-03-31")));
-            Assert.Equal(new[] { "2019-03-01", "2019-03-31" }, new[] { promotion["@beginDate"], promotion["@endDate"] });
-
-            var pages = new Dictionary<string, string>
+            var now = DateTime.Now;
+            string year = now.ToString("yyyy"), lastYear = now.AddYears(-1).ToString("yyyy");
+            string month = now.ToString("yyyy-MM"), lastMonth = now.AddMonths(-1).ToString("yyyy-MM");
+            const string sales = " from t_rm_daysum d join t_bd_item_info i on i.item_no = d.item_no where d.branch_no in ('001', '002', '003') and ";
+            const string promoted = " and exists (select 1 from t_rm_spec_price p where p.branch_no = d.branch_no and p.item_no = d.item_no" +
+                                    " and substr(d.oper_date, 1, 10) between substr(p.start_date, 1, 10) and substr(p.end_date, 1, 10))";
+            // the grid's filter: the page's fields, and one advanced rule on a column of the result (group -9999)
+            string Rules(string page, string column, string begins, params string[] fields)
             {
-                ["HistoryYear"] = "pr_rpt_history_year", ["AnnualBusiness"] = "pr_rpt_annual_business", ["AnnualCls"] = "pr_rpt_annual_cls",
-                ["YearBusiness"] = "pr_rpt_year_business", ["SaleMonth"] = "pr_rpt_sale_month", ["MonthBusiness"] = "pr_rpt_month_business",
-                ["MonthCls"] = "pr_rpt_month_cls", ["SaleWeek"] = "pr_rpt_sale_week", ["MonthPromotion"] = "pr_rpt_month_promotion",
-                ["ItemPromotion"] = "pr_rpt_item_promotion"
+                var rules = new JArray(new JObject { ["Field"] = "Url", ["Value"] = Reports + "BranchQuery/" + page, ["Operator"] = "eq" });
+                foreach (var f in fields) rules.Add(new JObject { ["Field"] = f.Split('=')[0], ["Value"] = f.Substring(f.IndexOf('=') + 1), ["Operator"] = "eq" });
+                rules.Add(new JObject { ["Field"] = column, ["Value"] = begins, ["Operator"] = "bw", ["Group"] = -9999, ["Index"] = 1, ["Connector"] = "and" });
+                return rules.ToString();
+            }
+            // the amounts of a grid row: "<key>" => pos_amt, or "<key>/<prefix>" => <prefix>_pos_amt for the pages that
+            // pivot months (1_pos_amt ...) or stores (001_pos_amt ...) into columns; empty cells of a pivot are left out
+            IEnumerable<KeyValuePair<string, decimal>> Amounts(JToken row, string key) =>
+                ((JObject)row).Properties().Select(p => Regex.Match(p.Name, @"^(?:(\d+)_)?pos_amt$")).Where(m => m.Success)
+                    .Select(m => new KeyValuePair<string, decimal>(string.Join(",", key.Split(',').Select(k => (string)row[k])) + (m.Groups[1].Success ? "/" + m.Groups[1].Value : ""), (decimal)row[m.Value]))
+                    .Where(a => !a.Key.Contains("/") || a.Value != 0);
+            string Listed(IEnumerable<KeyValuePair<string, decimal>> a) =>
+                string.Join("; ", a.OrderBy(e => e.Key, StringComparer.Ordinal).Select(e => e.Key + "=" + e.Value.ToString("0.####")));
+            var cases = new[]
+            {
+                // page, fields, grid rule (column begins with), row key, chart x/y, the seed's amounts per key
+                new { Page = "HistoryYear", Fields = new[] { "Year=" + year, "BranchNo=" }, Rule = "branch_no|00", Key = "branch_no", X = "branch_name", Y = now.Month + "_pos_amt",
+                      Sql = "d.branch_no || '/' || cast(substr(d.oper_date, 6, 2) as int), sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 4) = '" + year + "'" },
+                new { Page = "HistoryYear", Fields = new[] { "Year=" + lastYear, "BranchNo=002" }, Rule = "branch_no|00", Key = "branch_no", X = "branch_name", Y = "3_pos_amt",
+                      Sql = "d.branch_no || '/' || cast(substr(d.oper_date, 6, 2) as int), sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 4) = '" + lastYear + "' and d.branch_no = '002'" },
+                new { Page = "AnnualBusiness", Fields = new[] { "Year=" + year }, Rule = "branch_no|00", Key = "branch_no", X = "branch_name", Y = "pos_amt",
+                      Sql = "d.branch_no, sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 4) = '" + year + "'" },
+                new { Page = "AnnualCls", Fields = new[] { "Year=" + year }, Rule = "cls_code|0", Key = "cls_code", X = "cls_name", Y = "pos_amt",
+                      Sql = "substr(i.item_clsno, 1, 2), sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 4) = '" + year + "'" },
+                new { Page = "YearBusiness", Fields = new[] { "Year=" + year }, Rule = "branch_no|00", Key = "branch_no", X = "branch_name", Y = now.Month + "_pos_amt",
+                      Sql = "d.branch_no || '/' || cast(substr(d.oper_date, 6, 2) as int), sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 4) = '" + year + "'" },
+                new { Page = "SaleMonth", Fields = new[] { "Month=" + month }, Rule = "branch_no|00", Key = "branch_no", X = "branch_name", Y = "pos_amt",
+                      Sql = "d.branch_no, sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 7) = '" + month + "'" },
+                new { Page = "MonthBusiness", Fields = new[] { "Month=" + month }, Rule = "branch_no|00", Key = "branch_no", X = "branch_name", Y = "pos_amt",
+                      Sql = "d.branch_no, sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 7) = '" + month + "'" },
+                new { Page = "MonthCls", Fields = new[] { "Month=" + month }, Rule = "cls_code|0", Key = "cls_code", X = "cls_name", Y = "pos_amt",
+                      Sql = "substr(i.item_clsno, 1, 2), sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 7) = '" + month + "'" },
+                new { Page = "MonthCls", Fields = new[] { "Month=" + lastMonth, "BranchNo=003" }, Rule = "cls_code|02", Key = "cls_code", X = "cls_name", Y = "pos_amt",
+                      Sql = "substr(i.item_clsno, 1, 2), sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 7) = '" + lastMonth + "' and d.branch_no = '003' and i.item_clsno like '02%'" },
+                new { Page = "SaleWeek", Fields = new[] { "Month=" + month }, Rule = "branch_no|00", Key = "branch_no,week_no", X = "branch_name", Y = "pos_amt",
+                      Sql = "d.branch_no || ',' || ((cast(substr(d.oper_date, 9, 2) as int) - 1) / 7 + 1), sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 7) = '" + month + "'" },
+                new { Page = "MonthPromotion", Fields = new[] { "Month=" + month }, Rule = "branch_no|00", Key = "branch_no", X = "branch_name", Y = "pos_amt",
+                      Sql = "d.branch_no, sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 7) = '" + month + "'" + promoted },
+                new { Page = "MonthPromotion", Fields = new[] { "Month=" + lastMonth }, Rule = "branch_no|00", Key = "branch_no", X = "branch_name", Y = "pos_amt",
+                      Sql = "d.branch_no, sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 7) = '" + lastMonth + "'" + promoted },
+                new { Page = "ItemPromotion", Fields = new[] { "beginDate=" + now.ToString("yyyy-MM-01"), "endDate=" + now.ToString("yyyy-MM-dd") }, Rule = "branch_no|00", Key = "item_no", X = "item_name", Y = "002_pos_amt",
+                      Sql = "d.item_no || '/' || d.branch_no, sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 10) between '" + now.ToString("yyyy-MM-01") + "' and '" + now.ToString("yyyy-MM-dd") + "'" + promoted },
             };
-            foreach (var p in pages)
+            foreach (var c in cases)
             {
-                Assert.Contains("value=\"/ReportSys/Reports/BranchQuery/" + p.Key + "\"", Page(Reports + "BranchQuery/" + p.Key));
-                var chart = Refused(Reports + "BranchQuery/Get" + p.Key + "ForChart", Chart(Filter(Reports + "BranchQuery/" + p.Key, "Month=2019-03", "BranchNo=002")));
-                Assert.Equal(p.Value, chart.Procedure);
-                Assert.Equal(new[] { "1", int.MaxValue.ToString() }, new[] { chart["@page_id"], chart["@page_count"] });
+                var what = c.Page + " " + string.Join(" ", c.Fields);
+                Assert.Contains("value=\"/ReportSys/Reports/BranchQuery/" + c.Page + "\"", Page(Reports + "BranchQuery/" + c.Page));
+                var filter = Rules(c.Page, c.Rule.Split('|')[0], c.Rule.Split('|')[1], c.Fields);
+                var grid = JObject.Parse(Post(Reports + "BranchQuery/Get" + c.Page + "Data", new Dictionary<string, string> { ["page"] = "1", ["rows"] = "50", ["filter"] = filter }));
+                var rows = (JArray)grid["rows"];
+                var expected = _site.Query("select " + c.Sql + " group by 1 order by 1").Split('\n').Where(l => l != "")
+                    .Select(l => l.Split('|')).ToDictionary(l => l[0], l => decimal.Parse(l[1], System.Globalization.CultureInfo.InvariantCulture));
+                Assert.True(expected.Count > 0, "the seed has no sales for " + what);
+                var amounts = rows.SelectMany(r => Amounts(r, c.Key)).ToList();
+                Assert.Equal(Listed(expected), Listed(amounts));
+                // total: the rows (stores, classes, store weeks, items) of the page; the footer adds up the rows
+                Assert.Equal(rows.Count, (int)grid["total"]);
+                Assert.Equal(expected.Keys.Select(k => k.Split('/')[0]).Distinct().Count(), rows.Count);
+                var footer = (JObject)grid["footer"][0];
+                Assert.Equal("合计：", (string)footer[c.X]);
+                Assert.Equal(amounts.Sum(a => a.Value), footer.Properties().Where(p => Regex.IsMatch(p.Name, @"^(\d+_)?pos_amt$")).Sum(p => (decimal)p.Value));
+
+                // the chart: a category per row (store, class, item), its value the rows' y
+                var chart = JObject.Parse(Post(Reports + "BranchQuery/Get" + c.Page + "ForChart",
+                    new Dictionary<string, string> { ["filter"] = filter, ["chartType"] = "column", ["x"] = c.X, ["y"] = c.Y, ["yTitle"] = "金额" }));
+                var named = rows.Where(r => (decimal?)r[c.Y] != 0m).GroupBy(r => (string)r[c.X]).ToList();
+                Assert.True(named.Count > 0, "no chart data for " + what);
+                Assert.Equal(named.Select(g => g.Key), chart["Categories"].Select(n => (string)n));
+                Assert.Equal(named.Select(g => g.Sum(r => (decimal)r[c.Y])), chart["Series"][0]["Data"].Select(v => (decimal)v));
             }
         }
 
