@@ -279,45 +279,114 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job60_ComprehensiveAnalysisSendsEachReportsDates()
+        public void Job60_ComprehensiveReportsListTheSeededSalesReceiptsAndPromotionsOfTheirFilter()
         {
-            var promotion = Refused(Reports + "Comprehensive/GetPromotionGoodsAnalysisData",
-                Grid(Filter(Reports + "Comprehensive/PromotionGoodsAnalysis", "BeginDate=2019-03-01", "EndDate=2019-03-31", "BranchNo=")));
-            Assert.Equal("pr_rpt_promotion_goods", promotion.Procedure);
-            Assert.Equal(new[] { "2019-03-01", "2019-03-31", "%", "%", AsWhere, "1001", "0", int.MaxValue.ToString() },
-                new[] { "@beginDate", "@endDate", "@item_no", "@branch_no", "@as_where", "@oper_id", "@page_id", "@page_count" }.Select(n => promotion[n]));
-
-            var pages = new Dictionary<string, string[]>
+            string Day(DateTime d) => d.ToString("yyyy-MM-dd");
+            var month = DateTime.Today.AddDays(1 - DateTime.Today.Day);
+            string begin = Day(month), today = Day(DateTime.Today), last = Day(month.AddMonths(-1)), lastEnd = Day(month.AddDays(-1));
+            // the grid (page 1) lists the rows the seed gives for the filter, its total is their count and its footer their
+            // sums; the chart takes the same rows, a category per x key
+            void Check(string report, string data, string chart, string x, string key, string y, string[] columns, string expected, bool storeRule, params string[] fields)
             {
-                ["DailySales"] = new[] { "GetDailySalesForChart", "pr_rpt_daily_sales" },
-                ["SingleCustomerPriceAnalysis"] = new[] { "GetSingleCustomerPriceAnalysisForChart", "pr_rpt_customer_price" },
-                ["PromotionGoodsAnalysis"] = new[] { "GetPromotionGoodsAnalysisDataForChart", "pr_rpt_promotion_goods" },
-                ["SalesMonthly"] = new[] { "GetSalesMonthlyForChart", "pr_rpt_sales_monthly" }
-            };
-            foreach (var p in pages)
-            {
-                Page(Reports + "Comprehensive/" + p.Key);
-                var chart = Refused(Reports + "Comprehensive/" + p.Value[0], Chart(Filter(Reports + "Comprehensive/" + p.Key, "BeginDate=2019-03-02")));
-                Assert.Equal(p.Value[1], chart.Procedure);
-                Assert.Equal("2019-03-02", chart["@beginDate"]);
+                string Norm(string v) => decimal.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var n) ? n.ToString("0.####", System.Globalization.CultureInfo.InvariantCulture) : v ?? "";
+                var rules = JArray.Parse(Filter(Reports + "Comprehensive/" + report, fields));
+                if (!storeRule) rules.RemoveAt(rules.Count - 1);
+                var grid = JObject.Parse(Post(Reports + "Comprehensive/" + data, new Dictionary<string, string> { ["page"] = "1", ["rows"] = "50", ["filter"] = rules.ToString() }));
+                var rows = (JArray)grid["rows"];
+                var want = _site.Query(expected).Split('\n').Select(l => string.Join("|", l.Split('|').Select(Norm))).ToArray();
+                Assert.True(want.Length > 0 && want[0] != "", report + " has no seeded rows for " + string.Join(", ", fields));
+                Assert.Equal(want, rows.Select(r => string.Join("|", columns.Select(c => Norm((string)r[c])))));
+                Assert.Equal(want.Length, (int)grid["total"]);
+                foreach (var c in columns.Where(c => rows[0][c].Type == JTokenType.Integer || rows[0][c].Type == JTokenType.Float))
+                    Assert.Equal(rows.Sum(r => (decimal)r[c]), (decimal)grid["footer"][0][c]);
+                var drawn = JObject.Parse(Post(Reports + "Comprehensive/" + chart, new Dictionary<string, string>
+                    { ["filter"] = rules.ToString(), ["chartType"] = "column", ["x"] = x, ["y"] = y, ["yTitle"] = "值" }));
+                var groups = rows.GroupBy(r => (string)r[key]).ToList();
+                Assert.Equal(groups.Select(g => (string)g.First()[x]), drawn["Categories"].Select(c => (string)c));
+                Assert.Equal(groups.Select(g => g.Sum(r => (decimal)r[y])), drawn["Series"][0]["Data"].Select(d => (decimal)d));
             }
+            const string sales = " from t_rm_daysum d join t_bd_item_info i on i.item_no = d.item_no join t_bd_branch_info b on b.branch_no = d.branch_no ";
+            const string amounts = "sum(d.sale_amt - d.ret_amt), sum(d.sale_amt - d.ret_amt - (d.sale_qty - d.ret_qty) * i.price)";
+
+            // daily sales: each store's sections on the day, with their receipts
+            foreach (var (day, store) in new[] { (begin, "%"), (today, "002") })
+                Check("DailySales", "GetDailySalesData", "GetDailySalesForChart", "branch_name", "branch_no", "pos_amt",
+                    new[] { "branch_no", "branch_name", "bigdept_clsno", "bigdept_clsname", "pos_amt", "pos_profit", "pos_sum" },
+                    "select d.branch_no, b.branch_name, i.item_deptclsno, c.item_deptclsname, " + amounts + ", (select count(*) from t_standin_pos_flow f " +
+                    "join t_bd_item_info fi on fi.item_no = f.item_no where f.branch_no = d.branch_no and fi.item_deptclsno = i.item_deptclsno and f.oper_date like '" + day + "%')" +
+                    sales + "join t_bd_item_deptcls c on c.item_deptclsno = i.item_deptclsno where d.oper_date like '" + day + "%' and d.branch_no like '" + store + "' " +
+                    "group by d.branch_no, i.item_deptclsno order by d.branch_no, i.item_deptclsno", true, "BeginDate=" + day, "BranchNo=" + (store == "%" ? "" : store));
+            // monthly sales: each store's month of the date sent
+            foreach (var (day, store) in new[] { (begin, "%"), (last, "003") })
+                Check("SalesMonthly", "GetSalesMonthlyData", "GetSalesMonthlyForChart", "branch_name", "branch_no", "pos_profit",
+                    new[] { "branch_no", "branch_name", "pos_amt", "pos_profit", "pos_sum" },
+                    "select d.branch_no, b.branch_name, " + amounts + ", (select count(*) from t_standin_pos_flow f where f.branch_no = d.branch_no and f.oper_date like '" + day.Substring(0, 7) + "%')" +
+                    sales + "where d.oper_date like '" + day.Substring(0, 7) + "%' and d.branch_no like '" + store + "' group by d.branch_no order by d.branch_no",
+                    true, "BeginDate=" + day, "BranchNo=" + (store == "%" ? "" : store));
+            // customer price bands: the receipts of the dates by amount (no store column for the grid's store rule)
+            foreach (var (from, to, store) in new[] { (begin, today, "%"), (last, lastEnd, "001") })
+                Check("SingleCustomerPriceAnalysis", "GetSingleCustomerPriceAnalysisData", "GetSingleCustomerPriceAnalysisForChart", "pos_price_level", "pos_price_level", "pos_sum",
+                    new[] { "pos_price_level", "pos_sum", "pos_amt" },
+                    "select case when sale_amt < 20 then '0-20' when sale_amt < 50 then '20-50' when sale_amt < 100 then '50-100' else '100以上' end as band, count(*), sum(sale_amt) " +
+                    "from t_standin_pos_flow where substr(oper_date, 1, 10) between '" + from + "' and '" + to + "' and branch_no like '" + store + "' group by band order by min(sale_amt)",
+                    false, "BeginDate=" + from, "EndDate=" + to, "BranchNo=" + (store == "%" ? "" : store));
+            // promotions: the sales of goods on a current special price (seed_report_d.sql) within the dates
+            foreach (var (from, item) in new[] { (begin, "%"), (Day(DateTime.Today.AddDays(-30)), "6902001") })
+                Check("PromotionGoodsAnalysis", "GetPromotionGoodsAnalysisData", "GetPromotionGoodsAnalysisDataForChart", "branch_name", "branch_no", "pos_amt",
+                    new[] { "branch_no", "branch_name", "item_no", "item_name", "supcust_name", "pos_amt", "pos_profit" },
+                    "select d.branch_no, b.branch_name, d.item_no, i.item_name, s.sup_name, " + amounts + sales + "join t_bd_supcust_info s on s.supcust_no = d.supcust_no " +
+                    "where exists (select 1 from t_rm_spec_price p where p.branch_no = d.branch_no and p.item_no = d.item_no and d.oper_date between p.start_date and p.end_date) " +
+                    "and substr(d.oper_date, 1, 10) between '" + from + "' and '" + today + "' and d.item_no like '" + item + "' group by d.branch_no, d.item_no order by d.branch_no, d.item_no",
+                    true, "BeginDate=" + from, "EndDate=" + today, "GoodsNo=" + (item == "%" ? "" : item));
+            Page(Reports + "Comprehensive/PromotionGoodsAnalysis");
         }
 
         [Fact]
-        public void Job61_ExceptionAnalysisSendsItsFilters()
+        public void Job61_ExceptionReportsListStockWithoutSalesAndGoodsSoldBelowCost()
         {
-            var noSale = Refused(Reports + "Exception/GetNoSaleGoodsData",
-                Grid(Filter(Reports + "Exception/NoSaleGoods", "BeginDate=2019-03-01", "SupcustNo=S001", "SectionNo=10")));
-            Assert.Equal("pr_rpt_no_sale_goods", noSale.Procedure);
-            Assert.Equal(new[] { "2019-03-01", "S001", "10", "%", "%" },
-                new[] { "@beginDate", "@supcust_no", "@dept_clsno", "@bigcls_no", "@item_no" }.Select(n => noSale[n]));
-            Assert.False(noSale.Has("@endDate"));
+            string Day(DateTime d) => d.ToString("yyyy-MM-dd");
+            var month = DateTime.Today.AddDays(1 - DateTime.Today.Day);
+            string begin = Day(month), today = Day(DateTime.Today), last = Day(month.AddMonths(-1)), lastEnd = Day(month.AddDays(-1));
+            // as in job 60: grid rows, total and footer sums from the seed, and the chart from the rows
+            void Check(string report, string data, string chart, string x, string key, string y, string[] columns, string expected, params string[] fields)
+            {
+                string Norm(string v) => decimal.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var n) ? n.ToString("0.####", System.Globalization.CultureInfo.InvariantCulture) : v ?? "";
+                var filter = Filter(Reports + "Exception/" + report, fields);
+                var grid = JObject.Parse(Post(Reports + "Exception/" + data, new Dictionary<string, string> { ["page"] = "1", ["rows"] = "50", ["filter"] = filter }));
+                var rows = (JArray)grid["rows"];
+                var want = _site.Query(expected).Split('\n').Select(l => string.Join("|", l.Split('|').Select(Norm))).ToArray();
+                Assert.True(want.Length > 0 && want[0] != "", report + " has no seeded rows for " + string.Join(", ", fields));
+                Assert.Equal(want, rows.Select(r => string.Join("|", columns.Select(c => Norm((string)r[c])))));
+                Assert.Equal(want.Length, (int)grid["total"]);
+                Assert.Equal(rows.Sum(r => (decimal)r[y]), (decimal)grid["footer"][0][y]);
+                var drawn = JObject.Parse(Post(Reports + "Exception/" + chart, new Dictionary<string, string>
+                    { ["filter"] = filter, ["chartType"] = "column", ["x"] = x, ["y"] = y, ["yTitle"] = "值" }));
+                var groups = rows.GroupBy(r => (string)r[key]).ToList();
+                Assert.Equal(groups.Select(g => (string)g.First()[x] ?? ""), drawn["Categories"].Select(c => (string)c));
+                Assert.Equal(groups.Select(g => g.Sum(r => (decimal)r[y])), drawn["Series"][0]["Data"].Select(d => (decimal)d));
+            }
 
+            // goods in stock at a store (00%, the grid's store rule) that it did not sell within the dates
+            foreach (var (end, supplier, section, big) in new[] { (today, "%", "%", ""), ("", "S002", "20", "02") })
+                Check("NoSaleGoods", "GetNoSaleGoodsData", "GetNoSaleGoodsForChart", "branch_name", "branch_no", "stock_qty",
+                    new[] { "branch_no", "dept_clsname", "bigcls_name", "item_no", "item_name", "supcust_name", "stock_qty" },
+                    "select k.branch_no, dc.item_deptclsname, c.item_clsname, k.item_no, i.item_name, s.sup_name, sum(k.stock_qty) from t_im_branch_stock k " +
+                    "join t_bd_item_info i on i.item_no = k.item_no left join t_bd_item_deptcls dc on dc.item_deptclsno = i.item_deptclsno " +
+                    "left join t_bd_item_cls c on c.item_clsno = substr(i.item_clsno, 1, 2) left join t_bd_supcust_info s on s.supcust_no = i.main_supcust " +
+                    "where k.item_no not in (select d.item_no from t_rm_daysum d where d.branch_no = k.branch_no and d.sale_qty > 0 and substr(d.oper_date, 1, 10) between '" + begin + "' and '" + (end == "" ? "9999" : end) + "') " +
+                    "and k.branch_no like '00%' and ifnull(i.main_supcust, '') like '" + supplier + "' and ifnull(i.item_deptclsno, '') like '" + section + "' and i.item_clsno like '" + big + "%' " +
+                    "group by k.branch_no, k.item_no having sum(k.stock_qty) > 0 order by k.branch_no, k.item_no",
+                    "BeginDate=" + begin, "EndDate=" + end, "SupcustNo=" + supplier.Trim('%'), "SectionNo=" + section.Trim('%'), "BigclsNo=" + big);
+            // goods a store sold below cost (seed_report_d.sql: 6909001 at 001 and 002) within the dates
+            foreach (var (from, to, store, big, item) in new[] { (begin, today, "%", "", "%"), (last, lastEnd, "002", "01", "6909001") })
+                Check("NegativeMargin", "GetNegativeMarginData", "GetNegativeMarginForChart", "item_name", "item_no", "pos_profit",
+                    new[] { "branch_no", "branch_name", "item_clsname", "item_no", "item_name", "pos_amt", "pos_profit" },
+                    "select d.branch_no, b.branch_name, c.item_clsname, d.item_no, i.item_name, sum(d.sale_amt - d.ret_amt), sum(d.sale_amt - d.ret_amt - (d.sale_qty - d.ret_qty) * i.price) " +
+                    "from t_rm_daysum d join t_bd_item_info i on i.item_no = d.item_no join t_bd_branch_info b on b.branch_no = d.branch_no left join t_bd_item_cls c on c.item_clsno = i.item_clsno " +
+                    "where substr(d.oper_date, 1, 10) between '" + from + "' and '" + to + "' and d.branch_no like '" + store + "' and d.item_no like '" + item + "' and i.item_clsno like '" + big + "%' " +
+                    "group by d.branch_no, d.item_no having sum(d.sale_amt - d.ret_amt - (d.sale_qty - d.ret_qty) * i.price) < 0 order by d.branch_no, d.item_no",
+                    "BeginDate=" + from, "EndDate=" + to, "BranchNo=" + store.Trim('%'), "BigclsNo=" + big, "GoodsNo=" + item.Trim('%'));
             Page(Reports + "Exception/NegativeMargin");
-            var margin = Refused(Reports + "Exception/GetNegativeMarginForChart", Chart(Filter(Reports + "Exception/NegativeMargin", "GoodsNo=6901001")));
-            Assert.Equal("pr_rpt_negative_margin", margin.Procedure);
-            Assert.Equal("6901001", margin["@item_no"]);
-            Assert.False(margin.Has("@supcust_no"));
         }
 
         [Fact]
