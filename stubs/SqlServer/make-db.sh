@@ -11,5 +11,8 @@ here=$(cd "$(dirname "$0")" && pwd)
 db=$1
 mkdir -p "$(dirname "$db")"
 rm -f "$db" "$db-wal" "$db-shm"
+# the seeds in byte order of their names, whatever the locale (seed_report.sql before seed_report_a.sql)
+LC_ALL=C
+export LC_ALL
 cat "$here/schema.sql" "$here/seed.sql" "$here"/seed_*.sql 2>/dev/null | sqlite3 -bail "$db" > /dev/null
 echo "created $db"

@@ -50,9 +50,6 @@ namespace Backend.Tests.Web
         /// <summary>The site's error log (log4net, App_Data/Logs/error.log), read while the site writes it; "" before any error.</summary>
         public static string ErrorLog(this SiteFixture site) => ReadShared(Path.Combine(site.SiteRoot, "App_Data", "Logs", "error.log"));
 
-        /// <summary>The console of the site's servers; the SQL Server stand-in names there each procedure call it refused.</summary>
-        public static string ServerLog(this SiteFixture site) => ReadShared(site.LogFile);
-
         private static string ReadShared(string file)
         {
             if (!File.Exists(file)) return "";

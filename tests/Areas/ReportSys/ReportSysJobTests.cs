@@ -14,9 +14,9 @@ namespace Backend.Tests.Areas.ReportSys
     /// <summary>
     /// The report system (ReportSys area, jobs 51-63) over HTTP against the started site, signed in as the
     /// seeded report user R00001 (operator 1001; t_sys_report_web rows and picker data in
-    /// stubs/SqlServer/seed_report.sql). The report data comes from the customer's stored procedures,
-    /// which the stand-in does not hold (error 2812): those tests read the call in the stand-in's console,
-    /// which names the procedure looked up for the page's Url and the parameters the service computed from the request.
+    /// stubs/SqlServer/seed_report.sql). The report data comes from the customer's stored procedures, which the
+    /// stand-in holds as plain stand-ins (stubs/SqlServer/Reports): the tests check the rows, footers and charts
+    /// against the seeded tables (stubs/SqlServer/seed_report*.sql).
     /// </summary>
     [Collection("Web site")]
     public class ReportSysJobTests
@@ -55,41 +55,6 @@ namespace Backend.Tests.Areas.ReportSys
 
         private static Dictionary<string, string> Grid(string filter) =>
             new Dictionary<string, string> { ["page"] = "2", ["rows"] = "15", ["filter"] = filter };
-
-        private static Dictionary<string, string> Chart(string filter) =>
-            new Dictionary<string, string> { ["filter"] = filter, ["chartType"] = "column", ["x"] = "branch_name", ["y"] = "1_pos_amt", ["yTitle"] = "金额" };
-
-        /// <summary>The stored procedure call the stand-in refused while the request ran: its name and parameters.</summary>
-        private Call Refused(string path, IDictionary<string, string> form)
-        {
-            var before = _site.ServerLog().Length;
-            PostForm(path, form);
-            var match = Regex.Matches(_site.ServerLog().Substring(before), @"Msg 2812: Could not find stored procedure '[^']*'\. Call: (\S+)([^\r\n]*)")
-                .Cast<Match>().LastOrDefault();
-            Assert.True(match != null, "no stored procedure reached the database for " + path);
-            return new Call(match.Groups[1].Value, match.Groups[2].Value);
-        }
-
-        private sealed class Call
-        {
-            public readonly string Procedure;
-            private readonly Dictionary<string, string> _parameters = new Dictionary<string, string>();
-
-            public Call(string procedure, string parameters)
-            {
-                Procedure = procedure;
-                foreach (Match p in Regex.Matches(parameters, @"(@\w+)=('(?:[^']|'')*'|[^\s,]+)"))
-                {
-                    var v = p.Groups[2].Value;
-                    _parameters[p.Groups[1].Value] = v == "NULL" ? null : v.StartsWith("'") ? v.Substring(1, v.Length - 2).Replace("''", "'") : v;
-                }
-            }
-
-            public string this[string name] => _parameters.TryGetValue(name, out var v) ? v : throw new KeyNotFoundException(Procedure + " has no " + name);
-            public bool Has(string name) => _parameters.ContainsKey(name);
-        }
-
-        private const string AsWhere = "(branch_no like '00%' )";
 
         // ---- jobs ----
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Text.RegularExpressions;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -45,21 +44,6 @@ namespace Backend.Tests.Areas.Supplier
             SiteRequests.SaveResponse(_client, path, action, keyId, model);
 
         private JObject Save(string path, string action, object keyId, object model) => JObject.Parse(Text(SaveResponse(path, action, keyId, model)));
-
-        /// <summary>The error log entry of the last failed request to path (log4net, Log4NetExceptionFilter).</summary>
-        private string Logged(string path)
-        {
-            var entries = Regex.Split(_site.ErrorLog(), @"(?=\d{4}-\d\d-\d\d \d\d:\d\d:\d\d,\d+ \[)");
-            return entries.Last(e => e.Contains("请求出错：POST " + path) || e.Contains("请求出错：GET " + path));
-        }
-
-        /// <summary>The request failed inside the database layer, and the log shows where.</summary>
-        private void AssertReached(HttpResponseMessage response, string path, params string[] frames)
-        {
-            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
-            var entry = Logged(path);
-            foreach (var frame in frames) Assert.Contains(frame, entry);
-        }
 
         // ---- the pages, each opened from the menu, and the lists that run on the stand-in ----
 
@@ -103,13 +87,18 @@ namespace Backend.Tests.Areas.Supplier
                 var mine = Sales(since, branch == "" ? "%" : branch);
                 var data = JObject.Parse(Text(Post("/Supplier/Common/GetIndexTotal", new Dictionary<string, string> { ["branch"] = branch, ["type"] = type })))["Data"];
                 Assert.True(mine[0] > 0, "no sales of S001 seeded since " + since);
-                Assert.Equal(new[] { R(mine[0]), R(mine[0] - mine[1]), R(mine[1]), R(100 * mine[0] / Sales(since, "%")[0]), 0 },
-                    new[] { "pos_amt", "porfit_amt", "ys_amt", "pos_amt_rate", "pos_sum" }.Select(f => (decimal)data[f])); // no till receipt holds S001's goods
+                var receipts = decimal.Parse(_site.Query("select count(*) from t_standin_pos_flow f join t_bd_item_info i on i.item_no = f.item_no where i.main_supcust = 'S001' " +
+                    "and f.oper_date >= '" + since.ToString("yyyy-MM-dd") + "' and f.branch_no like '" + (branch == "" ? "%" : branch) + "'"));
+                Assert.Equal(new[] { R(mine[0]), R(mine[0] - mine[1]), R(mine[1]), R(100 * mine[0] / Sales(since, "%")[0]), receipts },
+                    new[] { "pos_amt", "porfit_amt", "ys_amt", "pos_amt_rate", "pos_sum" }.Select(f => (decimal)data[f]));
             }
-            // pr_rep_sale_num_query: yesterday's and today's receipts holding the supplier's goods, hour by hour: none
+            // pr_rep_sale_num_query: yesterday's and today's receipts holding the supplier's goods, hour by hour
             var chart = JObject.Parse(Text(Post("/Supplier/Common/GetIndexChart", new Dictionary<string, string> { ["branch"] = "001" })));
             Assert.Equal(new[] { "昨日客单量", "今日客单量" }, chart["Series"].Select(x => (string)x["name"]));
-            Assert.All(chart["Series"], x => Assert.Equal(new int[24], x["data"].Select(v => (int)v)));
+            int[] Hours(int daysAgo) => Enumerable.Range(0, 24).Select(h => int.Parse(_site.Query("select count(*) from t_standin_pos_flow f join t_bd_item_info i on i.item_no = f.item_no " +
+                "where i.main_supcust = 'S001' and f.branch_no = '001' and f.oper_date like '" + today.AddDays(-daysAgo).ToString("yyyy-MM-dd") + " " + h.ToString("00") + "%'"))).ToArray();
+            Assert.Equal(new[] { Hours(1), Hours(0) }, chart["Series"].Select(x => x["data"].Select(v => (int)v).ToArray()));
+            Assert.True(Hours(0).Sum() > 0);
         }
 
         [Fact]
