@@ -1,7 +1,7 @@
 -- Stand-in seed for the comprehensive and exception reports (jobs 60, 61; stubs/SqlServer/Reports/
 -- pr_rpt_promotion_goods, pr_rpt_no_sale_goods, pr_rpt_negative_margin), dated relative to the day the database
 -- is made so that each page's default filter (this month) shows rows. It uses only its own goods and the classes,
--- sections, supplier and stores of seed_report.sql (inserted or ignored here too, so the order of the seeds does not matter):
+-- sections, supplier and stores of seed_report.sql, which runs before it:
 -- * special prices (t_rm_spec_price): 6901001 at store 001 from 10 days ago to 10 days ahead, 6902001 at 002
 --   from 20 days ago to 5 days ahead (both current), 6901002 at 003 from 60 to 35 days ago (an earlier one);
 -- * 6909002 洗洁精 (class 0201 洗涤 of 02 日化, section 20 日化课, supplier S002) is in stock at stores 001 and 002
@@ -9,19 +9,6 @@
 -- * 6909001 临期饼干 (class 0101 饼干 of 01 食品, section 10 食品课, supplier S002) is bought at 6 and sold at 4.5:
 --   stores 001 and 002 sell 1 to 9 of it every day of the last 40 days (t_rm_daysum), each a till receipt
 --   (t_standin_pos_flow) as seed_report.sql makes them.
-insert or ignore into t_bd_branch_info (branch_no, branch_name, property, trade_type, display_flag) values
-    ('002', '二号门店', '1', '1', '1'),
-    ('003', '三号门店', '1', '1', '1');
-insert or ignore into t_bd_supcust_info (supcust_no, sup_name, supcust_flag, sale_way, display_flag, status) values
-    ('S002', '第二供应商', 'S', 'A', '1', '1');
-insert or ignore into t_bd_item_cls (item_clsno, item_clsname, item_flag, cls_parent, display_flag) values
-    ('01', '食品', '0', '', '1'),
-    ('02', '日化', '0', '', '1'),
-    ('0101', '饼干', '0', '01', '1'),
-    ('0201', '洗涤', '0', '02', '1');
-insert or ignore into t_bd_item_deptcls (item_deptclsno, item_deptclsname, deptcls_parent) values
-    ('10', '食品课', ''),
-    ('20', '日化课', '');
 insert or ignore into t_bd_item_info (item_no, item_name, item_clsno, item_deptclsno, main_supcust, price, sale_price, unit_no, status) values
     ('6909001', '临期饼干', '0101', '10', 'S002', 6, 4.5, '包', '1'),
     ('6909002', '洗洁精', '0201', '20', 'S002', 7, 9.9, '瓶', '1');
@@ -51,5 +38,4 @@ select d.branch_no || replace(substr(d.oper_date, 1, 10), '-', '') || d.item_no,
        case cast(julianday(d.oper_date) as int) % 3 when 0 then 'RMB' when 1 then 'CRD' else 'SAV' end,
        case cast(d.sale_qty as int) % 4 when 0 then 'V0001' when 1 then 'V0002' else null end
 from t_rm_daysum d
-where d.item_no = '6909001'
-  and not exists (select 1 from t_standin_pos_flow f where f.flow_no = d.branch_no || replace(substr(d.oper_date, 1, 10), '-', '') || d.item_no);
+where d.item_no = '6909001';
