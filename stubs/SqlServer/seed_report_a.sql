@@ -22,8 +22,8 @@ insert into t_rm_spec_price (branch_no, item_no, spe_price, start_date, end_date
     ('001', '6901001', 4.5, strftime('%Y-%m-%d 00:00:00.000', 'now', 'localtime', '-40 days'), strftime('%Y-%m-%d 23:59:59.000', 'now', 'localtime', '-31 days')),
     ('002', '6902001', 11, strftime('%Y-%m-%d 00:00:00.000', 'now', 'localtime', '-100 days'), strftime('%Y-%m-%d 23:59:59.000', 'now', 'localtime', '-86 days')),
     ('003', '6901002', 5.5, strftime('%Y-%m-%d 00:00:00.000', 'now', 'localtime', '-8 days'), strftime('%Y-%m-%d 23:59:59.000', 'now', 'localtime', '+6 days'));
--- Each such sale of a good in a store on a day is one till receipt (t_standin_pos_flow), of an hour from 9 to 20,
--- paid in cash: the supplier dashboard's customers and hourly chart count them.
+-- Each day's sale of one of S001's goods in a store (above) is one till receipt (t_standin_pos_flow), of an hour
+-- from 9 to 20, paid in cash: the supplier dashboard's customers and hourly chart count them.
 insert into t_standin_pos_flow (flow_no, branch_no, item_no, oper_date, sale_qty, sale_amt, pay_way, card_id)
 select branch_no || replace(substr(oper_date, 1, 10), '-', '') || item_no, branch_no, item_no,
        datetime(oper_date, '+' || (9 + (cast(julianday(oper_date) as int) + cast(pos_qty as int)) % 12) || ' hours'),
