@@ -6,9 +6,10 @@
 -- t_da_*) belong to the customer's database; t_sys_webuser and the t_web_* tables below are the web
 -- site's own tables that no upgrade package creates. t_standin_sheet_no is the stand-in's own: the last serial
 -- that its pr_getsheetno (Procedures.cs) gave for each sheet type and branch; t_standin_pos_flow (the till
--- receipts: hour, payment and member card of each sale), t_standin_sale_plan (monthly sales plans per store and
--- class) and t_bd_item_info.item_deptclsno (the item's section) hold the figures that the stand-in's reporting
--- procedures (Reports.cs) need and no table of the project's holds.
+-- receipts: hour, payment and member card of each sale), t_standin_pos_cashier (which cashier keeps a store's
+-- till at which hours), t_standin_sale_plan (monthly sales plans per store and class) and
+-- t_bd_item_info.item_deptclsno (the item's section) hold the figures that the stand-in's reporting procedures
+-- (Reports.cs) need and no table of the project's holds.
 -- Not here: t_web_version_log, t_web_supp_sheet_detail_info, t_web_article, t_web_article_read and
 -- t_web_article_comment; the start-up upgrade (MimeLio.Preparation.DatabaseUpgradeTask) creates them.
 PRAGMA journal_mode = WAL;
@@ -398,4 +399,7 @@ create table t_standin_pos_flow (
 );
 create table t_standin_sale_plan (
     branch_no varchar(6), item_clsno varchar(12), plan_month char(6), plan_amt numeric(16,4)
+);
+create table t_standin_pos_cashier (
+    branch_no varchar(6), oper_id varchar(4), begin_hour int, end_hour int
 );

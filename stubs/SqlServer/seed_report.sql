@@ -2,8 +2,8 @@
 -- t_sys_report_web: one row per report page. The report services send the page's Url as the filter rule
 -- "Url" and ReportWebService.GetProNameByUrl looks up exe_url -> exe_procedure; LoadReportWeb gives the
 -- page its name, chart axes (gr_xcolumn/gr_ycolumn), paging flag (is_page) and saved query (query_condition).
--- The procedures belong to the customer's ERP database (the stand-in does not run stored procedures);
--- these names only stand for the ones that database's t_sys_report_web holds.
+-- The procedures belong to the customer's ERP database; these names stand for the ones that database's
+-- t_sys_report_web holds, and the stand-in holds a plain stand-in for each (stubs/SqlServer/Reports).
 insert into t_sys_report_web (flow_id, report_name, exe_url, exe_procedure, gr_xcolumn, gr_ycolumn, is_page, query_day, query_condition) values
     (1, '销售达成率(门店)', '/ReportSys/Reports/AchievingSalesRate/ByBranch', 'pr_rpt_achieve_branch', 'branch_name', 'pos_amt', '1', 0, null),
     (2, '销售达成率(类别)', '/ReportSys/Reports/AchievingSalesRate/ByClass', 'pr_rpt_achieve_cls', 'bigcls_name', 'pos_amt', '1', 0, null),

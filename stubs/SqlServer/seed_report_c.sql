@@ -2,9 +2,6 @@
 -- and the cash query (收银对账, pr_zendalio_test1) filters them by the cashier chosen: t_standin_pos_cashier, a
 -- stand-in table, tells which operator kept each store's till at which hours (begin_hour to end_hour, whole
 -- hours of the receipt's time): store 001 has a morning and an afternoon cashier, 002 and 003 one each.
-create table t_standin_pos_cashier (
-    branch_no varchar(6), oper_id varchar(4), begin_hour int, end_hour int
-);
 insert or ignore into t_sys_operator (oper_id, oper_name, oper_pw, oper_status, oper_type, branch_no, data_grant, oper_range) values
     ('1004', '收银员乙', '', '1', '用户', '001', '0', '0'),
     ('1005', '收银员丙', '', '1', '用户', '002', '0', '0'),
