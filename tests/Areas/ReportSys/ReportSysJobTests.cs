@@ -56,6 +56,70 @@ namespace Backend.Tests.Areas.ReportSys
         private static Dictionary<string, string> Grid(string filter) =>
             new Dictionary<string, string> { ["page"] = "2", ["rows"] = "15", ["filter"] = filter };
 
+        /// <summary>The rows of a query on the site's database, each split into its columns.</summary>
+        private string[][] Seed(string sql) => _site.Query(sql).Split('\n').Where(l => l != "").Select(l => l.Split('|')).ToArray();
+
+        private static decimal Num(string s) => Math.Round(decimal.Parse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture), 2);
+
+        private static decimal Cell(JToken t) => Math.Round((decimal)t, 2);
+
+        /// <summary>
+        /// A report of sales against plan (sales achievement of a year, month performance of a month), on its pages by
+        /// store, big class (Class/Type) and section (Dept/Section), each with its own fields and the one key it keeps
+        /// (only, "" for all): the grid's rows against the seed's sales, profit, receipts and plans of the period, the
+        /// footer (labelled in footerLabel, or the page's name column) the rows' sums, and the chart the rows' amounts.
+        /// </summary>
+        private void AssertSalesAgainstPlan(string controller, string periodField, string period, string branch, string footerLabel,
+            params (string Name, string Only, string[] Fields)[] pages)
+        {
+            var store = branch == "" ? "%" : branch;
+            const string goods = " join t_bd_item_info i on i.item_no = d.item_no join t_bd_item_cls c on c.item_clsno = i.item_clsno";
+            // by store, big class and section: sales net of returns and gross profit (t_rm_daysum), receipts
+            // (t_standin_pos_flow); the plans by store and big class (t_standin_sale_plan), a section's those of its goods' classes
+            var sales = Seed("select d.branch_no, c.cls_parent, i.item_deptclsno, sum(d.sale_amt - d.ret_amt), sum(d.sale_amt - d.ret_amt - (d.sale_qty - d.ret_qty) * i.price)"
+                + $" from t_rm_daysum d{goods} where d.oper_date like '{period}%' and d.branch_no like '{store}' group by 1, 2, 3");
+            var receipts = Seed($"select d.branch_no, c.cls_parent, i.item_deptclsno, count(*) from t_standin_pos_flow d{goods} where d.oper_date like '{period}%' and d.branch_no like '{store}' group by 1, 2, 3");
+            var plans = Seed($"select branch_no, item_clsno, sum(plan_amt) from t_standin_sale_plan where plan_month like '{period.Replace("-", "")}%' and branch_no like '{store}' group by 1, 2");
+            var sectionClasses = Seed("select distinct i.item_deptclsno, c.cls_parent from t_bd_item_info i join t_bd_item_cls c on c.item_clsno = i.item_clsno");
+            for (int by = 0; by < pages.Length; by++)
+            {
+                var p = pages[by];
+                string key = new[] { "branch_no", "bigcls_no", "bigdept_clsno" }[by], title = new[] { "branch_name", "bigcls_name", "bigdept_clsname" }[by];
+                Func<string[], string, bool> planned = by == 2 ? (x, k) => sectionClasses.Any(m => m[0] == k && m[1] == x[1]) : (Func<string[], string, bool>)((x, k) => x[by] == k);
+                var rules = JArray.Parse(Filter(Reports + controller + "/By" + p.Name, new[] { periodField + "=" + period, "BranchNo=" + branch }.Concat(p.Fields).ToArray()));
+                if (by != 0) rules.Last.Remove(); // the grid filter on branch_no only where the rows have it
+                var grid = JObject.Parse(Post(Reports + controller + "/GetDataBy" + p.Name,
+                    new Dictionary<string, string> { ["page"] = "1", ["rows"] = "15", ["filter"] = rules.ToString() }));
+                var keys = sales.Select(s => s[by]).Where(k => p.Only == "" || k == p.Only).Distinct().OrderBy(k => k, StringComparer.Ordinal).ToArray();
+                Assert.NotEmpty(keys);
+                Assert.Equal(keys, grid["rows"].Select(r => (string)r[key]));
+                Assert.Equal(keys.Length, (int)grid["total"]);
+                foreach (var row in grid["rows"])
+                {
+                    var k = (string)row[key];
+                    var amount = sales.Where(s => s[by] == k).Sum(s => Num(s[3]));
+                    var plan = plans.Where(x => planned(x, k)).Sum(x => Num(x[2]));
+                    Assert.Equal(amount, Cell(row["pos_amt"]));
+                    Assert.Equal(sales.Where(s => s[by] == k).Sum(s => Num(s[4])), Cell(row["pos_profit"]));
+                    Assert.Equal(receipts.Where(s => s[by] == k).Sum(s => Num(s[3])), Cell(row["pos_sum"]));
+                    Assert.Equal(plan, Cell(row["plan_amt"]));
+                    Assert.Equal(Math.Round(amount / plan, 4, MidpointRounding.AwayFromZero), (decimal)row["achieve_rate"]);
+                }
+                // the footer is the totals row: the rows' sums, no rate, and the row count
+                var footer = grid["footer"][0];
+                Assert.Equal("合计：", (string)footer[footerLabel ?? title]);
+                foreach (var c in new[] { "pos_amt", "pos_profit", "pos_sum", "plan_amt" })
+                    Assert.Equal(grid["rows"].Sum(r => Cell(r[c])), Cell(footer[c]));
+                Assert.True(string.IsNullOrEmpty((string)footer["achieve_rate"]));
+                Assert.Equal(keys.Length, (int)footer["flow_count"]);
+
+                var chart = JObject.Parse(Post(Reports + controller + "/GetDataBy" + p.Name + "ForChart",
+                    new Dictionary<string, string> { ["filter"] = rules.ToString(), ["chartType"] = "column", ["x"] = title, ["y"] = "pos_amt", ["yTitle"] = "金额" }));
+                Assert.Equal(grid["rows"].Select(r => (string)r[title]), chart["Categories"].Select(c => (string)c));
+                Assert.Equal(grid["rows"].Select(r => Cell(r["pos_amt"])), chart["Series"][0]["Data"].Select(Cell));
+            }
+        }
+
         // ---- jobs ----
 
         [Fact]
@@ -219,65 +283,11 @@ namespace Backend.Tests.Areas.ReportSys
             Assert.Contains("name=\"Year\"", page);
             Assert.Contains("name=\"TypeNo\"", page);
             Assert.Contains("value=\"/ReportSys/Reports/AchievingSalesRate/ByClass\"", page);
-
-            string[][] Rows(string sql) => _site.Query(sql).Split('\n').Where(l => l != "").Select(l => l.Split('|')).ToArray();
-            decimal Num(string s) => Math.Round(decimal.Parse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture), 2);
-            decimal Cell(JToken t) => Math.Round((decimal)t, 2);
-            // a section's plan is that of the big classes of its goods
-            var sectionClasses = Rows("select distinct i.item_deptclsno, c.cls_parent from t_bd_item_info i join t_bd_item_cls c on c.item_clsno = i.item_clsno");
-            const string goods = " join t_bd_item_info i on i.item_no = d.item_no join t_bd_item_cls c on c.item_clsno = i.item_clsno";
-            // the default filter (this year, every store) and last year's figures of store 002 (class 02 on the class page)
+            // the default filter (this year, every store) and last year's figures of store 002 (class 02 on the class page);
+            // the section page's service sends no section
             foreach (var (year, branch, type) in new[] { (DateTime.Now.Year.ToString(), "", ""), ((DateTime.Now.Year - 1).ToString(), "002", "02") })
-            {
-                var store = branch == "" ? "%" : branch;
-                // the year's figures by store, big class and section: sales net of returns and gross profit (t_rm_daysum),
-                // receipts (t_standin_pos_flow); the plans by store and big class (t_standin_sale_plan)
-                var sales = Rows("select d.branch_no, c.cls_parent, i.item_deptclsno, sum(d.sale_amt - d.ret_amt), sum(d.sale_amt - d.ret_amt - (d.sale_qty - d.ret_qty) * i.price)"
-                    + $" from t_rm_daysum d{goods} where d.oper_date like '{year}%' and d.branch_no like '{store}' group by 1, 2, 3");
-                var receipts = Rows($"select d.branch_no, c.cls_parent, i.item_deptclsno, count(*) from t_standin_pos_flow d{goods} where d.oper_date like '{year}%' and d.branch_no like '{store}' group by 1, 2, 3");
-                var plans = Rows($"select branch_no, item_clsno, sum(plan_amt) from t_standin_sale_plan where plan_month like '{year}%' and branch_no like '{store}' group by 1, 2");
-                var pages = new[]
-                {
-                    (Name: "Branch", Key: "branch_no", Title: "branch_name", By: 0, Plan: (Func<string[], string, bool>)((p, k) => p[0] == k), Fields: new string[0]),
-                    (Name: "Class", Key: "bigcls_no", Title: "bigcls_name", By: 1, Plan: (Func<string[], string, bool>)((p, k) => p[1] == k), Fields: new[] { "TypeNo=" + type }),
-                    (Name: "Dept", Key: "bigdept_clsno", Title: "bigdept_clsname", By: 2, Plan: (Func<string[], string, bool>)((p, k) => sectionClasses.Any(m => m[0] == k && m[1] == p[1])), Fields: new string[0]),
-                };
-                foreach (var p in pages)
-                {
-                    var url = Reports + "AchievingSalesRate/By" + p.Name;
-                    var rules = JArray.Parse(Filter(url, new[] { "Year=" + year, "BranchNo=" + branch }.Concat(p.Fields).ToArray()));
-                    if (p.Key != "branch_no") rules.Last.Remove(); // the grid filter on branch_no only where the rows have it
-                    var grid = JObject.Parse(Post(Reports + "AchievingSalesRate/GetDataBy" + p.Name,
-                        new Dictionary<string, string> { ["page"] = "1", ["rows"] = "15", ["filter"] = rules.ToString() }));
-                    var keys = sales.Select(s => s[p.By]).Where(k => p.Name != "Class" || type == "" || k == type).Distinct().OrderBy(k => k, StringComparer.Ordinal).ToArray();
-                    Assert.NotEmpty(keys);
-                    Assert.Equal(keys, grid["rows"].Select(r => (string)r[p.Key]));
-                    Assert.Equal(keys.Length, (int)grid["total"]);
-                    foreach (var row in grid["rows"])
-                    {
-                        var k = (string)row[p.Key];
-                        var amount = sales.Where(s => s[p.By] == k).Sum(s => Num(s[3]));
-                        var plan = plans.Where(x => p.Plan(x, k)).Sum(x => Num(x[2]));
-                        Assert.Equal(amount, Cell(row["pos_amt"]));
-                        Assert.Equal(sales.Where(s => s[p.By] == k).Sum(s => Num(s[4])), Cell(row["pos_profit"]));
-                        Assert.Equal(receipts.Where(s => s[p.By] == k).Sum(s => Num(s[3])), Cell(row["pos_sum"]));
-                        Assert.Equal(plan, Cell(row["plan_amt"]));
-                        Assert.Equal(Math.Round(amount / plan, 4, MidpointRounding.AwayFromZero), (decimal)row["achieve_rate"]);
-                    }
-                    // the footer is the totals row: the rows' sums, no rate, and the row count
-                    var footer = grid["footer"][0];
-                    Assert.Equal("合计：", (string)footer[p.Title]);
-                    foreach (var c in new[] { "pos_amt", "pos_profit", "pos_sum", "plan_amt" })
-                        Assert.Equal(grid["rows"].Sum(r => Cell(r[c])), Cell(footer[c]));
-                    Assert.Equal("", (string)footer["achieve_rate"]);
-                    Assert.Equal(keys.Length, (int)footer["flow_count"]);
-
-                    var chart = JObject.Parse(Post(Reports + "AchievingSalesRate/GetDataBy" + p.Name + "ForChart",
-                        new Dictionary<string, string> { ["filter"] = rules.ToString(), ["chartType"] = "column", ["x"] = p.Title, ["y"] = "pos_amt", ["yTitle"] = "金额" }));
-                    Assert.Equal(grid["rows"].Select(r => (string)r[p.Title]), chart["Categories"].Select(c => (string)c));
-                    Assert.Equal(grid["rows"].Select(r => Cell(r["pos_amt"])), chart["Series"][0]["Data"].Select(Cell));
-                }
-            }
+                AssertSalesAgainstPlan("AchievingSalesRate", "Year", year, branch, null,
+                    ("Branch", "", new string[0]), ("Class", type, new[] { "TypeNo=" + type }), ("Dept", "", new string[0]));
         }
 
         [Fact]
@@ -368,17 +378,14 @@ namespace Backend.Tests.Areas.ReportSys
         public void Job58_CashQuerySumsTheMonthsTillReceiptsByDayStoreCashierAndPayment()
         {
             Assert.Contains("name=\"OperNo\"", Page(Reports + "CashQuery/List"));
-            string[][] Rows(string sql) => _site.Query(sql).Split('\n').Where(l => l != "").Select(l => l.Split('|')).ToArray();
-            decimal Num(string s) => Math.Round(decimal.Parse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture), 2);
-            decimal Cell(JToken t) => Math.Round((decimal)t, 2);
             // the receipts name no cashier: the stand-in's t_standin_pos_cashier gives each store's cashier by hour
-            var cashiers = Rows("select branch_no, oper_id, begin_hour, end_hour from t_standin_pos_cashier");
-            var payments = Rows("select pay_way, pay_name from t_bd_payment_info").ToDictionary(r => r[0], r => r[1]);
+            var cashiers = Seed("select branch_no, oper_id, begin_hour, end_hour from t_standin_pos_cashier");
+            var payments = Seed("select pay_way, pay_name from t_bd_payment_info").ToDictionary(r => r[0], r => r[1]);
             // the default filter (this month, every cashier and store) and cashier 1003 of store 001 last month
             var lastMonth = DateTime.Now.AddMonths(-1).ToString("yyyy-MM");
             foreach (var (month, oper, branch) in new[] { (DateTime.Now.ToString("yyyy-MM"), "", ""), (lastMonth, "1003", "001") })
             {
-                var expected = Rows($"select substr(oper_date, 1, 10), branch_no, cast(substr(oper_date, 12, 2) as int), pay_way, sale_amt from t_standin_pos_flow where oper_date like '{month}%' and branch_no like '{(branch == "" ? "%" : branch)}'")
+                var expected = Seed($"select substr(oper_date, 1, 10), branch_no, cast(substr(oper_date, 12, 2) as int), pay_way, sale_amt from t_standin_pos_flow where oper_date like '{month}%' and branch_no like '{(branch == "" ? "%" : branch)}'")
                     .Select(f => (Day: f[0], Branch: f[1], Oper: cashiers.Single(c => c[0] == f[1] && int.Parse(c[2]) <= int.Parse(f[2]) && int.Parse(f[2]) <= int.Parse(c[3]))[1], Pay: f[3], Amount: Num(f[4])))
                     .Where(f => oper == "" || f.Oper == oper)
                     .GroupBy(f => (f.Day, f.Branch, f.Oper, f.Pay))
@@ -437,7 +444,7 @@ namespace Backend.Tests.Areas.ReportSys
             Dictionary<string, decimal> Pairs(JToken chart, int series) => (chart["Categories"].Any()
                     ? chart["Categories"].Zip(chart["Series"][series]["Data"], (c, v) => new[] { c, v })
                     : chart["Series"][series]["Data"].Select(p => new[] { p[0], p[1] })).ToDictionary(p => (string)p[0], p => R((decimal)p[1]));
-            Dictionary<string, decimal> Seed(string sql) => _site.Query(sql).Split('\n').Select(l => l.Split('|')).ToDictionary(r => r[0], r => R(Dec(r[1])));
+            Dictionary<string, decimal> Totals(string sql) => _site.Query(sql).Split('\n').Select(l => l.Split('|')).ToDictionary(r => r[0], r => R(Dec(r[1])));
             string Share(string amount, string table) => "round(100.0 * sum(" + amount + ") / (select sum(" + amount + ") from " + table + " where oper_date >= '" + month + "'), 2)";
             var promoted = "exists (select 1 from t_rm_spec_price s where s.branch_no = d.branch_no and s.item_no = d.item_no and substr(d.oper_date, 1, 10) between substr(s.start_date, 1, 10) and substr(s.end_date, 1, 10))";
             var charts = new (JToken Chart, int Series, string Sql)[]
@@ -458,7 +465,7 @@ namespace Backend.Tests.Areas.ReportSys
             };
             foreach (var (chart, series, sql) in charts)
             {
-                var expected = Seed(sql);
+                var expected = Totals(sql);
                 Assert.True(expected.Values.Sum() > 0, sql);
                 Assert.Equal(expected.OrderBy(p => p.Key), Pairs(chart, series).OrderBy(p => p.Key));
             }
@@ -659,62 +666,11 @@ namespace Backend.Tests.Areas.ReportSys
         public void Job63_MonthPerformanceSumsTheMonthOfEachStoreClassOrSectionByItsUrl()
         {
             Assert.Contains("/ReportSys/Reports/MonthPerformance/ByType", Page(Reports + "MonthPerformance/Index"));
-
-            string[][] Rows(string sql) => _site.Query(sql).Split('\n').Where(l => l != "").Select(l => l.Split('|')).ToArray();
-            decimal Num(string s) => Math.Round(decimal.Parse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture), 2);
-            decimal Cell(JToken t) => Math.Round((decimal)t, 2);
-            var sectionClasses = Rows("select distinct i.item_deptclsno, c.cls_parent from t_bd_item_info i join t_bd_item_cls c on c.item_clsno = i.item_clsno");
-            const string goods = " join t_bd_item_info i on i.item_no = d.item_no join t_bd_item_cls c on c.item_clsno = i.item_clsno";
             // the default filter (this month, every store, class or section) and June of last year in store 003 for
             // class 02 or section 10: the Url tells the service to send the class (ByType) or the section (BySection)
             foreach (var (month, branch, type, section) in new[] { (DateTime.Now.ToString("yyyy-MM"), "", "", ""), ((DateTime.Now.Year - 1) + "-06", "003", "02", "10") })
-            {
-                var store = branch == "" ? "%" : branch;
-                var sales = Rows("select d.branch_no, c.cls_parent, i.item_deptclsno, sum(d.sale_amt - d.ret_amt), sum(d.sale_amt - d.ret_amt - (d.sale_qty - d.ret_qty) * i.price)"
-                    + $" from t_rm_daysum d{goods} where d.oper_date like '{month}%' and d.branch_no like '{store}' group by 1, 2, 3");
-                var receipts = Rows($"select d.branch_no, c.cls_parent, i.item_deptclsno, count(*) from t_standin_pos_flow d{goods} where d.oper_date like '{month}%' and d.branch_no like '{store}' group by 1, 2, 3");
-                var plans = Rows($"select branch_no, item_clsno, sum(plan_amt) from t_standin_sale_plan where plan_month = '{month.Replace("-", "")}' and branch_no like '{store}' group by 1, 2");
-                var pages = new[]
-                {
-                    (Name: "Branch", Key: "branch_no", Title: "branch_name", By: 0, Only: "", Plan: (Func<string[], string, bool>)((p, k) => p[0] == k), Fields: new string[0]),
-                    (Name: "Type", Key: "bigcls_no", Title: "bigcls_name", By: 1, Only: type, Plan: (Func<string[], string, bool>)((p, k) => p[1] == k), Fields: new[] { "TypeNo=" + type }),
-                    (Name: "Section", Key: "bigdept_clsno", Title: "bigdept_clsname", By: 2, Only: section, Plan: (Func<string[], string, bool>)((p, k) => sectionClasses.Any(m => m[0] == k && m[1] == p[1])), Fields: new[] { "SectionNo=" + section }),
-                };
-                foreach (var p in pages)
-                {
-                    var rules = JArray.Parse(Filter(Reports + "MonthPerformance/By" + p.Name, new[] { "Month=" + month, "BranchNo=" + branch }.Concat(p.Fields).ToArray()));
-                    if (p.Key != "branch_no") rules.Last.Remove(); // the grid filter on branch_no only where the rows have it
-                    var grid = JObject.Parse(Post(Reports + "MonthPerformance/GetDataBy" + p.Name,
-                        new Dictionary<string, string> { ["page"] = "1", ["rows"] = "15", ["filter"] = rules.ToString() }));
-                    var keys = sales.Select(s => s[p.By]).Where(k => p.Only == "" || k == p.Only).Distinct().OrderBy(k => k, StringComparer.Ordinal).ToArray();
-                    Assert.NotEmpty(keys);
-                    Assert.Equal(keys, grid["rows"].Select(r => (string)r[p.Key]));
-                    Assert.Equal(keys.Length, (int)grid["total"]);
-                    foreach (var row in grid["rows"])
-                    {
-                        var k = (string)row[p.Key];
-                        var amount = sales.Where(s => s[p.By] == k).Sum(s => Num(s[3]));
-                        var plan = plans.Where(x => p.Plan(x, k)).Sum(x => Num(x[2]));
-                        Assert.Equal(month, (string)row["oper_date"]);
-                        Assert.Equal(amount, Cell(row["pos_amt"]));
-                        Assert.Equal(sales.Where(s => s[p.By] == k).Sum(s => Num(s[4])), Cell(row["pos_profit"]));
-                        Assert.Equal(receipts.Where(s => s[p.By] == k).Sum(s => Num(s[3])), Cell(row["pos_sum"]));
-                        Assert.Equal(plan, Cell(row["plan_amt"]));
-                        Assert.Equal(Math.Round(amount / plan, 4, MidpointRounding.AwayFromZero), (decimal)row["achieve_rate"]);
-                    }
-                    // the footer (CommonEnum.ToFooter of the totals row): the rows' sums and the row count
-                    var footer = grid["footer"][0];
-                    Assert.Equal("合计：", (string)footer["oper_date"]);
-                    foreach (var c in new[] { "pos_amt", "pos_profit", "pos_sum", "plan_amt" })
-                        Assert.Equal(grid["rows"].Sum(r => Cell(r[c])), Cell(footer[c]));
-                    Assert.Equal(keys.Length, (int)footer["flow_count"]);
-
-                    var chart = JObject.Parse(Post(Reports + "MonthPerformance/GetDataBy" + p.Name + "ForChart",
-                        new Dictionary<string, string> { ["filter"] = rules.ToString(), ["chartType"] = "column", ["x"] = p.Title, ["y"] = "pos_amt", ["yTitle"] = "金额" }));
-                    Assert.Equal(grid["rows"].Select(r => (string)r[p.Title]), chart["Categories"].Select(c => (string)c));
-                    Assert.Equal(grid["rows"].Select(r => Cell(r["pos_amt"])), chart["Series"][0]["Data"].Select(Cell));
-                }
-            }
+                AssertSalesAgainstPlan("MonthPerformance", "Month", month, branch, "oper_date",
+                    ("Branch", "", new string[0]), ("Type", type, new[] { "TypeNo=" + type }), ("Section", section, new[] { "SectionNo=" + section }));
 
             var wrongMonth = PostForm(Reports + "MonthPerformance/GetDataByBranch", Grid(Filter(Reports + "MonthPerformance/ByBranch", "Month=201903")));
             Assert.Contains("String was not recognized as a valid DateTime.", Text(wrongMonth));
