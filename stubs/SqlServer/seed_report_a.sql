@@ -1,6 +1,5 @@
--- Stand-in seed for the dashboards and the company situation page (the report procedures
--- pr_rep_sale_total_query, pr_rep_sale_num_query and pr_rep_halfyear_sale_info in Reports/), dated relative to
--- the day the database is made.
+-- Stand-in seed for the dashboards (the report procedures pr_rep_sale_total_query and pr_rep_sale_num_query in
+-- Reports/), dated relative to the day the database is made.
 -- The daily sales of supplier S001's goods (seed_supplier.sql) in stores 001 and 002, every day from the first
 -- of last month to today: 1 to 6 units at the sale price, with a return now and then (kept negative, as
 -- seed_supplier.sql keeps them), so that the supplier dashboard's today / this week / this month show figures.
@@ -16,12 +15,6 @@ from (select d, s.branch_no, g.item_no, g.sale_price, (cast(julianday(d) as int)
              case when (cast(julianday(d) as int) + s.n + g.n) % 13 = 0 then 1 else 0 end as r
       from days, stores s, goods g) x;
 
--- Special prices (promotions) of the stores' goods in the last six months, whose sales the company situation's
--- half-year promotion chart (sepc_amt) counts.
-insert into t_rm_spec_price (branch_no, item_no, spe_price, start_date, end_date) values
-    ('001', '6901001', 4.5, strftime('%Y-%m-%d 00:00:00.000', 'now', 'localtime', '-40 days'), strftime('%Y-%m-%d 23:59:59.000', 'now', 'localtime', '-31 days')),
-    ('002', '6902001', 11, strftime('%Y-%m-%d 00:00:00.000', 'now', 'localtime', '-100 days'), strftime('%Y-%m-%d 23:59:59.000', 'now', 'localtime', '-86 days')),
-    ('003', '6901002', 5.5, strftime('%Y-%m-%d 00:00:00.000', 'now', 'localtime', '-8 days'), strftime('%Y-%m-%d 23:59:59.000', 'now', 'localtime', '+6 days'));
 -- Each day's sale of one of S001's goods in a store (above) is one till receipt (t_standin_pos_flow), of an hour
 -- from 9 to 20, paid in cash: the supplier dashboard's customers and hourly chart count them.
 insert into t_standin_pos_flow (flow_no, branch_no, item_no, oper_date, sale_qty, sale_amt, pay_way, card_id)

@@ -1,11 +1,10 @@
 -- Stand-in seed for the comprehensive and exception reports (jobs 60, 61; stubs/SqlServer/Reports/
--- pr_rpt_promotion_goods, pr_rpt_no_sale_goods, pr_rpt_negative_margin), dated relative to the day the database
--- is made so that each page's default filter (this month) shows rows. It uses only its own goods and the classes,
--- sections, supplier and stores of seed_report.sql, which runs before it:
--- * special prices (t_rm_spec_price): 6901001 at store 001 from 10 days ago to 10 days ahead, 6902001 at 002
---   from 20 days ago to 5 days ahead (both current), 6901002 at 003 from 60 to 35 days ago (an earlier one);
+-- pr_rpt_no_sale_goods, pr_rpt_negative_margin; the promotions are seed_report_b.sql's), dated relative to the day
+-- the database is made so that each page's default filter (this month) shows rows. It uses only its own goods and
+-- the classes, sections, supplier and stores of seed_report.sql, which runs before it:
 -- * 6909002 洗洁精 (class 0201 洗涤 of 02 日化, section 20 日化课, supplier S002) is in stock at stores 001 and 002
---   (t_im_branch_stock) and never sold; 6901001 is in stock at 001 as well, but sells every day;
+--   (t_im_branch_stock) and never sold, while the goods of seed_report.sql (in stock too, seed_report_e.sql)
+--   sell every day;
 -- * 6909001 临期饼干 (class 0101 饼干 of 01 食品, section 10 食品课, supplier S002) is bought at 6 and sold at 4.5:
 --   stores 001 and 002 sell 1 to 9 of it every day of the last 40 days (t_rm_daysum), each a till receipt
 --   (t_standin_pos_flow) as seed_report.sql makes them.
@@ -13,15 +12,9 @@ insert or ignore into t_bd_item_info (item_no, item_name, item_clsno, item_deptc
     ('6909001', '临期饼干', '0101', '10', 'S002', 6, 4.5, '包', '1'),
     ('6909002', '洗洁精', '0201', '20', 'S002', 7, 9.9, '瓶', '1');
 
-insert into t_rm_spec_price (branch_no, item_no, spe_price, special_type, start_date, end_date) values
-    ('001', '6901001', 4.5, '1', strftime('%Y-%m-%d 00:00:00.000', 'now', 'localtime', '-10 days'), strftime('%Y-%m-%d 23:59:59.000', 'now', 'localtime', '+10 days')),
-    ('002', '6902001', 11, '1', strftime('%Y-%m-%d 00:00:00.000', 'now', 'localtime', '-20 days'), strftime('%Y-%m-%d 23:59:59.000', 'now', 'localtime', '+5 days')),
-    ('003', '6901002', 5, '1', strftime('%Y-%m-%d 00:00:00.000', 'now', 'localtime', '-60 days'), strftime('%Y-%m-%d 23:59:59.000', 'now', 'localtime', '-35 days'));
-
 insert into t_im_branch_stock (branch_no, item_no, stock_qty) values
     ('001', '6909002', 24),
-    ('002', '6909002', 12),
-    ('001', '6901001', 50);
+    ('002', '6909002', 12);
 
 with recursive days(d) as (
     select date('now', 'localtime', '-39 days')
