@@ -4,7 +4,7 @@
 // as a procedure's default. A header line "-- total by: a, b" or "-- page by: c" in the file sets the wrapping below.
 // The common protocol of the report callers (SHParameterModel.GetParameters and the services in
 // MimeLio.ReportManage.Report), written once here for every procedure called with @sum_flag:
-//  @as_where  the grid's filter text (GetFilterQuery): a condition on the query's columns;
+//  @as_where  the grid's filter text (GetFilterQuery): a condition on the query's columns (Where);
 //  @sum_flag '0'  the totals: one row (or one per "total by" group) with flow_count, the number of rows (or of
 //      "page by" keys), and the sum of each number column; text columns and rates (*rate*, *ratio*) stay empty;
 //  otherwise  page @page_id of @page_count rows (or of "page by" keys, each with all its rows).
@@ -56,13 +56,32 @@ namespace SqlServerStandIn
                 if (!arguments.Any(p => string.Equals(p.ParameterName, m.Value, StringComparison.OrdinalIgnoreCase)))
                     arguments.Add(new SqlParameter(m.Value, DBNull.Value));
             var asWhere = Value(parameters, "as_where");
-            var sql = string.IsNullOrWhiteSpace(asWhere) ? report.Sql : "SELECT * FROM (" + report.Sql + "\n) AS T WHERE " + asWhere;
-            var rows = session.Execute(sql, arguments).Last(r => r.Rows != null).Rows;
+            var rows = session.Execute(report.Sql, arguments).Last(r => r.Rows != null).Rows;
+            if (!string.IsNullOrWhiteSpace(asWhere)) rows = Where(session, rows, asWhere);
             var sumFlag = Value(parameters, "sum_flag");
             if (sumFlag == "0") rows = Totals(rows, report);
             else if (sumFlag != null) rows = Page(rows, report, Convert.ToInt64(Value(parameters, "page_id") ?? "1"), Convert.ToInt64(Value(parameters, "page_count") ?? int.MaxValue.ToString()));
             results.Add(new StatementResult { Verb = "SELECT", Rows = rows });
             return true;
+        }
+
+        /// <summary>
+        /// The rows that meet the grid's filter, held in a table typed as the procedure's result: a number column is
+        /// compared with a quoted value as a number (pos_amt >= '1900'), as SQL Server converts the text.
+        /// </summary>
+        static ResultSet Where(Session session, ResultSet rows, string asWhere)
+        {
+            var columns = rows.Names.Select((n, i) => ", \"" + n + "\" " + (rows.Rows.Any(r => IsNumber(r[i])) ? "numeric" : "varchar"));
+            session.Execute("CREATE TABLE #as_where (row_index int" + string.Concat(columns) + ")", null);
+            try
+            {
+                var insert = "INSERT INTO #as_where VALUES (@c" + string.Join(", @c", Enumerable.Range(0, rows.Names.Length + 1)) + ")";
+                for (int i = 0; i < rows.Rows.Count; i++)
+                    session.Execute(insert, new object[] { i }.Concat(rows.Rows[i]).Select((v, c) => (DbParameter)new SqlParameter("@c" + c, v ?? DBNull.Value)).ToList());
+                var kept = session.Execute("SELECT row_index FROM #as_where WHERE " + asWhere, null).Last().Rows.Rows;
+                return new ResultSet { Names = rows.Names, DeclaredTypes = rows.DeclaredTypes, Rows = kept.Select(k => rows.Rows[Convert.ToInt32(k[0])]).ToList() };
+            }
+            finally { session.Execute("DROP TABLE #as_where", null); }
         }
 
         static ResultSet Totals(ResultSet rows, Report report)

@@ -60,6 +60,19 @@ namespace SqlServerStandIn
 
         // ---- dates ----
 
+        /// <summary>
+        /// The collation of the schema's datetime columns (declared "collate rtrim", a name the sqlite3 CLI that makes
+        /// the database knows; this replaces it). SQL Server compares a datetime column with a text as a datetime, so
+        /// '2026-12-14' is that day at midnight: a date or time written short is compared as its full form.
+        /// </summary>
+        [SqliteFunction(Name = "rtrim", FuncType = FunctionType.Collation)]
+        public sealed class DateText : SqliteFunction
+        {
+            public override int Compare(string x, string y) => string.CompareOrdinal(Full(x), Full(y));
+
+            static string Full(string s) => s.Length >= 10 && s.Length < 23 && s[4] == '-' && s[7] == '-' ? s + " 00:00:00.000".Substring(s.Length - 10) : s;
+        }
+
         [SqliteFunction(Name = "getdate", Arguments = 0, FuncType = FunctionType.Scalar)]
         public sealed class GetDate : SqliteFunction
         {

@@ -227,6 +227,9 @@ namespace SqlServerStandIn
             if (string.Equals(name, "sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
                 var sql = Convert.ToString(parameters[0].Value, Inv);
+                var unsent = parameters.Skip(2).FirstOrDefault(p => p.Value == null);
+                if (unsent != null)
+                    throw new SqlError(8178, "The parameterized query '(" + parameters[1].Value + ")" + sql + "' expects the parameter '" + unsent.ParameterName + "', which was not supplied.");
                 results = Run(() => _session.Execute(sql, parameters.Skip(2).Cast<DbParameter>().ToList()));
             }
             else

@@ -127,6 +127,7 @@ namespace SqlServerStandIn
                 default:
                     throw new SqlError(8016, "The incoming tabular data stream (TDS) remote procedure call (RPC) protocol stream is incorrect. Parameter \"" + name + "\": Data type 0x" + type.ToString("X2") + " is unknown.");
             }
+            if ((status & 2) != 0) p.Value = null;   // sent as "default value": a SqlParameter whose Value is null
             return p;
         }
 

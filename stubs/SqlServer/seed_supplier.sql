@@ -6,19 +6,19 @@
 -- be seeded (the upgrade then finds them and leaves them alone).
 create table if not exists t_web_article (
     article_id INTEGER PRIMARY KEY AUTOINCREMENT, article_title varchar(50) not null, article_digest varchar(200) null,
-    article_content varchar not null, oper_id varchar(30) not null, oper_date datetime not null,
+    article_content varchar not null, oper_id varchar(30) not null, oper_date datetime collate rtrim not null,
     article_type char(1) not null, user_type varchar(10) not null, article_status char(1) not null,
-    update_oper_id varchar(30) not null, update_date datetime not null
+    update_oper_id varchar(30) not null, update_date datetime collate rtrim not null
 );
 create table if not exists t_web_article_read (
     article_id numeric(14,0) not null, userid varchar(10) not null,
-    read_date datetime not null default (strftime('%Y-%m-%d %H:%M:%f','now','localtime')),
+    read_date datetime collate rtrim not null default (strftime('%Y-%m-%d %H:%M:%f','now','localtime')),
     constraint PK_T_WEB_ARTICLE_READ primary key (article_id, userid)
 );
 create table if not exists t_web_article_comment (
     flow_id INTEGER PRIMARY KEY AUTOINCREMENT, article_id numeric(14,0) not null, article_comment varchar(1000) null,
-    comment_level numeric(2,1) not null, oper_id varchar(10) not null, oper_date datetime not null,
-    audit_status char(1) not null, audit_id varchar(10) not null, audit_date datetime not null
+    comment_level numeric(2,1) not null, oper_id varchar(10) not null, oper_date datetime collate rtrim not null,
+    audit_status char(1) not null, audit_id varchar(10) not null, audit_date datetime collate rtrim not null
 );
 
 -- menus of the supplier pages (class 'S', seen by every sale_way); S100-S104 are in seed.sql
