@@ -158,15 +158,16 @@ namespace Backend.Tests.Areas.Bills
             var edit = Text(Get(Business + "Receiving/Edit?voucher_no=PO0019900001&supcust_no=S001"));
             Assert.Contains("value=\"PO0019900001\"", edit);
             Assert.Contains("bi_profit_price）：0", edit);
+            Assert.Contains("name=\"other1\"", edit);
 
             var approve = JObject.Parse(Text(Save("Receiving", "Verify", "PI0019900001")));
             Assert.Equal("单据审核成功!", (string)approve["Message"]);
             Assert.Equal("1", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'PI0019900001'"));
 
-            // a line's free quantity (num2) and sale price (num3) read back as written
+            // a new sheet as its page posts it (备注 left empty); a line's free quantity (num2) and sale price (num3) read back as written
             var add = JObject.Parse(Text(Save("Receiving", "Add", null, new
             {
-                branch_no = "001", supcust_no = "S001", voucher_no = "PO0019900001", sheet_amt = 60,
+                sheet_no = "", branch_no = "001", supcust_no = "S001", voucher_no = "PO0019900001", other1 = "",
                 Details = new[] { new { item_no = "9900000000011", large_qty = 1, real_qty = 12, num2 = 1, valid_price = 5, sub_amt = 60, num3 = 8, tax = 0.13 } }
             })));
             Assert.True((bool)add["Success"], (string)add["Message"]);
@@ -187,10 +188,13 @@ namespace Backend.Tests.Areas.Bills
             Assert.Equal("单据审核成功!", (string)JObject.Parse(Text(Save("Requisition", "Verify", "YH0019900001")))["Message"]);
             Assert.Equal("1", _site.Query("select approve_flag from t_pm_sheet_master where sheet_no = 'YH0019900001'"));
 
+            var page = Text(Get(Business + "Requisition/Edit"));
+            Assert.Contains("name=\"other2\"", page);
+            Assert.Matches("name=\"valid_date\"[^>]* required", page);
             var add = JObject.Parse(Text(Save("Requisition", "Add", null, new
             {
-                branch_no = "001", d_branch_no = "099", valid_date = "2030-01-31",
-                Details = new[] { new { item_no = "9900000000011", real_qty = 12, valid_price = 4.6, sub_amt = 55.2 } }
+                sheet_no = "", branch_no = "001", d_branch_no = "099", valid_date = "2030-01-31", other2 = "",
+                Details = new[] { new { item_no = "9900000000011", large_qty = 0, real_qty = 12, valid_price = 4.6, sub_amt = 55.2, other3 = "" } }
             })));
             Assert.True((bool)add["Success"], (string)add["Message"]);
             Assert.Contains((string)add["Data"], Column(Grid(Business + "Requisition/GetList", "sheetNo", (string)add["Data"]), "sheet_no"));
