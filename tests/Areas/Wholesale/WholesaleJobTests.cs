@@ -132,12 +132,12 @@ namespace Backend.Tests.Areas.Wholesale
         {
             // Add (pr_getsheetno, then inserts), Modify (update and inserts) and Refund (pr_getsheetno, then
             // inserts) write through their SqlTransaction; what they write reads back in the list
-            var line = new { item_no = "10001", real_qty = 12, valid_price = 7.5, sub_amt = 90, purchase_spec = 12 };
-            var add = _user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "", branch_no = "000001", other1 = "新", Details = new[] { line } }, "Add");
+            var line = new { item_no = "10001", real_qty = 12, valid_price = 7.5, sub_amt = 90, other1 = "", purchase_spec = 12 };
+            var add = _user.SaveJson("/Wholesale/Business/Order/Save", Order("", "新", line), "Add");
             var sheetNo = (string)add["Data"];
             Assert.True((bool)add["Success"], (string)add["Message"]);
             Assert.Contains(sheetNo, Column(_user.Grid("/Wholesale/Business/Order/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today), "sheet_no"));
-            var modify = _user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = sheetNo, other1 = "改", Details = new[] { line, line } }, "Modify");
+            var modify = _user.SaveJson("/Wholesale/Business/Order/Save", Order(sheetNo, "改", line, line), "Modify");
             Assert.Equal("保存成功!", (string)modify["Message"]);
             var refund = _user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "SS0000000007", other1 = "破损" }, "Refund", "SS0000000007");
             Assert.Equal("申请退货成功!", (string)refund["Message"]);
@@ -149,17 +149,21 @@ namespace Backend.Tests.Areas.Wholesale
         [Fact]
         public void OrderAdd_TwoNewOrdersGetTwoNumbersAndAFailingLineLeavesNoRow()
         {
-            var line = new { item_no = "10001", real_qty = 12, valid_price = 7.5, sub_amt = 90, purchase_spec = 12 };
-            var first = (string)_user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "", branch_no = "000001", other1 = "一", Details = new[] { line } }, "Add")["Data"];
-            var second = (string)_user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "", branch_no = "000001", other1 = "二", Details = new[] { line } }, "Add")["Data"];
+            var line = new { item_no = "10001", real_qty = 12, valid_price = 7.5, sub_amt = 90, other1 = "", purchase_spec = 12 };
+            var first = (string)_user.SaveJson("/Wholesale/Business/Order/Save", Order("", "一", line), "Add")["Data"];
+            var second = (string)_user.SaveJson("/Wholesale/Business/Order/Save", Order("", "二", line), "Add")["Data"];
             Assert.NotEqual(first, second);
             Assert.Equal("一|二", _user.Query("select group_concat(other1, '|') from (select other1 from t_wm_sheet_master where sheet_no in ('" + first + "', '" + second + "') order by other1 = '二')"));
 
             // the second line's pack size 0 fails its line after the header and the first line are written
-            var broken = _user.SaveJson("/Wholesale/Business/Order/Save", new { sheet_no = "", branch_no = "000001", other1 = "坏", Details = new[] { line, new { item_no = "10002", real_qty = 1, valid_price = 1.0, sub_amt = 1, purchase_spec = 0 } } }, "Add");
+            var broken = _user.SaveJson("/Wholesale/Business/Order/Save", Order("", "坏", line, new { item_no = "10002", real_qty = 1, valid_price = 1.0, sub_amt = 1, other1 = "", purchase_spec = 0 }), "Add");
             Assert.False((bool)broken["Success"]);
             Assert.Equal("0", _user.Query("select count(*) from t_wm_sheet_master where other1 = '坏'"));
         }
+
+        /// <summary>What Order/Edit posts: its fields (the address and the lines' notes left empty) and its lines.</summary>
+        private static object Order(string sheetNo, string note, params object[] lines) =>
+            new { sheet_no = sheetNo, branch_no = "000001", valid_date = Portal.Today, other1 = note, other4 = "", Details = lines };
 
         [Fact]
         public void Settlements_AreListedOpenedAndConfirmed()
