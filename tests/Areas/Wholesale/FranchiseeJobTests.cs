@@ -106,12 +106,13 @@ namespace Backend.Tests.Areas.Wholesale
         [Fact]
         public void RequisitionWrites_InsertUpdateAndDeleteAreWrittenAndListed()
         {
-            var line = new { item_no = "10001", large_qty = 1, real_qty = 12, valid_price = 6.5, sub_amt = 78 };
-            var insert = _user.SaveJson("/Franchisee/Business/Requisition/Save", new { branch_no = "001", d_branch_no = "000001", Details = new[] { line } }, "Insert");
+            // what Requisition/Edit posts: its fields (other2 as loaded, empty) and its lines, their notes left empty
+            var line = new { item_no = "10001", large_qty = 1, real_qty = 12, valid_price = 6.5, sub_amt = 78, other3 = "" };
+            var insert = _user.SaveJson("/Franchisee/Business/Requisition/Save", new { sheet_no = "", branch_no = "001", d_branch_no = "000001", valid_date = Portal.Today, other2 = "", Details = new[] { line } }, "Insert");
             var sheetNo = (string)insert["Data"];
             Assert.True((bool)insert["Success"], (string)insert["Message"]);
             Assert.Contains(sheetNo, Column(_user.Grid("/Franchisee/Business/Requisition/GetList", "beginDate", Portal.MonthStart, "endDate", Portal.Today), "sheet_no"));
-            var update = _user.SaveJson("/Franchisee/Business/Requisition/Save", new { sheet_no = sheetNo, d_branch_no = "000001", Details = new[] { line, line } }, "Update");
+            var update = _user.SaveJson("/Franchisee/Business/Requisition/Save", new { sheet_no = sheetNo, branch_no = "001", d_branch_no = "000001", valid_date = Portal.Today, other2 = "", Details = new[] { line, line } }, "Update");
             Assert.Equal("保存成功!", (string)update["Message"]);
             Assert.Equal("156|2", _user.Query("select cast(sheet_amt as int) || '|' || (select count(*) from t_pm_sheet_detail where sheet_no = '" + sheetNo + "') from t_pm_sheet_master where sheet_no = '" + sheetNo + "'"));
 
