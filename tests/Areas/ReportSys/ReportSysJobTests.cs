@@ -283,11 +283,11 @@ namespace Backend.Tests.Areas.ReportSys
             Assert.Contains("name=\"Year\"", page);
             Assert.Contains("name=\"TypeNo\"", page);
             Assert.Contains("value=\"/ReportSys/Reports/AchievingSalesRate/ByClass\"", page);
-            // the default filter (this year, every store) and last year's figures of store 002 (class 02 on the class page);
-            // the section page's service sends no section
-            foreach (var (year, branch, type) in new[] { (DateTime.Now.Year.ToString(), "", ""), ((DateTime.Now.Year - 1).ToString(), "002", "02") })
+            // the default filter (this year, every store) and last year's figures of store 002 (class 02 on the class page,
+            // section 10 on the section page)
+            foreach (var (year, branch, type, section) in new[] { (DateTime.Now.Year.ToString(), "", "", ""), ((DateTime.Now.Year - 1).ToString(), "002", "02", "10") })
                 AssertSalesAgainstPlan("AchievingSalesRate", "Year", year, branch, null,
-                    ("Branch", "", new string[0]), ("Class", type, new[] { "TypeNo=" + type }), ("Dept", "", new string[0]));
+                    ("Branch", "", new string[0]), ("Class", type, new[] { "TypeNo=" + type }), ("Dept", section, new[] { "SectionNo=" + section }));
         }
 
         [Fact]

@@ -361,6 +361,7 @@ namespace MimeLio.ReportManage.Report
                 new SqlParameter("@page_count", request.PageSize){ SqlDbType=SqlDbType.Int},
                 new SqlParameter("@as_where", filterQuery){ SqlDbType=SqlDbType.VarChar,Size=8000},
                 new SqlParameter("@branch_no", branchNo){ SqlDbType=SqlDbType.VarChar,Size=SystemJoinContext.Current.BranchLength},
+                new SqlParameter("@bigdept_clsno", sectionNo){ SqlDbType=SqlDbType.VarChar,Size=4},
                 new SqlParameter("@oper_nm", year){ SqlDbType=SqlDbType.VarChar,Size=6}
             };
             DataTable retDataTable = _dbHelper.ExecuteQueryAsDataTable(proName, CommandType.StoredProcedure, parameters);
@@ -442,6 +443,7 @@ namespace MimeLio.ReportManage.Report
                     new SqlParameter("@page_count", pageSize){ SqlDbType=SqlDbType.Int},
                     new SqlParameter("@as_where", filterQuery){ SqlDbType=SqlDbType.VarChar,Size=8000},
                     new SqlParameter("@branch_no", branchNo){ SqlDbType=SqlDbType.VarChar,Size=SystemJoinContext.Current.BranchLength},
+                    new SqlParameter("@bigdept_clsno", sectionNo){ SqlDbType=SqlDbType.VarChar,Size=4},
                     new SqlParameter("@oper_nm", year){ SqlDbType=SqlDbType.VarChar,Size=6}
                 };
                 string chartXCol = string.Empty;
