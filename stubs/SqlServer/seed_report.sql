@@ -17,7 +17,7 @@ insert into t_sys_report_web (flow_id, report_name, exe_url, exe_procedure, gr_x
     (10, '月度类别销售汇总表', '/ReportSys/Reports/BranchQuery/MonthCls', 'pr_rpt_month_cls', 'cls_name', 'pos_amt', '1', 0, null),
     (11, '周销售汇总表', '/ReportSys/Reports/BranchQuery/SaleWeek', 'pr_rpt_sale_week', 'branch_name', 'pos_amt', '1', 0, null),
     (12, '月度促销门店情况表', '/ReportSys/Reports/BranchQuery/MonthPromotion', 'pr_rpt_month_promotion', 'branch_name', 'pos_amt', '1', 0, null),
-    (13, '单品促销情况表', '/ReportSys/Reports/BranchQuery/ItemPromotion', 'pr_rpt_item_promotion', 'branch_name', 'pos_amt', '1', 0, null),
+    (13, '单品促销情况表', '/ReportSys/Reports/BranchQuery/ItemPromotion', 'pr_rpt_item_promotion', 'item_name', '001_pos_amt', '1', 0, null),
     (14, '收银对账', '/ReportSys/Reports/CashQuery/List', 'pr_zendalio_test1', 'branch_name', 'pos_amt', '1', 0, null),
     (15, '销售日报表', '/ReportSys/Reports/Comprehensive/DailySales', 'pr_rpt_daily_sales', 'branch_name', 'pos_amt', '1', 0, null),
     (16, '客单价统计', '/ReportSys/Reports/Comprehensive/SingleCustomerPriceAnalysis', 'pr_rpt_customer_price', 'pos_price_level', 'pos_sum', '1', 0, null),
