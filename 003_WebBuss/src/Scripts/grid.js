@@ -1,8 +1,8 @@
 // Shared page script (plain JavaScript, no library).
 // web.post(url, params)          posts form fields, answers the parsed JSON (or text);
 // web.save(url, model, action)   posts json={"jsonEntity":"<model JSON>","action":...,"keyid":...} (WebRequestModel);
-// web.grid({table, form, url, columns:[{field, title, formatter(value,row)}], rows})
-//   fills <table id=table> from url, which answers {total, rows, footer}. The non-empty fields of
+// web.grid({table, form, url, columns:[{field, title, formatter(value,row)}], rows, loaded(data)})
+//   fills <table id=table> from url, which answers {total, rows, footer}, then calls loaded with the answer. The non-empty fields of
 //   <form id=form> (and a select's chosen empty option) are sent as the filter rules [{Field, Value, Operator}] (Operator from the
 //   field's data-op, default "eq"; Group from its data-group, default 0), with page, rows, sort and order. Submitting the form loads page 1.
 var web = (function () {
@@ -84,6 +84,7 @@ var web = (function () {
                     pager.appendChild(btn);
                 });
                 pager.appendChild(document.createTextNode(" 第 " + state.page + " / " + pages + " 页，共 " + (data.total || 0) + " 条"));
+                if (o.loaded) o.loaded(data);
                 return data;
             });
         }

@@ -363,14 +363,32 @@ namespace Backend.Tests.Areas.ReportSys
                 var footer = (JObject)grid["footer"][0];
                 Assert.Equal("合计：", (string)footer[c.X]);
                 Assert.Equal(amounts.Sum(a => a.Value), footer.Properties().Where(p => Regex.IsMatch(p.Name, @"^(\d+_)?pos_amt$")).Sum(p => (decimal)p.Value));
+                // the stores that other1 names, whose columns the page adds (ItemPromotion): those with promoted sales, each
+                // with its sales and stock in every row, the footer its sales and its stock of the goods it sold on promotion
+                if (grid["other1"] is JArray stores)
+                {
+                    Assert.Contains("columnsOf: function (stores)", Page(Reports + "BranchQuery/" + c.Page));
+                    var stock = Seed("select item_no || '/' || branch_no, stock_qty from t_im_branch_stock").ToDictionary(s => s[0], s => Num(s[1]));
+                    var branches = expected.Keys.Select(k => k.Split('/')[1]).Distinct().OrderBy(b => b, StringComparer.Ordinal).ToArray();
+                    Assert.Equal(branches, stores.Select(b => (string)b));
+                    Assert.All(branches, b => Assert.All(rows, r => Assert.NotNull(r[b + "_pos_stock"])));
+                    Assert.Equal(branches.Select(b => expected.Where(e => e.Key.EndsWith("/" + b)).Sum(e => e.Value)), branches.Select(b => (decimal)footer[b + "_pos_amt"]));
+                    Assert.Equal(branches.Select(b => expected.Keys.Where(k => k.EndsWith("/" + b)).Sum(k => stock[k])), branches.Select(b => (decimal)footer[b + "_pos_stock"]));
+                }
 
-                // the chart: a category per row (store, class, item), its value the rows' y
-                var chart = JObject.Parse(Post(Reports + "BranchQuery/Get" + c.Page + "ForChart",
-                    new Dictionary<string, string> { ["filter"] = filter, ["chartType"] = "column", ["x"] = c.X, ["y"] = c.Y, ["yTitle"] = "金额" }));
-                var named = rows.Where(r => (decimal?)r[c.Y] != 0m).GroupBy(r => (string)r[c.X]).ToList();
-                Assert.True(named.Count > 0, "no chart data for " + what);
-                Assert.Equal(named.Select(g => g.Key), chart["Categories"].Select(n => (string)n));
-                Assert.Equal(named.Select(g => g.Sum(r => (decimal)r[c.Y])), chart["Series"][0]["Data"].Select(v => (decimal)v));
+                // the chart, of the asked y and of the page's default axes (t_sys_report_web): a category per row (store,
+                // class, item), its value the rows' y
+                var axes = JObject.Parse(Post("/ReportSys/Common/LoadReportWeb", new Dictionary<string, string> { ["url"] = Reports + "BranchQuery/" + c.Page }))["Data"];
+                Assert.Equal(c.X, (string)axes["GrXcolumn"]);
+                foreach (var y in new[] { c.Y, (string)axes["GrYcolumn"] }.Distinct())
+                {
+                    var chart = JObject.Parse(Post(Reports + "BranchQuery/Get" + c.Page + "ForChart",
+                        new Dictionary<string, string> { ["filter"] = filter, ["chartType"] = "column", ["x"] = c.X, ["y"] = y, ["yTitle"] = "金额" }));
+                    var named = rows.Where(r => (decimal?)r[y] != 0m).GroupBy(r => (string)r[c.X]).ToList();
+                    Assert.True(named.Count > 0, "no chart data for " + what + " " + y);
+                    Assert.Equal(named.Select(g => g.Key), chart["Categories"].Select(n => (string)n));
+                    Assert.Equal(named.Select(g => g.Sum(r => (decimal)r[y])), chart["Series"][0]["Data"].Select(v => (decimal)v));
+                }
             }
         }
 
