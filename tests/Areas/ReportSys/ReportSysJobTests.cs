@@ -390,6 +390,15 @@ namespace Backend.Tests.Areas.ReportSys
                     Assert.Equal(named.Select(g => g.Sum(r => (decimal)r[y])), chart["Series"][0]["Data"].Select(v => (decimal)v));
                 }
             }
+
+            // a rule on a number column compares it as a number (pos_amt >= '<amount>'): the stores of the year above the
+            // amount half way between the second and the third store's
+            var yearly = Seed("select d.branch_no, sum(d.sale_amt - d.ret_amt)" + sales + "substr(d.oper_date, 1, 4) = '" + year + "' group by 1 order by 2 desc");
+            var least = (Num(yearly[1][1]) + Num(yearly[2][1])) / 2;
+            var atLeast = JArray.Parse(Rules("AnnualBusiness", "pos_amt", least.ToString(System.Globalization.CultureInfo.InvariantCulture), "Year=" + year));
+            atLeast.Last["Operator"] = "ge";
+            var kept = JObject.Parse(Post(Reports + "BranchQuery/GetAnnualBusinessData", new Dictionary<string, string> { ["page"] = "1", ["rows"] = "50", ["filter"] = atLeast.ToString() }))["rows"];
+            Assert.Equal(yearly.Where(b => Num(b[1]) >= least).Select(b => b[0]).OrderBy(b => b), kept.Select(r => (string)r["branch_no"]));
         }
 
         [Fact]
