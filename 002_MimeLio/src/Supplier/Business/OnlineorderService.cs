@@ -698,8 +698,8 @@ namespace MimeLio.Supplier.Business
                         new SqlParameter("@order_amt", model.order_amt) { SqlDbType = SqlDbType.Decimal, Size = 20 },
                         new SqlParameter("@first_cx", "1") { SqlDbType = SqlDbType.VarChar, Size = 1 },
                         new SqlParameter("@rebate_flag", "0") { SqlDbType = SqlDbType.VarChar, Size = 1 },
-                        new SqlParameter("@other1", model.memo) { SqlDbType = SqlDbType.VarChar, Size = 255 },
-                        new SqlParameter("@other2", model.other2) { SqlDbType = SqlDbType.VarChar, Size = 255 },
+                        new SqlParameter("@other1", (object)model.memo ?? DBNull.Value) { SqlDbType = SqlDbType.VarChar, Size = 255 },
+                        new SqlParameter("@other2", (object)model.other2 ?? DBNull.Value) { SqlDbType = SqlDbType.VarChar, Size = 255 },
                         new SqlParameter("@voucher_no", voucheNo) { SqlDbType = SqlDbType.VarChar, Size = 20 },
                     });
                     cmd.ExecuteNonQuery();
@@ -724,7 +724,7 @@ namespace MimeLio.Supplier.Business
                             new SqlParameter("@num2",item.num2) { SqlDbType = SqlDbType.Decimal, Size = 20 },
                             new SqlParameter("@yh_qty","0") { SqlDbType = SqlDbType.Decimal, Size = 20 },
                             new SqlParameter("@route_qty","0") { SqlDbType = SqlDbType.Decimal, Size = 20 },
-                            new SqlParameter("@other3",item.other3) { SqlDbType = SqlDbType.VarChar, Size = 20 },
+                            new SqlParameter("@other3",(object)item.other3 ?? DBNull.Value) { SqlDbType = SqlDbType.VarChar, Size = 20 },
                         });
                         cmd.ExecuteNonQuery();
                         line++;
