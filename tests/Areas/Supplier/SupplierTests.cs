@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -150,19 +151,21 @@ namespace Backend.Tests.Areas.Supplier
             Assert.Contains("首批补货", Text(Get(Biz + "Order/Detail/PO001S0001")));
             Assert.Contains("供应商[S001]自助制单", Text(Get(Biz + "Order/Edit")));
             Assert.Contains("PO001S0004", Column(Grid(Biz + "Order/TopList"), "sheet_no"));
-            var add = Save(Biz + "Order/Save", "Add", null, new { branch_no = "001", valid_date = DateTime.Today.AddDays(7), memo = "周末前到", Details = new[] { new { item_no = "690001", real_qty = 12, valid_price = 5.5, sub_amt = 66 } } });
+            // what the page posts with its optional fields (note, the line's note) left empty
+            var add = Save(Biz + "Order/Save", "Add", null, new { branch_no = "001", valid_date = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd"), memo = "", web_status = "", order_amt = 66,
+                Details = new[] { new { item_no = "690001", large_qty = 1, real_qty = 12, valid_price = 5.5, sub_amt = 66, other3 = "" } } });
             Assert.True((bool)add["Success"], (string)add["Message"]);
             var list = Grid(Biz + "Order/GetList", Month.Concat(new[] { "branchNo", "001", "sheetNo", (string)add["Data"] }).ToArray());
             Assert.Equal(new[] { (string)add["Data"] }, Column(list, "sheet_no").Where(n => !string.IsNullOrEmpty(n)));
-            Assert.Contains("周末前到", Text(Get(Biz + "Order/Detail/" + (string)add["Data"])));
+            Assert.Equal("''|66", _site.Query("select quote(memo), sheet_amt from t_pm_sheet_master where sheet_no = '" + (string)add["Data"] + "'"));
         }
 
         [Fact]
         public void Job16_OnlineOrders()
         {
             Assert.Equal(new[] { "690001" }, Column(Grid(Biz + "Onlineorder/GetDetailList?sheetNo=WP001S0001"), "item_no"));
-            var update = Save(Biz + "Onlineorder/Save", "Update", "WP001S0001", new { sheet_no = "WP001S0001", branch_no = "001", valid_date = DateTime.Today.AddDays(7), memo = "改为两箱", order_amt = 110,
-                Details = new[] { new { item_no = "690001", real_qty = 20, valid_price = 5.5, sub_amt = 110 } } });
+            var update = Save(Biz + "Onlineorder/Save", "Update", null, new { sheet_no = "WP001S0001", branch_no = "001", valid_date = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd"), memo = "改为两箱", web_status = "0", order_amt = 110,
+                Details = new[] { new { item_no = "690001", large_qty = 0, real_qty = 20, valid_price = 5.5, sub_amt = 110, other3 = "" } } });
             Assert.True((bool)update["Success"], (string)update["Message"]);
             var detail = Text(Get(Biz + "Onlineorder/Detail/WP001S0001"));
             Assert.Contains("改为两箱", detail);
@@ -250,7 +253,7 @@ namespace Backend.Tests.Areas.Supplier
             Assert.Equal("/Supplier/Business/CutRevert/Detail?id=CG0003", Get(Biz + "CutRevert/Edit/CG0003").Headers.Location?.OriginalString);
             Assert.Contains("节日备货", Text(Get(Biz + "CutRevert/Edit/CG0001")));
             Assert.Subset(new HashSet<string>(Column(Grid(Biz + "CutRevert/TopList"), "sheet_no")), new HashSet<string> { "CG0001", "CG0003" });
-            var submit = Save(Biz + "CutRevert/Save", "Submit", null, new { sheet_no = "CG0001", Details = new[] { new { purchase_price = 5.2, flag = 0 } } });
+            var submit = Save(Biz + "CutRevert/Save", "Submit", null, new { sheet_no = "CG0001", Details = new[] { new { purchase_price = 5.2, flag = 0, promotion_flag = "", other1 = "" } } });
             Assert.True((bool)submit["Success"], (string)submit["Message"]);
             Assert.Equal("5.2", _site.Query("select purchase_price from t_web_supplier_reply where sheet_no = 'CG0001' and main_sup = 'S001'"));
         }
@@ -269,9 +272,10 @@ namespace Backend.Tests.Areas.Supplier
         [Fact]
         public void Job28_NoticeIsMarkedReadWhenOpened()
         {
-            Assert.Contains("芒果汁", Text(Get(Sys + "Introduce/Edit/RL0002")));
+            var page = Text(Get(Sys + "Introduce/Edit/RL0002"));
+            Assert.Contains("芒果汁", page);
             Assert.Equal("1", _site.Query("select item_status from t_web_release_item_info where sheet_no = 'RL0002'"));
-            var submit = Save(Sys + "Introduce/Save", "Submit", null, new { sheet_no = "RL0002", item_no = "690102", item_name = "芒果汁" });
+            var submit = Save(Sys + "Introduce/Save", "Submit", null, JObject.Parse(Regex.Match(page, @"Introduce/Save"", (\{.*\}), ""Submit""").Groups[1].Value)); // the notice the page posts
             Assert.True((bool)submit["Success"], (string)submit["Message"]);
             Assert.Equal("2", _site.Query("select item_status from t_web_release_item_info where sheet_no = 'RL0002'"));
         }
