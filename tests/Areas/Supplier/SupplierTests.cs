@@ -208,6 +208,11 @@ namespace Backend.Tests.Areas.Supplier
         public void Job20_SalePageShowsTheAccountingSettings()
         {
             Assert.Contains("经营方式：A　核算方式：0", Text(Get(Biz + "Sale/Index")));
+            // the page's default range (Month) ends today: today's sales, dated at midnight, are listed
+            var today = JObject.Parse(Text(GridResponse(Biz + "Sale/GetList", 1, 1000, new[] { "tabIndex", "0", "branchNo", "" }.Concat(Month).ToArray())))["rows"]
+                .Where(r => (DateTime?)r["oper_date"] == DateTime.Today).ToArray();
+            var seeded = _site.Query("select sum(pos_qty + pos_ret_qty) || '|' || sum(pos_amt + pos_ret_amt) from t_da_jxc_daysum where main_sup = 'S001' and oper_date like '" + DateTime.Today.ToString("yyyy-MM-dd") + "%'");
+            Assert.Equal(seeded.Split('|').Select(v => decimal.Parse(v, System.Globalization.CultureInfo.InvariantCulture)), new[] { today.Sum(r => (decimal)r["pos_qty"]), today.Sum(r => (decimal)r["pos_amt"]) });
         }
 
         [Fact]
