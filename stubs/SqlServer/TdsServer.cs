@@ -245,7 +245,7 @@ namespace SqlServerStandIn
                 {
                     // the server's console names the call a procedure failed on, with the values it was sent
                     Console.WriteLine("Msg " + e.Number + ": " + e.Message + " Call: " + name + string.Concat(parameters.Select(p => " " + p.ParameterName + "="
-                        + (p.Value is DBNull ? "NULL" : "'" + Convert.ToString(p.Value is DateTime d ? TSqlFunctions.FormatDate(d) : p.Value, Inv).Replace("'", "''") + "'"))));
+                        + (p.Value == null || p.Value is DBNull ? "NULL" : "'" + Convert.ToString(p.Value is DateTime d ? TSqlFunctions.FormatDate(d) : p.Value, Inv).Replace("'", "''") + "'"))));
                     throw;
                 }
             }
