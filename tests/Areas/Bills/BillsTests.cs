@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Backend.Tests.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -220,6 +221,25 @@ namespace Backend.Tests.Areas.Bills
                 ? Save(controller, action, null, new { sheet_no = sheetNo, Details = new object[0] })
                 : Save(controller, action, sheetNo);
             Assert.Equal(message, (string)JObject.Parse(Text(response))["Message"]);
+        }
+
+        // Each edit page (jobs 47-50) heads its line columns with the titles that its sheet's Detail page gives the
+        // same fields (receiving's tax rate, which its Detail page does not show, aside).
+        [Theory]
+        [InlineData("Checking", "CR0019900001")]
+        [InlineData("Confirma", "IQ0019900001")]
+        [InlineData("Receiving", "PI0019900001")]
+        [InlineData("Requisition", "YH0019900001")]
+        public void EditPages_TitleTheLineColumnsAsTheDetailPages(string controller, string sheetNo)
+        {
+            var edit = Text(Get(Business + controller + "/Edit/" + sheetNo));
+            var fields = Regex.Match(edit, "fields = \"([^\"]*)\"").Groups[1].Value.Split(',');
+            var heads = Regex.Matches(Regex.Match(edit, "<table id=\"lines\".*?</thead>", RegexOptions.Singleline).Value, "<th>([^<]*)</th>")
+                .Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            var titles = Regex.Matches(Text(Get(Business + controller + "/Detail/" + sheetNo)), "field: \"(\\w+)\", title: \"([^\"]*)\"")
+                .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
+            Assert.Equal(fields.Length + 1, heads.Count);
+            Assert.Equal(fields.Select(f => titles.TryGetValue(f, out var t) ? t : "税率"), heads.Take(fields.Length));
         }
 
         // ChangeBranch prices the items at the branch of the first three characters of the branch number;
