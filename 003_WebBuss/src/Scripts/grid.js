@@ -1,8 +1,9 @@
 // Shared page script (plain JavaScript, no library).
 // web.post(url, params)          posts form fields, answers the parsed JSON (or text);
 // web.save(url, model, action)   posts json={"jsonEntity":"<model JSON>","action":...,"keyid":...} (WebRequestModel);
-// web.grid({table, form, url, columns:[{field, title, formatter(value,row)}], rows, loaded(data)})
-//   fills <table id=table> from url, which answers {total, rows, footer}, then calls loaded with the answer. The non-empty fields of
+// web.grid({table, form, url, columns:[{field, title, formatter(value,row)}], rows, loaded(data), state})
+//   fills <table id=table> from url, which answers {total, rows, footer}, then calls loaded with the answer; it starts from
+//   state, the {page, rows, sort, order} of the grid it replaces (its .state), where given. The non-empty fields of
 //   <form id=form> (and a select's chosen empty option) are sent as the filter rules [{Field, Value, Operator}] (Operator from the
 //   field's data-op, default "eq"; Group from its data-group, default 0), with page, rows, sort and order. Submitting the form loads page 1.
 var web = (function () {
@@ -40,7 +41,7 @@ var web = (function () {
 
     function grid(o) {
         var table = document.getElementById(o.table), form = o.form && document.getElementById(o.form);
-        var state = { page: 1, rows: o.rows || 20, sort: "", order: "" };
+        var state = o.state || { page: 1, rows: o.rows || 20, sort: "", order: "" };
         var head = "<thead><tr>" + o.columns.map(function (c) {
             return '<th data-field="' + c.field + '">' + c.title + "</th>";
         }).join("") + "</tr></thead><tbody></tbody><tfoot></tfoot>";
@@ -96,8 +97,8 @@ var web = (function () {
             load(1);
         };
         if (form) form.onsubmit = function (e) { e.preventDefault(); load(1); };
-        load(1);
-        return { load: load };
+        load(state.page);
+        return { load: load, state: state };
     }
 
     return { post: post, save: save, grid: grid };
