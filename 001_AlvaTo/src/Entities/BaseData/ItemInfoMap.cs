@@ -116,6 +116,7 @@ namespace AlvaTo.Entities.BaseData
             // Bransale is stored in branch_sale.
             this.Property(entity => entity.Bransale).HasColumnName("branch_sale").HasRequired(true).HasMaxLength((int)1).AddToEntityMapping();
             this.Property(entity => entity.CardDiscount).HasColumnName("card_discount").HasRequired(true).HasMaxLength((int)1).AddToEntityMapping();
+            this.Property(entity => entity.DeptClsno).HasColumnName("dept_clsno").HasRequired(false).AddToEntityMapping();
             // This call registers the configuration after all property lines, so new property
             // lines belong above it.
             this.AddToEntityMapping();
