@@ -120,7 +120,7 @@ namespace AlvaTo.Models
                     return result;
                 }
             }
-            else
+            if (result == null)
             {
                 // Without footers, only rows and total are sent.
                 result = new
@@ -130,7 +130,7 @@ namespace AlvaTo.Models
                 };
             }
 
-            // If showSummaryFooter is true but no total row exists, this returns null, not a grid
+            // If showSummaryFooter is true but no total row exists, this returns a grid
             // without a footer.
             return result;
         }
