@@ -91,14 +91,14 @@ namespace AlvaTo.Models.Sys
         }
 
         /// <summary>
-        /// Unlike SetSupplier and SetReport, this sets ReportFlag rather than SheetFlag, so
-        /// anything that checks SheetFlag sees no change.
+        /// Like SetSupplier and SetReport, this sets only its own flag, SheetFlag, so
+        /// anything that checks SheetFlag sees the sheet login.
         /// </summary>
         public void SetSheet(string loginSheet,string SheetBranch)
         {
             this.UserId = "CS0000";
             this.OperClass = "2";
-            this.ReportFlag = "1";
+            this.SheetFlag = "1";
             this.LoginSheet = loginSheet;
             this.sheet_branch = SheetBranch;
             this.ExpiredTime = DateTime.Now.AddDays(1);
