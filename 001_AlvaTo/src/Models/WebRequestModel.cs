@@ -329,10 +329,10 @@ namespace AlvaTo.Models
             var josnEntity = formModel["jsonEntity"].ToString();
             var jmodel = JsonConvert.DeserializeObject<JObject>(josnEntity, jsonSetting);
             JToken obj;
-            jmodel.TryGetValue(key, out obj);
-            // A key absent from the model makes jmodel[key] null and this line throws, whatever
-            // TryGetValue reported.
-            var jsonString = jmodel[key].ToString();
+            if (!jmodel.TryGetValue(key, out obj))
+                return default(T);
+            // A key absent from the model returns default(T) above.
+            var jsonString = obj.ToString();
             T result;
             try
             {
