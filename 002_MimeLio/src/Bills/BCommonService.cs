@@ -91,8 +91,9 @@ namespace MimeLio.Bills
                             WHERE (RTRIM(LTRIM(a.branch_no)) like @KeyWord OR RTRIM(LTRIM(a.branch_name)) like @KeyWord) ";
             }
 
-            // type must not be null here, or Equals throws; "dcRequisition" is turned into "dc" or
+            // A null type is treated as empty; "dcRequisition" is turned into "dc" or
             // "dcNoadmin" before filtering.
+            type = type ?? string.Empty;
             if (type.Equals("dcRequisition"))
             {
                 string branchNo = EVMETORContext.Current.CurrentUser.SheetBranch;
@@ -260,7 +261,7 @@ namespace MimeLio.Bills
 					        where price.sheet_no = master.sheet_no
 						        and master.trans_no = 'PF'
 						        and price.item_no = t2.item_no
-						        and master.supcust_no = t1.main_supcust and (master.valid_date <getdate() or master.end_date >getdate())),
+						        and master.supcust_no = t1.main_supcust and (master.valid_date <getdate() and master.end_date >getdate())),
                             isnull((select SUM(stock.stock_qty) 
 							 from t_im_branch_stock stock
 							 where t2.item_no = stock.item_no 
