@@ -211,7 +211,7 @@ namespace MimeLio.Bills.Business
                                 case pm.valid_price when 0 then 0 
 	                                else case (select sys_var_value from t_sys_system where sys_var_id = 'bi_profit_price') 
 			                                when '0' then case pm.valid_price when 0 then 1 else i.sale_price/pm.valid_price - 1 end
-		                                else (i.sale_price - pm.valid_price)/i.sale_price end 
+		                                else case i.sale_price when 0 then 0 else (i.sale_price - pm.valid_price)/i.sale_price end end 
                                 end as profit_rate
                                 FROM  t_pm_sheet_detail pm 
                                 left join t_bd_item_info i on  pm.item_no = i.item_no 
@@ -261,7 +261,7 @@ namespace MimeLio.Bills.Business
                             new SqlParameter("@trans_no","PI"){SqlDbType = SqlDbType.VarChar,Size=2},   
                             new SqlParameter("@db_no","+"){SqlDbType = SqlDbType.VarChar,Size=1},                        
                             new SqlParameter("@oper_date",DateTime.Now){SqlDbType = SqlDbType.DateTime},
-                            new SqlParameter("@oper_id","1001"){SqlDbType = SqlDbType.VarChar,Size=4},
+                            new SqlParameter("@oper_id",EVMETORContext.Current.CurrentUser.OperId){SqlDbType = SqlDbType.VarChar,Size=4},
                             new SqlParameter("@supcust_no",model.supcust_no){SqlDbType = SqlDbType.VarChar,Size=8},
                             new SqlParameter("@sheet_amt",model.sheet_amt){SqlDbType = SqlDbType.Decimal,Size=20},
                             new SqlParameter("@approve_flag","0"){SqlDbType = SqlDbType.Char,Size=1},
@@ -448,7 +448,7 @@ namespace MimeLio.Bills.Business
                     SqlParameter[] parms = new SqlParameter[]{
                         new SqlParameter("@sheet_no",model.sheet_no){SqlDbType = SqlDbType.VarChar,Size=20},
                         new SqlParameter("@approve_flag","1"){SqlDbType = SqlDbType.VarChar,Size=1},
-                        new SqlParameter("@confirm_man","1001"){SqlDbType = SqlDbType.VarChar,Size=4},
+                        new SqlParameter("@confirm_man",EVMETORContext.Current.CurrentUser.OperId){SqlDbType = SqlDbType.VarChar,Size=4},
                         new SqlParameter("@work_date", DateTime.Now) {SqlDbType = SqlDbType.DateTime}
                     };
                     _helper.ExecuteQueryAsSingle(sql, CommandType.Text, parms);
@@ -504,11 +504,19 @@ namespace MimeLio.Bills.Business
                     SqlCommand cmd = tran.Connection.CreateCommand();
                     cmd.Transaction = tran;
                     cmd.CommandType = CommandType.Text;
-                    cmd.CommandText = @"delete from t_pm_sheet_master WHERE sheet_no = @sheet_no and approve_flag <> '1'";
+                    cmd.CommandText = @"delete from t_pm_sheet_master WHERE sheet_no = @sheet_no and (approve_flag <> '1' or approve_flag is null)";
                     cmd.Parameters.AddRange(new SqlParameter[] {
                             new SqlParameter("@sheet_no",model.sheet_no){SqlDbType = SqlDbType.VarChar,Size=20}
                         });
-                    cmd.ExecuteNonQuery();
+                    if (cmd.ExecuteNonQuery() == 0)
+                    {
+                        tran.Rollback();
+                        return new WebResponseModel()
+                        {
+                            Success = false,
+                            Message = "删除失败，单据已审核!"
+                        };
+                    }
 
                     // The header is deleted first, then the lines, inside one transaction. A
                     // failure in either step keeps both.
