@@ -133,7 +133,7 @@ namespace Backend.Tests.Areas.Bills
 
             var approved = JObject.Parse(Text(Save("Checking", "Verify", "CR0019900002")));
             Assert.Equal("单据审核成功!", (string)approved["Message"]);
-            Assert.Equal("1|1001", _site.Query("select approve_flag || '|' || confirm_man from t_im_check_master where sheet_no = 'CR0019900002'"));
+            Assert.Equal("1|1002", _site.Query("select approve_flag || '|' || confirm_man from t_im_check_master where sheet_no = 'CR0019900002'"));
         }
 
         // Job 48: transfer-in confirmations; approving one runs pr_iq_sheet_differ, which approves it.

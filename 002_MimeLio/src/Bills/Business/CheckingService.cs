@@ -150,12 +150,12 @@ namespace MimeLio.Bills.Business
         /// <returns></returns>
         public CheckMasterModel GetSheetInfo(string sheetNo)
         {
-            // A blank sheet number returns a new, unsaved model with oper_id "1001" and the
-            // current time. Nothing is read from the database in that case.
+            // A blank sheet number returns a new, unsaved model with the current user's oper_id and
+            // the current time. Nothing is read from the database in that case.
             if (String.IsNullOrWhiteSpace(sheetNo))
             {
                 CheckMasterModel cm = new CheckMasterModel();
-                cm.oper_id = "1001";
+                cm.oper_id = EVMETORContext.Current.CurrentUser.OperId;
                 DateTime dt = DateTime.Now;
                 cm.oper_date = dt;
                 return cm;
@@ -246,7 +246,7 @@ namespace MimeLio.Bills.Business
                      new SqlParameter("@trans_no", "CR") { SqlDbType = SqlDbType.VarChar, Size = 2 },
                      new SqlParameter("@oper_range", model.oper_range) { SqlDbType = SqlDbType.VarChar, Size = 1 },
                      new SqlParameter("@oper_date", DateTime.Now) { SqlDbType = SqlDbType.DateTime },
-                     new SqlParameter("@oper_id", "1001") { SqlDbType = SqlDbType.VarChar, Size = 4 },                   
+                     new SqlParameter("@oper_id", EVMETORContext.Current.CurrentUser.OperId) { SqlDbType = SqlDbType.VarChar, Size = 4 },                   
                      new SqlParameter("@approve_flag", "0") { SqlDbType = SqlDbType.Char, Size = 1 },
                       new SqlParameter("@other1", model.other1) { SqlDbType = SqlDbType.VarChar, Size = 40 },
                      new SqlParameter("@check_cls", model.check_cls) { SqlDbType = SqlDbType.VarChar, Size = 256 },
@@ -372,14 +372,14 @@ namespace MimeLio.Bills.Business
                 if (entity.approve_flag != "0")
                     return new WebResponseModel() { Success = false, Message = "审核失败，单据状态不正确，请重新打开单据!" };
 
-                // Approval sets approve_flag to "1" and records the confirming operator as "1001"
+                // Approval sets approve_flag to "1" and records the confirming operator as the current user
                 // and work_date as the current time. This is a single statement with no
                 // transaction.
                 string commandText = " UPDATE t_im_check_master SET approve_flag = @approve_flag,confirm_man=@confirm_man,work_date=@work_date WHERE sheet_no = @sheet_no ";
                  
                 SqlParameter[] parameters = new[] { new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = System.Data.SqlDbType.VarChar, Size = 20 },
                                                  new SqlParameter("@approve_flag", "1") { SqlDbType = System.Data.SqlDbType.VarChar, Size = 1 },
-                                                  new SqlParameter("@confirm_man", "1001") { SqlDbType = System.Data.SqlDbType.VarChar, Size = 4 },
+                                                  new SqlParameter("@confirm_man", EVMETORContext.Current.CurrentUser.OperId) { SqlDbType = System.Data.SqlDbType.VarChar, Size = 4 },
                                                  new SqlParameter("@work_date", DateTime.Now) { SqlDbType = System.Data.SqlDbType.DateTime }};
                                                  
                 _helper.ExecuteQueryAsSingle(commandText, CommandType.Text, parameters);                 
@@ -421,7 +421,7 @@ namespace MimeLio.Bills.Business
                     // The statement repeats the approved-sheet guard, so an approved header is
                     // never removed by this command. The detail delete below has no such
                     // condition.
-                    cmd.CommandText = "delete from t_im_check_master WHERE sheet_no = @sheet_no and approve_flag <> '1'";
+                    cmd.CommandText = "delete from t_im_check_master WHERE sheet_no = @sheet_no and (approve_flag IS NULL OR approve_flag <> '1')";
 
                     cmd.Parameters.AddRange(new[] { new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = System.Data.SqlDbType.VarChar, Size = 20 } });
 
