@@ -204,7 +204,7 @@ namespace MimeLio.Bills.Business
                         new SqlParameter("@trans_no","IQ") { SqlDbType = SqlDbType.VarChar, Size = 2 },
                         new SqlParameter("@db_no","") { SqlDbType = SqlDbType.VarChar, Size = 1 },
                         new SqlParameter("@oper_date",DateTime.Now) { SqlDbType = SqlDbType.DateTime },
-                        new SqlParameter("@oper_id","1001") { SqlDbType = SqlDbType.VarChar,Size = 4 },
+                        new SqlParameter("@oper_id",EVMETORContext.Current.CurrentUser.OperId) { SqlDbType = SqlDbType.VarChar,Size = 4 },
                         new SqlParameter("@sheet_amt",model.sheet_amt) { SqlDbType = SqlDbType.Decimal,Size = 20 },
                         new SqlParameter("@approve_flag","0") { SqlDbType = SqlDbType.Char, Size = 1 },
                         new SqlParameter("@other1",model.other1) { SqlDbType = SqlDbType.VarChar, Size = 255 },
