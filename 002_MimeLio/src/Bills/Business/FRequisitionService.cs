@@ -271,7 +271,7 @@ namespace MimeLio.Bills.Business
                     #region 保存订单主表
 
                     // 创建命令....
-                    command.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, branch_no,d_branch_no, trans_no,db_no,order_man, oper_date,valid_date, oper_id, supcust_no,sheet_amt, approve_flag,order_status,other4 ) VALUES ( @sheet_no, @branch_no,@d_branch_no, @trans_no,@db_no,@order_man, @oper_date,@valid_date, @oper_id, @supcust_no,@sheet_amt, @approve_flag,@order_status,@other4)";
+                    command.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, branch_no,d_branch_no, trans_no,db_no,order_man, oper_date,valid_date, oper_id, supcust_no,sheet_amt, approve_flag,other2,order_status,other4 ) VALUES ( @sheet_no, @branch_no,@d_branch_no, @trans_no,@db_no,@order_man, @oper_date,@valid_date, @oper_id, @supcust_no,@sheet_amt, @approve_flag,@other2,@order_status,@other4)";
                     command.Parameters.Clear();
                     command.Parameters.AddRange(new[] {
                         new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 },
@@ -286,7 +286,7 @@ namespace MimeLio.Bills.Business
                         new SqlParameter("@supcust_no", "") { SqlDbType = SqlDbType.VarChar, Size = 8 },
                         new SqlParameter("@sheet_amt", model.sheet_amt) { SqlDbType = SqlDbType.Decimal, Size = 20 },
                         new SqlParameter("@approve_flag","0") { SqlDbType = SqlDbType.Char, Size = 1 },
-                        new SqlParameter("@other2", model.other2) { SqlDbType = SqlDbType.VarChar, Size = 255 },
+                        new SqlParameter("@other2", (object)model.other2 ?? DBNull.Value) { SqlDbType = SqlDbType.VarChar, Size = 255 },
                         new SqlParameter("@order_status","0") { SqlDbType = SqlDbType.VarChar, Size = 1 },
                         new SqlParameter("@other4","WEB") { SqlDbType = SqlDbType.VarChar, Size = 3 }
                     });
@@ -361,14 +361,14 @@ namespace MimeLio.Bills.Business
 
                     #region 修改头部
                     // 创建命令....
-                    command.CommandText = @"UPDATE t_pm_sheet_master SET valid_date=@valid_date,sheet_amt = @sheet_amt, d_branch_no=@d_branch_no WHERE sheet_no = @sheet_no";
+                    command.CommandText = @"UPDATE t_pm_sheet_master SET valid_date=@valid_date,sheet_amt = @sheet_amt, d_branch_no=@d_branch_no, other2=@other2 WHERE sheet_no = @sheet_no";
 
                     command.Parameters.AddRange(new[] {
                         new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 },
                         new SqlParameter("@sheet_amt",model.sheet_amt) { SqlDbType = SqlDbType.Decimal, Size = 20 },
                         new SqlParameter("@valid_date", model.valid_date) { SqlDbType = SqlDbType.DateTime },   
                         new SqlParameter("@d_branch_no",(string)model.d_branch_no) { SqlDbType = SqlDbType.VarChar, Size = SystemJoinContext.Current.BranchLength },                     
-                        new SqlParameter("@other2", model.other2) { SqlDbType = SqlDbType.VarChar, Size = 60 }
+                        new SqlParameter("@other2", (object)model.other2 ?? DBNull.Value) { SqlDbType = SqlDbType.VarChar, Size = 60 }
                     });
                     // 执行命令.
                     command.ExecuteNonQuery();
