@@ -128,7 +128,7 @@ namespace MimeLio.Bills.Business
 		                        (new_price1 - old_price1) as saleprice_diff,
 		                        (case (select sys_var_value from t_sys_system where sys_var_id = 'bi_profit_price') 
 			                        when '0' then case price when 0 then 1 else sale_price/price - 1  end
-			                        else (sale_price - price)/sale_price end ) as profit_rate 
+			                        else (sale_price - price)/NULLIF(sale_price, 0) end ) as profit_rate 
 		                        from t_pc_price_flow_detail AS a
 		                        LEFT JOIN t_bd_item_info AS b ON a.item_no = b.item_no   
                                 WHERE (sheet_no = @sheet_no) ";
@@ -261,8 +261,8 @@ namespace MimeLio.Bills.Business
                     //新增新的报价明细信息
                     foreach (var item in model.Details)
                     {
-                        command.CommandText = @"INSERT INTO t_pc_price_flow_detail ( sheet_no, item_no, stock_qty, old_price, new_price, old_price1, new_price1, old_price2, new_price2 ) 
-                                        VALUES ( @sheet_no, @item_no, @stock_qty, @old_price, @new_price, @old_price1, @new_price1, @old_price2, @new_price2 )";
+                        command.CommandText = @"INSERT INTO t_pc_price_flow_detail ( sheet_no, item_no, stock_qty, old_price, new_price, old_price1, new_price1, old_price2, new_price2, old_price3, new_price3, old_price4, new_price4 ) 
+                                        VALUES ( @sheet_no, @item_no, @stock_qty, @old_price, @new_price, @old_price1, @new_price1, @old_price2, @new_price2, @old_price3, @new_price3, @old_price4, @new_price4 )";
                         command.Parameters.Clear();
                         command.Parameters.AddRange(new SqlParameter[] {
                             new SqlParameter("@sheet_no",model.sheet_no)  {SqlDbType=SqlDbType.VarChar,Size = 20},
@@ -274,6 +274,10 @@ namespace MimeLio.Bills.Business
                             new SqlParameter("@new_price1",item.new_price1)  {SqlDbType=SqlDbType.Decimal,Size =20},
                             new SqlParameter("@old_price2",item.old_price2)  {SqlDbType=SqlDbType.Decimal,Size =20},
                             new SqlParameter("@new_price2",item.new_price2)  {SqlDbType=SqlDbType.Decimal,Size =20},
+                            new SqlParameter("@old_price3",item.old_price3)  {SqlDbType=SqlDbType.Decimal,Size =20},
+                            new SqlParameter("@new_price3",item.new_price3)  {SqlDbType=SqlDbType.Decimal,Size =20},
+                            new SqlParameter("@old_price4",item.old_price4)  {SqlDbType=SqlDbType.Decimal,Size =20},
+                            new SqlParameter("@new_price4",item.new_price4)  {SqlDbType=SqlDbType.Decimal,Size =20},
                         });
                         command.ExecuteNonQuery();
                     }
