@@ -231,7 +231,7 @@ namespace MimeLio.Bills.Business
                     cmd2.CommandType = CommandType.Text;
 
 
-                    cmd2.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, branch_no,d_branch_no, trans_no,db_no,order_man, oper_date,valid_date, oper_id, supcust_no,sheet_amt, approve_flag,order_status,other4 ) VALUES ( @sheet_no, @branch_no,@d_branch_no, @trans_no,@db_no,@order_man, @oper_date,@valid_date, @oper_id, @supcust_no,@sheet_amt, @approve_flag,@order_status,@other4)";
+                    cmd2.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, branch_no,d_branch_no, trans_no,db_no,order_man, oper_date,valid_date, oper_id, supcust_no,sheet_amt, approve_flag,other2,order_status,other4 ) VALUES ( @sheet_no, @branch_no,@d_branch_no, @trans_no,@db_no,@order_man, @oper_date,@valid_date, @oper_id, @supcust_no,@sheet_amt, @approve_flag,@other2,@order_status,@other4)";
                     cmd2.Parameters.Clear();
 
                     SqlParameter[] param = new SqlParameter[] {
@@ -334,7 +334,7 @@ namespace MimeLio.Bills.Business
                     SqlCommand cmd2 = tra.Connection.CreateCommand();
                     cmd2.Transaction = tra;
                     cmd2.CommandType = CommandType.Text;
-                    cmd2.CommandText = "UPDATE t_pm_sheet_master SET supcust_no = @supcust_no,valid_date=@valid_date,sheet_amt = @sheet_amt, d_branch_no=@d_branch_no WHERE sheet_no = @sheet_no";
+                    cmd2.CommandText = "UPDATE t_pm_sheet_master SET supcust_no = @supcust_no,valid_date=@valid_date,sheet_amt = @sheet_amt, d_branch_no=@d_branch_no, other2=@other2 WHERE sheet_no = @sheet_no AND supcust_no = @supcust_no";
                     cmd2.Parameters.AddRange(new SqlParameter[] {                        
                         new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 },
                         new SqlParameter("@sheet_amt", model.sheet_amt) { Size = 20, SqlDbType = SqlDbType.Decimal },
@@ -343,7 +343,15 @@ namespace MimeLio.Bills.Business
                         new SqlParameter("@d_branch_no",model.d_branch_no){SqlDbType = SqlDbType.VarChar, Size =SystemJoinContext.Current.BranchLength },
                         new SqlParameter("@other2",model.other2) { SqlDbType = SqlDbType.VarChar, Size = 60 },
                         });
-                    cmd2.ExecuteNonQuery();
+                    if (cmd2.ExecuteNonQuery() == 0)
+                    {
+                        tra.Rollback();
+                        return new WebResponseModel()
+                        {
+                            Success = false,
+                            Message = "修改失败，指定的数据不存在!"
+                        };
+                    }
 
 
                     cmd2.CommandText = "DELETE FROM t_pm_sheet_detail WHERE sheet_no = @sheet_no ";
@@ -430,11 +438,20 @@ namespace MimeLio.Bills.Business
                     SqlCommand cmd2 = tra.Connection.CreateCommand();
                     cmd2.Transaction = tra;
                     cmd2.CommandType = CommandType.Text;
-                    cmd2.CommandText = "delete from t_pm_sheet_master WHERE sheet_no = @sheet_no and approve_flag <> '1'";
+                    cmd2.CommandText = "delete from t_pm_sheet_master WHERE sheet_no = @sheet_no and approve_flag <> '1' and supcust_no = @supcust_no";
                     cmd2.Parameters.AddRange(new SqlParameter[] {
-                        new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 }
+                        new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 },
+                        new SqlParameter("@supcust_no", EVMETORContext.Current.CurrentUser.OperId) { SqlDbType = SqlDbType.VarChar, Size = 8 }
                         });
-                    cmd2.ExecuteNonQuery();
+                    if (cmd2.ExecuteNonQuery() == 0)
+                    {
+                        tra.Rollback();
+                        return new WebResponseModel()
+                        {
+                            Success = false,
+                            Message = "删除失败，指定的数据不存在!"
+                        };
+                    }
 
 
                     cmd2.CommandText = "DELETE FROM t_pm_sheet_detail WHERE sheet_no = @sheet_no ";
