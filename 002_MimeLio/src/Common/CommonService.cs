@@ -117,8 +117,8 @@ namespace MimeLio.Common
         public IList<CommonDataModel> GetBloodTypeAll()
         {
             #region sql
-            // The {0} placeholder is never filled, so the text goes to the server with it still in
-            // place.
+            // The {0} placeholder is filled with an empty condition before the text goes to the
+            // server.
             string sql = @"
                 SELECT * FROM (
 	                SELECT 'A' AS No,'A' AS Name UNION ALL 
@@ -128,7 +128,7 @@ namespace MimeLio.Common
                 )a WHERE 1=1 {0}
             ";
             #endregion
-            var rs = _helper.ExecuteQueryAsList<CommonDataModel>(sql, CommandType.Text);
+            var rs = _helper.ExecuteQueryAsList<CommonDataModel>(string.Format(sql, string.Empty), CommandType.Text);
             return rs;
         }
 
@@ -152,7 +152,7 @@ namespace MimeLio.Common
                 )a WHERE 1=1 {0}
             ";
             #endregion
-            var rs = _helper.ExecuteQueryAsList<CommonDataModel>(sql, CommandType.Text);
+            var rs = _helper.ExecuteQueryAsList<CommonDataModel>(string.Format(sql, string.Empty), CommandType.Text);
             return rs;
         }
     }
