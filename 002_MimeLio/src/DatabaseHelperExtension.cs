@@ -201,7 +201,6 @@ namespace MimeLio
             Dictionary<string, DbParameter[]> results = new Dictionary<string, DbParameter[]>();
             var deleteSql = entityMapping.DeleteSql;
             var parameters = helper.GetParametersFromEntity(entity, deleteSql);
-            results.Add(deleteSql, parameters);
 
             var subModels = typeof(M).GetProperties().Where(p => p.PropertyType.IsGenericType
                     && p.PropertyType.GetGenericTypeDefinition() == typeof(IList<>)
@@ -239,6 +238,7 @@ namespace MimeLio
             
             
             
+            results.Add(deleteSql, parameters);
             return helper.ExecuteNonQuery(results, 60);
         }
 
@@ -306,14 +306,14 @@ namespace MimeLio
 
                 if (showGroupRow)
                 {
-                    sumSelect = string.Format("SELECT {0}, MAX({1}) AS {1}, {2} FROM {3} GROUP BY {0} UNION ALL SELECT '合计' AS {0}, 100000 AS {1}, {2} FROM {3}", queryModel.GroupField, GroupIndexColumnName, sumSelect, tempTable);
+                    sumSelect = string.Format("SELECT {0}, MAX({1}) AS {1}{2} FROM {3} GROUP BY {0} UNION ALL SELECT '合计' AS {0}, 100000 AS {1}{2} FROM {3}", queryModel.GroupField, GroupIndexColumnName, string.IsNullOrWhiteSpace(sumSelect) ? string.Empty : ", " + sumSelect, tempTable);
                     cmd.CommandText = sumSelect;
                     cmd.Parameters.Clear();
                     da.Fill(dtGroup);
                 }
                 else if (!string.IsNullOrWhiteSpace(sumSelect))
                 {
-                    sumSelect = string.Format("SELECT '合计' AS {0}, 100000 AS {1}, {2} FROM {3}", queryModel.GroupField, GroupIndexColumnName, sumSelect, tempTable);
+                    sumSelect = string.Format("SELECT {0}100000 AS {1}, {2} FROM {3}", string.IsNullOrWhiteSpace(queryModel.GroupField) ? string.Empty : string.Format("'合计' AS {0}, ", queryModel.GroupField), GroupIndexColumnName, sumSelect, tempTable);
                     cmd.CommandText = sumSelect;
                     cmd.Parameters.Clear();
                     da.Fill(dtGroup);
@@ -336,7 +336,7 @@ namespace MimeLio
                             {
                                 ParameterName = string.Format("@{0}", c.ColumnName),
                                 Value = c.ColumnName.Equals(GroupIndexColumnName) ? (gRow[c].TryDecimal(0) + 1) : gRow[c],
-                                SqlDbType = c.ColumnName.Equals(queryModel.GroupField, StringComparison.CurrentCultureIgnoreCase) ? SqlDbType.NVarChar : SqlDbType.Int
+                                SqlDbType = c.ColumnName.Equals(queryModel.GroupField, StringComparison.CurrentCultureIgnoreCase) ? SqlDbType.NVarChar : (c.DataType == typeof(int) ? SqlDbType.Int : SqlDbType.Decimal)
                             }).ToArray();
 
                             cmd.Parameters.Clear();
