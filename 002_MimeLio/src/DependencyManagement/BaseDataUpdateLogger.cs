@@ -29,6 +29,7 @@ namespace MimeLio.DependencyManagement {
         }
         protected override void PreProceed(IInvocation invocation) {
             base.PreProceed(invocation);
+            _beforeEntity = null;
             var attrib = invocation.Method.GetCustomAttribute<LogAttribute>(false);
             if (attrib == null) {
                 return;
@@ -69,8 +70,7 @@ namespace MimeLio.DependencyManagement {
             if ( selectBeforeEntity == null) {
                 return;
             }
-            // Left unchanged on every early return above, so it may still hold the entity from an
-            // earlier call.
+            // Cleared at the start of each call, so after an early return above it stays null.
             _beforeEntity = selectBeforeEntity as BaseEntity;
         }
 
