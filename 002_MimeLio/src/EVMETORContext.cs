@@ -73,6 +73,8 @@ namespace MimeLio
             t.Initialize();
         }
 
+        private static readonly object _initLock = new object();
+
         /// <summary>
         /// 维护系统的Context指针
         /// </summary>
@@ -80,11 +82,14 @@ namespace MimeLio
         {
             get
             {
-                // The null check has no lock, so two first requests at once can each build a
-                // context and run the startup tasks twice.
+                // The null check is repeated under a lock, so only one first request builds the
+                // context and runs the startup tasks.
                 if (Singleton<IContext>.Instance == null)
                 {
-                    Initialize(false);
+                    lock (_initLock)
+                    {
+                        Initialize(false);
+                    }
                 }
                 return Singleton<IContext>.Instance;
             }
