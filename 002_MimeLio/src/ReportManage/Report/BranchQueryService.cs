@@ -695,8 +695,8 @@ namespace MimeLio.ReportManage.Report
                         listBranch.Add(itemBranch.Key.ToString().Trim());
                         // Each branch adds two columns named with its code. For example, branch
                         // 001 adds 001_pos_amt and 001_pos_stock.
-                        dt.Columns.Add(itemBranch.Key + "_pos_amt", typeof(decimal));
-                        dt.Columns.Add(itemBranch.Key + "_pos_stock", typeof(decimal));
+                        dt.Columns.Add(itemBranch.Key.ToString().Trim() + "_pos_amt", typeof(decimal));
+                        dt.Columns.Add(itemBranch.Key.ToString().Trim() + "_pos_stock", typeof(decimal));
                     }
 
                     // One output row per item_no across all branches.
@@ -717,8 +717,8 @@ namespace MimeLio.ReportManage.Report
                                 if (!String.IsNullOrWhiteSpace(Utility.GetColumnValueToString(drs, "item_name")))
                                     dr["item_name"] = drs[0]["item_name"].ToString();
                             }
-                            dr[itemBranch.Key + "_pos_amt"] = Utility.GetColumnValue(drs, "pos_amt");
-                            dr[itemBranch.Key + "_pos_stock"] = Utility.GetColumnValue(drs, "pos_stock");
+                            dr[itemBranch.Key.ToString().Trim() + "_pos_amt"] = Utility.GetColumnValue(drs, "pos_amt");
+                            dr[itemBranch.Key.ToString().Trim() + "_pos_stock"] = Utility.GetColumnValue(drs, "pos_stock");
                         }
                         dt.Rows.Add(dr);
                     }
@@ -732,8 +732,8 @@ namespace MimeLio.ReportManage.Report
                         // Footer totals are per branch over all items, taken from the first
                         // result.
                         DataRow[] drb = dtRes.Select(" branch_no='" + itemBranch.Key.ToString() + "'");
-                        jFooter[itemBranch.Key + "_pos_amt"] = JToken.Parse(Utility.GetColumnValue(drb, "pos_amt").ToString());
-                        jFooter[itemBranch.Key + "_pos_stock"] = JToken.Parse(Utility.GetColumnValue(drb, "pos_stock").ToString());
+                        jFooter[itemBranch.Key.ToString().Trim() + "_pos_amt"] = JToken.Parse(Utility.GetColumnValue(drb, "pos_amt").ToString());
+                        jFooter[itemBranch.Key.ToString().Trim() + "_pos_stock"] = JToken.Parse(Utility.GetColumnValue(drb, "pos_stock").ToString());
                     }
 
                     return new ReportResponseModel(count, dt, new object[] { jFooter }, listBranch);
