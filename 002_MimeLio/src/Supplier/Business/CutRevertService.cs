@@ -245,9 +245,10 @@ namespace MimeLio.Supplier.Business
             // For an unconfirmed sheet the first read by an operator inserts a read record; later
             // reads, or reads of a confirmed sheet, fall through to set read_flag '2' on the sheet
             // unless a confirmed sheet already has it.
-            string strSql = @"IF NOT EXISTS(SELECT 1 FROM t_web_cutgoods_read a,t_web_chopgoods_info b 
+            string strSql = @"IF NOT EXISTS(SELECT 1 FROM t_web_cutgoods_read a 
                                             WHERE a.read_sheet = @read_sheet 
-                                                 and a.read_use = @read_use and b.sheet_no = a.read_sheet and b.confirm_status = '0')
+                                                 and a.read_use = @read_use)
+                                AND EXISTS(SELECT 1 FROM t_web_chopgoods_info b WHERE b.sheet_no = @read_sheet and b.confirm_status = '0')
                             BEGIN
                                 INSERT INTO dbo.t_web_cutgoods_read( read_sheet, read_use ,read_date)VALUES  ( @read_sheet, @read_use, @read_date )
                             END
