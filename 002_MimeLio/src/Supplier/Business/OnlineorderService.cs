@@ -313,7 +313,8 @@ namespace MimeLio.Supplier.Business
                             ISNULL(t_pm_sheet_master.approve_flag,'0') AS web_status
                             FROM t_pm_sheet_master  
                             WHERE t_pm_sheet_master.trans_no = 'WP'
-                            and t_pm_sheet_master.sheet_no = @sheet_no ";
+                            and t_pm_sheet_master.sheet_no = @sheet_no
+                            and t_pm_sheet_master.supcust_no = @supcust_no ";
             }
 
             var model = _helper.ExecuteQueryAsList<OrderModel>(sql, System.Data.CommandType.Text,
@@ -321,6 +322,11 @@ namespace MimeLio.Supplier.Business
                 {
                     SqlDbType = System.Data.SqlDbType.VarChar,
                     Size = 30
+                },
+                new System.Data.SqlClient.SqlParameter("@supcust_no", EVMETORContext.Current.CurrentUser.SupplierId)
+                {
+                    SqlDbType = System.Data.SqlDbType.VarChar,
+                    Size = 8
                 }).SingleOrDefault();
             if (model == null)
             {
@@ -381,7 +387,8 @@ namespace MimeLio.Supplier.Business
                                                 and t_im_batch.item_no = t_pm_sheet_detail.item_no
                                             group by t_im_batch.item_no 
                                             ) b on b.item_no = t_pm_sheet_detail.item_no
-                                WHERE (t_pm_sheet_detail.sheet_no = @sheet_no) ";
+                                WHERE (t_pm_sheet_detail.sheet_no = @sheet_no)
+                                    and exists (select 1 from t_pm_sheet_master m where m.sheet_no = @sheet_no and m.supcust_no = @supcust_no) ";
                 }
             }
             else
@@ -422,7 +429,8 @@ namespace MimeLio.Supplier.Business
                                            where t_pm_sheet_detail.sheet_no = @sheet_no
                                            group by t_im_branch_stock.item_no
                                           )b on ( b.item_no = t_pm_sheet_detail.item_no )
-                                WHERE (t_pm_sheet_detail.sheet_no = @sheet_no) ";
+                                WHERE (t_pm_sheet_detail.sheet_no = @sheet_no)
+                                    and exists (select 1 from t_pm_sheet_master m where m.sheet_no = @sheet_no and m.supcust_no = @supcust_no) ";
                 }
             }
             var details = _helper.ExecuteQueryAsList<OrderDetailModel>(sql, System.Data.CommandType.Text,
@@ -430,6 +438,11 @@ namespace MimeLio.Supplier.Business
                 {
                     SqlDbType = System.Data.SqlDbType.VarChar,
                     Size = 30
+                },
+                new System.Data.SqlClient.SqlParameter("@supcust_no", EVMETORContext.Current.CurrentUser.SupplierId)
+                {
+                    SqlDbType = System.Data.SqlDbType.VarChar,
+                    Size = 8
                 });
             return details;
         }
@@ -649,7 +662,7 @@ namespace MimeLio.Supplier.Business
                     var cmd = transaction.Connection.CreateCommand();
                     cmd.Transaction = transaction;
                     cmd.CommandType = CommandType.Text;
-                    cmd.CommandText = "SELECT ISNULL(approve_flag,'0') FROM t_pm_sheet_master WHERE sheet_no = @vouche_no AND trans_no = 'WP' AND supcust_no = @supcust_no";
+                    cmd.CommandText = "SELECT ISNULL(approve_flag,'0') FROM t_pm_sheet_master WITH (UPDLOCK, HOLDLOCK) WHERE sheet_no = @vouche_no AND trans_no = 'WP' AND supcust_no = @supcust_no";
                     cmd.Parameters.Clear();
                     cmd.Parameters.AddRange(new SqlParameter[]
                     {
