@@ -60,6 +60,10 @@ namespace MimeLio.Supplier.Business
                             and t2.branch_no like @branchNo
                             and t1.item_no like @itemNo ";
             }
+            if (string.IsNullOrEmpty(strSql))
+            {
+                return new ReportResponseModel(0, new DataTable());
+            }
 
             // The supplier id always comes from the logged-in user, never from the request. Each
             // supplier therefore sees only rows for their own supplier number.
