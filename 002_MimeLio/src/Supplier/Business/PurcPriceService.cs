@@ -105,8 +105,11 @@ namespace MimeLio.Supplier.Business
                             (CASE ISNULL(a.approve_flag,'0') WHEN '1' THEN (CASE ISNULL(a.other2,'') WHEN '1' THEN '通过' WHEN '2' THEN '不通过' else '已提交' END) else '未提交'END) AS sheet_status
                             from t_pc_price_flow_master as a
                             left join t_bd_branch_info as b on a.branch_no = b.branch_no 
-                            WHERE trans_no = 'IP' and sheet_no = @sheet_no ";
-                var sp = new SqlParameter("@sheet_no", sheetNo) { SqlDbType = SqlDbType.VarChar, Size = 30 };
+                            WHERE trans_no = 'IP' and sheet_no = @sheet_no and supcust_no = @supcust_no ";
+                var sp = new[] {
+                    new SqlParameter("@sheet_no", sheetNo) { SqlDbType = SqlDbType.VarChar, Size = 30 },
+                    new SqlParameter("@supcust_no", EVMETORContext.Current.CurrentUser.SupplierId) { SqlDbType = SqlDbType.VarChar, Size = 8 }
+                };
                 var priceFlow = _helper.ExecuteQueryAsList<PriceFlowModel>(selectSql, CommandType.Text, sp).SingleOrDefault();
                 if (priceFlow == null)
                 {
@@ -132,8 +135,12 @@ namespace MimeLio.Supplier.Business
                                 stock_qty,old_price,new_price,old_price1,new_price1,old_price2,new_price2
                                 from t_pc_price_flow_detail AS a
                                 LEFT JOIN t_bd_item_info AS b ON a.item_no = b.item_no  
-                                WHERE (sheet_no = @sheet_no) ";
-            var sp = new SqlParameter("@sheet_no", sheetNo) { SqlDbType = SqlDbType.VarChar, Size = 30 };
+                                WHERE (sheet_no = @sheet_no) 
+                                AND EXISTS (SELECT 1 FROM t_pc_price_flow_master AS m WHERE m.sheet_no = a.sheet_no AND m.supcust_no = @supcust_no) ";
+            var sp = new[] {
+                new SqlParameter("@sheet_no", sheetNo) { SqlDbType = SqlDbType.VarChar, Size = 30 },
+                new SqlParameter("@supcust_no", EVMETORContext.Current.CurrentUser.SupplierId) { SqlDbType = SqlDbType.VarChar, Size = 8 }
+            };
             var details = _helper.ExecuteQueryAsList<PriceFlowDetailModel>(selectSql, CommandType.Text, sp);
             return details;
         }
@@ -237,7 +244,7 @@ namespace MimeLio.Supplier.Business
                     cmd.Transaction = conn;
                     cmd.CommandType = System.Data.CommandType.Text;
                     //修改表头
-                    cmd.CommandText = "UPDATE t_pc_price_flow_master SET branch_no = @branch_no, valid_date = @valid_date,supcust_no = @supcust_no,chgtype = @chgtype,other1=@other1 WHERE sheet_no = @sheet_no";
+                    cmd.CommandText = "UPDATE t_pc_price_flow_master SET branch_no = @branch_no, valid_date = @valid_date,supcust_no = @supcust_no,chgtype = @chgtype,other1=@other1 WHERE sheet_no = @sheet_no AND supcust_no = @supcust_no";
                     cmd.Parameters.AddRange(new[] { 
                         new SqlParameter("@sheet_no", model.sheet_no){SqlDbType = SqlDbType.VarChar,Size = 20},
                         new SqlParameter("@branch_no",model.branch_no) { SqlDbType = SqlDbType.VarChar, Size = SystemJoinContext.Current.BranchLength },
@@ -246,7 +253,11 @@ namespace MimeLio.Supplier.Business
                        new SqlParameter("@chgtype",model.chgtype) { SqlDbType = SqlDbType.VarChar, Size = 10 },
                          new SqlParameter("@other1",model.other1) { SqlDbType = SqlDbType.VarChar, Size = 20 }
                     });
-                    cmd.ExecuteNonQuery();
+                    if (cmd.ExecuteNonQuery() == 0)
+                    {
+                        conn.Rollback();
+                        return new WebResponseModel { Success = false, Message = "调价申请单修改失败，指定的数据不存在!" };
+                    }
                     //删除表体
                     cmd.CommandText = "DELETE FROM t_pc_price_flow_detail WHERE sheet_no = @sheet_no ";
                     cmd.Parameters.Clear();
@@ -310,9 +321,10 @@ namespace MimeLio.Supplier.Business
                     return new WebResponseModel { Success = false, Message = "单据提交失败，单据已提交!" };
                 }
                 model.approve_flag = "1";
-                string updateMaster = " UPDATE t_pc_price_flow_master SET approve_flag = @approve_flag WHERE sheet_no = @sheet_no ";
+                string updateMaster = " UPDATE t_pc_price_flow_master SET approve_flag = @approve_flag WHERE sheet_no = @sheet_no AND supcust_no = @supcust_no ";
                 var sp = new[]{
                     new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 },
+                    new SqlParameter("@supcust_no", EVMETORContext.Current.CurrentUser.SupplierId) { SqlDbType = SqlDbType.VarChar, Size = 8 },
                     new SqlParameter("@approve_flag", model.approve_flag) { SqlDbType = SqlDbType.VarChar, Size = 1 }
                 };
                 repository.DatabaseHelper.ExecuteQueryAsSingle(updateMaster, CommandType.Text, sp);
