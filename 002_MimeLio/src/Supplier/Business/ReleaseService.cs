@@ -264,6 +264,14 @@ namespace MimeLio.Supplier.Business
             {
                 return new WebResponseModel { Success = false, Message = "采购订单修改失败，单据已审核!" };
             }
+            var dupSql = @"select 1 from t_web_release_item_info where item_no = @item_no and sheet_no <> @sheet_no";
+            var dupValue = _helper.ExecuteQueryAsSingle(dupSql, CommandType.Text,
+                new SqlParameter("@item_no", model.item_no) { SqlDbType = SqlDbType.VarChar, Size = 20 },
+                new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 });
+            if (dupValue != null)
+            {
+                return new WebResponseModel { Success = false, Message = "修改失败，商品货号已存在!" };
+            }
             // Same end-of-day adjustment as AddSheet. Calling this twice on the same model would
             // add another day.
             model.promotion_end = model.promotion_end.AddDays(1).AddSeconds(-1);//加天，再减1秒
@@ -274,7 +282,7 @@ namespace MimeLio.Supplier.Business
                     SqlCommand cmd = trans.Connection.CreateCommand();
                     cmd.Transaction = trans;
                     cmd.CommandType = CommandType.Text;
-                    // The update does not check whether the new item_no is already used, unlike
+                    // The item_no duplicate check above runs outside this transaction, as in
                     // AddSheet. approve_flag and item_status are left unchanged.
                     cmd.CommandText = @"update t_web_release_item_info set item_name = @item_name, 
                                                 item_no = @item_no,
