@@ -45,7 +45,7 @@ namespace MimeLio.Supplier.Business
             string beginDate = rules.GetQueryCondiction<string>("beginDate", false);
             string endDate = rules.GetQueryCondiction<string>("endDate", false);
             string id = rules.GetQueryCondiction<string>("EnablePagination", false);
-            id = "1";
+            id = id ?? "1";
             string Url = rules.GetQueryCondiction<string>("Url", false);
             string filter = rules.GetFilterQuery();
             bool isPage = id != null && !id.IsTrue();
