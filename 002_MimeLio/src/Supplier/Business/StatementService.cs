@@ -188,13 +188,15 @@ namespace MimeLio.Supplier.Business
                             FROM   t_fm_recpay_master
                                    LEFT JOIN t_bd_supcust_info
                                           ON t_fm_recpay_master.supcust_no = t_bd_supcust_info.supcust_no
-                            WHERE  t_fm_recpay_master.sheet_no = @sheet_no ";
+                            WHERE  t_fm_recpay_master.sheet_no = @sheet_no
+                                   AND t_fm_recpay_master.supcust_no = @supcustNo ";
 
                 #endregion
             }
 
             var parameters = new SqlParameter[]{
-              new SqlParameter("@sheet_no", sheetNo){ SqlDbType= SqlDbType.VarChar, Size = 30 }
+              new SqlParameter("@sheet_no", sheetNo){ SqlDbType= SqlDbType.VarChar, Size = 30 },
+              new SqlParameter("@supcustNo", EVMETORContext.Current.CurrentUser.SupplierId) { SqlDbType= SqlDbType.VarChar, Size = 8 }
             };
 
             var headModel = _helper.ExecuteQueryAsList<StatementModel>(sql, CommandType.Text, parameters).SingleOrDefault();
