@@ -157,7 +157,7 @@ namespace MimeLio.Supplier.Merchant
                         where   info.sheet_no = reply.sheet_no
                                 and reply.confirm = '1'
                                 and info.item_no like @Cutitemno
-                                and info.sheet_no = @sheetNo
+                                and (@sheetNo = '' or info.sheet_no = @sheetNo)
 	                            and info.oper_date >= @beginDate 
                                 and info.oper_date<=@endDate";
 
@@ -182,7 +182,7 @@ namespace MimeLio.Supplier.Merchant
             // an empty result.
             SqlParameter[] saleWayParams = new SqlParameter[] {
                 new SqlParameter("@Cutitemno",itemno) { SqlDbType=SqlDbType.VarChar,Size=50},
-                new SqlParameter("@sheetNo",sheetNo) { SqlDbType=SqlDbType.VarChar,Size=20},
+                new SqlParameter("@sheetNo",string.IsNullOrWhiteSpace(sheetNo) ? "" : sheetNo) { SqlDbType=SqlDbType.VarChar,Size=20},
                 new SqlParameter("@beginDate",dt.BeginDate) { SqlDbType=SqlDbType.DateTime },
                 new SqlParameter("@endDate",dt.EndDate) { SqlDbType=SqlDbType.DateTime },
                 new SqlParameter("@begin",(page - 1)*row + 1) { SqlDbType=SqlDbType.Int },
