@@ -170,10 +170,9 @@ namespace MimeLio.Supplier.Merchant
         /// <param name="sheetNo"></param>
         public void ReadNote(string sheetNo)
         {
-            // Item status is set to '1' only when no row of the sheet already has status '1'. This
-            // update is unconditional otherwise, so a sheet already at '2' would be moved back to
-            // '1' by a read.
-            string strSql = @"IF NOT EXISTS(SELECT 1 FROM t_web_release_item_info WHERE sheet_no = @sheet_no and item_status = '1')
+            // Item status is set to '1' only when no row of the sheet already has status '1' or
+            // '2', so a sheet already at '2' keeps that status on a read.
+            string strSql = @"IF NOT EXISTS(SELECT 1 FROM t_web_release_item_info WHERE sheet_no = @sheet_no and item_status in ('1', '2'))
                             BEGIN
                                 update t_web_release_item_info set item_status = @item_status WHERE sheet_no = @sheet_no
                             END";
