@@ -208,7 +208,7 @@ namespace MimeLio.Supplier
                         WHERE (RTRIM(LTRIM(b.item_clsno)) like @KeyWord OR RTRIM(LTRIM(b.item_clsname)) like @KeyWord) ";
             // "warehouse" limits the list to top-level classes, those with no cls_parent. The
             // condition is appended after the keyword filter, so both apply.
-            if (type.Equals("warehouse"))
+            if ("warehouse".Equals(type))
             {
                 sql += " AND cls_parent is null";
             }
