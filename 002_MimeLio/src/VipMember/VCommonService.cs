@@ -44,7 +44,7 @@ namespace MimeLio.VipMember
             // Zero means no filter, so the default returns all eight statuses; any other id is
             // appended to the text as an integer.
             if (id != 0)
-                condition += " AND id=" + id;
+                condition += " AND No=" + id;
             // The status list is a fixed inline table, not read from storage; {0} receives the
             // optional filter after WHERE 1=1.
             string SqlText = @"
