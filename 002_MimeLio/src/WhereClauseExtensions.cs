@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using System.Text.RegularExpressions;
 using EVMETOR.Core.Data;
 
 namespace MimeLio
@@ -21,21 +22,24 @@ namespace MimeLio
             // in count. Otherwise the sub-query SQL is wrapped as it stands.
             if (subQueryParmeterNames.Count > 0 && subQuery.Parameters.Count == subQueryParmeterNames.Count)
             {
-                // The replacement below matches the whole comma-joined list, such as "@a, @b",
-                // exactly as it appears in the sub-query text.
-                string param = subQueryParmeterNames.Aggregate((s1, s2) => s1 + ", " + s2);
-                List<string> paramNames = new List<string>();
+                // The replacement below renames each parameter by its own name, wherever it
+                // appears in the sub-query text.
+                Dictionary<string, string> renames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 foreach (DbParameter subDbParam in subQuery.Parameters)
                 {
                     // Numbering continues from this clause's count. With two outer parameters, the
                     // sub-query ones become @p2, @p3 and so on.
                     string paramName = string.Format(@"@p{0}", where.Parameters.Count.ToString());
-                    paramNames.Add(paramName);
+                    string oldName = subDbParam.ParameterName.StartsWith("@") ? subDbParam.ParameterName : "@" + subDbParam.ParameterName;
+                    renames[oldName] = paramName;
                     subDbParam.ParameterName = paramName;
                     where.Parameters.Add(subDbParam);
                 }
-                var replaceTo = paramNames.Aggregate((s1, s2) => s1 + ", " + s2);
-                subSql = subSql.Replace(param, replaceTo);
+                subSql = Regex.Replace(subSql, @"(?<!@)@\w+", m =>
+                {
+                    string newName;
+                    return renames.TryGetValue(m.Value, out newName) ? newName : m.Value;
+                });
 
             }
             subSql = string.Format("EXISTS ( {0} )", subSql);
