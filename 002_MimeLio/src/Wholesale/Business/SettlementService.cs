@@ -130,7 +130,7 @@ namespace MimeLio.Wholesale.Business
                 return null;
             // pay_status adds up should minus already-paid minus other amounts, using flow rows
             // that reference the sheet directly, or otherwise those reached through its detail
-            // vouchers; a positive remainder is partial, any other nonzero is unpaid, zero is
+            // vouchers; a positive remainder with some amount paid is partial, any other nonzero is unpaid, zero is
             // paid, and no rows means unpaid. For example, 100 owed with 30 paid leaves 70, which
             // reads as partial.
             const string strShowSql = @"SELECT *,(case confirm_flag when '1' then '待对账' 
@@ -146,16 +146,16 @@ namespace MimeLio.Wholesale.Business
                             CASE
 							     WHEN (select count(1) from t_fm_recpay_flow where paid_sheetno = fm.sheet_no) > 0 
 								    THEN isnull((select case
-														    when SUM(should_amt -  already_amt - other_amt) > 0 then '部分付款'
+														    when SUM(should_amt -  already_amt - other_amt) > 0 and sum(already_amt) > 0 then '部分付款'
 														    when SUM(should_amt -  already_amt - other_amt)<>0 then '未付款'else '已付款' end 
 												    from t_fm_recpay_flow where paid_sheetno = fm.sheet_no
-												    group by other3 ),'未付款')
+												    having count(1) > 0 ),'未付款')
 							     ELSE isnull((select case
 														    when SUM(should_amt -  fr.already_amt - fr.other_amt) > 0 and sum(fr.already_amt) > 0 then '部分付款'
 														    when SUM(should_amt -  fr.already_amt - fr.other_amt)<>0 then '未付款'else '已付款' end 
 												    from t_fm_recpay_flow fr,t_fm_recpay_detail fd where fr.voucher_no = fd.voucher_no 
 												      and fd.sheet_no = fm.sheet_no
-												    group by fr.other3 ),'未付款')
+												    having count(1) > 0 ),'未付款')
 							    END as pay_status
                             FROM t_fm_recpay_master fm 
                             left outer join t_fm_supcust_dp dp on fm.sheet_no = dp.sheet_no and dp.trans_no = 'RP'
