@@ -143,7 +143,7 @@ namespace Backend.Tests.Areas.Wholesale
             Assert.Equal("申请退货成功!", (string)refund["Message"]);
 
             Assert.Equal("改|180|2", _user.Query("select other1 || '|' || cast(sheet_amt as int) || '|' || (select count(*) from t_wm_sheet_detail where sheet_no = '" + sheetNo + "') from t_wm_sheet_master where sheet_no = '" + sheetNo + "'"));
-            Assert.Equal("7|" + (string)refund["Data"], _user.Query("select (select other2 from t_wm_sheet_master where sheet_no = 'SS0000000007') || '|' || sheet_no from t_wm_sheet_master where trans_no = 'RI' and voucher_no = 'SS0000000007'"));
+            Assert.Equal("7|" + (string)refund["Data"], _user.Query("select (select other2 from t_wm_sheet_master where sheet_no = 'SS0000000007') || '|' || sheet_no from t_wm_sheet_master where trans_no = 'RI' and voucher_no = 'SO0000000007'"));
         }
 
         [Fact]

@@ -163,7 +163,8 @@ namespace MimeLio.Wholesale.Order
                            WHEN '1' THEN '待发货'
                            WHEN '2' THEN '待收货'
                            WHEN '3' THEN '已收货'
-                           WHEN '8' THEN '申请退货'
+                           WHEN '7' THEN '申请退货'
+                           WHEN '8' THEN '拒绝退货'
                            WHEN '9' THEN '已退货'
                            else wm.other2
                             END) as order_status,  --订单状态
@@ -511,7 +512,7 @@ namespace MimeLio.Wholesale.Order
                         cmd.Parameters.Clear();
                         cmd.Parameters.AddRange(new[]{
                             new SqlParameter("@sheet_no",model.sheet_no){ SqlDbType = SqlDbType.VarChar, Size = 20 },
-                            new SqlParameter("@voucher_no",entity.sheet_no){ SqlDbType = SqlDbType.VarChar, Size = 20 },
+                            new SqlParameter("@voucher_no",wmMaster.sheet_no){ SqlDbType = SqlDbType.VarChar, Size = 20 },
                             new SqlParameter("@branch_no",entity.branch_no){ SqlDbType = SqlDbType.VarChar, Size = SystemJoinContext.Current.BranchLength },
                             new SqlParameter("@trans_no","RI"){ SqlDbType = SqlDbType.VarChar, Size = 2 },
                             new SqlParameter("@db_no","-"){ SqlDbType = SqlDbType.VarChar, Size = 1 },
