@@ -48,7 +48,7 @@ namespace WebBuss.App_Start
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
         }
 
