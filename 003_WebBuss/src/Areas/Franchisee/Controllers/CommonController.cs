@@ -196,7 +196,7 @@ namespace WebBuss.Areas.Franchisee.Controllers
                             {
                                 // A saved entry for the same column code overrides the default
                                 // flags and header name.
-                                oldSheetDetail = oldSheetDetails.Where(p => p.Columncode == model.Columncode.Trim()).FirstOrDefault();
+                                oldSheetDetail = oldSheetDetails.Where(p => p.Columncode == model.Columncode).FirstOrDefault();
                                 if (oldSheetDetail != null)//存在，则用之前的设置覆盖
                                 {
                                     model.Printflag = oldSheetDetail.Printflag;
