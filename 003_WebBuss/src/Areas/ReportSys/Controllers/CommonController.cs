@@ -181,9 +181,9 @@ namespace WebBuss.Areas.ReportSys.Controllers
                         // back shown and printed.
                         if (isExists)
                         {
-                            // A column with no "field" has a null Columncode, and Trim throws here
-                            // once saved settings exist.
-                            item = colSettings.Where(p => p.Columncode == model.Columncode.Trim()).FirstOrDefault();
+                            // Columncode is already trimmed when set; a column with no "field"
+                            // keeps a null Columncode.
+                            item = colSettings.Where(p => p.Columncode == model.Columncode).FirstOrDefault();
                             if (item != null)
                             {
                                 model.Printflag = item.Printflag;
