@@ -72,7 +72,7 @@ namespace WebBuss.Areas.Supplier.Controllers.Business
                         {
                             System.IO.Directory.CreateDirectory(path);
                         }
-                        string fileName = System.IO.Path.GetFileName(file.FileName);
+                        string fileName = "." + tem[1];
                         var g = Guid.NewGuid();
                         string str = g.ToString();
                         str = str.Replace("-", "");
