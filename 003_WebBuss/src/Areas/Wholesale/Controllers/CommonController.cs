@@ -274,8 +274,8 @@ namespace WebBuss.Areas.Wholesale.Controllers
                             if (flag)
                             {
                                 // Saved settings are matched by column code; a column with no
-                                // field has a null Columncode, and calling Trim on it throws.
-                                sheetDetailInfoModel = lstCurrentSettedColumns.Where(p => p.Columncode == currentModel.Columncode.Trim())
+                                // field has a null Columncode.
+                                sheetDetailInfoModel = lstCurrentSettedColumns.Where(p => p.Columncode == currentModel.Columncode)
                                                         .FirstOrDefault();
 
                                 if (sheetDetailInfoModel != null)
