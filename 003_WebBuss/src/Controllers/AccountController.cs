@@ -173,7 +173,10 @@ namespace WebBuss.Controllers
                         DateTime.Now.AddYears(2), keepLogin, data, FormsAuthentication.FormsCookiePath);
                     string encryptedTicket = FormsAuthentication.Encrypt(ticket);
                     var formsCookie = new HttpCookie(FormsAuthentication.FormsCookieName, encryptedTicket);
-                    formsCookie.Expires = DateTime.MaxValue;
+                    if (keepLogin)
+                    {
+                        formsCookie.Expires = DateTime.MaxValue;
+                    }
                     HttpContext.Response.Cookies.Add(formsCookie);
                     response = AlvaTo.Utils.Utility.ToJson(new { Code = 0 });
                 }
@@ -324,6 +327,7 @@ namespace WebBuss.Controllers
             return View();
         }
 
+        [EVMETORAuthorize]
         public string SaveLogo()
         {
             var request = new WebRequestModel();
