@@ -3,6 +3,7 @@
 //
 // Rules (applied in this order, on tokens, never inside string literals or comments):
 //  1. dbo.x, [dbo].x            -> x                      (SQLite has no schema dbo)
+//     t WITH (UPDLOCK, ...)     -> t                      (locking table hints; SQLite locks the whole database)
 //  2. isnull( / left( / right(  -> ifnull( / tsql_left( / tsql_right(
 //                                                         (ISNULL, LEFT, RIGHT are SQLite keywords)
 //     @@IDENTITY                -> last_insert_rowid()
@@ -51,6 +52,11 @@ namespace SqlServerStandIn
         {
             "WHERE", "JOIN", "INNER", "LEFT", "RIGHT", "FULL", "OUTER", "CROSS", "ON", "GROUP", "ORDER", "HAVING",
             "UNION", "EXCEPT", "INTERSECT", "LIMIT", "WITH", "SET", "VALUES", "SELECT"
+        };
+
+        static readonly HashSet<string> LockHints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "NOLOCK", "UPDLOCK", "HOLDLOCK", "ROWLOCK", "XLOCK", "TABLOCK", "TABLOCKX", "READPAST"
         };
 
         static readonly HashSet<string> SelectListEnd = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -102,6 +108,13 @@ namespace SqlServerStandIn
         {
             for (int i = 0; i + 1 < t.Count; i++)
             {
+                int open = Next(t, i), hint = open < 0 ? -1 : Next(t, open);
+                if (t[i].Is("WITH") && hint >= 0 && t[open].IsPunct("(") && LockHints.Contains(t[hint].Text))
+                {
+                    t.RemoveRange(i, MatchParen(t, open) - i + 1);
+                    i--;
+                    continue;
+                }
                 bool dbo = t[i].Is("dbo") || (t[i].Kind == TokenKind.Quoted && t[i].Text.Equals("[dbo]", StringComparison.OrdinalIgnoreCase));
                 if (dbo && t[i + 1].IsPunct(".") && (i == 0 || !t[i - 1].IsPunct(".")))
                     t.RemoveRange(i, 2);
