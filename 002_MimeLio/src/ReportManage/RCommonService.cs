@@ -201,7 +201,7 @@ namespace MimeLio.ReportManage
 
             //仅展示仓库
 
-            if (type.Equals("noWarehouse"))
+            if ("noWarehouse".Equals(type))
             {
                 // Branches whose property is 2 or 3 are left out. A NULL property also fails both
                 // comparisons, so those rows are dropped as well.
