@@ -157,8 +157,7 @@ namespace WebBuss.Areas.Bills.Controllers
                         // "oldTitle" wins over "title" when present, so a header the operator
                         // renamed on screen still maps back to its base label.
                         if (((Newtonsoft.Json.Linq.JObject)column)["oldTitle"] != null) { detailInfoTmp.Titlelabel = ((Newtonsoft.Json.Linq.JObject)column)["oldTitle"].ToString().Trim(); }
-                        // Without "field", Columncode stays unset and the Trim calls in the
-                        // lookups below would throw on it.
+                        // Without "field", Columncode stays unset (null); it is trimmed when set.
                         if (((Newtonsoft.Json.Linq.JObject)column)["field"] != null) { detailInfoTmp.Columncode = ((Newtonsoft.Json.Linq.JObject)column)["field"].ToString().Trim(); }
                         detailInfoTmp.Headname = detailInfoTmp.Titlelabel;
                         // IsDisplay was just set to true, so this condition always holds and every
@@ -170,7 +169,7 @@ namespace WebBuss.Areas.Bills.Controllers
                                 // Stored values are matched by column code; when codes repeat,
                                 // only the first stored row is used, and columns with no stored
                                 // row keep the defaults.
-                                var dbValue = detailInfoModel.Where(p => p.Columncode == detailInfoTmp.Columncode.Trim()).FirstOrDefault();
+                                var dbValue = detailInfoModel.Where(p => p.Columncode == detailInfoTmp.Columncode).FirstOrDefault();
                                 if (dbValue != null)
                                 {
                                     detailInfoTmp.Printflag = dbValue.Printflag;

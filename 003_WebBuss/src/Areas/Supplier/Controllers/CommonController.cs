@@ -147,9 +147,9 @@ namespace WebBuss.Areas.Supplier.Controllers
                         {
                             if (flag)
                             {
-                                // Matching uses the trimmed column code; a cell with no field
-                                // leaves Columncode null and Trim throws here.
-                                deCol = columnSettigns.Where(p => p.Columncode == obj.Columncode.Trim()).FirstOrDefault();
+                                // Matching uses the column code, trimmed when set; a cell with no
+                                // field leaves Columncode null.
+                                deCol = columnSettigns.Where(p => p.Columncode == obj.Columncode).FirstOrDefault();
                                 if (deCol != null)
                                 {
                                     obj.Printflag = deCol.Printflag;
