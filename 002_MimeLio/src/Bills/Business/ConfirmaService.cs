@@ -384,7 +384,7 @@ namespace MimeLio.Bills.Business
                     cmd.Transaction = trans;
                     cmd.CommandType = CommandType.Text;
 
-                    cmd.CommandText = "delete from t_im_sheet_master WHERE sheet_no = @sheet_no and approve_flag <> '1'";
+                    cmd.CommandText = "delete from t_im_sheet_master WHERE sheet_no = @sheet_no and (approve_flag IS NULL OR approve_flag <> '1')";
                     cmd.Parameters.AddRange(new SqlParameter[]
                     {
                         new SqlParameter("@sheet_no",model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 },

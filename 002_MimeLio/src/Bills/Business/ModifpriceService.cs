@@ -318,7 +318,7 @@ namespace MimeLio.Bills.Business
                     var command = tran.Connection.CreateCommand();
                     command.Transaction = tran;
                     command.CommandType = CommandType.Text;
-                    command.CommandText = "delete from t_pc_price_flow_master WHERE sheet_no = @sheet_no and approve_flag <> '1'";
+                    command.CommandText = "delete from t_pc_price_flow_master WHERE sheet_no = @sheet_no and (approve_flag IS NULL OR approve_flag <> '1')";
                     command.Parameters.AddRange(new SqlParameter[] {
                         new SqlParameter("@sheet_no",model.sheet_no)  {SqlDbType=SqlDbType.VarChar,Size = 20},
                     });
