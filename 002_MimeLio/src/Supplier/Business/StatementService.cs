@@ -235,9 +235,11 @@ namespace MimeLio.Supplier.Business
                                 WHERE ( t_fm_recpay_detail.voucher_no = t_fm_recpay_flow.voucher_no ) and 
                                 ( t_fm_recpay_detail.sheet_no = @sheet_no ) and
                                 ( t_fm_recpay_detail.chr_selected = '1' )  
+                                and exists (select 1 from t_fm_recpay_master m where m.sheet_no = @sheet_no and m.supcust_no = @supcustNo)
                                 order by t_fm_recpay_detail.voucher_no ASC ";
             var parameters = new SqlParameter[]{
-              new SqlParameter("@sheet_no", sheetNo){ SqlDbType= SqlDbType.VarChar, Size = 30 }
+              new SqlParameter("@sheet_no", sheetNo){ SqlDbType= SqlDbType.VarChar, Size = 30 },
+              new SqlParameter("@supcustNo", EVMETORContext.Current.CurrentUser.SupplierId) { SqlDbType= SqlDbType.VarChar, Size = 8 }
             };
 
             var details = _helper.ExecuteQueryAsList<StatementDetailModel>(sql, CommandType.Text, parameters);
