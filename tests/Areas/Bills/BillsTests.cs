@@ -174,6 +174,12 @@ namespace Backend.Tests.Areas.Bills
             Assert.True((bool)add["Success"], (string)add["Message"]);
             var line = JObject.Parse(Text(PostForm(Business + "Receiving/GetDetailList?sheetNo=" + (string)add["Data"], new Dictionary<string, string>())))["rows"][0];
             Assert.Equal(new[] { 1m, 8m, 104m }, new[] { (decimal)line["num2"], (decimal)line["num3"], (decimal)line["sale_amount"] });
+
+            // a sheet whose approve_flag is NULL (unapproved) is deleted with its lines, not only its lines
+            var added = (string)add["Data"];
+            _site.Query("update t_pm_sheet_master set approve_flag = null where sheet_no = '" + added + "'");
+            Assert.True((bool)JObject.Parse(Text(Save("Receiving", "Delete", added)))["Success"]);
+            Assert.Equal("0|0", _site.Query("select (select count(*) from t_pm_sheet_master where sheet_no = '" + added + "') || '|' || (select count(*) from t_pm_sheet_detail where sheet_no = '" + added + "')"));
         }
 
         // Job 50: store requisitions; approving asks pr_sheet_approve_check first, and a new one gets its number
@@ -200,6 +206,14 @@ namespace Backend.Tests.Areas.Bills
             Assert.True((bool)add["Success"], (string)add["Message"]);
             Assert.Contains((string)add["Data"], Column(Grid(Business + "Requisition/GetList", "sheetNo", (string)add["Data"]), "sheet_no"));
             Assert.Equal("55.2", _site.Query("select sheet_amt from t_pm_sheet_master where sheet_no = '" + (string)add["Data"] + "'"));
+
+            // an edit keeps the remark (other2) it is sent with
+            var edit = JObject.Parse(Text(Save("Requisition", "Edit", null, new
+            {
+                sheet_no = "YH0019900002", branch_no = "001", d_branch_no = "099", valid_date = "2030-01-31", other2 = "加急", Details = new object[0]
+            })));
+            Assert.True((bool)edit["Success"], (string)edit["Message"]);
+            Assert.Equal("加急", _site.Query("select other2 from t_pm_sheet_master where sheet_no = 'YH0019900002'"));
         }
 
         // Approve, edit and delete first look the sheet up and refuse an approved or missing one; an action Save
