@@ -1164,7 +1164,7 @@ namespace WebBussSetup
             // Maps a per-product step percentage onto a countdown bar shared by maxCount products,
             // so the bar falls from 100 towards 0 as products are removed. Example: maxCount 4,
             // index 2, progress 80 gives 100/4 * (4 - 1 - 0.2) = 25 * 2.8 = 70.
-            decimal num = 100 / maxCount * (decimal)(maxCount - (index - 1) - (1 - progress / 100m));
+            decimal num = 100 / maxCount * (maxCount - (index - 1) - (1 - progress / 100m));
             return Convert.ToInt32(num);
         }
 

@@ -40,8 +40,8 @@ namespace MimeLio.ReportManage
             var queryKeyCode = queryConditionInfos.GetQueryCondiction<string>("keyCode");
             // Page numbers are 1-based. The row window is begin = (pageIndex - 1) * pageSize + 1
             // and end = pageIndex * pageSize, so page 3 of 20 covers rows 41 to 60.
-            var pageIndex = (int)request.PageIndex;
-            var pageSize = (int)request.PageSize;
+            var pageIndex = request.PageIndex;
+            var pageSize = request.PageSize;
             var totalCount = 0;
 
             List<CommonDataModel> dataModels = new List<CommonDataModel>();

@@ -38,7 +38,7 @@ namespace MimeLio.Wholesale
             string isPaging = lst.GetQueryCondiction<string>("EnablePagination");
             // Paging is on only when the flag is present and not true, so a missing flag also
             // means no paging below.
-            var enablePagination = isPaging != null && !(bool)isPaging.IsTrue();
+            var enablePagination = isPaging != null && !isPaging.IsTrue();
 
             // Row numbers follow item_no so page boundaries stay stable between calls.
             string strsql = @" select ROW_NUMBER() OVER(ORDER BY t1.item_no) AS nums,

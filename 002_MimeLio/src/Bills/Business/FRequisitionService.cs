@@ -176,7 +176,7 @@ namespace MimeLio.Bills.Business
             if (string.IsNullOrWhiteSpace(sheetNo))
             {
                 var model = new SheetMasterModel();
-                model.branch_no = (string)EVMETORContext.Current.CurrentUser.OperId;
+                model.branch_no = EVMETORContext.Current.CurrentUser.OperId;
                 var branchService = EVMETORContext.Current.Container.Get<IBranchInfoService>();
                 model.branch_name = branchService.GetBranchName(model.branch_no);
                 model.sheet_new = true;
@@ -367,7 +367,7 @@ namespace MimeLio.Bills.Business
                         new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = SqlDbType.VarChar, Size = 20 },
                         new SqlParameter("@sheet_amt",model.sheet_amt) { SqlDbType = SqlDbType.Decimal, Size = 20 },
                         new SqlParameter("@valid_date", model.valid_date) { SqlDbType = SqlDbType.DateTime },   
-                        new SqlParameter("@d_branch_no",(string)model.d_branch_no) { SqlDbType = SqlDbType.VarChar, Size = SystemJoinContext.Current.BranchLength },                     
+                        new SqlParameter("@d_branch_no",model.d_branch_no) { SqlDbType = SqlDbType.VarChar, Size = SystemJoinContext.Current.BranchLength },                     
                         new SqlParameter("@other2", (object)model.other2 ?? DBNull.Value) { SqlDbType = SqlDbType.VarChar, Size = 60 }
                     });
                     // 执行命令.

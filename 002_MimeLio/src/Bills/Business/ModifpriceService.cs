@@ -83,7 +83,7 @@ namespace MimeLio.Bills.Business
             querySql = querySql.StringToPagedDataSql();
             #endregion 
             int total = 0;
-            var dr = _helper.GetPagedDataTable(querySql, System.Data.CommandType.Text, out total, ((DbParameter[])paramList.ToArray()).CreateParameter());
+            var dr = _helper.GetPagedDataTable(querySql, System.Data.CommandType.Text, out total, paramList.ToArray().CreateParameter());
             return new ReportResponseModel(total, dr);
         }
 

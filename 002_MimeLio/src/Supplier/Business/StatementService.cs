@@ -431,7 +431,7 @@ namespace MimeLio.Supplier.Business
                                 order by item_no ASC ";
 
             var details = _helper.ExecuteQueryAsList<SheetDetailModel>(detailSql, CommandType.Text, parameters);
-            ((SheetMasterModel)model).Details = details;
+            model.Details = details;
 
             return model;
         }

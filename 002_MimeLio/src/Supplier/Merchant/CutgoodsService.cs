@@ -398,7 +398,7 @@ namespace MimeLio.Supplier.Merchant
                     else
                     {
                         tran.Rollback();
-                        Logger.Error("砍货信息添加失败!", (Exception)null);
+                        Logger.Error("砍货信息添加失败!", null);
                         return new WebResponseModel { Success = false, Message = "服务器内部错误!" };
                     }
                     #endregion

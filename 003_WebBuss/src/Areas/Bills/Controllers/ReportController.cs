@@ -575,10 +575,10 @@ namespace WebBuss.Areas.Bills.Controllers
                         textAlign = "left";
                         tdSpan = "";
                         colSpan = "";
-                        colTitle = ((JToken)column["title"]).ToString().Trim();
+                        colTitle = column["title"].ToString().Trim();
 
                         //打印设置处理
-                        if (column["hidden"] != null && ((JToken)column["hidden"]).ToString() == "True")
+                        if (column["hidden"] != null && column["hidden"].ToString() == "True")
                         {
                             if (!hasColSetting) continue;//隐藏列不参与处理
                             if (colSettingList.Where(p => p.Headname == colTitle).Count() == 0) continue;//没有标题也跳过

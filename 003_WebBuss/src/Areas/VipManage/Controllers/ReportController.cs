@@ -680,7 +680,7 @@ namespace WebBuss.Areas.VipManage.Controllers
 
                 int index = 1;
                 string htmlValue = "";
-                for (int i = 0; i < ((JContainer)loopObj1).Count; i++)
+                for (int i = 0; i < loopObj1.Count; i++)
                 {
                     html.Append("<tr>");
 
