@@ -44,11 +44,11 @@ namespace MimeLio.Supplier.Business
             string itemBrand = rules.GetQueryCondiction<string>("itemBrand", false);
             string beginDate = rules.GetQueryCondiction<string>("beginDate", false);
             string endDate = rules.GetQueryCondiction<string>("endDate", false);
-            string id = rules.GetQueryCondiction<string>("EnablePagination", false);
-            id = id ?? "1";
+            string enablePagination = rules.GetQueryCondiction<string>("EnablePagination", false);
+            enablePagination = enablePagination ?? "1";
             string Url = rules.GetQueryCondiction<string>("Url", false);
             string filter = rules.GetFilterQuery();
-            bool isPage = id != null && !id.IsTrue();
+            bool isPage = enablePagination != null && !enablePagination.IsTrue();
             string supcustNo = EVMETORContext.Current.CurrentUser.SupplierId;
             int pageIndex = request.PageIndex;
             int pageSize = request.PageSize;
