@@ -372,9 +372,9 @@ namespace MimeLio.Bills.Business
                 if (entity.approve_flag != "0")
                     return new WebResponseModel() { Success = false, Message = "审核失败，单据状态不正确，请重新打开单据!" };
 
-                // Approval sets approve_flag to "1" and records the confirming operator as the current user
-                // and work_date as the current time. This is a single statement with no
-                // transaction.
+                // Approval sets approve_flag to "1" and records the confirming operator as the
+                // current user and work_date as the current time. This is a single statement with
+                // no transaction.
                 string commandText = " UPDATE t_im_check_master SET approve_flag = @approve_flag,confirm_man=@confirm_man,work_date=@work_date WHERE sheet_no = @sheet_no ";
                  
                 SqlParameter[] parameters = new[] { new SqlParameter("@sheet_no", model.sheet_no) { SqlDbType = System.Data.SqlDbType.VarChar, Size = 20 },

@@ -91,8 +91,8 @@ namespace MimeLio.Supplier.Business
             // text stays empty.
             if (SystemJoinContext.Current.System == SystemJoinType.ISSYYTPROV3 || SystemJoinContext.Current.System == SystemJoinType.ISSYYTV3 || SystemJoinContext.Current.System == SystemJoinType.ISSZMV10)
             {
-                // Rows are numbered by item_no and branch_no so the page window stays stable between calls. The
-                // query joins each supplier item to its branch stock rows.
+                // Rows are numbered by item_no and branch_no so the page window stays stable
+                // between calls. The query joins each supplier item to its branch stock rows.
                 columns = @"select ROW_NUMBER() OVER(ORDER BY i.item_no, im.branch_no) AS nums,
                             i.item_no,
 	                        i.item_name,

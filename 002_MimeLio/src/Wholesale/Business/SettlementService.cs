@@ -130,9 +130,9 @@ namespace MimeLio.Wholesale.Business
                 return null;
             // pay_status adds up should minus already-paid minus other amounts, using flow rows
             // that reference the sheet directly, or otherwise those reached through its detail
-            // vouchers; a positive remainder with some amount paid is partial, any other nonzero is unpaid, zero is
-            // paid, and no rows means unpaid. For example, 100 owed with 30 paid leaves 70, which
-            // reads as partial.
+            // vouchers; a positive remainder with some amount paid is partial, any other nonzero
+            // is unpaid, zero is paid, and no rows means unpaid. For example, 100 owed with 30
+            // paid leaves 70, which reads as partial.
             const string strShowSql = @"SELECT *,(case confirm_flag when '1' then '待对账' 
                             when   '2' then '已同意' when '3' then '不同意' else  '待商家处理' END) as confirm_flagName FROM (
                             SELECT RTRIM(LTRIM(fm.sheet_no)) as sheet_no,fm.supcust_no as sup_no,fm.trans_no,
