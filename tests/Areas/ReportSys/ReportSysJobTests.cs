@@ -123,7 +123,7 @@ namespace Backend.Tests.Areas.ReportSys
         // ---- jobs ----
 
         [Fact]
-        public void Job51_ReportCenterOpensFromTheMenuWithItsPortal()
+        public void ReportCenterOpensFromTheMenuWithItsPortal()
         {
             Assert.Contains("/ReportSys/Home/Index", Post("/Account/GetMenu", new Dictionary<string, string>()));
             var center = Page("/ReportSys/Home/Index");
@@ -161,7 +161,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job52_PickersFindStoresGoodsAndSheets()
+        public void PickersFindStoresGoodsAndSheets()
         {
             foreach (var view in new[] { "SelectCommon", "GridFilter", "SelectChart" }) Page("/ReportSys/Common/" + view);
             JObject Pick(string type, string sub, string keyCode, int rows = 20)
@@ -185,7 +185,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job53_QueryConditionsAreSavedForTheReportUrl()
+        public void QueryConditionsAreSavedForTheReportUrl()
         {
             const string url = Reports + "Exception/NegativeMargin";
             var saved = "[{\"Field\":\"BranchNo\",\"Value\":\"002\",\"Operator\":\"eq\"}]";
@@ -200,7 +200,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job54_ColumnSettingsAreKeptPerOperatorAndCleared()
+        public void ColumnSettingsAreKeptPerOperatorAndCleared()
         {
             Page("/ReportSys/Common/ColumnSetting");
             var columns = "[[{\"field\":\"sheet_no\",\"title\":\"单号\"},{\"field\":\"sheet_amt\",\"title\":\"金额\"}]]";
@@ -223,7 +223,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job55_ExportAndPrintCarryEveryRowOfTheReportWithItsFooter()
+        public void ExportAndPrintCarryEveryRowOfTheReportWithItsFooter()
         {
             Page("/ReportSys/Report/CommonReportList");
             var year = DateTime.Now.ToString("yyyy");
@@ -277,7 +277,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job56_SalesAchievementRateSumsTheYearOfEachStoreClassAndSectionAgainstItsPlan()
+        public void SalesAchievementRateSumsTheYearOfEachStoreClassAndSectionAgainstItsPlan()
         {
             var page = Page(Reports + "AchievingSalesRate/ByClass");
             Assert.Contains("name=\"Year\"", page);
@@ -291,7 +291,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job57_BranchQueryReportsListTheSeededSalesWithFooterAndChart()
+        public void BranchQueryReportsListTheSeededSalesWithFooterAndChart()
         {
             var now = DateTime.Now;
             string year = now.ToString("yyyy"), lastYear = now.AddYears(-1).ToString("yyyy");
@@ -402,7 +402,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job58_CashQuerySumsTheMonthsTillReceiptsByDayStoreCashierAndPayment()
+        public void CashQuerySumsTheMonthsTillReceiptsByDayStoreCashierAndPayment()
         {
             Assert.Contains("name=\"OperNo\"", Page(Reports + "CashQuery/List"));
             // the receipts name no cashier: the stand-in's t_standin_pos_cashier gives each store's cashier by hour
@@ -445,7 +445,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job59_CompanySituationDashboardShowsTheSeededSalesOfTheMonth()
+        public void CompanySituationDashboardShowsTheSeededSalesOfTheMonth()
         {
             Page(Reports + "CompanySituation/Index");
             decimal Dec(string v) => decimal.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
@@ -499,7 +499,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job60_ComprehensiveReportsListTheSeededSalesReceiptsAndPromotionsOfTheirFilter()
+        public void ComprehensiveReportsListTheSeededSalesReceiptsAndPromotionsOfTheirFilter()
         {
             string Day(DateTime d) => d.ToString("yyyy-MM-dd");
             var month = DateTime.Today.AddDays(1 - DateTime.Today.Day);
@@ -562,7 +562,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job61_ExceptionReportsListStockWithoutSalesAndGoodsSoldBelowCost()
+        public void ExceptionReportsListStockWithoutSalesAndGoodsSoldBelowCost()
         {
             string Day(DateTime d) => d.ToString("yyyy-MM-dd");
             var month = DateTime.Today.AddDays(1 - DateTime.Today.Day);
@@ -610,7 +610,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job62_PurchasingSalesAndDistributionReportsListTheSeededSheetsSalesAndStocktakes()
+        public void PurchasingSalesAndDistributionReportsListTheSeededSheetsSalesAndStocktakes()
         {
             // the seed's days (stubs/SqlServer/seed_report_e.sql): this month to today, last month and its last day
             var day = _site.Query("select date('now', 'localtime', 'start of month') || '|' || date('now', 'localtime') || '|' || " +
@@ -690,7 +690,7 @@ namespace Backend.Tests.Areas.ReportSys
         }
 
         [Fact]
-        public void Job63_MonthPerformanceSumsTheMonthOfEachStoreClassOrSectionByItsUrl()
+        public void MonthPerformanceSumsTheMonthOfEachStoreClassOrSectionByItsUrl()
         {
             Assert.Contains("/ReportSys/Reports/MonthPerformance/ByType", Page(Reports + "MonthPerformance/Index"));
             // the default filter (this month, every store, class or section) and June of last year in store 003 for

@@ -72,7 +72,7 @@ namespace Backend.Tests.Areas.Supplier
         // ---- one test a job ----
 
         [Fact]
-        public void Job11_PortalShowsTheUserAndTheDashboardTotalsTheSuppliersSales()
+        public void PortalShowsTheUserAndTheDashboardTotalsTheSuppliersSales()
         {
             Assert.Contains("经营方式：A", Text(Get("/Supplier/Home/PortalIndex")));
             // pr_rep_sale_total_query: the sales of S001's goods (t_da_jxc_daysum) from the first day of the period
@@ -103,7 +103,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job12_PickersAndParameters()
+        public void PickersAndParameters()
         {
             Assert.Equal(2, (int)JObject.Parse(Text(Post("/Supplier/Common/GetSysCommon", new Dictionary<string, string>())))["Data"]["store_pricebit"]);
             Assert.Equal("S001", (string)JObject.Parse(Text(Get("/Supplier/Common/GetCurrentId")))["operId"]);
@@ -115,7 +115,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job13_ColumnSettingsAreSavedReadAndCleared()
+        public void ColumnSettingsAreSavedReadAndCleared()
         {
             var columns = "[[{\"field\":\"item_no\",\"title\":\"商品编码\"},{\"field\":\"stock_qty\",\"title\":\"库存\"}]]";
             var settings = "[{\"Columncode\":\"item_no\",\"Titlelabel\":\"商品编码\",\"Headname\":\"编码\",\"Displayflag\":\"1\",\"IsDisplay\":true,\"Printflag\":\"1\",\"IsPrint\":true}," +
@@ -130,7 +130,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job14_ExportOfAServiceTheContainerMakesAndPrint()
+        public void ExportOfAServiceTheContainerMakesAndPrint()
         {
             // ReleaseService takes its helpers in its constructor: the export resolves it from the container
             var xls = Export("Business/Release/FindData", "[[{\"field\":\"sheet_no\",\"title\":\"单号\"},{\"field\":\"item_name\",\"title\":\"名称\"}]]");
@@ -146,7 +146,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job15_Orders()
+        public void Orders()
         {
             Assert.Contains("首批补货", Text(Get(Biz + "Order/Detail/PO001S0001")));
             Assert.Contains("供应商[S001]自助制单", Text(Get(Biz + "Order/Edit")));
@@ -161,7 +161,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job16_OnlineOrders()
+        public void OnlineOrders()
         {
             Assert.Equal(new[] { "690001" }, Column(Grid(Biz + "Onlineorder/GetDetailList?sheetNo=WP001S0001"), "item_no"));
             var update = Save(Biz + "Onlineorder/Save", "Update", null, new { sheet_no = "WP001S0001", branch_no = "001", valid_date = DateTime.Today.AddDays(7).ToString("yyyy-MM-dd"), memo = "改为两箱", web_status = "0", order_amt = 110,
@@ -177,7 +177,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job17_PriceAdjustmentIsSubmittedOnce()
+        public void PriceAdjustmentIsSubmittedOnce()
         {
             Assert.Contains("name=\"valid_date\"", Text(Get(Biz + "PurchasePrice/Edit/IP001S0001")));
             Assert.Equal("单据提交成功!", (string)Save(Biz + "PurchasePrice/Save", "Submit", "IP001S0001", new { sheet_no = "IP001S0001" })["Message"]);
@@ -190,7 +190,7 @@ namespace Backend.Tests.Areas.Supplier
         [InlineData("ReturnOrder", "sheet_no", "RO001S0001")]
         [InlineData("Sale", "item_no", "690001")]
         [InlineData("SaleSum", "item_no", "690001")]
-        public void Jobs18To21_GroupedListsShowTheirRows(string controller, string field, string value)
+        public void GroupedListsShowTheirRows(string controller, string field, string value)
         {
             Assert.Contains("name=\"beginDate\"", Text(Get(Biz + controller + "/Index")));
             var list = Grid(Biz + controller + "/GetList", Month.Concat(new[] { "itemNo", "690001" }).ToArray());
@@ -198,14 +198,14 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job19_ReturnDetailShowsTheReturnAndIsLoggedAsOne()
+        public void ReturnDetailShowsTheReturnAndIsLoggedAsOne()
         {
             Assert.Contains("破损退货", Text(Get(Biz + "ReturnOrder/Detail/RO001S0001")));
             Assert.Equal("采购退货单 报表明细", _site.Query("select memo from t_fm_supcust_weblog where userid = 'S001' order by oper_date desc limit 1"));
         }
 
         [Fact]
-        public void Job20_SalePageShowsTheAccountingSettings()
+        public void SalePageShowsTheAccountingSettings()
         {
             Assert.Contains("经营方式：A　核算方式：0", Text(Get(Biz + "Sale/Index")));
             // the page's default range (Month) ends today: today's sales, dated at midnight, are listed
@@ -216,21 +216,21 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job22_StockOfOneStore()
+        public void StockOfOneStore()
         {
             var grid = Grid(Biz + "Stock/GetList", "branchNo", "001", "itemNo", "6900");
             Assert.Equal(new[] { "120", "36" }, Column(grid, "stock_qty"));
         }
 
         [Fact]
-        public void Job23_ProductFileOfOneStore()
+        public void ProductFileOfOneStore()
         {
             var grid = Grid(Biz + "Product/GetList", "branchNo", "000", "itemNo", "6900");
             Assert.Equal(new[] { "停售", "正常" }, Column(grid, "status_name"));
         }
 
         [Fact]
-        public void Job24_StatementIsAnsweredOnceAndItsVouchersOpen()
+        public void StatementIsAnsweredOnceAndItsVouchersOpen()
         {
             Assert.Contains("本月对账", Text(Get(Biz + "Statement/Detail/CP001S0001")));
             Assert.Equal("操作成功!", (string)Save(Biz + "Statement/Save", "Add", null, new { sheet_no = "CP001S0001", confirm_flag = "2", comments = "同意" })["Message"]);
@@ -241,7 +241,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job25_ReleaseRefusesAKnownItemAndABadPicture()
+        public void ReleaseRefusesAKnownItemAndABadPicture()
         {
             Assert.Contains("葡萄汁", Text(Get(Biz + "Release/Edit/RL0001")));
             Assert.Equal("添加失败，商品货号已存在!", (string)Save(Biz + "Release/Save", "Add", null, new { item_no = "690101", item_name = "葡萄汁" })["Message"]);
@@ -253,7 +253,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job26_ChopGoodsReply()
+        public void ChopGoodsReply()
         {
             Assert.Equal("/Supplier/Business/CutRevert/Detail?id=CG0003", Get(Biz + "CutRevert/Edit/CG0003").Headers.Location?.OriginalString);
             Assert.Contains("节日备货", Text(Get(Biz + "CutRevert/Edit/CG0001")));
@@ -264,7 +264,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job27_ChopGoodsRequestIsSubmittedThenCannotBeDeleted()
+        public void ChopGoodsRequestIsSubmittedThenCannotBeDeleted()
         {
             Assert.Equal("提交成功!", (string)Save(Sys + "Cutgoods/Save", "Submit", "CG0002", new { sheet_no = "CG0002" })["Message"]);
             Assert.Equal("删除失败，单据已审核!", (string)Save(Sys + "Cutgoods/Save", "Delete", "CG0002", new { sheet_no = "CG0002" })["Message"]);
@@ -275,7 +275,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job28_NoticeIsMarkedReadWhenOpened()
+        public void NoticeIsMarkedReadWhenOpened()
         {
             var page = Text(Get(Sys + "Introduce/Edit/RL0002"));
             Assert.Contains("芒果汁", page);
@@ -286,7 +286,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job29_Articles()
+        public void Articles()
         {
             var articles = Grid(Sys + "Article/GetList", Month);
             Assert.Equal(new[] { "全部", "购销" }, Column(articles, "UserTypeName").Distinct().OrderBy(n => n, StringComparer.Ordinal));
@@ -298,7 +298,7 @@ namespace Backend.Tests.Areas.Supplier
         }
 
         [Fact]
-        public void Job30_Comments()
+        public void Comments()
         {
             var list = JObject.Parse(Text(GridResponse(Sys + "Comment/GetCommentList", 1, 20, "articleId", "1")));
             Assert.Equal(2, (int)list["totalCount"]);
