@@ -1,5 +1,5 @@
 -- Stand-in for the SQL Server database the site attaches to: the schema of the tables the project's code
--- reads and writes (gaps/sql.md section 2(b), union of the columns its SQL and entity mappings use),
+-- reads and writes (the union of the columns its SQL and entity mappings use),
 -- written directly as SQLite DDL. Types follow the columns' use: *_date/oper_date datetime (held as
 -- 'yyyy-MM-dd HH:mm:ss.fff' text; "collate rtrim" is a name the sqlite3 CLI knows, and the stand-in puts
 -- SQL Server's comparison of a datetime with a text in its place, TSqlFunctions.DateText), quantities/prices/amounts numeric(16,4), flags char(1), codes and

@@ -1,4 +1,5 @@
--- Report jobs 56, 58 and 63 (seed after seed_report.sql). The till receipts (t_standin_pos_flow) name no cashier,
+-- Stand-in seed for the sales achievement, cash query and month performance reports (seed after seed_report.sql).
+-- The till receipts (t_standin_pos_flow) name no cashier,
 -- and the cash query (收银对账, pr_zendalio_test1) filters them by the cashier chosen: t_standin_pos_cashier, a
 -- stand-in table, tells which operator kept each store's till at which hours (begin_hour to end_hour, whole
 -- hours of the receipt's time): store 001 has a morning and an afternoon cashier, 002 and 003 one each.

@@ -1,4 +1,4 @@
--- Stand-in seed for the comprehensive and exception reports (jobs 60, 61; stubs/SqlServer/Reports/
+-- Stand-in seed for the comprehensive and exception reports (stubs/SqlServer/Reports/
 -- pr_rpt_no_sale_goods, pr_rpt_negative_margin; the promotions are seed_report_b.sql's), dated relative to the day
 -- the database is made so that each page's default filter (this month) shows rows. It uses only its own goods and
 -- the classes, sections, supplier and stores of seed_report.sql, which runs before it:

@@ -1,4 +1,4 @@
--- Stand-in seed for the purchasing, sales and distribution reports (job 62, InvoicingAndDistributionService;
+-- Stand-in seed for the purchasing, sales and distribution reports (InvoicingAndDistributionService;
 -- procedures stubs/SqlServer/Reports/pr_rpt_supplier_delivery, _receiving_summary, _branch_transfer,
 -- _month_invoicing, _stock_correct). Dated relative to the day the database is made, so each page's default
 -- filter (this month, from its 1st) shows rows, and the previous month gives a second filter:

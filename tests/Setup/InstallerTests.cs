@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Backend.Tests.Setup
 {
-    /// <summary>The installer's jobs (gaps/setup.md 2.10), each driven through its forms as a user would.</summary>
+    /// <summary>The installer's jobs, each driven through its forms as a user would.</summary>
     [Collection("Setup")]
     public class InstallerTests
     {

@@ -10,7 +10,7 @@ using static Backend.Tests.Web.SiteRequests;
 namespace Backend.Tests.Web
 {
     /// <summary>
-    /// The site's root jobs 1-6 over HTTP against the started site. A signed-in user carries the forms
+    /// The site's root jobs over HTTP against the started site. A signed-in user carries the forms
     /// cookie that AccountController.Login writes (made with the site's machineKey): the login captcha
     /// cannot be read from outside.
     /// </summary>

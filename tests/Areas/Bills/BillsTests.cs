@@ -12,7 +12,7 @@ using static Backend.Tests.Web.SiteRequests;
 namespace Backend.Tests.Areas.Bills
 {
     /// <summary>
-    /// The store sheets portal (Bills area, jobs 43-50) over HTTP against the started site, signed in as
+    /// The store sheets portal (Bills area) over HTTP against the started site, signed in as
     /// the seeded sheet user B00001 (operator 1002 of store 001; rows in stubs/SqlServer/seed_bills.sql).
     /// </summary>
     [Collection("Web site")]
@@ -37,7 +37,7 @@ namespace Backend.Tests.Areas.Bills
         private HttpResponseMessage Save(string controller, string action, object keyId, object model = null) =>
             SaveResponse(_client, Business + controller + "/Save", action, keyId, model ?? new { });
 
-        // Job 43: the portal lists the sheet pages, and each opens for the sheet user.
+        // The portal lists the sheet pages, and each opens for the sheet user.
         [Fact]
         public void Portal_LinksTheSheetPages()
         {
@@ -48,7 +48,7 @@ namespace Backend.Tests.Areas.Bills
                 Assert.Equal(HttpStatusCode.OK, Get(link).StatusCode);
         }
 
-        // Job 44: the pickers of branches, suppliers and goods (with the stock of the store's sub-branches).
+        // The pickers of branches, suppliers and goods (with the stock of the store's sub-branches).
         [Fact]
         public void Pickers_FindBranchesSuppliersAndGoodsWithStock()
         {
@@ -67,7 +67,7 @@ namespace Backend.Tests.Areas.Bills
             Assert.Equal(2, (int)Grid("/Bills/Common/GetProductData", "branchNo", "001", "keyCode", "99000", "stockFlag", "1")["total"]);
         }
 
-        // Job 45: the column settings of a list are stored per operator and cleared back to the defaults.
+        // The column settings of a list are stored per operator and cleared back to the defaults.
         [Fact]
         public void ColumnSettings_AreSavedReadAndCleared()
         {
@@ -91,7 +91,7 @@ namespace Backend.Tests.Areas.Bills
             Assert.Equal("0", _site.Query("select count(*) from t_web_supp_sheet_detail_info where oper_id = '1002' and main_name = '门店收货'"));
         }
 
-        // Job 46: a sheet list exported as an Excel table and shown for printing, through the service of its address.
+        // A sheet list exported as an Excel table and shown for printing, through the service of its address.
         [Fact]
         public void ExportAndPrint_RunTheListOfTheQueryAddress()
         {
@@ -121,7 +121,7 @@ namespace Backend.Tests.Areas.Bills
             Assert.Equal("打印数据超时或丢失。", (string)lost["Message"]);
         }
 
-        // Job 47: stocktaking sheets are listed, a batch to count is picked, and an open sheet is approved.
+        // Stocktaking sheets are listed, a batch to count is picked, and an open sheet is approved.
         [Fact]
         public void Stocktaking_ListsPicksAndApproves()
         {
@@ -136,7 +136,7 @@ namespace Backend.Tests.Areas.Bills
             Assert.Equal("1|1002", _site.Query("select approve_flag || '|' || confirm_man from t_im_check_master where sheet_no = 'CR0019900002'"));
         }
 
-        // Job 48: transfer-in confirmations; approving one runs pr_iq_sheet_differ, which approves it.
+        // Transfer-in confirmations; approving one runs pr_iq_sheet_differ, which approves it.
         [Fact]
         public void Confirmation_ListsPicksAndApproves()
         {
@@ -150,7 +150,7 @@ namespace Backend.Tests.Areas.Bills
             Assert.Equal(new[] { "IQ0019900002" }, Column(Grid(Business + "Confirma/GetList", "status", "0", "sheetNo", "IQ00199"), "sheet_no"));
         }
 
-        // Job 49: goods receiving; a purchase order is picked, and approving asks pr_sheet_approve_check first.
+        // Goods receiving; a purchase order is picked, and approving asks pr_sheet_approve_check first.
         [Fact]
         public void Receiving_ListsPicksAndApproves()
         {
@@ -182,7 +182,7 @@ namespace Backend.Tests.Areas.Bills
             Assert.Equal("0|0", _site.Query("select (select count(*) from t_pm_sheet_master where sheet_no = '" + added + "') || '|' || (select count(*) from t_pm_sheet_detail where sheet_no = '" + added + "')"));
         }
 
-        // Job 50: store requisitions; approving asks pr_sheet_approve_check first, and a new one gets its number
+        // Store requisitions; approving asks pr_sheet_approve_check first, and a new one gets its number
         // from pr_getsheetno and is written through its SqlTransaction.
         [Fact]
         public void Requisition_ListsShowsApprovesAndAdds()
@@ -237,7 +237,7 @@ namespace Backend.Tests.Areas.Bills
             Assert.Equal(message, (string)JObject.Parse(Text(response))["Message"]);
         }
 
-        // Each edit page (jobs 47-50) heads its line columns with the titles that its sheet's Detail page gives the
+        // Each edit page heads its line columns with the titles that its sheet's Detail page gives the
         // same fields (receiving's tax rate, which its Detail page does not show, aside).
         [Theory]
         [InlineData("Checking", "CR0019900001")]

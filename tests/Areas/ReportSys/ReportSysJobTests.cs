@@ -12,7 +12,7 @@ using static Backend.Tests.Web.SiteRequests;
 namespace Backend.Tests.Areas.ReportSys
 {
     /// <summary>
-    /// The report system (ReportSys area, jobs 51-63) over HTTP against the started site, signed in as the
+    /// The report system (ReportSys area) over HTTP against the started site, signed in as the
     /// seeded report user R00001 (operator 1001; t_sys_report_web rows and picker data in
     /// stubs/SqlServer/seed_report.sql). The report data comes from the customer's stored procedures, which the
     /// stand-in holds as plain stand-ins (stubs/SqlServer/Reports): the tests check the rows, footers and charts
@@ -567,7 +567,7 @@ namespace Backend.Tests.Areas.ReportSys
             string Day(DateTime d) => d.ToString("yyyy-MM-dd");
             var month = DateTime.Today.AddDays(1 - DateTime.Today.Day);
             string begin = Day(month), today = Day(DateTime.Today), last = Day(month.AddMonths(-1)), lastEnd = Day(month.AddDays(-1));
-            // as in job 60: grid rows, total and footer sums from the seed, and the chart from the rows
+            // as in the comprehensive reports test: grid rows, total and footer sums from the seed, and the chart from the rows
             void Check(string report, string data, string chart, string x, string key, string y, string[] columns, string expected, params string[] fields)
             {
                 string Norm(string v) => decimal.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var n) ? n.ToString("0.####", System.Globalization.CultureInfo.InvariantCulture) : v ?? "";

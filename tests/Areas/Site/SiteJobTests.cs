@@ -15,8 +15,8 @@ using static Backend.Tests.Web.SiteRequests;
 namespace Backend.Tests.Areas.Site
 {
     /// <summary>
-    /// The remaining site jobs of gaps/webbuss.md 3.2 over HTTP on the started site: 7 lock state, 8 file download,
-    /// 9 client jump, 10 Web API api/client, 64 member report export and print (seed_vip.sql), 65 service state page.
+    /// The remaining site jobs over HTTP on the started site: lock state, file download, client jump, Web API
+    /// api/client, member report export and print (seed_vip.sql), service state page.
     /// </summary>
     [Collection("Web site")]
     public class SiteJobTests

@@ -12,7 +12,7 @@ using static Backend.Tests.Web.SiteRequests;
 namespace Backend.Tests.Areas.Supplier
 {
     /// <summary>
-    /// The supplier portal (Supplier area, jobs 11-30) over HTTP against the started site, signed in as the
+    /// The supplier portal (Supplier area) over HTTP against the started site, signed in as the
     /// seeded supplier user S00001 (supplier S001; rows in stubs/SqlServer/seed_supplier.sql, and the daily
     /// sales of its goods that the dashboard totals in stubs/SqlServer/seed_report_a.sql).
     /// </summary>
@@ -55,7 +55,7 @@ namespace Backend.Tests.Areas.Supplier
         [InlineData("Business/Product", "itemNo", "690001,690001,690002,690003")]
         [InlineData("Business/Statement", "sheetNo", "CP001S0001,CP001S0002")]
         [InlineData("Business/Release", "sheetNo", "RL0001,RL0002")]
-        [InlineData("Business/CutRevert", "itemno", "CG0001,CG0003")] // and CG0002 once Job27 has submitted it
+        [InlineData("Business/CutRevert", "itemno", "CG0001,CG0003")] // and CG0002 once the chop-goods request test has submitted it
         [InlineData("Sys/Cutgoods", "itemno", "CG0001,CG0002,CG0003")]
         [InlineData("Sys/Introduce", "sheetNo", "RL0002")]
         public void ListPage_OpensFromTheMenuAndListsTheSuppliersSheets(string page, string field, string expected)

@@ -9,7 +9,7 @@ using static Backend.Tests.Web.SiteRequests;
 namespace Backend.Tests.Areas.Wholesale
 {
     /// <summary>
-    /// Jobs 37-42 of the Franchisee portal (gaps/webbuss.md 3.2), run over HTTP as the seeded franchise
+    /// The jobs of the Franchisee portal, run over HTTP as the seeded franchise
     /// store user F00001 (branch 001) on the started site and the seed of stubs/SqlServer/seed_wholesale.sql.
     /// </summary>
     [Collection("Web site")]

@@ -9,7 +9,7 @@ using static Backend.Tests.Web.SiteRequests;
 namespace Backend.Tests.Areas.Wholesale
 {
     /// <summary>
-    /// Jobs 31-36 of the Wholesale portal (gaps/webbuss.md 3.2), run over HTTP as the seeded wholesale
+    /// The jobs of the Wholesale portal, run over HTTP as the seeded wholesale
     /// customer W00001 (C001) on the started site and the seed of stubs/SqlServer/seed_wholesale.sql.
     /// </summary>
     [Collection("Web site")]
