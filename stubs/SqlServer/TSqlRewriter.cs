@@ -3,7 +3,7 @@
 //
 // Rules (applied in this order, on tokens, never inside string literals or comments):
 //  1. dbo.x, [dbo].x            -> x                      (SQLite has no schema dbo)
-//     t WITH (UPDLOCK, ...)     -> t                      (locking table hints; SQLite locks the whole database)
+//     t WITH (UPDLOCK, HOLDLOCK) -> t                     (locking table hints; SQLite locks the whole database)
 //  2. isnull( / left( / right(  -> ifnull( / tsql_left( / tsql_right(
 //                                                         (ISNULL, LEFT, RIGHT are SQLite keywords)
 //     @@IDENTITY                -> last_insert_rowid()
@@ -56,7 +56,7 @@ namespace SqlServerStandIn
 
         static readonly HashSet<string> LockHints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "NOLOCK", "UPDLOCK", "HOLDLOCK", "ROWLOCK", "XLOCK", "TABLOCK", "TABLOCKX", "READPAST"
+            "UPDLOCK", "HOLDLOCK"
         };
 
         static readonly HashSet<string> SelectListEnd = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -108,8 +108,8 @@ namespace SqlServerStandIn
         {
             for (int i = 0; i + 1 < t.Count; i++)
             {
-                int open = Next(t, i), hint = open < 0 ? -1 : Next(t, open);
-                if (t[i].Is("WITH") && hint >= 0 && t[open].IsPunct("(") && LockHints.Contains(t[hint].Text))
+                int open = t[i].Is("WITH") ? Next(t, i) : -1;
+                if (open >= 0 && t[open].IsPunct("(") && Next(t, open) is int hint && hint >= 0 && LockHints.Contains(t[hint].Text))
                 {
                     t.RemoveRange(i, MatchParen(t, open) - i + 1);
                     i--;
