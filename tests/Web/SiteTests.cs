@@ -138,6 +138,14 @@ namespace Backend.Tests.Web
         }
 
         [Theory]
+        [InlineData("/Bills/Report/ExportExcel?QueryAddress=Business/Requisition/FindData")]
+        [InlineData("/Supplier/Business/Onlineorder/GetList")]
+        public void AnAreaRequest_SendsAnAnonymousUserToQuit(string path)
+        {
+            Assert.Equal("/account/quit", Location(Get(_site.Client(), path)));
+        }
+
+        [Theory]
         [InlineData("/Supplier/Common/GetCurrentId", "S00001", "S001")]
         [InlineData("/Wholesale/Common/GetCurrentId", "W00001", "C001")]
         [InlineData("/Bills/Common/GetCurrentId", "B00001", "1002")]

@@ -24,6 +24,7 @@ using AlvaTo.Supplier.Sys;
 
 namespace WebBuss.Areas.Bills.Controllers
 {
+    [EVMETORAuthorize]
     public class ReportController : Controller
     {
         private ISysParameterService _sysParameterService;

@@ -27,6 +27,7 @@ namespace WebBuss.Areas.Franchisee.Controllers
     /// <summary>
     /// 报表统计
     /// </summary>
+    [EVMETORAuthorize]
     public class ReportController : Controller
     {
         ISysParameterService _sysParameterService;

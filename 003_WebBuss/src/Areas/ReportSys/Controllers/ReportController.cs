@@ -29,6 +29,7 @@ namespace WebBuss.Areas.ReportSys.Controllers
     /// <summary>
     /// 报表相关控制器
     /// </summary>
+    [EVMETORAuthorize]
     public class ReportController : Controller
     {
         private ISysParameterService _sysParameterService;

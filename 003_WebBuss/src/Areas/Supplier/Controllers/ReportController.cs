@@ -20,6 +20,7 @@ using AlvaTo.Utils;
 
 namespace WebBuss.Areas.Supplier.Controllers
 {
+    [EVMETORAuthorize]
     public class ReportController : Controller
     {
         // GET: /Supplier/Report/

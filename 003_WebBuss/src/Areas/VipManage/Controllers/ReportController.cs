@@ -24,6 +24,7 @@ using MimeLio.DependencyManagement;
 
 namespace WebBuss.Areas.VipManage.Controllers
 {
+    [EVMETORAuthorize]
     public class ReportController : Controller
     {
         ISysParameterService _sysParameterService;

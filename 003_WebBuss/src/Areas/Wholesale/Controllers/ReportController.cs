@@ -29,6 +29,7 @@ using AlvaTo.Supplier.Sys;
 
 namespace WebBuss.Areas.Wholesale.Controllers
 {
+    [EVMETORAuthorize]
     public class ReportController : Controller
     {
         private ISysParameterService _sysParameterService;

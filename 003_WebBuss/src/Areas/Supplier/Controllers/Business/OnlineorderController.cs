@@ -14,6 +14,7 @@ using MimeLio;
 
 namespace WebBuss.Areas.Supplier.Controllers.Business
 {
+    [EVMETORAuthorize]
     public class OnlineorderController : BaseController
     {
         #region 初始化

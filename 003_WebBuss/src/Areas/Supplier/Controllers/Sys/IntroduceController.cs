@@ -14,6 +14,7 @@ using System;
 
 namespace WebBuss.Areas.Supplier.Controllers.Sys
 {
+    [EVMETORAuthorize]
     public class IntroduceController : WebBuss.App_Start.BaseController
     {
         private IIntroduceService _service;
