@@ -220,6 +220,7 @@ namespace Backend.Tests.Areas.Bills
         // does not know is refused.
         [Theory]
         [InlineData("Requisition", "Verify", "YH0019900003", "审核失败，单据已审核!")]
+        [InlineData("Requisition", "Verify", "YH0000000001", "审核失败，指定的数据不存在!")]   // a franchisee's
         [InlineData("Requisition", "Edit", "YH0019900003", "修改失败，单据已审核!")]
         [InlineData("Requisition", "Delete", "YH0019900009", "删除失败，指定的数据不存在!")]
         [InlineData("Receiving", "Verify", "PI0019900003", "单据审核失败，单据已审核!")]

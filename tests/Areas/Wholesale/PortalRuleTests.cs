@@ -62,6 +62,9 @@ namespace Backend.Tests.Areas.Wholesale
         [InlineData("Delete", "YH0000000002", "删除失败，单据已审核!")]
         [InlineData("Audit", "YH0000000002", "审核失败，单据已审核!")]
         [InlineData("Audit", "YH0000000099", "审核失败，指定的数据不存在!")]
+        [InlineData("Audit", "YH0000000009", "审核失败，指定的数据不存在!")]      // another store's
+        [InlineData("Update", "YH0000000009", "修改失败，指定的数据不存在!")]
+        [InlineData("Delete", "YH0000000009", "删除失败，指定的数据不存在!")]
         [InlineData("Add", "YH0000000001", "未知操作!")]
         public void ARequisitionAction_IsRefusedInTheWrongState(string action, string sheetNo, string message)
         {

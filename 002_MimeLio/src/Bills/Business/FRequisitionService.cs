@@ -338,7 +338,7 @@ namespace MimeLio.Bills.Business
         public WebResponseModel UpdateSheet(SheetMasterModel model)
         {
             var hwmaster = _context.QueryByKey<SheetMaster>(model.sheet_no, false);
-            if (hwmaster == null)
+            if (hwmaster == null || (hwmaster.branch_no ?? "").Trim() != EVMETORContext.Current.CurrentUser.OperId)
             {
                 return new WebResponseModel { Success = false, Message = "修改失败，指定的数据不存在!" };
             }
@@ -432,7 +432,7 @@ namespace MimeLio.Bills.Business
         public WebResponseModel DeleteSheet(SheetMasterModel model)
         {
             var hwmaster = _context.QueryByKey<SheetMaster>(model.sheet_no, false);
-            if (hwmaster == null)
+            if (hwmaster == null || (hwmaster.branch_no ?? "").Trim() != EVMETORContext.Current.CurrentUser.OperId)
             {
                 return new WebResponseModel { Success = false, Message = "删除失败，指定的数据不存在!" };
             }
@@ -499,7 +499,7 @@ namespace MimeLio.Bills.Business
             try
             {
                 var hwmaster = _context.QueryByKey<SheetMaster>(model.sheet_no, false);
-                if (hwmaster == null)
+                if (hwmaster == null || (hwmaster.branch_no ?? "").Trim() != EVMETORContext.Current.CurrentUser.OperId)
                 {
                     return new WebResponseModel { Success = false, Message = "审核失败，指定的数据不存在!" };
                 }

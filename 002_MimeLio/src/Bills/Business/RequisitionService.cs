@@ -498,7 +498,7 @@ namespace MimeLio.Bills.Business
             {
                 var oldModel = this._context.QueryByKey<SheetMaster>(model.sheet_no);
 
-                if (oldModel == null)
+                if (oldModel == null || (oldModel.supcust_no ?? "").Trim() != EVMETORContext.Current.CurrentUser.OperId)
                 {
                     return new WebResponseModel()
                     {
