@@ -117,10 +117,12 @@ insert into t_fm_internal_flow (voucher_no, oper_date, should_amt, already_amt, 
 insert into t_fm_supcust_dp (sheet_no, trans_no, supcust_no, confirm_man, confirm_date, confirm_flag, comments) values
     ('ZP0000000002', 'ZP', '001', '001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-1 days'), '1', '已核对');
 
--- the charge sheet ('NG') and the stock transfer ('MO') of ZP01
+-- the charge sheet ('NG') and the stock transfer ('MO') of ZP01; NG09 is settled by store 002's ZP09
 insert into t_bd_charge_info (charge_no, charge_name) values ('F01', '物流费'), ('F02', '管理费');
 insert into t_fm_charge_master (sheet_no, trans_no, supcust_no, branch_no, oper_date, inout_flag, pay_date, memo) values
-    ('NG0000000001', 'NG', 'S001', '001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-4 days'), '1', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '+26 days'), '月度费用');
+    ('NG0000000001', 'NG', 'S001', '001', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-4 days'), '1', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '+26 days'), '月度费用'),
+    ('NG0000000009', 'NG', 'S001', '002', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '-4 days'), '1', strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime', '+26 days'), '月度费用');
+insert into t_fm_recpay_detail (sheet_no, voucher_no, other1) values ('ZP0000000009', 'NG0000000009', '');
 insert into t_fm_charge_detail (flow_id, sheet_no, charge_no, sub_amt, remark) values
     (1, 'NG0000000001', 'F01', 30, ''), (2, 'NG0000000001', 'F02', 20, '');
 insert into t_im_sheet_master (sheet_no, trans_no, branch_no, d_branch_no, oper_id, oper_date, approve_flag, other3) values

@@ -35,6 +35,8 @@ namespace Backend.Tests.Areas.Wholesale
         [InlineData("/Wholesale/Business/Order/Detail/SS0000000009")]          // another customer's order
         [InlineData("/Wholesale/Business/Settlement/Detail/RP0000000009")]     // another customer's statement
         [InlineData("/Franchisee/Business/Statement/Detail/ZP0000000009")]     // another store's statement
+        [InlineData("/Franchisee/Business/Statement/Detail/NG0000000009")]     // a charge sheet of another store's statement
+        [InlineData("/Franchisee/Business/Statement/Detail/MO002R170001")]     // a transfer in no statement of the store's
         [InlineData("/Franchisee/Business/Statement/Detail/N")]                // too short to name a sheet kind
         public void ASheetOutsideTheUsersOwn_IsNotShown(string path)
         {

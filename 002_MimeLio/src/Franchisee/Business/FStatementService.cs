@@ -221,9 +221,13 @@ namespace MimeLio.Franchisee.Business
                         pay_date,memo
                         from t_fm_charge_master
                         where trans_no = 'NG'
-                        and sheet_no = @sheet_no ";
+                        and sheet_no = @sheet_no
+                        and exists (select 1 from t_fm_recpay_detail fd, t_fm_recpay_master rm
+                                     where fd.voucher_no = t_fm_charge_master.sheet_no and rm.sheet_no = fd.sheet_no
+                                       and rm.trans_no = 'ZP' and rm.supcust_no = @branch_no) ";
             var result = _helper.ExecuteQueryAsList<ChargeMasterModel>(masterSql, CommandType.Text,
-                new SqlParameter("@sheet_no", sheetNo) { SqlDbType = SqlDbType.VarChar, Size = 30 }).SingleOrDefault();
+                new SqlParameter("@sheet_no", sheetNo) { SqlDbType = SqlDbType.VarChar, Size = 30 },
+                new SqlParameter("@branch_no", EVMETORContext.Current.CurrentUser.OperId) { SqlDbType = SqlDbType.VarChar, Size = SystemJoinContext.Current.BranchLength }).SingleOrDefault();
 
             if (result == null)
             {
@@ -261,9 +265,13 @@ namespace MimeLio.Franchisee.Business
                             (select branch_name from t_bd_branch_info where t_im_sheet_master.d_branch_no =t_bd_branch_info.branch_no) end ) as  d_branch_name,
                         approve_flag,other3
                         from t_im_sheet_master
-                        where trans_no = 'MO' and sheet_no = @sheet_no ";
+                        where trans_no = 'MO' and sheet_no = @sheet_no
+                        and exists (select 1 from t_fm_recpay_detail fd, t_fm_recpay_master rm
+                                     where fd.voucher_no = t_im_sheet_master.sheet_no and rm.sheet_no = fd.sheet_no
+                                       and rm.trans_no = 'ZP' and rm.supcust_no = @branch_no) ";
             var result = _helper.ExecuteQueryAsList<SheetMasterModel>(masterSql, CommandType.Text,
-                new SqlParameter("@sheet_no", sheetNo) { SqlDbType = SqlDbType.VarChar, Size = 30 }).SingleOrDefault();
+                new SqlParameter("@sheet_no", sheetNo) { SqlDbType = SqlDbType.VarChar, Size = 30 },
+                new SqlParameter("@branch_no", EVMETORContext.Current.CurrentUser.OperId) { SqlDbType = SqlDbType.VarChar, Size = SystemJoinContext.Current.BranchLength }).SingleOrDefault();
 
             if (result == null)
             {
