@@ -58,12 +58,15 @@ namespace Backend.Tests.SqlServer
             var logged = Convert.ToInt64(Scalar("select count(*) from t_web_version_log where web_sys_name = 'web_issyytv3'"));
             Assert.True(logged > 1);
 
-            // Second start: only the newest package runs again, through the ELSE branch of its version batch.
+            // Second start, from an older version: only the newest package runs again, through the ELSE branch of its
+            // version batch, which logs the version it upgrades from.
+            Scalar("update t_sys_system set sys_var_value = '2.09.06.0' where sys_var_id = 'web_version'");
             new DatabaseUpgradeTask().Execute();
 
-            Assert.Equal("2.09.06.1", EVMETORContext.LastUpdateVersion.ToString());
+            Assert.Equal("2.09.06.0", EVMETORContext.LastUpdateVersion.ToString());
             Assert.Equal(logged + 1, Convert.ToInt64(Scalar("select count(*) from t_web_version_log")));
-            Assert.Equal("2.09.06.1", Scalar("select top 1 prevVersionNo from t_web_version_log order by flowId desc"));
+            Assert.Equal("2.09.06.0", Scalar("select top 1 prevVersionNo from t_web_version_log order by flowId desc"));
+            Assert.Equal("2.09.06.1", Scalar("select sys_var_value from t_sys_system where sys_var_id = 'web_version'"));
         }
 
         [Theory]

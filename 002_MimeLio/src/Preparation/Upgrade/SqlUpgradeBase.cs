@@ -121,11 +121,11 @@ namespace MimeLio.Preparation.Upgrade
                             END 
                             ELSE
                             BEGIN
-                                UPDATE t_sys_system SET sys_var_value = '{0}',sys_var_name='{4}' WHERE sys_var_id = '{2}'
                                 IF EXISTS(select 1 from syscolumns where id=object_id('t_web_version_log') and name='web_sys_name')
                                 BEGIN
                                     INSERT INTO t_web_version_log(prevVersionNo,versionNo,webVersionNo,web_sys_name) SELECT sys_var_value,'{0}','{1}','{3}' FROM t_sys_system WHERE sys_var_id= '{2}' 
                                 END	                            
+                                UPDATE t_sys_system SET sys_var_value = '{0}',sys_var_name='{4}' WHERE sys_var_id = '{2}'
                             END",
                     Version,
                     EVMETORContext.AppVersion,
