@@ -157,7 +157,7 @@ namespace Backend.Tests.Areas.Supplier
             Assert.True((bool)add["Success"], (string)add["Message"]);
             var list = Grid(Biz + "Order/GetList", Month.Concat(new[] { "branchNo", "001", "sheetNo", (string)add["Data"] }).ToArray());
             Assert.Equal(new[] { (string)add["Data"] }, Column(list, "sheet_no").Where(n => !string.IsNullOrEmpty(n)));
-            Assert.Equal("''|66", _site.Query("select quote(memo), sheet_amt from t_pm_sheet_master where sheet_no = '" + (string)add["Data"] + "'"));
+            Assert.Equal("''|66|供应商[S001]自助制单", _site.Query("select quote(memo), sheet_amt, other2 from t_pm_sheet_master where sheet_no = '" + (string)add["Data"] + "'"));
         }
 
         [Fact]

@@ -439,7 +439,7 @@ namespace MimeLio.Supplier.Business
                         #region 插入子单据SQL
 
                         //Oracle 使用:param脚本格式，SQLServer使用@param格式
-                        command.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, supcust_no, order_man, oper_id, valid_date, oper_date, trans_no, db_no, order_status, branch_no, sale_way, approve_flag, sheet_amt, order_amt, first_cx, rebate_flag,memo ) VALUES ( @sheet_no, @supcust_no, @order_man, @oper_id, @valid_date, @oper_date, @trans_no, @db_no, @order_status, @branch_no, @sale_way, @approve_flag, @sheet_amt, @order_amt, @first_cx, @rebate_flag,@other1 )";
+                        command.CommandText = @"INSERT INTO t_pm_sheet_master ( sheet_no, supcust_no, order_man, oper_id, valid_date, oper_date, trans_no, db_no, order_status, branch_no, sale_way, approve_flag, sheet_amt, order_amt, first_cx, rebate_flag,memo,other2 ) VALUES ( @sheet_no, @supcust_no, @order_man, @oper_id, @valid_date, @oper_date, @trans_no, @db_no, @order_status, @branch_no, @sale_way, @approve_flag, @sheet_amt, @order_amt, @first_cx, @rebate_flag,@other1,@other2 )";
                         // The same command object is reused for the header and every line, so its
                         // parameters are cleared before each new statement is bound.
                         command.Parameters.Clear();
