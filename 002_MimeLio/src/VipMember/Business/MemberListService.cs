@@ -204,9 +204,8 @@ namespace MimeLio.VipMember.Business
                     // and dividing gives 12.5. This step replaces the stored text on the returned
                     // model with the plain decimal, so callers here always see a readable amount
                     // and never the encrypted form.
-                    decimal residualAmt = decimal.Parse(SIEncrypt.Decrypt(model.residual_amt)) / 10000;
-                    // An empty stored balance is kept as "". In that case the parse above runs
-                    // first on the decrypted value.
+                    decimal residualAmt = string.IsNullOrEmpty(model.residual_amt) ? 0 : decimal.Parse(SIEncrypt.Decrypt(model.residual_amt)) / 10000;
+                    // An empty stored balance is kept as "".
                     model.residual_amt = string.IsNullOrEmpty(model.residual_amt) ? "" : residualAmt.ToString();
                     return new WebResponseModel { Success = true, Data = model };
                 }
@@ -532,7 +531,7 @@ namespace MimeLio.VipMember.Business
                     {
                                 new SqlParameter("@card_id", SqlDbType.VarChar, 20)
                                 {
-                                    Value = old_card_id    //原卡号
+                                    Value = new_card_id
                                 },
                                 new SqlParameter("@oper_id", SqlDbType.VarChar, 10)
                                 {
@@ -710,6 +709,10 @@ namespace MimeLio.VipMember.Business
                     //查找原卡信息，以及换卡人等信息
                     RmVipInfoModel oldModel = SearchCardById(old_card_id).Data as RmVipInfoModel;
                     RmVipInfoModel newModel = SearchCardById(new_card_id).Data as RmVipInfoModel;
+                    if (oldModel == null || newModel == null)
+                    {
+                        return new WebResponseModel { Success = false, Message = string.Format("卡号[{0}]不存在！", oldModel == null ? old_card_id : new_card_id) };
+                    }
 
                     SqlCommand cmd = trans.Connection.CreateCommand();
                     cmd.Transaction = trans;
@@ -746,7 +749,7 @@ namespace MimeLio.VipMember.Business
 
                     // The balance shown in the message is the new card's balance as read before
                     // the copy. The copy itself does not touch balances.
-                    string strErr = string.Format("换卡成功，旧卡{0}的余额{2}已转到新卡{1}中。", old_card_id, new_card_id, decimal.Parse(newModel.residual_amt).ToString("0.00"));
+                    string strErr = string.Format("换卡成功，旧卡{0}的余额{2}已转到新卡{1}中。", old_card_id, new_card_id, (string.IsNullOrEmpty(newModel.residual_amt) ? 0 : decimal.Parse(newModel.residual_amt)).ToString("0.00"));
                     return new WebResponseModel { Success = true, Message = strErr };
                 }
                 catch (Exception ex)
