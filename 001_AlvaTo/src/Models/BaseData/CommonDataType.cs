@@ -28,10 +28,9 @@ namespace AlvaTo.Models.BaseData
         /// </summary>
         BranchRegistedAndStopped=4,//门店 会员卡和弯道已经登记或者已经停发卡的  所有门店
         /// <summary>
-        /// This member has the same number as oper, so a value of 5 converts back to only one of
-        /// the two names.
+        /// All branches. Numbered after the last member, so it keeps apart from oper (5).
         /// </summary>
-        BranAll=5,//门店
+        BranAll=24,//门店
         /// <summary>
         /// 操作员
         /// </summary>
