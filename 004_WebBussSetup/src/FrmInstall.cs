@@ -203,9 +203,9 @@ namespace WebBussSetup
                     RestoreUpfile(SetupConfig.Location);
                     bgwInstall.ReportProgress(50, "安装进度: 备份upfile文件夹完成...");
 
-                    if (SetupConfig.IsInstallDB)
+                    if (SetupConfig.IsInstallDB && !InstallDataBase())
                     {
-                        InstallDataBase();
+                        throw new Exception("数据库升级失败，安装无法继续进行！");
                     }
                     bgwInstall.ReportProgress(71, "安装进度: 检查当前操作系统...");
 
@@ -244,13 +244,14 @@ namespace WebBussSetup
                     }
                     catch (Exception exp)
                     {
-                        // Only an error whose text contains the COM code x80005000 is passed on,
-                        // with a message about missing IIS 6 compatibility parts. Any other error
-                        // from site creation is dropped and the install continues.
+                        // An error whose text contains the COM code x80005000 is passed on with a
+                        // message about missing IIS 6 compatibility parts; any other error from
+                        // site creation is passed on as it is, and the install is rolled back.
                         if (exp.Message.IndexOf("x80005000")>0)
                         {
                             throw new Exception("IIS组件安装不完全，请选择安装：“Web管理工具”->“IIS 6管理兼容性”->“IIS 元数据库”和“IIS 6配置兼容性”。\r\n异常信息：" + exp.Message);
                         }
+                        throw;
                     }
                     bgwInstall.ReportProgress(72, "安装进度: 完成网站创建...");
 
@@ -576,7 +577,7 @@ namespace WebBussSetup
         bool DBUpgrade()
         {
             // An empty database name shows a message box and returns false, and the install then
-            // carries on without updating the database.
+            // stops and is rolled back.
             if (SetupConfig.DBName.Trim() == "")
             {
                 MessageBox.Show("数据库名为空！");
@@ -592,7 +593,7 @@ namespace WebBussSetup
             SIDBHelper.Password = SetupConfig.DBUsrPwd;
             bgwInstall.ReportProgress(42, "安装进度: 测试数据库连接...");
             // A failed connection also returns false after a message box, so the install
-            // continues.
+            // stops.
             if (!SIDBHelper.TestConnect())
             {
                 MessageBox.Show(this, "连接数据库失败，请检查连接信息是否正确？", SetupConfig.AppName);
